@@ -1,0 +1,51 @@
+using Android.Content;
+using Android.Graphics;
+using Android.Widget;
+using Android.Util;
+
+namespace EDGE4App.Droid.Helpers
+{
+    /// <summary>
+    /// A vertical scroll view that reports each scroll change to a single listener. Setting a new
+    /// listener replaces the old one.
+    /// </summary>
+    public class ObservableScrollView : ScrollView
+    {
+        private ScrollViewListener scrollViewListener = null;
+
+        public ObservableScrollView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+            Initialize();
+        }
+
+        public ObservableScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Initialize();
+        }
+
+        public ObservableScrollView(Context context) : base(context)
+        {
+            Initialize();
+        }
+
+        private void Initialize()
+        {
+            SetBackgroundColor(Color.Transparent);
+        }
+
+        public void SetScrollViewListener(ScrollViewListener scrollViewListener)
+        {
+            this.scrollViewListener = scrollViewListener;
+        }
+
+        protected override void OnScrollChanged(int left, int top, int oldLeft, int oldTop)
+        {
+            // The base class runs first, so the listener sees the updated scroll position.
+            base.OnScrollChanged(left, top, oldLeft, oldTop);
+            if (scrollViewListener != null)
+            {
+                scrollViewListener.OnScrollChanged(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+#region
+
+using System;
+using Android.App;
+using Android.OS;
+using Android.Content;
+
+#endregion
+
+namespace SyvaVio.Droid.Helpers
+{
+    /// <summary>
+    /// Wraps a DatePickerDialog set to a given date and reports the picked date to the listener.
+    /// </summary>
+    public class DatePickerFragment : Android.Support.V4.App.DialogFragment
+    {
+        readonly Context _context;
+        DateTime _date;
+        readonly DatePickerDialog.IOnDateSetListener _listener;
+        private bool _hasClear = false;
+
+        /// <summary>
+        /// Holds no context, date or listener; OnCreateDialog needs the full constructor's fields.
+        /// </summary>
+        public DatePickerFragment()
+        {
+        }
+
+        public DatePickerFragment(Context context, DateTime date, DatePickerDialog.IOnDateSetListener listener, bool hasClear = false)
+        {
+            _context = context;
+            _date = date;
+            _listener = listener;
+            _hasClear = hasClear;
+        }
+
+        public override Dialog OnCreateDialog(Bundle savedInstanceState) 
+        { 
+            // DateTime months run 1 to 12 but the dialog takes 0 to 11, so March is passed as 2.
+            return new DatePickerDialog(_context, _listener, _date.Year, _date.Month - 1, _date.Day); 
+        }
+    }
+}

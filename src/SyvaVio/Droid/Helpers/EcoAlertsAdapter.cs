@@ -1,0 +1,260 @@
+using System;
+using Android.Widget;
+using Android.Support.V4.App;
+using Android.Views;
+using TorreRa.Models;
+using TorreRa.ViewModels;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Views.InputMethods;
+using Android.App;
+using Android.OS;
+
+namespace SyvaVio.Droid.Helpers
+{
+    /// <summary>
+    /// Expandable list of eco alerts; each group has exactly one child with the alert details and
+    /// an action button.
+    /// </summary>
+    public class EcoAlertsAdapter : BaseExpandableListAdapter
+    {
+        private FragmentActivity _activity;
+        private Android.Support.V4.App.Fragment frag;
+        private List<EcoAlertsDataModel> _dictGroup;
+
+        public EcoAlertsAdapter(FragmentActivity activity, Android.Support.V4.App.Fragment frag, List<EcoAlertsDataModel> dictGroup)
+        {
+            _dictGroup = dictGroup;
+            _activity = activity;
+            this.frag = frag;
+        }
+
+        /// <summary>
+        /// Returns the alert's email message string as the single child.
+        /// </summary>
+        public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
+        {
+            return _dictGroup[groupPosition].AlertEmailMessage;
+        }
+
+        public override long GetChildId(int groupPosition, int childPosition)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Always one child per group.
+        /// </summary>
+        public override int GetChildrenCount(int groupPosition)
+        {
+            return 1;
+        }
+
+        public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
+        {
+            ChildViewHolder holder = null;
+
+            string element = _dictGroup[groupPosition].AlertEmailMessage;
+            if (convertView != null)
+                holder = convertView.Tag as ChildViewHolder;
+            // A row is inflated and the click handler attached only when no recycled holder
+            // exists, so each row's button gets exactly one handler.
+            if (holder == null)
+            {
+
+                convertView = ((Android.App.Activity)_activity).LayoutInflater.Inflate(Resource.Layout.list_eco_alerts_children_list, null);
+                holder = new ChildViewHolder
+                {
+                    Description = convertView.FindViewById<TextView>(Resource.Id.eco_alerts_children_description),
+                    ActionButton = convertView.FindViewById<Button>(Resource.Id.eco_alerts_children_action_alert),
+                    ExistingTh = convertView.FindViewById<TextView>(Resource.Id.eco_alerts_children_existing_value),
+                    SuggestedTh = convertView.FindViewById<EditText>(Resource.Id.eco_alerts_children_suggested_value),
+                    txtSuggestedTh = convertView.FindViewById<TextView>(Resource.Id.eco_alerts_children_txt_suggested_value),
+                    txtExistingTh = convertView.FindViewById<TextView>(Resource.Id.eco_alerts_children_txt_existing_value),
+                    SuggestedLayout = convertView.FindViewById<LinearLayout>(Resource.Id.eco_alerts_children_layout),
+                    Position = groupPosition
+                };
+
+                // The handler reads holder.Position at click time, not the captured groupPosition,
+                // because recycled rows are rebound to other groups.
+                holder.ActionButton.Click += async (s, e) =>
+                {
+                    // Alerts with sourceId 6 apply a suggested threshold here; all others open the
+                    // popup activity.
+                    if (_dictGroup[holder.Position].sourceId == 6)
+                    {
+                        // An empty field shows an error instead of calling the service. Text that
+                        // is not a number makes double.Parse throw.
+                        if (!string.IsNullOrEmpty(holder.SuggestedTh.Text))
+                        {
+                            int result = await (((Android.App.Activity)_activity).Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), double.Parse(holder.SuggestedTh.Text), ((EcoAlertsFragment)frag).loginId);
+                            switch (result)
+                            {
+                                case 1:
+                                    // On success the alert leaves the list, the view refreshes,
+                                    // the group collapses and the count label shows the new total.
+                                    _dictGroup.RemoveAt(holder.Position);
+                                    this.NotifyDataSetChanged();
+                                    ((EcoAlertsFragment)frag).listviewExpand.CollapseGroup(holder.Position);
+
+                                    ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.txtEcoAlertCount).Text = _dictGroup.Count().ToString();
+                                    Toast.MakeText((Android.Content.Context)_activity, "Threshold has been applied and acknowledged.", ToastLength.Long).Show();
+                                    break;
+                                // -99 means the alert was already acknowledged; the list is left
+                                // unchanged.
+                                case -99:
+                                    Toast.MakeText((Android.Content.Context)_activity, "This Alert has been already acknowledged.", ToastLength.Long).Show();
+                                    break;
+                                case -1:
+                                    Toast.MakeText((Android.Content.Context)_activity, "Unknown Error", ToastLength.Long).Show();
+                                    break;
+                            }
+
+                            
+                        }
+                        else {
+                            holder.SuggestedTh.RequestFocus();
+                            holder.SuggestedTh.SetError("Value can't be empty", Android.Graphics.Drawables.Drawable.CreateFromPath(""));
+                        }
+
+                        // Hides the soft keyboard after either branch, but only when some view has
+                        // focus.
+                        var view = ((Android.App.Activity)_activity).CurrentFocus;
+                        if (view != null)
+                        {
+                            InputMethodManager inputMethodManager = (InputMethodManager)((Context)_activity).GetSystemService(Context.InputMethodService);
+                            inputMethodManager.HideSoftInputFromWindow(view.WindowToken, 0);
+                        }
+                    }
+                    else {
+                    Intent popup = new Intent((Context)_activity, typeof(EcoAlertsPopupActivity));
+                    // The whole alert model goes to the popup as JSON; the host must be a
+                    // HomeActivity to supply loginId and portfolioId.
+                    popup.PutExtra("alert", JsonConvert.SerializeObject(_dictGroup[holder.Position]));
+                    popup.PutExtra("loginId", ((SyvaVio.Droid.HomeActivity)_activity).loginId);
+                    popup.PutExtra("portfolioId", ((SyvaVio.Droid.HomeActivity)_activity).portfolioId);
+
+                    ((Context)_activity).StartActivity(popup);
+                    }
+
+                };
+
+                convertView.Tag = holder;
+            }
+            else
+            {
+                holder = convertView.Tag as ChildViewHolder;
+                // A recycled holder is pointed at the group it now shows.
+                holder.Position = groupPosition;
+            }
+
+            if (_dictGroup[groupPosition].sourceId == 6)
+            {
+                // The Apply button is enabled only when IsUpdateTHAccess is true; null and false
+                // both disable it.
+                if(_dictGroup[groupPosition].IsUpdateTHAccess.HasValue && _dictGroup[groupPosition].IsUpdateTHAccess.GetValueOrDefault())
+                {
+                    holder.ActionButton.Enabled = true;
+                    
+                }
+                else
+                {
+                    holder.ActionButton.Enabled = false;
+                    
+                }
+
+                holder.ActionButton.Text = "Apply";
+                holder.SuggestedLayout.Visibility = ViewStates.Visible;
+                holder.Description.Visibility = ViewStates.Gone;
+                // The editable field starts at AlertValue as the suggested threshold, and the
+                // current Threshold is shown beside it.
+                holder.SuggestedTh.Text = _dictGroup[groupPosition].AlertValue.ToString();
+                holder.ExistingTh.Text = _dictGroup[groupPosition].Threshold.ToString();
+                holder.txtSuggestedTh.Text = $"Suggested Threshold ({_dictGroup[groupPosition].UnitName}):";
+                holder.txtExistingTh.Text = $"Existing Threshold ({_dictGroup[groupPosition].UnitName}):";
+            }
+            else
+            {
+                // Non-threshold alerts hide the threshold layout and show the message text
+                // instead.
+                holder.ActionButton.Text = "Action Alert";
+                holder.SuggestedLayout.Visibility = ViewStates.Gone;
+                holder.Description.Visibility = ViewStates.Visible;
+                holder.Description.Text = element;
+            }
+
+            return convertView;
+        }
+
+        public override Java.Lang.Object GetGroup(int groupPosition)
+        {
+            return _dictGroup[groupPosition].ToString();
+        }
+
+        public override long GetGroupId(int groupPosition)
+        {
+            // Group ids are positions, so they shift when an alert is removed, even though
+            // HasStableIds claims they are stable.
+            return groupPosition;
+        }
+
+        public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
+        {
+            var theModel = _dictGroup[groupPosition];
+            if (convertView == null)
+            {
+                convertView = ((Android.App.Activity)_activity).LayoutInflater.Inflate(Resource.Layout.list_eco_alert_group, null);
+            }
+            // A minus icon shows an expanded group and a plus icon a collapsed one.
+            if (isExpanded)
+                convertView.FindViewById<ImageView>(Resource.Id.iv_retrofit).SetImageResource(Resource.Drawable.ic_minus_circle_outline);
+            else
+                convertView.FindViewById<ImageView>(Resource.Id.iv_retrofit).SetImageResource(Resource.Drawable.ic_plus_circle_outline);
+
+            // Time shows in 12-hour form with AM/PM, for example "02:30 PM".
+            convertView.FindViewById<TextView>(Resource.Id.textViewDate).SetText(theModel.AlertDate.ToString("dd MMM"), TextView.BufferType.Normal);
+            convertView.FindViewById<TextView>(Resource.Id.textViewTime).SetText(theModel.AlertDate.ToString("hh:mm tt"), TextView.BufferType.Normal);
+            convertView.FindViewById<TextView>(Resource.Id.textViewSiteName).SetText(theModel.SetupName, TextView.BufferType.Normal);
+
+            return convertView;
+        }
+
+        public override bool IsChildSelectable(int groupPosition, int childPosition)
+        {
+            return true;
+        }
+
+        public override int GroupCount
+        {
+            get
+            {
+                return _dictGroup.Count;
+            }
+        }
+
+
+        public override bool HasStableIds
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        class ChildViewHolder : Java.Lang.Object
+        {
+
+            public TextView Description;
+            public Button ActionButton;
+            public int Position;
+            public LinearLayout SuggestedLayout;
+            public TextView ExistingTh;
+            public EditText SuggestedTh;
+            public TextView txtSuggestedTh;
+            public TextView txtExistingTh;
+        }
+
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using TorreRa.Interfaces;
+using TorreRa.Models;
+using Newtonsoft.Json;
+
+namespace TorreRa.Storage
+{
+    public class SiteInfoAPI : ISiteInfoAPI
+    {
+        public SiteInfoAPI()
+        {
+        }
+
+        /// <summary>
+        /// Returns an empty list when no response comes back. HomeViewModel caches the result by
+        /// site, so a site that has links is requested once per view model.
+        /// </summary>
+        public async Task<List<MenuLinkToWebApplicationModel>> GetWebMenuLinks(int portfolioID, string siteRefNo,int loginId)
+        {
+            var result = string.Empty;
+            var menuLinks = new List<MenuLinkToWebApplicationModel>();
+            string apiormURL = $"api/SiteInfoApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
+            var apiCall = new WebApiCall();
+            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            if (responseMessage != null)
+            {
+                var json = await responseMessage.Content.ReadAsStringAsync();
+                menuLinks = JsonConvert.DeserializeObject<List<MenuLinkToWebApplicationModel>>(json);
+            }
+
+            return menuLinks;
+        }
+    }
+}
