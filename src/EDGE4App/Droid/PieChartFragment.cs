@@ -298,8 +298,8 @@ namespace EDGE4App.Droid
         {
             try
             {
-                EDGE4App.Droid.Dashboard.PortfolioGraphFragment frg =
-                (EDGE4App.Droid.Dashboard.PortfolioGraphFragment)this.FragmentManager.FindFragmentById(Resource.Id.port_graphs);
+                EDGE4App.Droid.PortfolioGraphFragment frg =
+                (EDGE4App.Droid.PortfolioGraphFragment)this.FragmentManager.FindFragmentById(Resource.Id.port_graphs);
                 if (frg != null)
                 {
                     frg.RefreshPortfolioGraphFromPieChartClick(donutChartId);

@@ -75,7 +75,7 @@ namespace EDGE4App.Droid
         List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result> newObjSitesInternalCurrent;
         List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result> newObjSitesInternalRef;
 
-        CommonBL.CommonBL objCommonBL = new CommonBL.CommonBL();
+        TorreRa.CommonBL.CommonBL objCommonBL = new TorreRa.CommonBL.CommonBL();
         List<string> sitesList = new List<string>();
 
 

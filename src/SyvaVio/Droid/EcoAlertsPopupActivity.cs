@@ -4,7 +4,7 @@ using Android.Content;
 using Android.Views;
 using Newtonsoft.Json;
 using Android.Webkit;
-using SyvaVio.Droid.Helpers;
+using EDGE4App.Droid.Helpers;
 using Android.OS;
 using Android.Support.V4.View;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
@@ -16,7 +16,7 @@ using TorreRa.Models;
 using TorreRa.Helpers;
 using TorreRa.ViewModels;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     [Activity(Label = "Action Alerts", Theme = "@style/StyledIndicators", WindowSoftInputMode = SoftInput.AdjustPan | SoftInput.StateHidden, ScreenOrientation = Android.Content.PM.ScreenOrientation.SensorLandscape)]
     public class EcoAlertsPopupActivity : BaseActivity

@@ -22,7 +22,7 @@ using Android.Content.Res;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     public class EcoEyeFragment : Android.Support.V4.App.Fragment
     {

@@ -8,7 +8,7 @@ using Android.OS;
 using Android.Preferences;
 using Android.Support.V4.Content;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     /// <summary>
     /// Locked to landscape, with rotation following the sensor between the two landscape

@@ -10,7 +10,7 @@ using Android.Support.V4.App;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using SyvaVio.Droid.Helpers;
+using EDGE4App.Droid.Helpers;
 using TorreRa;
 using TorreRa.CommonBL;
 using TorreRa.Helpers;
@@ -21,10 +21,10 @@ using Button = Android.Widget.Button;
 using FragmentTransaction = Android.Support.V4.App.FragmentTransaction;
 
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     [Activity(ScreenOrientation = Android.Content.PM.ScreenOrientation.Landscape, Label = "@string/HomeScreenHeader")]
-    public class HomeActivity : SyvaVio.Droid.BaseActivity
+    public class HomeActivity : EDGE4App.Droid.BaseActivity
     {
         public string dateOfInterest { get; set; }
         public string siteRefNo { get; set; }

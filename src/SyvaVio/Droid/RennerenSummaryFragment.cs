@@ -6,7 +6,7 @@ using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 using Android.Graphics;
-using SyvaVio.Droid.Helpers;
+using EDGE4App.Droid.Helpers;
 using Java.Util;
 using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using Android.Views;
 using Android.Widget;
 using TorreRa.Models;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     /// <summary>
     /// Dashboard panel showing last-30-day alerts as a half-pie of reviewed versus open counts.

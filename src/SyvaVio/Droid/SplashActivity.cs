@@ -2,7 +2,7 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     /// <summary>
     /// NoHistory keeps the splash off the back stack, so pressing back on the main screen leaves

@@ -15,7 +15,7 @@ using Java.Util;
 using TorreRa.Models;
 using TorreRa.StarTrack;
 
-namespace SyvaVio.Droid
+namespace EDGE4App.Droid
 {
     /// <summary>
     /// Shows one StarTrack dashboard widget; the host sets portfolioId, dateOfInterest, siteRefNo,

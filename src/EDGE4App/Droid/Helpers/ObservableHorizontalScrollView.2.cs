@@ -9,16 +9,11 @@ namespace EDGE4App.Droid.Helpers
     /// A horizontal scroll view that reports each scroll change to a single listener. Setting a new
     /// listener replaces the old one.
     /// </summary>
-    public class ObservableHorizontalScrollView : HorizontalScrollView
+    public partial class ObservableHorizontalScrollView : HorizontalScrollView
     {
         private HorizontalScrollViewListener scrollViewListener = null;
 
         public ObservableHorizontalScrollView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
-        {
-            Initialize();
-        }
-
-        public ObservableHorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Initialize();
         }
@@ -38,14 +33,5 @@ namespace EDGE4App.Droid.Helpers
             this.scrollViewListener = scrollViewListener;
         }
 
-        protected override void OnScrollChanged(int left, int top, int oldLeft, int oldTop)
-        {
-            // The base class runs first, so the listener sees the updated scroll position.
-            base.OnScrollChanged(left, top, oldLeft, oldTop);
-            if (scrollViewListener != null)
-            {
-                scrollViewListener.OnScrollChanged(this);
-            }
-        }
     }
 }

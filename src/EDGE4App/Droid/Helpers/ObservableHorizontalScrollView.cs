@@ -8,7 +8,7 @@ namespace EDGE4App.Droid.Helpers
     /// <summary>
     /// HorizontalScrollView that reports every scroll change to one optional listener.
     /// </summary>
-    public class ObservableHorizontalScrollView : HorizontalScrollView
+    public partial class ObservableHorizontalScrollView : HorizontalScrollView
     {
         private HorizontalScrollViewListener HorizontalScrollViewListener;
 

@@ -9,16 +9,11 @@ namespace EDGE4App.Droid.Helpers
     /// A vertical scroll view that reports each scroll change to a single listener. Setting a new
     /// listener replaces the old one.
     /// </summary>
-    public class ObservableScrollView : ScrollView
+    public partial class ObservableScrollView : ScrollView
     {
         private ScrollViewListener scrollViewListener = null;
 
         public ObservableScrollView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
-        {
-            Initialize();
-        }
-
-        public ObservableScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Initialize();
         }
@@ -38,14 +33,5 @@ namespace EDGE4App.Droid.Helpers
             this.scrollViewListener = scrollViewListener;
         }
 
-        protected override void OnScrollChanged(int left, int top, int oldLeft, int oldTop)
-        {
-            // The base class runs first, so the listener sees the updated scroll position.
-            base.OnScrollChanged(left, top, oldLeft, oldTop);
-            if (scrollViewListener != null)
-            {
-                scrollViewListener.OnScrollChanged(this);
-            }
-        }
     }
 }

@@ -8,7 +8,7 @@ namespace EDGE4App.Droid.Helpers
     /// <summary>
     /// ScrollView that reports every scroll change to one optional listener.
     /// </summary>
-    public class ObservableScrollView : ScrollView
+    public partial class ObservableScrollView : ScrollView
     {
         private ScrollViewListener ScrollViewListener;
 

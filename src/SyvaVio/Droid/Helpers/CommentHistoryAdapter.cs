@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Binds a list of comment history entries to a ListView, one row per entry, in list order.

@@ -12,7 +12,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Tooltip for the doughnut chart, showing a section's value and its share of the total.

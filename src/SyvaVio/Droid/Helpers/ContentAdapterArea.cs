@@ -11,7 +11,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Tooltip for the area series, showing a point's value and time interval.

@@ -12,7 +12,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Tooltip for the bar series, showing only the Result of a month.

@@ -11,7 +11,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Tooltip for the line series, showing the month and year above the value in degrees Celsius.

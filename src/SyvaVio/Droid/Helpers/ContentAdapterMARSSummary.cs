@@ -11,7 +11,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Tooltip for the pie chart on the MARS summary, showing the entry's CommentBy and Result.

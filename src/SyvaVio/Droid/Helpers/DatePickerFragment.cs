@@ -7,7 +7,7 @@ using Android.Content;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Wraps a DatePickerDialog set to a given date and reports the picked date to the listener.

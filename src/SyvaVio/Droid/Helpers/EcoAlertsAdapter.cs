@@ -12,7 +12,7 @@ using Android.Views.InputMethods;
 using Android.App;
 using Android.OS;
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Expandable list of eco alerts; each group has exactly one child with the alert details and
@@ -133,8 +133,8 @@ namespace SyvaVio.Droid.Helpers
                     // The whole alert model goes to the popup as JSON; the host must be a
                     // HomeActivity to supply loginId and portfolioId.
                     popup.PutExtra("alert", JsonConvert.SerializeObject(_dictGroup[holder.Position]));
-                    popup.PutExtra("loginId", ((SyvaVio.Droid.HomeActivity)_activity).loginId);
-                    popup.PutExtra("portfolioId", ((SyvaVio.Droid.HomeActivity)_activity).portfolioId);
+                    popup.PutExtra("loginId", ((EDGE4App.Droid.HomeActivity)_activity).loginId);
+                    popup.PutExtra("portfolioId", ((EDGE4App.Droid.HomeActivity)_activity).portfolioId);
 
                     ((Context)_activity).StartActivity(popup);
                     }

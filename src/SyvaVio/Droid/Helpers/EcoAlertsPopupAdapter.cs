@@ -15,7 +15,7 @@ using Java.Lang;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Two fixed tabs for the alert popup: Acknowledge and Comments History.

@@ -13,7 +13,7 @@ using Android.Graphics.Drawables;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Lists sites with their alert counts, one row per site in list order.

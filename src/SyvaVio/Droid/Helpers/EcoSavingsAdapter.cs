@@ -11,7 +11,7 @@ using Android.Support.V4.App;
 using DK.Ostebaronen.Droid.ViewPagerIndicator.Interfaces;
 using Java.Lang;
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Savings tabs: Energy and Emissions always, and Water only when some entry is a volume

@@ -11,7 +11,7 @@ using TorreRa.Models;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Leaderboard rows, each showing rank, site name and value as given in the list.

@@ -11,7 +11,7 @@ using TorreRa.Models;
 
 #endregion
 
-namespace SyvaVio.Droid.Helpers
+namespace EDGE4App.Droid.Helpers
 {
     /// <summary>
     /// Lists MARS items with id, issue date, category, a shortened description and savings
