@@ -2,7 +2,6 @@ using System;
 
 using System.Threading.Tasks;
 using TorreRa.Models;
-using TorreRa.ServiceCalls;
 using Newtonsoft.Json;
 using System.Net.Http;
 namespace TorreRa.AveragePortfolioRating

@@ -1,5 +1,4 @@
 using TorreRa.Models;
-using TorreRa.ServiceCalls;
 using Newtonsoft.Json;
 
 using System;

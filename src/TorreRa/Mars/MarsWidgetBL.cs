@@ -1,5 +1,3 @@
-using EDGE4App.Droid.Helpers;
-using TorreRa.Core.Portfolio.JsonData;
 using TorreRa.Helpers;
 using TorreRa.Models;
 using System;

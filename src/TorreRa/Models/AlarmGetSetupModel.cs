@@ -6,7 +6,7 @@ namespace TorreRa.Models
     /// Full setup record of an alarm: source, timing, hysteresis, notification templates and audit
     /// fields.
     /// </summary>
-    public class AlarmGetSetupModel
+    public partial class AlarmGetSetupModel
     {
         public int SetupID
         {

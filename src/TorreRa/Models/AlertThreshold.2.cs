@@ -20,7 +20,6 @@ namespace TorreRa.Models
 		public Nullable<bool> IsExpired { get; set; }
 		public Nullable<System.DateTime> LastUpdatedtDate { get; set; }
 		public string LastUpdatedBy { get; set; }
-		public string Threshold { get; set; }
 		public bool? NewTresholdApplied { get; set; }
 	}
 }

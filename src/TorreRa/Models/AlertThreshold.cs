@@ -5,7 +5,7 @@ namespace TorreRa.Models
     /// <summary>
     /// One threshold row; every field except Id and IsActive may be null.
     /// </summary>
-    public class AlertThreshold
+    public partial class AlertThreshold
     {
         public int Id { get; set; }
         public Nullable<int> SetupId { get; set; }

@@ -3,7 +3,7 @@ namespace TorreRa.Models
     /// <summary>
     /// One entry of an alert's comment history; the date is kept as a preformatted string.
     /// </summary>
-    public class CommentsHistoryModel
+    public partial class CommentsHistoryModel
     {
         public int RowId { get; set; }
         public string CommentDateTime { get; set; }

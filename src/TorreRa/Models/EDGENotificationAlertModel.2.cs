@@ -6,9 +6,8 @@ namespace TorreRa.Models
 	/// The alert together with its acknowledgement, push state and the device details it was pushed
 	/// to.
 	/// </summary>
-	public			class EDGENotificationAlertModel
+	public			partial class EDGENotificationAlertModel
 	{
-		public int AlertID { get; set; }
 		public string CustomerID { get; set; }
 		public int PortfolioID { get; set; }
 		public string siteRefNo { get; set; }
@@ -19,11 +18,9 @@ namespace TorreRa.Models
 		public string UnitShortDisplayName { get; set; }
 		public Nullable<System.DateTime> LastUpdated { get; set; }
 		public string UpdatedBy { get; set; }
-		public Nullable<double> Threshold { get; set; }
 		public string Priority { get; set; }
 		public int EcoNotificationAlertsID { get; set; }
 		public Nullable<int> UnitId { get; set; }
-		public Nullable<bool> IsAcknowledged { get; set; }
 		public string Comment { get; set; }
 		public Nullable<System.DateTime> AcknowledgedTimestamp { get; set; }
 		public Nullable<bool> IsPushed { get; set; }

@@ -6,7 +6,7 @@ namespace TorreRa.Models
     /// Full alert record with notification templates, delivery counters and MARS attachment
     /// details.
     /// </summary>
-    public class EDGENotificationAlertModel
+    public partial class EDGENotificationAlertModel
     {
 
         public Int64 AlertID

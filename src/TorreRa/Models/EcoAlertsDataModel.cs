@@ -4,11 +4,9 @@ namespace TorreRa.Models
 {
 	public partial class EcoAlertsDataModel
 	{
-		public int AlertID { get; set; }
 		public int PortfolioID { get; set; }
 		public string siteRefNo { get; set; }
 		public Nullable<int> UnitId { get; set; }
-		public string UnitName { get; set; }
 		public string AlertMsg { get; set; }
 		public Nullable<System.DateTime> LogDateTime { get; set; }
 		public Nullable<System.DateTime> AlertStartTimeLocal { get; set; }

@@ -7,7 +7,7 @@ namespace TorreRa.Models
     /// One alert as shown in the alerts widget, with its acknowledgement state and the caller's
     /// access rights.
     /// </summary>
-    public class EcoAlertsDataModel
+    public partial class EcoAlertsDataModel
     {
 
         public Int64 AlertID { get; set; }

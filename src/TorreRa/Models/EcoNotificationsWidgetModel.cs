@@ -31,7 +31,7 @@ namespace TorreRa.Models
 
     }
 
-    public class SchedulesValueModel
+    public partial class SchedulesValueModel
     {
 
         public string StartDay { get; set; }

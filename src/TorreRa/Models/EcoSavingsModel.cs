@@ -6,7 +6,7 @@ namespace TorreRa.Models
     /// Current consumption and savings, plus how many everyday objects the saving equals. Every
     /// numeric field may be null.
     /// </summary>
-    public class EcoSavingsModel
+    public partial class EcoSavingsModel
     {
         public Nullable<double> CurrentPeriodConsumptionValue { get; set; }
         public string ConsumptionUnit { get; set; }

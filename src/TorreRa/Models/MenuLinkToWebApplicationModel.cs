@@ -12,8 +12,6 @@ namespace TorreRa.Models
 		public int ID { get; set; }
 		[JsonProperty(PropertyName = "MenuOptions")]
 		public string MenuOptions { get; set; }
-		[JsonProperty(PropertyName = "SiteRefNo")]
-		public string SiteRefNo { get; set; }
 		/// <summary>
 		/// PortfolioID is a string here, unlike the int used in the other models.
 		/// </summary>

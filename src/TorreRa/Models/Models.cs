@@ -5,7 +5,7 @@ namespace TorreRa.Models
     /// <summary>
     /// Model class for getting menulink for redirecting to the web
     /// </summary>
-    public class MenuLinkToWebApplicationModel
+    public partial class MenuLinkToWebApplicationModel
     {
         public string MenuLink { get; set; }
         public string MenuName { get; set; }
@@ -40,7 +40,7 @@ namespace TorreRa.Models
     /// <summary>
     /// Model class for holding the list of Sites accessible by the user based on the organization and user level -V2 639
     /// </summary>
-    public class AccessBasedSiteListModel
+    public partial class AccessBasedSiteListModel
     {
         public string SiteRefNo { get; set; }
         public string SiteName { get; set; }
@@ -52,7 +52,7 @@ namespace TorreRa.Models
         public bool IsRenneren { get; set; }
     }
 
-    public class AccessBasedSiteListModelList
+    public partial class AccessBasedSiteListModelList
     {
         public IList<AccessBasedSiteListModel> SitesList { get; set; }
         /// <summary>
@@ -88,7 +88,7 @@ namespace TorreRa.Models
         public bool IsActive { get; set; }
     }
 
-    public class UserLoginDetailsModel
+    public partial class UserLoginDetailsModel
     {
         public int LoginId { get; set; }
         /// <summary>
@@ -110,7 +110,7 @@ namespace TorreRa.Models
         public string ManufacturerDeviceId { get; set; }
     }
 
-    public class PortfolioSemiCircleModel
+    public partial class PortfolioSemiCircleModel
     {
         public string PortFolioName { get; set; }
         /// <summary>

@@ -23,7 +23,7 @@ namespace TorreRa.Models
         public bool IsRennerenType { get; set; }
     }
 
-    public class usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result
+    public partial class usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result
     {
         public string siterefno { get; set; }
         public string SiteName { get; set; }

@@ -5,7 +5,7 @@ namespace TorreRa.Models
     /// <summary>
     /// Alert totals, together with the acknowledged and non-acknowledged shares.
     /// </summary>
-    public class RennerenSummaryModel
+    public partial class RennerenSummaryModel
     {
         public int TotalAlerts { get; set; }
         public int TotalNonAcknowledgeAlerts { get; set; }

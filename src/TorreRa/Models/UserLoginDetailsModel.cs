@@ -7,10 +7,6 @@ namespace TorreRa.Models
 		public string Username { get; set; }
 		public string ErrorMessage { get; set; }
 		public string ErrorResult { get; set; }
-		/// <summary>
-		/// LoginId and the other nullable fields may be absent in the server data.
-		/// </summary>
-		public Nullable<int> LoginId { get; set; }
 		public Nullable<int> SiteId { get; set; }
 		public Nullable<bool> IsActive { get; set; }
 		public Nullable<System.DateTime> LastSaveDateTimeUTC { get; set; }
@@ -28,7 +24,6 @@ namespace TorreRa.Models
 		public string PhoneManufacturer { get; set; }
 		public string PhoneSerialNumber { get; set; }
 		public string appVersion { get; set; }
-		public string OSVersion { get; set; }
 		/// <summary>
 		/// PhoneIndex is a plain int, so it defaults to 0 when absent.
 		/// </summary>

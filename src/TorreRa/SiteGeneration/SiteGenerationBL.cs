@@ -26,7 +26,7 @@ namespace TorreRa.SiteGeneration
 
             try
             {
-                IList<usp_VELDEVO_SiteGenerationGetWidgetData_Result> response = await SiteGenerationWidgetCall(siteRefNo, dateOfInterest, portfolioId, WidgetId, LoginId);
+                IList<usp_EDGE4_SiteGenerationGetWidgetData_Result> response = await SiteGenerationWidgetCall(siteRefNo, dateOfInterest, portfolioId, WidgetId, LoginId);
                 if (response != null && response.Count > 0)
                 {
 
@@ -172,7 +172,7 @@ namespace TorreRa.SiteGeneration
             };
         }
 
-        public async Task<IList<usp_VELDEVO_SiteGenerationGetWidgetData_Result>> SiteGenerationWidgetCall(string siteRefNo, string dateOfInterest, int portfolioId, int WidgetId, int LoginId)
+        public async Task<IList<usp_EDGE4_SiteGenerationGetWidgetData_Result>> SiteGenerationWidgetCall(string siteRefNo, string dateOfInterest, int portfolioId, int WidgetId, int LoginId)
         {
 
             // The arguments are inserted without URL encoding, so dateOfInterest and siteRefNo
@@ -186,7 +186,7 @@ namespace TorreRa.SiteGeneration
             {
                 var jsonString = await response.Content.ReadAsStringAsync();
 
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<IList<usp_VELDEVO_SiteGenerationGetWidgetData_Result>>(jsonString);
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<IList<usp_EDGE4_SiteGenerationGetWidgetData_Result>>(jsonString);
             }
             else return null;
 

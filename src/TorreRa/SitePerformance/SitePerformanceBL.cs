@@ -35,17 +35,17 @@ namespace TorreRa.SitePerformance
             // under the current culture or those builders throw.
             dateOfInterest = CurrentPeriod;
 
-            IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result> resultSet = await SitePerformanceWidgetCall(siterefno, CurrentPeriod, LoginID, UnitID, CategoryID);
+            IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> resultSet = await SitePerformanceWidgetCall(siterefno, CurrentPeriod, LoginID, UnitID, CategoryID);
 
             if (resultSet != null && resultSet.Count > 0)
             {
                 // Rows with UnitTypeID 201 go only to the line chart; every other row, including
                 // one with a null UnitTypeID, feeds the column and bar charts. A null UnitTypeID
                 // already passes the first test, because lifted null != 201 is true.
-                List<usp_VELDEVO_getSitePerformanceMainGraphData_Result> columnSeriesDataList = resultSet.Where(p => p.UnitTypeID != 201 || p.UnitTypeID == null).ToList();
+                List<usp_EDGE4_getSitePerformanceMainGraphData_Result> columnSeriesDataList = resultSet.Where(p => p.UnitTypeID != 201 || p.UnitTypeID == null).ToList();
                 BuildColumnChartSeries(columnSeriesDataList);
 
-                List<usp_VELDEVO_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList = resultSet.Where(p => p.UnitTypeID == 201).ToList();
+                List<usp_EDGE4_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList = resultSet.Where(p => p.UnitTypeID == 201).ToList();
                 // This list can be empty while the column list is not, so LineSeriesData may be
                 // null even when column data exists.
                 BuildLineChartSeries(SortedTemperatureDataList);
@@ -72,7 +72,7 @@ namespace TorreRa.SitePerformance
         /// Method to Construct Column chart from given data set
         /// </summary>
         /// <param name="columnSeriesDataList">List contains All Site Performance Column chart data</param>
-        private void BuildColumnChartSeries(IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result> columnSeriesDataList)
+        private void BuildColumnChartSeries(IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> columnSeriesDataList)
         {
             /* Display Start Month name*/
             if (columnSeriesDataList.Count > 0)
@@ -91,7 +91,7 @@ namespace TorreRa.SitePerformance
                         ConsumptionValue = 0
                     });
                 }
-                foreach (usp_VELDEVO_getSitePerformanceMainGraphData_Result objResult in columnSeriesDataList)
+                foreach (usp_EDGE4_getSitePerformanceMainGraphData_Result objResult in columnSeriesDataList)
                 {
                     // Only rows explicitly marked false count as current; every other row goes to
                     // the reference list.
@@ -182,7 +182,7 @@ namespace TorreRa.SitePerformance
         /// Method to Construct Line chart from Given data set
         /// </summary>
         /// <param name="SortedTemperatureDataList">List contains Temperature only data</param>
-        private void BuildLineChartSeries(IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList)
+        private void BuildLineChartSeries(IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList)
         {
             if (SortedTemperatureDataList.Count > 0)
             {
@@ -190,7 +190,7 @@ namespace TorreRa.SitePerformance
                 // earlier site or period.
                 lineSeriesDataListCurrent = new List<SeriesModel>();
                 lineSeriesDataListRef = new List<SeriesModel>();
-                foreach (usp_VELDEVO_getSitePerformanceMainGraphData_Result objResultOfTemp in SortedTemperatureDataList)
+                foreach (usp_EDGE4_getSitePerformanceMainGraphData_Result objResultOfTemp in SortedTemperatureDataList)
                 {
                     if (objResultOfTemp.IsRefPeriod == false)
                     {
@@ -282,7 +282,7 @@ namespace TorreRa.SitePerformance
         /// Method to Construct Bar chart from Given data set
         /// </summary>
         /// <param name="columnSeriesDataList">List contains Non-Temperatre Data</param>
-        private void BuildBarSeries(IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result> columnSeriesDataList)
+        private void BuildBarSeries(IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> columnSeriesDataList)
         {
             if (columnSeriesDataList.Count > 0)
             {
@@ -352,7 +352,7 @@ namespace TorreRa.SitePerformance
         /// <param name="UnitID">For Chillers(meaning UnitType = 201) to avoid cross searching, We are sendin current unit</param>
         /// <param name="CategoryID"></param>
         /// <returns></returns>
-        public async Task<IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result>> SitePerformanceWidgetCall(string siterefno, string CurrentPeriod, int LoginID, string UnitID, int CategoryID)
+        public async Task<IList<usp_EDGE4_getSitePerformanceMainGraphData_Result>> SitePerformanceWidgetCall(string siterefno, string CurrentPeriod, int LoginID, string UnitID, int CategoryID)
         {
             // Values are placed into the query string as they are, so the caller supplies the
             // period in a form the service and Convert.ToDateTime both accept.
@@ -363,13 +363,13 @@ namespace TorreRa.SitePerformance
             if (res != null)
             {
                 var content = await res.Content.ReadAsStringAsync();
-                return JsonConvert.DeserializeObject<IList<usp_VELDEVO_getSitePerformanceMainGraphData_Result>>(content);
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_getSitePerformanceMainGraphData_Result>>(content);
             }
             // Callers must treat null as "no data"; ConvertIntoSitePerformanceDisplayObject does.
             return null;
         }
 
-        public async Task<IList<usp_VELDEVO_getDeviceCategoriesForSitePerformanceGraph_Result>> SitePerformanceCategoryCall(int LoginID, int LicenseID, int UtilityID, bool IsAllUtility, string siterefno)
+        public async Task<IList<usp_EDGE4_getDeviceCategoriesForSitePerformanceGraph_Result>> SitePerformanceCategoryCall(int LoginID, int LicenseID, int UtilityID, bool IsAllUtility, string siterefno)
         {
             string httpval = string.Format("api/SitePerformanceGraphApi?LoginID={0}&LicenseID={1}&UtilityID={2}&IsAllUtility={3}&siterefno={4}", LoginID, LicenseID, UtilityID, IsAllUtility, siterefno);
             // Unlike the other fetch methods, this one catches every exception and returns null,
@@ -380,7 +380,7 @@ namespace TorreRa.SitePerformance
                 if (res != null)
                 {
                     var content = await res.Content.ReadAsStringAsync();
-                    return JsonConvert.DeserializeObject<IList<usp_VELDEVO_getDeviceCategoriesForSitePerformanceGraph_Result>>(content);
+                    return JsonConvert.DeserializeObject<IList<usp_EDGE4_getDeviceCategoriesForSitePerformanceGraph_Result>>(content);
                 }
                 return null;
             }
@@ -391,7 +391,7 @@ namespace TorreRa.SitePerformance
             }
         }
 
-        public async Task<IList<usp_VELDEVO_getAllUnitListForSiteCategory_Result>> SitePerformanceUnitsCall(string siterefno, int CategoryID)
+        public async Task<IList<usp_EDGE4_getAllUnitListForSiteCategory_Result>> SitePerformanceUnitsCall(string siterefno, int CategoryID)
         {
             // This shares its route with the other SitePerformanceGraphApi calls; the set of query
             // parameters decides which result is returned.
@@ -400,7 +400,7 @@ namespace TorreRa.SitePerformance
             if (res != null)
             {
                 var content = await res.Content.ReadAsStringAsync();
-                return JsonConvert.DeserializeObject<IList<usp_VELDEVO_getAllUnitListForSiteCategory_Result>>(content);
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_getAllUnitListForSiteCategory_Result>>(content);
             }
             return null;
         }
@@ -412,14 +412,14 @@ namespace TorreRa.SitePerformance
         /// <param name="startDate"></param>
         /// <param name="utilityID"></param>
         /// <returns></returns>
-        public async Task<IList<usp_VELDEVO_MARSSummaryReviewTrackingGraph_MVC_DynamicCategories_Result>> SitePerformanceWidgetGraphsCall(string siterefno, string startDate, int utilityID, bool isMonthly)
+        public async Task<IList<usp_EDGE4_MARSSummaryReviewTrackingGraph_MVC_DynamicCategories_Result>> SitePerformanceWidgetGraphsCall(string siterefno, string startDate, int utilityID, bool isMonthly)
         {
             string httpval = string.Format("api/SitePerformanceGraphApi?siterefno={0}&startDate={1}&utilityID={2}&isMonthly={3}", siterefno, startDate, utilityID, isMonthly);
             var res = await objWebApi.DoApiCall(httpval, false);
             if (res != null)
             {
                 var content = await res.Content.ReadAsStringAsync();
-                return JsonConvert.DeserializeObject<IList<usp_VELDEVO_MARSSummaryReviewTrackingGraph_MVC_DynamicCategories_Result>>(content);
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_MARSSummaryReviewTrackingGraph_MVC_DynamicCategories_Result>>(content);
             }
             return null;
         }
