@@ -14,7 +14,7 @@ namespace TorreRa.Helpers
     /// </summary>
     public class EcoAlertsTable
     {
-	 	private static void Document_PageCreated(object sender, PdfFlowPageCreatedEventArgs e)
+	 	internal static void Document_PageCreated(object sender, PdfFlowPageCreatedEventArgs e)
         {
             // margin setting
             e.PageDefaults.Margins.Left = 18;
@@ -111,7 +111,7 @@ namespace TorreRa.Helpers
             return table;
         }
 		
-        private static PdfFlowContent BuildFooter()
+        internal static PdfFlowContent BuildFooter()
         {
             // create fonts
             PdfStandardFont fontTitle = new PdfStandardFont(PdfStandardFontFace.Helvetica, 7); 

@@ -12,16 +12,6 @@ namespace TorreRa.Helpers
     /// </summary>
     public class EcoSavingsTable
     {
-        private static void Document_PageCreated(object sender, PdfFlowPageCreatedEventArgs e)
-        {
-            // margin setting
-            e.PageDefaults.Margins.Left = 18;
-            e.PageDefaults.Margins.Right = 18;
-
-            // Landscape Setting
-            e.PageDefaults.Rotation = 90; // create page as landscape
-        }
-
         /// <summary>
         /// Creates the eco savings report document. An empty SiteName means a portfolio report.
         /// </summary>
@@ -30,12 +20,12 @@ namespace TorreRa.Helpers
         {
             // create new PDF document
             PdfFlowDocument document = new PdfFlowDocument();
-            document.PageCreated += new EventHandler<PdfFlowPageCreatedEventArgs>(Document_PageCreated);
+            document.PageCreated += new EventHandler<PdfFlowPageCreatedEventArgs>(EcoAlertsTable.Document_PageCreated);
 
             document.AddContent(BuildHeaderFirstLine());
             document.AddContent(BuildHeaderSecondLine(PortfolioName, SiteName));
             document.AddContent(BuildSavingsList(listData));
-            document.AddContent(BuildFooter());
+            document.AddContent(EcoAlertsTable.BuildFooter());
 
             // The document is handed back unsaved together with its target path.
             return new OutputInfo[] { new OutputInfo(document, fileName) };
@@ -50,24 +40,6 @@ namespace TorreRa.Helpers
             table.OuterMargins = new PdfFlowContentMargins(10, 10, 10, 0);
 
             PdfFlowTableRow row = table.Rows.AddRowWithCells("Eco Savings");
-            PdfFlowTableStringCell cell = row.Cells[0] as PdfFlowTableStringCell;
-            cell.Font = fontTitle;
-            row.Cells[0].HorizontalAlign = PdfGraphicAlign.Near;
-
-            return table;
-        }
-
-        private static PdfFlowContent BuildFooter()
-        {
-            PdfStandardFont fontTitle = new PdfStandardFont(PdfStandardFontFace.Helvetica, 7);
-
-            // create table object with 1 column
-            PdfFlowTableContent table = new PdfFlowTableContent(1);
-            table.OuterMargins = new PdfFlowContentMargins(10, 10, 5, 5);
-
-            string now = DateTime.Now.Year.ToString();
-            PdfFlowTableRow row = table.Rows.AddRowWithCells("© " + now + " Example Analytics Inc & Example Labs. All Rights Reserved");
-
             PdfFlowTableStringCell cell = row.Cells[0] as PdfFlowTableStringCell;
             cell.Font = fontTitle;
             row.Cells[0].HorizontalAlign = PdfGraphicAlign.Near;
