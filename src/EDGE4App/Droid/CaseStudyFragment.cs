@@ -20,7 +20,6 @@ using TorreRa.Models;
 using Android.Text;
 using Android.Provider;
 using Android.Views.Animations;
-using TorreRa.Portable;
 using static Android.Graphics.Path;
 
 namespace EDGE4App.Droid

@@ -18,7 +18,6 @@ using Android.Provider;
 using TorreRa.Helpers;
 using System.IO;
 using System.Collections.Generic;
-using EDGE4App.Droid.Helpers.PlotPanModes;
 using System.Linq;
 
 namespace EDGE4App.Droid

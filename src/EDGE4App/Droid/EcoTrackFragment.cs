@@ -12,11 +12,8 @@ using Android.Support.V4.View;
 using Android.Support.V4.App;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 
-using TorreRa.Common;
 
 using TorreRa.Models;
-using TorreRa.WebAction;
-using TorreRa.BusinessLayer;
 using TorreRa.EcoTrack;
 
 using Java.Util;

@@ -41,7 +41,7 @@ namespace EDGE4App.Droid
 {
 
 	List<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result> commentsOnPieChart = new List<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result>();
-	public string returnMessage = String.Empty;
+	public string returnMessage = string.Empty;
 	Java.Util.ArrayList monthResults;
 	public string portfolioId { get; set; }
 	public string dateOfInterest { get; set; }

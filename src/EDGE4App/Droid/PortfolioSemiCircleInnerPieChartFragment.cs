@@ -18,7 +18,6 @@ using Android.Graphics.Drawables;
 using Symbol = Android.Graphics.Color;
 using Javax.Security.Auth;
 using System.Collections.Generic;
-using EDGE4AppCommon.Resources;
 using Com.Telerik.Widget.Chart.Engine.Datapoints;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 

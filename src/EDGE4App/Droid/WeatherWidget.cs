@@ -15,14 +15,9 @@ using Java.Security;
 using Java.Security.Cert;
 using Javax.Net.Ssl;
 using Android.Support.V4.App;
-using TorreRa.Outage;
-using TorreRa.Models.DonutChartSetup;
-using Core.Models;
 using TorreRa.Weather;
 using TorreRa.Mars;
-using Core.Constants;
 using TorreRa.Models;
-using static EDGE4App.Droid.SocSummaryFragment;
 
 namespace EDGE4App.Droid
 {

@@ -333,7 +333,7 @@ namespace EDGE4App.Droid
                         sitegenerationTransaction.Commit();
                         SiteGenerationCountIncrement++;
                         SiteGenerationInstanceCount--;
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
                     else
                     {
@@ -346,7 +346,7 @@ namespace EDGE4App.Droid
                         var sitegenerationTransaction = FragmentManager.BeginTransaction();
                         sitegenerationTransaction.Add(item.ContainerId, siteGenerationFragment, "SITEGENERATION");
                         sitegenerationTransaction.Commit();
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -375,7 +375,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Commit();
                         EcoTrackCountIncrement++;
                         EcoTrackInstanceCount--;
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
                     else
                     {
@@ -391,7 +391,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Add(item.ContainerId, ecoTrackFragment, "ECOTRACK");
                         (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOTRACK");
                         widgetTransaction.Commit();
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -418,7 +418,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Commit();
                         EcoEyeCountIncrement++;
                         EcoEyeInstanceCount--;
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
                     else
                     {
@@ -432,7 +432,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Add(item.ContainerId, ecoEyeFragment, "ECOEYE");
                         (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOEYE");
                         widgetTransaction.Commit();
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -516,7 +516,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Commit();
                         StarTrackEyeCountIncrement++;
                         StarTrackInstanceCount--;
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
                     else
                     {
@@ -530,7 +530,7 @@ namespace EDGE4App.Droid
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
                         (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -552,7 +552,7 @@ namespace EDGE4App.Droid
                     ecoAlertWidgetTransaction.Add(item.ContainerId, EcoaAlertsFragment, "ECOALERTS");
                     (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOALERTS");
                     ecoAlertWidgetTransaction.Commit();
-                    (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -572,7 +572,7 @@ namespace EDGE4App.Droid
                     ecosavingsTransaction.Add(item.ContainerId, EcoSavingsFragment, "ECOSAVINGS");
                     (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOSAVINGS");
                     ecosavingsTransaction.Commit();
-                    (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -594,7 +594,7 @@ namespace EDGE4App.Droid
                     helioAlertWidgetTransaction.Add(item.ContainerId, helioAlertSummaryFragment, "HELIOSSUMMARY");
                     (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("HELIOSSUMMARY");
                     helioAlertWidgetTransaction.Commit();
-                    (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -614,7 +614,7 @@ namespace EDGE4App.Droid
                         var blankTransaction = FragmentManager.BeginTransaction();
                         blankTransaction.Add(item.ContainerId, blank);
                         blankTransaction.Commit();
-                        (((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++);
+                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
 
                         WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                         if (container != null)
