@@ -1,0 +1,133 @@
+// Stand-in for Telerik UI for Xamarin.Android (Com.Telerik.*): small types, enums, and one marker type for each
+// namespace the app imports but takes nothing from (an empty namespace leaves no trace in an assembly).
+using Java.Lang;
+using Android.Runtime;
+
+namespace Com.Telerik.Android.Common
+{
+    public interface IFunction : IJavaObject
+    {
+        Object Apply(Object argument);
+    }
+}
+
+namespace Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts
+{
+    /// <summary>Supplies the view a tooltip shows for the given data points.</summary>
+    public interface ITooltipContentAdapter
+    {
+        global::Android.Views.View GetView(params Object[] p0);
+    }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.Axes
+{
+    /// <summary>Handed to an axis label converter: the tick's value.</summary>
+    public class MajorTickModel : Object
+    {
+        readonly double value;
+
+        public MajorTickModel(double value) { this.value = value; }
+
+        public double Value() => value;
+    }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.Axes.Common
+{
+    public enum AxisHorizontalLocation { Left, Right }
+
+    public enum AxisLabelFitMode { None, MultiLine, Rotate }
+
+    public enum AxisPlotMode { BetweenTicks, OnTicks, OnTicksPadded }
+
+    public enum AxisLastLabelVisibility { Visible, Hidden, Clip }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.ChartAreas
+{
+    /// <summary>Start angle and sweep of a pie, in degrees (270 = 12 o'clock, clockwise).</summary>
+    public class AngleRange : Object
+    {
+        public AngleRange(float startAngle, float sweepAngle)
+        {
+            StartAngle = startAngle;
+            SweepAngle = sweepAngle;
+        }
+
+        public float StartAngle { get; }
+        public float SweepAngle { get; }
+    }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.Series.Combination
+{
+    public enum ChartSeriesCombineMode { None, Cluster, Stack, Stack100 }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.Datapoints
+{
+    public sealed class EngineDatapointsMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.PaletteManaging
+{
+    public sealed class EnginePaletteManagingMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Engine.Palettes
+{
+    public sealed class EnginePalettesMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Annotations
+{
+    public sealed class CartesianAnnotationsMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Bindings
+{
+    public sealed class CartesianBindingsMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Renderer
+{
+    public sealed class CartesianRendererMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Scatter
+{
+    public sealed class ScatterSeriesMarker { }
+}
+
+namespace Com.Telerik.Widget.Chart.Visualization.Palettes
+{
+    public sealed class VisualizationPalettesMarker { }
+}
+
+namespace Com.Telerik.Widget.Palettes
+{
+    using System.Collections.Generic;
+
+    /// <summary>Fill and stroke colours (ARGB ints) of one palette entry.</summary>
+    public class PaletteEntry : Object
+    {
+        public int Fill { get; set; }
+        public int Stroke { get; set; }
+    }
+
+    /// <summary>Colours by series family ("Bar", "Line"...) and series index; entries are created on first use.</summary>
+    public class ChartPalette : Object
+    {
+        readonly Dictionary<(string, int), PaletteEntry> entries = new Dictionary<(string, int), PaletteEntry>();
+
+        public PaletteEntry GetEntry(string family) => GetEntry(family, 0);
+
+        public PaletteEntry GetEntry(string family, int index)
+        {
+            if (!entries.TryGetValue((family, index), out var entry))
+                entries[(family, index)] = entry = new PaletteEntry();
+            return entry;
+        }
+    }
+}
