@@ -52,13 +52,13 @@ namespace EDGE4App.Tests
         public async Task AcknowledgingTwiceAnswersAlreadyAcknowledged()
         {
             var model = new WidgetViewModel();
-            Assert.Contains(await model.AllAlerts(1, "HB02", 1), a => a.AlertID == 9005 && !a.IsAcknowledged);
+            Assert.Contains(await model.AllAlerts(1, "1002", 1), a => a.AlertID == 9005 && !a.IsAcknowledged);
 
             Assert.Equal(1, await model.UpdateAlert(9005, true, "Checked by the test – valve closed", 1, DateTime.Now));
             Assert.Equal(-99, await model.UpdateAlert(9005, true, "", 1, DateTime.Now));
             Assert.Equal(-1, await model.UpdateAlert(1, true, "", 1, DateTime.Now));
 
-            Assert.Contains(await model.AllAlerts(1, "HB02", 1), a => a.AlertID == 9005 && a.IsAcknowledged);
+            Assert.Contains(await model.AllAlerts(1, "1002", 1), a => a.AlertID == 9005 && a.IsAcknowledged);
             Assert.Equal("Checked by the test – valve closed", (await model.GetCommentHistory(9005)).First().Comments);
         }
 
@@ -84,7 +84,7 @@ namespace EDGE4App.Tests
         {
             var daily = await new WidgetViewModel().GetEcoSavings(1, "", 1, 1);
             var yearly = await new WidgetViewModel().GetEcoSavings(1, "", 1, 4);
-            var siteYearly = await new WidgetViewModel().GetEcoSavings(1, "HB01", 1, 4);
+            var siteYearly = await new WidgetViewModel().GetEcoSavings(1, "1001", 1, 4);
 
             Assert.Equal(new[] { "EMISSION", "ENERGY", "VOLUME" }, daily.Select(s => s.ParameterName).OrderBy(n => n));
             Assert.All(daily, s => Assert.Equal(1, s.DataTypeID));
