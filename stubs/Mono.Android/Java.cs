@@ -79,7 +79,8 @@ namespace Java.Util
         public Date() { }
 
         // java.util.Date.toString(): "EEE MMM dd HH:mm:ss zzz yyyy"
-        public override string ToString() => Time.ToString("ddd MMM dd HH:mm:ss", CultureInfo.InvariantCulture) + " " + (TimeZoneInfo.Local.Id == "Etc/UTC" ? "UTC" : TimeZoneInfo.Local.StandardName) + Time.ToString(" yyyy", CultureInfo.InvariantCulture);
+        public override string ToString() => Time.ToString("ddd MMM dd HH:mm:ss ", CultureInfo.InvariantCulture)
+            + (TimeZoneInfo.Local.BaseUtcOffset == TimeSpan.Zero ? "UTC" : "GMT" + Time.ToString("zzz", CultureInfo.InvariantCulture)) + Time.ToString(" yyyy", CultureInfo.InvariantCulture);
     }
 
     public class Random : Java.Lang.Object
@@ -129,10 +130,10 @@ namespace Java.IO
     }
 }
 
-namespace Java.Security { }
+namespace Java.Security { internal sealed class NamespaceMarker { } }
 
-namespace Java.Security.Cert { }
+namespace Java.Security.Cert { internal sealed class NamespaceMarker { } }
 
-namespace Javax.Net.Ssl { }
+namespace Javax.Net.Ssl { internal sealed class NamespaceMarker { } }
 
-namespace Javax.Security.Auth { }
+namespace Javax.Security.Auth { internal sealed class NamespaceMarker { } }
