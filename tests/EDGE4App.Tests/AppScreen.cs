@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Android.Runtime;
+using Xunit;
+
+namespace EDGE4App.Tests
+{
+    /// <summary>
+    /// Runs the app on the device runtime against the web API of ApiServerFixture. There is one device
+    /// per process, so every test that uses it is in the "ApiServer" collection.
+    /// </summary>
+    public static class AppScreen
+    {
+        private static readonly string DeviceDir = Path.Combine(Path.GetTempPath(), "edge4app-tests-" + Environment.ProcessId);
+
+        /// <summary>Starts the app; a fresh device has no saved login and no files.</summary>
+        public static string Start(bool freshDevice = true)
+        {
+            if (freshDevice && Directory.Exists(DeviceDir))
+            {
+                Directory.Delete(DeviceDir, true);
+            }
+            Environment.SetEnvironmentVariable("EDGE_DEVICE_DIR", DeviceDir);
+            Device.Start(typeof(EDGE4App.Droid.MainActivity).Assembly);
+            return Settle();
+        }
+
+        /// <summary>Does what the user does, lets the app settle and gives the screen as printed.</summary>
+        public static string Do(Action action)
+        {
+            action();
+            return Settle();
+        }
+
+        /// <summary>Starts the app on a fresh device, accepts the EULA and logs in.</summary>
+        public static string LogIn(string name, string password)
+        {
+            Start();
+            Do(() => Device.Tap("buttonAgree"));
+            Device.Type("txtLoginName", name);
+            Device.Type("txtPassword", password);
+            return Do(() => Device.Tap("buttonLogin"));
+        }
+
+        private static string Settle()
+        {
+            Assert.True(Device.Drain(), "the app did not settle");
+            string screen = Device.Screen();
+            Assert.DoesNotContain("error:", screen);
+            return screen;
+        }
+    }
+}
