@@ -30,9 +30,11 @@ namespace EdgeApi
             }
             var alert = Rows("alerts").FirstOrDefault(a => (long)a["AlertID"] == q.I("AlertId"));
             var thresholds = (JArray)data["thresholds"];
+            // An alert whose alarm setup is gone cannot be acknowledged or given a threshold (the server's "Unknown Error").
+            bool broken = alert == null || !Rows("alarmSetups").Any(s => (int)s["SetupID"] == (int)alert["SetupID"]);
             if (q.Has("isAcknowledged"))
             {
-                if (alert == null)
+                if (broken)
                 {
                     return -1;
                 }
@@ -54,7 +56,7 @@ namespace EdgeApi
             if (q.Has("ValidFromDate") || q.Has("NewThreshold"))
             {
                 bool temporary = q.Has("ValidFromDate");
-                if (alert == null)
+                if (broken)
                 {
                     return temporary ? 0 : -1;
                 }

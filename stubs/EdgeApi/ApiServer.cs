@@ -24,6 +24,7 @@ namespace EdgeApi
             builder.Logging.ClearProviders();
             var app = builder.Build();
             var api = new Api(AppContext.BaseDirectory);
+            app.Use(async (ctx, next) => { await Task.Delay(30); await next(ctx); }); // a network's latency: no answer is there as soon as asked
             app.MapMethods("api/{**route}", new[] { "GET", "POST" }, (HttpContext ctx, string route) => api.Handle(ctx, route));
             app.StartAsync().GetAwaiter().GetResult();
             return app;

@@ -89,7 +89,8 @@ namespace EdgeApi
         private object Rating(Q q)
         {
             int off = Off(q.Date("dateOfinterest"));
-            var sites = string.IsNullOrWhiteSpace(q.S("siteRefno")) ? Sites(null, q.I("portfolioId"), "") : Sites(null, 0, q.S("siteRefno"));
+            // The portfolio's sites (one when siteRefno is given); portfolio 0 is none.
+            var sites = q.I("portfolioId") == 0 ? new List<JObject>() : Sites(null, q.I("portfolioId"), q.S("siteRefno"));
             var ratings = sites.Select(s => s["ratings"].Where(r => (int)r[0] >= off).OrderBy(r => (int)r[0]).FirstOrDefault()).Where(r => r != null).ToList();
             if (ratings.Count == 0)
             {
@@ -193,12 +194,13 @@ namespace EdgeApi
             return rows;
         }
 
-        /// <summary>Yearly site parameters: MAT to the month asked (current) and to the same month a year before (reference).</summary>
+        /// <summary>Yearly site parameters: MAT to the month asked (current) and to the same month a year before (reference); none without current readings.</summary>
         private object SiteData(Q q)
         {
             var site = Site(q.S("siterefno"));
             int off = Off(q.Date("time1"));
             var rows = new List<object>();
+            bool any = false;
             foreach (var p in site == null ? new List<JObject>() : Rows("siteData").ToList())
             {
                 foreach (int at in new[] { off, off + 12 })
@@ -208,11 +210,12 @@ namespace EdgeApi
                     {
                         var v = Sum(site, CatById((int)p["c"]), UnitById((int)p["u"]), at, 12);
                         val = v == null ? "" : F(v < 1000 ? "{0:N1}" : "{0:N0}", v);
+                        any |= at == off && v != null;
                     }
                     rows.Add(new { ParameterName = p["ParameterName"], Val = val, ParaGroupId = p["ParaGroupId"], Time1 = MonthAt(at) });
                 }
             }
-            return rows;
+            return any ? rows : new List<object>();
         }
 
         /// <summary>Donut set-ups and data: portfolio sections are the set-up's sites, site sections its categories; values are MAT savings.</summary>

@@ -108,7 +108,7 @@ namespace EdgeApi
             return rows;
         }
 
-        /// <summary>The moving annual total of the 12 months to the date, against targets below the MAT of a year before.</summary>
+        /// <summary>The moving annual total of the 12 months to the date and a year before, against targets below the MAT of a year before.</summary>
         private object StarTrack(Q q)
         {
             var rows = new List<object>();
@@ -121,17 +121,19 @@ namespace EdgeApi
             JObject cat = CatById((int)w["c"]), unit = UnitById((int)w["u"]);
             int off = Off(q.Date("dateOfInterest"));
             var mats = Enumerable.Range(0, 12).Select(i => Sum(site, cat, unit, off + 11 - i, 12)).ToList();
+            var prev = Enumerable.Range(0, 12).Select(i => Sum(site, cat, unit, off + 23 - i, 12)).ToList();
             double? baseline = Sum(site, cat, unit, off + 12, 12) ?? mats.FirstOrDefault(m => m != null);
             if (baseline == null)
             {
                 return rows;
             }
             var targets = Doubles(w["targets"]);
-            var all = mats.Where(m => m != null).Select(m => m.Value).Concat(targets.Select(t => baseline.Value * (1 - t))).ToList();
+            var all = mats.Concat(prev).Where(m => m != null).Select(m => m.Value).Concat(targets.Select(t => baseline.Value * (1 - t))).ToList();
             double min = Math.Floor(all.Min() * 0.95), max = Math.Ceiling(all.Max() * 1.05);
             for (int i = 0; i < 12; i++)
             {
                 string time = MonthAt(off + 11 - i).ToString("yyyy-MM-dd");
+                rows.Add(new { Time1 = time, Val = prev[i] == null ? null : (decimal?)Math.Round(prev[i].Value), ParameterName = "PreviousYear", OrderId = targets.Count + 2, MonthOrder = i + 1, MinScale = min, MaxScale = max, ReportTitle = w["ReportTitle"], WidgetTitle = w["WidgetTitle"] });
                 rows.Add(new { Time1 = time, Val = mats[i] == null ? null : (decimal?)Math.Round(mats[i].Value), ParameterName = "MovingAnnualTotal", OrderId = targets.Count + 1, MonthOrder = i + 1, MinScale = min, MaxScale = max, ReportTitle = w["ReportTitle"], WidgetTitle = w["WidgetTitle"] });
                 for (int t = 0; t < targets.Count; t++)
                 {

@@ -52,10 +52,12 @@ namespace Android.App
         internal void DoResume()
         {
             if (!started) { started = true; OnStart(); }
-            if (!resumed) { resumed = true; OnResume(); }
+            if (!resumed) { resumed = true; OnResume(); Fragments(true); }
         }
 
-        internal void DoPause() { if (resumed) { resumed = false; OnPause(); } }
+        internal void DoPause() { if (resumed) { resumed = false; Fragments(false); OnPause(); } }
+        // The activity's fragments are resumed and paused with it, as FragmentActivity dispatches them.
+        internal virtual void Fragments(bool resume) { }
         internal void DoStop() { DoPause(); if (started) { started = false; OnStop(); } }
 
         void AddBarItem(MenuItem i)

@@ -16,7 +16,7 @@ namespace Android.Support.V4.App
         internal int ContainerId;
         internal string Tag;
         internal Android.Views.View View;
-        internal bool Detached, Created;
+        internal bool Detached, Created, Resumed;
 
         public Fragment() { }
 
@@ -51,6 +51,7 @@ namespace Android.Support.V4.App
         public FragmentActivity() { }
 
         public virtual FragmentManager SupportFragmentManager => manager ??= new Manager(this);
+        internal override void Fragments(bool resume) => (manager as Manager)?.Dispatch(resume);
     }
 
     public abstract class FragmentManager : Java.Lang.Object
@@ -89,12 +90,22 @@ namespace Android.Support.V4.App
             if (f is DialogFragment d)
             {
                 d.Dialog = d.OnCreateDialog(null);
-                d.Dialog.Content = d.OnCreateView(activity.LayoutInflater, null, null);
+                d.Dialog.Content = d.OnCreateView(activity.LayoutInflater, null, null) ?? d.Dialog.Content; // no view keeps the dialog's own
                 d.Dialog.DismissEvent += (s, e) => added.Remove(d);
                 d.Dialog.Show();
             }
             else CreateView(f, container);
+            f.Resumed = true;
             f.OnResume();
+        }
+
+        internal void Dispatch(bool resume)
+        {
+            foreach (var f in added.Where(f => f.Created && !f.Detached && f.Resumed != resume).ToList())
+            {
+                f.Resumed = resume;
+                if (resume) f.OnResume(); else f.OnPause();
+            }
         }
 
         void CreateView(Fragment f, ViewGroup container)
@@ -133,6 +144,7 @@ namespace Android.Support.V4.App
             f.Detached = false;
             if (!f.Created) return;
             CreateView(f, null);
+            f.Resumed = true;
             f.OnResume();
         }
     }

@@ -60,12 +60,12 @@ namespace Android.Views
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
         public virtual Android.Graphics.Drawables.Drawable Background { get; set; }
         public virtual void SetBackgroundColor(Color color) { }
-        public virtual void SetBackgroundResource(int resid) { }
+        public virtual void SetBackgroundResource(int resid) => Background = new Android.Graphics.Drawables.ResDrawable { Id = resid };
         public virtual void SetPadding(int left, int top, int right, int bottom) { }
         public virtual void SetMinimumHeight(int minHeight) { }
         public virtual void SetMinimumWidth(int minWidth) { }
         public virtual bool Enabled { get; set; } = true;
-        public virtual bool Clickable { get; set; }
+        public virtual bool Clickable { get; set; } = true; // as after setOnClickListener; only a later false stops the taps
         public virtual bool Focusable { get; set; }
 
         public virtual void BringToFront()
@@ -110,6 +110,7 @@ namespace Android.Views
         // A finger's tap: Touch down and up (a handled touch stops the click), then the click.
         internal void Tap()
         {
+            if (Touch == null && (Click == null || !Clickable) && !(this is Android.Widget.Button) && parent is View p) { p.Tap(); return; } // unhandled: the parent gets it, as on Android (buttons handle their own)
             if (Touch != null)
             {
                 Touch(this, new TouchEventArgs(true, new MotionEvent(MotionEventActions.Down)));

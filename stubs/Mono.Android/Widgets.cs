@@ -23,7 +23,8 @@ namespace Android.Widget
             set { text = value ?? ""; TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(text)); }
         }
 
-        public override string DescribeState() => (Text == "" ? "" : "\"" + Text.Replace("\n", "\\n") + "\"") + (Error == null ? "" : " error=\"" + Error + "\"");
+        public override string DescribeState() => (Text == "" ? "" : "\"" + Text.Replace("\n", "\\n") + "\"") + (Error == null ? "" : " error=\"" + Error + "\"")
+            + string.Concat(drawables.Where(d => d != 0).Select(d => " @drawable/" + AppRes.Name("Drawable", d)));
         public void SetText(string text, BufferType type) => Text = text;
         public virtual void SetTextColor(Color color) { }
         public virtual void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
@@ -42,7 +43,8 @@ namespace Android.Widget
             public static BufferType Normal => new BufferType();
         }
 
-        public virtual void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
+        int[] drawables = new int[4];
+        public virtual void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) => drawables = new[] { left, top, right, bottom };
         public string Error { get; set; }
         public virtual void SetError(string error, Android.Graphics.Drawables.Drawable icon) => Error = error;
     }
@@ -108,7 +110,8 @@ namespace Android.Widget
 
         public virtual void SetImageResource(int resId) => res = resId;
         public virtual void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => res = (drawable as Android.Graphics.Drawables.ResDrawable)?.Id ?? 0;
-        public override string DescribeState() => AppRes.Name("Drawable", res) is string n ? "@drawable/" + n : "";
+        // The image, else a background set from a resource (rating stars are drawn as backgrounds).
+        public override string DescribeState() => AppRes.Name("Drawable", res != 0 ? res : (Background as Android.Graphics.Drawables.ResDrawable)?.Id ?? 0) is string n ? "@drawable/" + n : "";
     }
 
     public class ImageButton : ImageView
@@ -341,6 +344,7 @@ namespace Android.Widget
         {
             if (exp is BaseExpandableListAdapter o) o.Changed -= Refresh;
             exp = adapter;
+            open.Clear(); // a new adapter starts with every group collapsed
             if (exp is BaseExpandableListAdapter n) n.Changed += Refresh;
             Refresh();
         }

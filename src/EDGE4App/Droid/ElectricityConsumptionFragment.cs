@@ -192,7 +192,7 @@ namespace EDGE4App.Droid
             progressDialog.Dismiss();
             // After each load the enclosing widget scroll view, when present, is scrolled back to
             // the top.
-            Android.Support.V4.App.Fragment widgetContainer = FragmentManager.FindFragmentById(Resource.Id.widgetContainer);
+            Android.Support.V4.App.Fragment widgetContainer = FragmentManager.FindFragmentById(Resource.Id.widgetPortfolioContainer);
             if (widgetContainer != null)
             {
                 ((WidgetLayoutFragment)widgetContainer).mainScrollView.FullScroll(FocusSearchDirection.Up);

@@ -19,7 +19,7 @@ using TorreRa.Helpers;
 namespace EDGE4App.Droid
 {
     /// <summary>
-    /// Dialog for choosing a month and year. On save it replaces the content frame with a
+    /// Dialog for choosing a month and year. On save it replaces the Home page with a
     /// performance fragment for the first day of that month.
     /// </summary>
     public class MonthPickerFragment : Android.Support.V4.App.DialogFragment
@@ -153,10 +153,10 @@ namespace EDGE4App.Droid
                     editnamefrag.siteRefNo = siteRefNo;
                     editnamefrag.IsRenneren = IsRenneren;
                     // A new fragment receives the chosen date, portfolio, site and mode, then
-                    // replaces whatever occupies ContentFrame.
+                    // replaces the page in frameLayoutpagesFragholder.
                     Android.Support.V4.App.FragmentTransaction trans = FragmentManager.BeginTransaction();
                     trans.Detach(editnamefrag);
-                    trans.Replace(Resource.Id.ContentFrame,editnamefrag);
+                    trans.Replace(Resource.Id.frameLayoutpagesFragholder,editnamefrag);
                     trans.Attach(editnamefrag);
                     trans.Commit();
 

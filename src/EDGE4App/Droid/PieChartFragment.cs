@@ -299,7 +299,7 @@ namespace EDGE4App.Droid
             try
             {
                 EDGE4App.Droid.PortfolioGraphFragment frg =
-                (EDGE4App.Droid.PortfolioGraphFragment)this.FragmentManager.FindFragmentById(Resource.Id.port_graphs);
+                (EDGE4App.Droid.PortfolioGraphFragment)this.FragmentManager.FindFragmentById(Resource.Id.graphPortfolioContainer);
                 if (frg != null)
                 {
                     frg.RefreshPortfolioGraphFromPieChartClick(donutChartId);

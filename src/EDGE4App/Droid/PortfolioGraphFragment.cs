@@ -394,7 +394,7 @@ namespace EDGE4App.Droid
                 widgetFragment.newSites = newObjSitesSorted;
                 Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
                 transaction.Detach(widgetFragment);
-                transaction.Replace(Resource.Id.widgetContainer, widgetFragment);
+                transaction.Replace(Resource.Id.widgetPortfolioContainer, widgetFragment);
                 transaction.Attach(widgetFragment);
                 transaction.Commit();
                 NeedWidgetsRefresh = false;
@@ -405,7 +405,7 @@ namespace EDGE4App.Droid
             ((HomeActivity)Activity).progressDialog.Dismiss();
             // After every load the widget scroll view is scrolled back to the top, if the widget
             // container holds a fragment.
-            Android.Support.V4.App.Fragment widgetLayout = FragmentManager.FindFragmentById(Resource.Id.widgetContainer);
+            Android.Support.V4.App.Fragment widgetLayout = FragmentManager.FindFragmentById(Resource.Id.widgetPortfolioContainer);
             if (widgetLayout != null)
             {
                 ((WidgetLayoutFragment)widgetLayout).mainScrollView.FullScroll(FocusSearchDirection.Up);
@@ -772,7 +772,7 @@ namespace EDGE4App.Droid
             leaderBoard.portfolioId = portfolioId;
             leaderBoard.dateOfInterest = dateOfInterest;
             Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            WidgetLayoutFragment widgetLayout = (WidgetLayoutFragment)FragmentManager.FindFragmentById(Resource.Id.widgetContainer);
+            WidgetLayoutFragment widgetLayout = (WidgetLayoutFragment)FragmentManager.FindFragmentById(Resource.Id.widgetPortfolioContainer);
             // The leader board is only replaced once the widget layout has reported a container id
             // greater than 0.
             if (widgetLayout.leaderBoardContainerId > 0)
@@ -842,7 +842,7 @@ namespace EDGE4App.Droid
             // Changing either layout's nesting breaks this cast.
             RelativeLayout graphLayout = (RelativeLayout)txtSite.Parent.Parent.Parent.Parent;
             LinearLayout homeLayout = (LinearLayout)graphLayout.Parent.Parent.Parent.Parent.Parent.Parent;
-            Spinner spinnerSites = (Spinner)homeLayout.FindViewById(Resource.Id.spinSiteList);
+            Spinner spinnerSites = (Spinner)homeLayout.FindViewById(Resource.Id.spinnerSitesHome);
             ArrayAdapter adapter = (ArrayAdapter)spinnerSites.Adapter;
             string siteName;
             if (txtSite != null)
@@ -927,7 +927,7 @@ namespace EDGE4App.Droid
                         widgetFragment.newSites = newObjSitesSorted;
                         Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
                         transaction.Detach(widgetFragment);
-                        transaction.Replace(Resource.Id.widgetContainer, widgetFragment);
+                        transaction.Replace(Resource.Id.widgetPortfolioContainer, widgetFragment);
                         transaction.Attach(widgetFragment);
                         transaction.Commit();
                         SiteId = int.Parse(selectedSiteRefNo);
@@ -939,11 +939,12 @@ namespace EDGE4App.Droid
                         WidgetLayoutFragment widgetFragment = new WidgetLayoutFragment();
                         widgetFragment.portfolioId = portfolioId;
                         widgetFragment.dateOfInterest = dateOfInterest;
+                        widgetFragment.siteRefNo = "";
                         widgetFragment.IsPortfolioLevel = true;
                         widgetFragment.newSites = newObjSitesSorted;
                         Android.Support.V4.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
                         transaction.Detach(widgetFragment);
-                        transaction.Replace(Resource.Id.widgetContainer, widgetFragment);
+                        transaction.Replace(Resource.Id.widgetPortfolioContainer, widgetFragment);
                         transaction.Attach(widgetFragment);
                         transaction.Commit();
                         SiteId = 0;

@@ -529,9 +529,9 @@ namespace EDGE4App.Droid
 			{
                 // IsRenneren is passed on so the display model can match the host's mode.
                 SemiCircleDisplayModel semiCircleDisplayModel = await objSemiCircelBL.ConvertIntoSemiCircleDisplayModel(siteRefNo, dateOfInterest, loginID, ((HomeActivity)Activity).IsRenneren);
-                // This finds the linked trend chart in siteLineChartContainer. The cast assumes
-                // any fragment found there is a PortfolioPerformanceWithSemiGraphFragment.
-                Fragment fragment = FragmentManager.FindFragmentById(Resource.Id.siteLineChartContainer);
+                // This finds the half-ring chart in semiGraph. The cast assumes any fragment found
+                // there is a PortfolioPerformanceWithSemiGraphFragment.
+                Fragment fragment = FragmentManager.FindFragmentById(Resource.Id.semiGraph);
                 if (semiCircleDisplayModel != null && semiCircleDisplayModel.isDataAvailable)
                 {
                     RelativeLayout rlSemi = rootView.FindViewById<RelativeLayout>(Resource.Id.piechareLayout);

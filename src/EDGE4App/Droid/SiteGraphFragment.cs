@@ -175,7 +175,7 @@ namespace EDGE4App.Droid
             }
             // This runs after both success and failure. It scrolls the host widget layout back to
             // the top so the refreshed chart is in view.
-            var portFragment = FragmentManager.FindFragmentById(Resource.Id.portfolioGraph);
+            var portFragment = FragmentManager.FindFragmentById(Resource.Id.widgetPortfolioContainer);
             if (portFragment != null)
             {
                 ((WidgetLayoutFragment)portFragment).mainScrollView.FullScroll(FocusSearchDirection.Up);
@@ -201,17 +201,17 @@ namespace EDGE4App.Droid
                 // link and the alert setup button is hidden.
                 if (((HomeActivity)Activity).IsRenneren)
                 {
-                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnReviewReport).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ConsumptionGraph").FirstOrDefault().MenuLink;
-                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetAlert).Visibility = ViewStates.Visible;
-                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetAlert).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "AlertSetup").FirstOrDefault().MenuLink;
+                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ConsumptionGraph").FirstOrDefault().MenuLink;
+                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetUpAlerts).Visibility = ViewStates.Visible;
+                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetUpAlerts).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "AlertSetup").FirstOrDefault().MenuLink;
                 }
                 else
                 {
-                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnReviewReport).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ReviewMARSReport").FirstOrDefault().MenuLink;
-                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetAlert).Visibility = ViewStates.Gone;
+                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ReviewMARSReport").FirstOrDefault().MenuLink;
+                    ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnSetUpAlerts).Visibility = ViewStates.Gone;
                 }
 
-                ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnViewAlerts).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ViewAlerts").FirstOrDefault().MenuLink;
+                ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnViewAlert).Tag = MenuLinkWebApplication.Where(p => p.MenuName == "ViewAlerts").FirstOrDefault().MenuLink;
             }
         }
         /// <summary>

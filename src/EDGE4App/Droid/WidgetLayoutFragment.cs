@@ -444,6 +444,7 @@ namespace EDGE4App.Droid
                 else if (item.WidgetName.ToUpper() == "SITE DATA & NABERS RATING")
                 {
                     SiteDataFragment siteDataFragment = new SiteDataFragment();
+                    siteDataFragment.portfolioId = Convert.ToInt32(this.portfolioId);
                     siteDataFragment.dateOfInterest = this.dateOfInterest;
                     siteDataFragment.siteRefNo = this.siteRefNo;
                     siteDataFragment.DefaultName = "SITE DATA";
@@ -546,6 +547,7 @@ namespace EDGE4App.Droid
                     EcoaAlertsFragment.portfolioId = this.portfolioId;
                     EcoaAlertsFragment.dateOfInterest = this.dateOfInterest;
                     EcoaAlertsFragment.siteRefNo = this.siteRefNo;
+                    EcoaAlertsFragment.loginId = ((HomeActivity)this.Activity).loginId;
                     EcoaAlertsFragment.DefaultName = "ECO ALERTS";
 
                     var ecoAlertWidgetTransaction = FragmentManager.BeginTransaction();

@@ -159,7 +159,7 @@ namespace Android.Runtime
         {
             var v = On(id, nth);
             if (v is DatePicker p) { var d = DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture); Run(() => p.DateTime = d); }
-            else if (v is TextView t) Run(() => t.Text = text);
+            else if (v is TextView t) Run(() => { t.Text = text; t.Error = null; }); // typed text hides the error, as Android's keyboard input does
             else throw new ArgumentException(id + " takes no text");
         }
 

@@ -99,7 +99,7 @@ namespace EDGE4App.Droid.Helpers
                                     this.NotifyDataSetChanged();
                                     ((EcoAlertsFragment)frag).listviewExpand.CollapseGroup(holder.Position);
 
-                                    ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.txtEcoAlertCount).Text = _dictGroup.Count().ToString();
+                                    ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = _dictGroup.Count().ToString();
                                     Toast.MakeText((Android.Content.Context)_activity, "Threshold has been applied and acknowledged.", ToastLength.Long).Show();
                                     break;
                                 // -99 means the alert was already acknowledged; the list is left

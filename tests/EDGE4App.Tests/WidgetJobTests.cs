@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.Runtime;
+using Android.Views;
+using UglyToad.PdfPig;
+using Xunit;
+
+namespace EDGE4App.Tests
+{
+    /// <summary>The dashboard widgets of jobs J10a-J10g (MARS, donut, weather, case study, leaderboard, generation, eco track).</summary>
+    [Collection("ApiServer")]
+    public class WidgetJobTests
+    {
+        private static string Home(string site = null)
+        {
+            string s = AppScreen.LogIn("demo", "Demo@1234");
+            return site == null ? s : AppScreen.Do(() => Device.Select("spinnerSitesHome", site));
+        }
+
+        // The part of the screen from the first line holding `from` up to `to` (or the end).
+        private static string Part(string s, string from, string to)
+        {
+            int i = s.IndexOf(from), j = s.IndexOf(to, i + 1);
+            return s.Substring(i, (j < 0 ? s.Length : j) - i);
+        }
+
+        private static string Saved(string prefix) => Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*").Single();
+
+        private static string PdfText(string file)
+        {
+            using var pdf = PdfDocument.Open(file);
+            return string.Join(" ", pdf.GetPages().Select(p => p.Text));
+        }
+
+        // Taps the view named `id` that lies inside the view named `inside`, or the last one of that name.
+        private static string Tap(string id, string inside = null)
+        {
+            int n = 1;
+            var box = inside == null ? null : Device.FindView(inside);
+            for (; Device.FindView(id, n) is View v && (box == null ? Device.FindView(id, n + 1) != null : !Within(v, box)); n++)
+            {
+            }
+            return AppScreen.Do(() => Device.Tap(id, n));
+        }
+
+        private static bool Within(View v, View box) => v == box || v.Parent is View p && Within(p, box);
+
+        [Fact]
+        public void MarsSummaryShowsTheMonthsItemsAndExportsThePortfolioTable()
+        {
+            string s = Part(Home(), "frameWidget1 ", "frameWidget2 ");
+            Assert.Contains("\"$26,500\"", s);
+            Assert.Contains("\"$35,500\"", s);
+            Assert.Contains("PieSeries: RALRORO (62%)=25, Client (38%)=15", s);
+            Assert.Contains("TextView \"Dockside Centre\"", Part(AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")), "[PopupWindow]", "\n>"));
+            Assert.Contains("toast: Pdf has been saved to MyFiles on this device", Tap("ImageView"));
+            string pdf = PdfText(Saved("MARSSummary"));
+            Assert.Contains("Harbour Tower", pdf);
+            Assert.Contains("Quay Plaza", pdf);
+        }
+
+        [Fact]
+        public void MarsSummaryOfASiteListsItsOpenItemsInThePopupAndThePdf()
+        {
+            Assert.Contains("\"$3,100\"", Part(Home("Quay Plaza"), "Image_exportMARSSummary", "\n>"));
+            Assert.Contains("popup_mars_wid_item_desc TextView \"Cooling tower bleed valve leak\"", AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")));
+            Tap("ImageView");
+            Assert.Contains("Cooling tower bleed valve leak", PdfText(Saved("MARSSummary")));
+        }
+
+        [Fact]
+        public void ChoosingAnotherDonutFiltersWeatherAndMarsAndTheEnlargedDonutIsSaved()
+        {
+            Home();
+            string s = AppScreen.Do(() => Device.Tap("Tower & Quay Cost"));
+            string donut = Part(s, "frameWidget2 ", "frameWidget3 ");
+            Assert.Contains("text_import_details TextView \"Tower & Quay Cost\\nMAT - ", donut);
+            Assert.Contains("DoughnutSeries: Harbour Tower=", donut);
+            Assert.DoesNotContain("Dockside Centre=", donut);
+            Assert.Contains("\"$21,800\"", Part(s, "frameWidget1 ", "frameWidget2 "));
+            Assert.DoesNotContain("Sydney Airport", Part(s, "frameWidget3 ", "frameWidget4 "));
+            string graph = Part(s, "PGraph ", "widgetPortfolioContainer");
+            Assert.True(graph.IndexOf("\"Quay Plaza\"") < graph.IndexOf("\"Dockside Centre\""), "the donut's sites come first in the portfolio chart");
+            Assert.Contains("lv_legend ListView 2 rows", AppScreen.Do(() => Device.Tap("image_view")));
+            Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imageDownload_view")));
+            Assert.Contains("SavingsChart", Saved("SavingsChart"));
+        }
+
+        [Fact]
+        public void PickingAnotherWeatherStationShowsItAndFiltersMars()
+        {
+            Home();
+            string s = AppScreen.Do(() => Device.Tap("Sydney Airport"));
+            string weather = Part(s, "frameWidget3 ", "frameWidget4 ");
+            Assert.Contains("station_name TextView \"Sydney Airport\"", weather);
+            Assert.Contains("TextView \"Sydney Observatory Hill\"", Part(weather, "inner_other_stations", "\n>"));
+            string mars = Part(s, "frameWidget1 ", "frameWidget2 ");
+            Assert.Contains("\"$4,700\"", mars);
+            Assert.DoesNotContain("\"$26,500\"", mars);
+        }
+
+        [Fact]
+        public void AnotherCaseStudyIsShownAndItsPdfIsSavedAndOpened()
+        {
+            Assert.Contains("\"LED lighting upgrade\"", Part(Home(), "tblMainCaseStudy", "newscaseStudyImg"));
+            string s = Tap("Quay Plaza", "layoutMoreCaseStudy");
+            Assert.Contains("\"$ 27,500\"", Part(s, "tblMainCaseStudy", "newscaseStudyImg"));
+            Assert.Contains("\"LED lighting upgrade\"", Part(s, "layoutMoreCaseStudy", "frameWidget6 "));
+            Assert.Contains("type=application/pdf", AppScreen.Do(() => Device.Tap("newscaseStudyImg")));
+            string file = Saved("Quay Plaza Chiller Optimisation");
+            Assert.EndsWith("file://" + file + " type=application/pdf", Device.Intents.Last());
+            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "CaseStudy.pdf")), File.ReadAllBytes(file));
+        }
+
+        [Fact]
+        public void LeaderboardRanksThePortfolioGraphsSitesAndExportsTheRanking()
+        {
+            string s = Part(Home(), "frameWidget4 ", "layoutWidget5");
+            Assert.True(s.IndexOf("\"Dockside Centre\"") < s.IndexOf("\"Quay Plaza\"") && s.IndexOf("\"Quay Plaza\"") < s.IndexOf("\"Harbour Tower\""));
+            Assert.Contains("\"1,180,661\"", s);
+            Assert.Equal(4, Part(s, "tableRowEnergyStarRating", "tableRowWater").Split("@drawable/Star\n").Length - 1);
+            Assert.Contains("@drawable/StarGreyHalf", Part(s, "tableRowWaterStarRating", "\n>"));
+            s = Part(AppScreen.Do(() => Device.Tap("radioReduction")), "frameWidget4 ", "layoutWidget5");
+            Assert.Contains("\"Reduction ( % )\"", s);
+            Assert.True(s.IndexOf("\"Harbour Tower\"") < s.IndexOf("\"Dockside Centre\""));
+            Assert.Contains("popup_lead_item_energy TextView \"8.39\"", AppScreen.Do(() => Device.Tap("imageLeaderBoardExport")));
+            AppScreen.Do(() => Device.Tap("imagePopupExportDownload"));
+            Assert.Contains("8.39", PdfText(Saved("LeaderBoard")));
+        }
+
+        [Fact]
+        public void SiteGenerationDrawsTheReportDayAndSavesASnapshot()
+        {
+            string s = Part(Home("Dockside Centre"), "frameWidget1 ", "frameWidget2 ");
+            Assert.Contains("lblSiteTitle TextView \"Dockside Rooftop Solar\"", s);
+            Assert.Contains("\"Max Load\"", s);
+            Assert.Equal(24, Part(s, "SplineAreaSeries", "\n").Split(", ").Length);
+            Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgTopRightIcon")));
+            Assert.Contains("SiteGeneration", Saved("SiteGeneration"));
+        }
+
+        [Fact]
+        public void EcoTrackDrawsActualAgainstKpiAndOpensItsReport()
+        {
+            string s = Part(Home("Harbour Tower"), "txtEcoTrackWidgetTitle", "vLegendOne");
+            Assert.Contains("\"Tower HVAC Eco Track\"", s);
+            Assert.Contains("AreaSeries \"Actual\": ", s);
+            Assert.Contains("AreaSeries \"KPI\": ", s);
+            Assert.Contains("txtYAxisName TextView \"kWh\"", s);
+            Assert.Contains("intent: VIEW http://", AppScreen.Do(() => Device.Tap("imgViewReport")));
+            Assert.EndsWith("/edge/reports/ecotrack/1001", Device.Intents.Last());
+        }
+
+        [Fact]
+        public void WidgetsWithoutDataShowTheirNoDataTextsAndOfferNoExport()
+        {
+            string s = AppScreen.LogIn("blank", "Blank@1234");
+            Assert.Contains("synopsisNoDataString TextView \"No data available\"", s);
+            Assert.Contains("then_pcsavings_message TextView \"No Data Available\"", s);
+            Assert.Contains("image_view ImageView (disabled)", s);
+            Assert.Contains("tvNOMessage TextView \"No data available\"", s);
+            Assert.Contains("txtNoDataAvailable TextView \"No data available\"", s);
+            Assert.Contains("imageLeaderBoardExport ImageView (disabled)", s);
+            Assert.Contains("caseStudyWarningMsg TextView \"No case study available\"", s);
+            Assert.Contains("newscaseStudyImg ImageView (disabled)", s);
+            Assert.DoesNotContain("[PopupWindow]", AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")));
+            s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Vacant Lot"));
+            Assert.Contains("lblNoCommunityDataFound TextView \"No community data found\"", s);
+            Assert.Contains("imgTopRightIcon ImageView (disabled)", s);
+            Assert.Contains("txtSavingChartNoData TextView \"No data available\"", s);
+        }
+    }
+}
