@@ -4,7 +4,6 @@ using System.Linq;
 using Android.Runtime;
 using TorreRa.Models;
 using TorreRa.ViewModels;
-using UglyToad.PdfPig;
 using Xunit;
 
 namespace EDGE4App.Tests
@@ -28,14 +27,6 @@ namespace EDGE4App.Tests
         }
 
         private static EcoAlertsDataModel Alert(string site, long id) => Server.AllAlerts(9, site, 20).Result.Single(a => a.AlertID == id);
-
-        private static string PdfText(string file)
-        {
-            using (PdfDocument pdf = PdfDocument.Open(file))
-            {
-                return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-            }
-        }
 
         [Fact]
         public void AlertListShowsSitesWithCountsOpensASiteAndReturns()
@@ -158,14 +149,14 @@ namespace EDGE4App.Tests
             AppScreen.LogIn("alerts", "Alerts@1234");
             string downloads = Path.Combine(Device.Dir, "sdcard", "Download");
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", AppScreen.Do(() => Device.Tap("Eco_DownloadIcon")));
-            string text = PdfText(Assert.Single(Directory.GetFiles(downloads, "EcoAlerts*.pdf")));
+            string text = AppScreen.PdfText(Assert.Single(Directory.GetFiles(downloads, "EcoAlerts*.pdf")));
             Assert.Contains("Portfolio: Alert Lab Portfolio", text);
             Assert.All(Server.AllAlerts(9, "", 20).Result.Where(a => !a.IsAcknowledged), a => Assert.Contains(a.AlertDate.ToString("dd/MM/yy hh:mm tt") + " " + a.SetupName, text));
 
             AppScreen.Do(() => Device.Select("spinnerSitesHome", "Lab East"));
             File.Delete(Directory.GetFiles(downloads).Single());
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", AppScreen.Do(() => Device.Tap("Eco_DownloadIcon")));
-            text = PdfText(Assert.Single(Directory.GetFiles(downloads, "EcoAlerts*.pdf")));
+            text = AppScreen.PdfText(Assert.Single(Directory.GetFiles(downloads, "EcoAlerts*.pdf")));
             Assert.Contains("Site: Lab East", text);
             Assert.Contains("Chiller start early Chiller started at 04:10", text);
             Assert.Contains("Lab base load Lab base load 44 kW", text);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.Runtime;
+using UglyToad.PdfPig;
 using Xunit;
 
 namespace EDGE4App.Tests
@@ -40,6 +42,15 @@ namespace EDGE4App.Tests
             Device.Type("txtLoginName", name);
             Device.Type("txtPassword", password);
             return Do(() => Device.Tap("buttonLogin"));
+        }
+
+        /// <summary>The words of a PDF file written by the app, in reading order.</summary>
+        public static string PdfText(string file)
+        {
+            using (PdfDocument pdf = PdfDocument.Open(file))
+            {
+                return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
+            }
         }
 
         private static string Settle()

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Android.Runtime;
 using TorreRa.Helpers;
-using UglyToad.PdfPig;
 using Xunit;
 
 namespace EDGE4App.Tests
@@ -95,14 +94,11 @@ namespace EDGE4App.Tests
             Assert.Contains("ecosavings_pager ViewPager page 1 of 3 \"Emissions\"", s);
             Assert.Matches("NumberOfEq(#\\d+)? TextView \"1,435.3\"", s);
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", AppScreen.Do(() => Device.Tap("downloadpdf")));
-            using (var pdf = PdfDocument.Open(Saved("EcoSavings").Single()))
-            {
-                string text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
-                Assert.Contains("Eco Savings", text);
-                Assert.Contains("Portfolio: Harbour Portfolio", text);
-                Assert.Contains("Site: Quay Plaza", text);
-                Assert.Contains("ENERGY 6,166.67 kWh 308.33 kWh 18.1 homes powered for a day", text);
-            }
+            string text = AppScreen.PdfText(Saved("EcoSavings").Single());
+            Assert.Contains("Eco Savings", text);
+            Assert.Contains("Portfolio: Harbour Portfolio", text);
+            Assert.Contains("Site: Quay Plaza", text);
+            Assert.Contains("ENERGY 6,166.67 kWh 308.33 kWh 18.1 homes powered for a day", text);
             // A site with energy savings only: no water tab, and the emissions tab shows its no-data text.
             AppScreen.Do(() => Device.Select("spinnerPortfolioHome", "Renneren Portfolio"));
             AppScreen.Do(() => Device.Select("spinnerSitesHome", "Renneren South"));

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Android.Runtime;
 using Android.Views;
-using UglyToad.PdfPig;
 using Xunit;
 
 namespace EDGE4App.Tests
@@ -27,12 +26,6 @@ namespace EDGE4App.Tests
 
         private static string Saved(string prefix) => Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*").Single();
 
-        private static string PdfText(string file)
-        {
-            using var pdf = PdfDocument.Open(file);
-            return string.Join(" ", pdf.GetPages().Select(p => p.Text));
-        }
-
         // Taps the view named `id` that lies inside the view named `inside`, or the last one of that name.
         private static string Tap(string id, string inside = null)
         {
@@ -55,7 +48,7 @@ namespace EDGE4App.Tests
             Assert.Contains("PieSeries: RALRORO (62%)=25, Client (38%)=15", s);
             Assert.Contains("TextView \"Dockside Centre\"", Part(AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")), "[PopupWindow]", "\n>"));
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", Tap("ImageView"));
-            string pdf = PdfText(Saved("MARSSummary"));
+            string pdf = AppScreen.PdfText(Saved("MARSSummary"));
             Assert.Contains("Harbour Tower", pdf);
             Assert.Contains("Quay Plaza", pdf);
         }
@@ -66,7 +59,7 @@ namespace EDGE4App.Tests
             Assert.Contains("\"$3,100\"", Part(Home("Quay Plaza"), "Image_exportMARSSummary", "\n>"));
             Assert.Contains("popup_mars_wid_item_desc TextView \"Cooling tower bleed valve leak\"", AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")));
             Tap("ImageView");
-            Assert.Contains("Cooling tower bleed valve leak", PdfText(Saved("MARSSummary")));
+            Assert.Contains("Cooling tower bleed valve leak", AppScreen.PdfText(Saved("MARSSummary")));
         }
 
         [Fact]
@@ -126,7 +119,7 @@ namespace EDGE4App.Tests
             Assert.True(s.IndexOf("\"Harbour Tower\"") < s.IndexOf("\"Dockside Centre\""));
             Assert.Contains("popup_lead_item_energy TextView \"8.39\"", AppScreen.Do(() => Device.Tap("imageLeaderBoardExport")));
             AppScreen.Do(() => Device.Tap("imagePopupExportDownload"));
-            Assert.Contains("8.39", PdfText(Saved("LeaderBoard")));
+            Assert.Contains("8.39", AppScreen.PdfText(Saved("LeaderBoard")));
         }
 
         [Fact]
