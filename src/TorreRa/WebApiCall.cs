@@ -23,13 +23,15 @@ namespace TorreRa
         }
 
         /// <summary>
-        /// GET of the relative URL. No caller passes true for the flag; it changes nothing.
+        /// GET of the relative URL. Gives null when the server cannot be reached or answers with an
+        /// error status.
         /// </summary>
         public async Task<HttpResponseMessage> DoApiCall(string relativeUrl, bool flag = false)
         {
             try
             {
-                return await client.GetAsync(BaseUrl + relativeUrl);
+                var response = await client.GetAsync(BaseUrl + relativeUrl);
+                return response.IsSuccessStatusCode ? response : null;
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
             {
@@ -38,14 +40,15 @@ namespace TorreRa
         }
 
         /// <summary>
-        /// POST of the body as JSON.
+        /// POST of the body as JSON. Gives null as DoApiCall does.
         /// </summary>
         public async Task<HttpResponseMessage> DoApiCallPost(string relativeUrl, object body)
         {
             try
             {
                 var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-                return await client.PostAsync(BaseUrl + relativeUrl, content);
+                var response = await client.PostAsync(BaseUrl + relativeUrl, content);
+                return response.IsSuccessStatusCode ? response : null;
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
             {

@@ -9,7 +9,7 @@ namespace EdgeApi
 {
     public partial class Api
     {
-        /// <summary>api/EcoAlertsApi, told apart by the parameters present (see api.md E31, E33-E36).</summary>
+        /// <summary>api/EcoAlertsApi, told apart by the parameters present (the alert list, acknowledgement, threshold changes and the current temporary threshold).</summary>
         private object EcoAlerts(Q q)
         {
             var user = UserById(q.I("loginId"));

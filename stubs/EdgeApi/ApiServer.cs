@@ -102,7 +102,7 @@ namespace EdgeApi
             routes = Routes();
         }
 
-        /// <summary>Answers one request: always 200 with JSON; an unknown route gives {}.</summary>
+        /// <summary>Answers one request with JSON; an unknown route gives 404.</summary>
         public async Task Handle(HttpContext ctx, string route)
         {
             var q = new Q { Query = ctx.Request.Query, Base = $"{ctx.Request.Scheme}://{ctx.Request.Host}/" };
@@ -112,10 +112,15 @@ namespace EdgeApi
                 q.Body = string.IsNullOrWhiteSpace(body) ? new JObject() : JToken.Parse(body);
             }
             string name = (route ?? "").Trim('/');
+            if (!routes.TryGetValue(name, out var f))
+            {
+                ctx.Response.StatusCode = StatusCodes.Status404NotFound;
+                return;
+            }
             object result;
             lock (data)
             {
-                result = routes.TryGetValue(name, out var f) ? f(q) : new JObject();
+                result = f(q);
             }
             string json = JsonConvert.SerializeObject(result ?? new JObject()).Replace("{base}", q.Base);
             ctx.Response.ContentType = "application/json; charset=utf-8";

@@ -45,8 +45,6 @@ namespace Android
         public static class Id
         {
             public const int Button1 = 16908313;
-            public const int Button2 = 16908314;
-            public const int Button3 = 16908315;
             public const int Content = 16908290;
             public const int Home = 16908332;
             public const int Message = 16908299;
@@ -56,7 +54,6 @@ namespace Android
 
         public static class Layout
         {
-            public const int SimpleListItem1 = 17367043;
             public const int SimpleSpinnerDropDownItem = 17367049;
             public const int SimpleSpinnerItem = 17367048;
         }

@@ -46,17 +46,12 @@ namespace Com.Telerik.Widget.Chart.Engine.Axes.Common
 
 namespace Com.Telerik.Widget.Chart.Engine.ChartAreas
 {
-    /// <summary>Start angle and sweep of a pie, in degrees (270 = 12 o'clock, clockwise).</summary>
+    /// <summary>Start angle and sweep of a pie, in degrees; the stand-in draws no pie, so it keeps neither.</summary>
     public class AngleRange : Object
     {
         public AngleRange(float startAngle, float sweepAngle)
         {
-            StartAngle = startAngle;
-            SweepAngle = sweepAngle;
         }
-
-        public float StartAngle { get; }
-        public float SweepAngle { get; }
     }
 }
 

@@ -9,7 +9,7 @@ using Xunit;
 namespace EDGE4App.Tests
 {
     /// <summary>
-    /// The eco alerts jobs (J9a-J9e) through the app's screens, only on user "alerts" and its portfolio 9 (sites
+    /// The eco alerts list, its actions and its export through the app's screens, only on user "alerts" and its portfolio 9 (sites
     /// Lab East 9901, West 9902, North 9903, Annex 9904 without alerts; alerts 9501-9509) that no other test reads.
     /// </summary>
     [Collection("ApiServer")]

@@ -44,9 +44,12 @@ namespace EDGE4App.Tests
             return Do(() => Device.Tap("buttonLogin"));
         }
 
-        /// <summary>The words of a PDF file written by the app, in reading order.</summary>
+        /// <summary>The words of a PDF file written by the app, in reading order; the file holds one PDF from its first byte.</summary>
         public static string PdfText(string file)
         {
+            string bytes = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(file));
+            Assert.StartsWith("%PDF-", bytes);
+            Assert.Equal(1, bytes.Split("%PDF-").Length - 1);
             using (PdfDocument pdf = PdfDocument.Open(file))
             {
                 return string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));

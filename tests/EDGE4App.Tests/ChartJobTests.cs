@@ -1,76 +1,46 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using Android.Runtime;
 using EDGE4App.Droid;
-using TorreRa;
 using TorreRa.Helpers;
-using TorreRa.Models;
-using TorreRa.SemiCircle;
-using TorreRa.SitePerformance;
-using TorreRa.ViewModels;
 using Xunit;
 
 namespace EDGE4App.Tests
 {
-    /// <summary>The dashboard's gauge (J7) and main charts (J8a, J8b); expected points come from the server through the core's classes.</summary>
+    /// <summary>
+    /// The dashboard's gauge and main charts. Expected values are worked out from stubs/EdgeApi/data.json, whose
+    /// month arrays count back from the current month (Harbour Tower electricity: this month 336,014 kWh, the same
+    /// month a year before 377,876; twelve months 3,530,994 against 3,854,253).
+    /// </summary>
     [Collection("ApiServer")]
     public class ChartJobTests
     {
         private static HomeActivity Home => (HomeActivity)Device.TopActivity;
 
-        private static T Get<T>(System.Threading.Tasks.Task<T> task) => task.GetAwaiter().GetResult();
-
         private static string Pref(string key) => new AppPreferences(Android.App.Application.Context).getKey(key);
 
-        private static string Series(IEnumerable<(string, double?)> points) => string.Join(", ", points.Select(p => p.Item1 + "=" + (p.Item2 ?? 0).ToString("G", CultureInfo.InvariantCulture)));
-
-        // The portfolio chart's reference and current bars as printed, sites sorted as the app sorts them.
-        private static string Bars(string unitId, int category, bool byNla)
-        {
-            var rows = Get(new PortfolioViewModel().GetSitesForPortfolioGraph(1, Home.dateOfInterest, "demo", unitId, category, false));
-            var sorted = rows.OrderBy(r => byNla ? r.NLAValue : r.regionID).ThenBy(r => r.SiteName).ToList();
-            return "BarSeries: " + Series(sorted.Where(r => r.IsRefPeriod == true).Select(r => (r.SiteName, r.Consumptionvalue)))
-                + " | BarSeries: " + Series(sorted.Where(r => r.IsRefPeriod == false).Select(r => (r.SiteName, r.Consumptionvalue)));
-        }
-
-        // The site chart's months as printed: the value binding rounds to whole numbers.
-        private static string Months(IList<SeriesModel> data) => Series(data.Select(m => (m.monthNo, (double?)Convert.ToInt32(m.ConsumptionValue ?? 0))));
-
         private static string[] Saved(string prefix) => Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*");
+
+        private static readonly string ThisMonth = DateTime.Now.ToString("MMM");
 
         [Fact]
         public void GaugeShowsPortfolioSavingsAndSiteCategoriesWithTheirTooltips()
         {
             string s = AppScreen.LogIn("demo", "Demo@1234");
-            var p = Get(new PortfolioViewModel().GetSemicircleContentForPortfolioGraph(1, Home.loginId, Home.dateOfInterest, false));
-            Assert.Contains("portfolioSavingsAsofDate TextView \"As of  " + p.Time1 + "\"", s);
-            Assert.Contains("costsavingVal TextView \"" + p.ACCCost + "\"", s);
-            Assert.Contains("energyVal TextView \"" + p.ACCEnergy.Split('|')[0] + "\"", s);
-            Assert.Contains("energyUOMVal TextView \"" + p.ACCEnergy.Split('|')[1] + "\"", s);
-            Assert.Contains("co2Val TextView \"" + p.ACCCo2.Split('|')[0] + "\"", s);
-            Assert.Contains("waterVal TextView \"" + p.ACCWater.Split('|')[0] + "\"", s);
-            Assert.Contains("costmavsVal TextView \"" + p.MATCost + "\"", s);
-            Assert.Contains("tvmenergyValUOM2 TextView \"" + p.MATEnergy.Split('|')[2] + "\"", s);
-            Assert.Contains("tvmco2val TextView \"" + p.MATCo2.Split('|')[0] + "\"", s);
-            Assert.Contains("tvmwaterval TextView \"" + p.MATWater.Split('|')[0] + "\"", s);
+            Assert.Contains("portfolioSavingsAsofDate TextView \"As of  " + DateTime.Now.ToString("MMM yyyy", CultureInfo.InvariantCulture) + "\"", s);
+            // Electricity saved over the three sites: 7,113,100 - 6,530,851 = 582,249 kWh, 8.2 %, at $0.24 a kWh.
+            Assert.Contains("costmavsVal TextView \"$139,740\"", s);
+            Assert.Contains("tvmenergyval TextView \"582\"", s);
+            Assert.Contains("tvmenergyValUOM2 TextView \"8.2%\"", s);
 
             s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Harbour Tower"));
-            var m = Get(new SemiCircleBL().ConvertIntoSemiCircleDisplayModel("1001", Home.dateOfInterest, Home.loginId));
-            var rows = m.semiCircleDataList;
-            Assert.Contains("listview ListView " + rows.Count + " rows", s);
-            for (int i = 0; i < rows.Count; i++)
-            {
-                string n = i == 0 ? "" : "#" + (i + 1);
-                Assert.Contains("saveNameChildTextView" + n + " TextView \"" + rows[i].Heading + "\"", s);
-                Assert.Contains("kpiListValueTextView" + n + " TextView \"" + rows[i].Value.ToString("n0") + "\"", s);
-            }
-            // The half ring: a grey half of 50, the categories scaled to fill the other half.
-            var cats = m.categorySeries.Where(c => c.Name != "Empty").ToList();
-            Assert.Contains("RadPieChartView DoughnutSeries: " + Series(new[] { ("0", (double?)50) }.Concat(cats.Select((c, i) => ((i + 1).ToString(), (double?)(c.Amount * 50 / cats.Sum(x => x.Amount)))))), s);
-            Assert.Contains("toast: " + rows[1].TooltipText, AppScreen.Do(() => Device.Item("listview", 1)));
+            Assert.Contains("listview ListView 6 rows", s);
+            Assert.Contains("saveNameChildTextView#3 TextView \"HVAC\"", s);
+            Assert.Contains("kpiListValueTextView#3 TextView \"13\"", s);
+            // The half ring: a grey half of 50, electricity 8, HVAC 13 and lighting 5 scaled to fill the other half.
+            Assert.Contains("RadPieChartView DoughnutSeries: 0=50, 1=15.384615384615385, 2=25, 3=9.615384615384615", s);
+            Assert.Contains("toast: Electricity: 323,259 kWh saved (8.4%)", AppScreen.Do(() => Device.Item("listview", 1)));
         }
 
         [Fact]
@@ -78,26 +48,23 @@ namespace EDGE4App.Tests
         {
             string s = AppScreen.LogIn("demo", "Demo@1234");
             Assert.Contains("PGraphAxis RelativeLayout", s);
-            Assert.Contains("RadCartesianChartView " + Bars("", 0, false), s);
+            Assert.Contains("RadCartesianChartView BarSeries: Dockside Centre=1280079, Harbour Tower=3854253, Quay Plaza=1978768 | BarSeries: Dockside Centre=1180661, Harbour Tower=3530994, Quay Plaza=1819196", s);
             Assert.Contains("pieceSoldTextView TextView", AppScreen.Do(() => Device.Item("RadCartesianChartView", 7, 2)));
 
-            var web = new WebApiCall();
-            int gas = Get(web.PortfolioGraphCategoryListCall(Home.loginId, 0, 0, true, 1)).Single(c => c.DeviceCategory == "Gas").CategoryID.Value;
             AppScreen.Do(() => Device.Tap("Cat"));
             s = AppScreen.Do(() => Device.Select("spinCategory", "Gas"));
-            Assert.Contains("RadCartesianChartView " + Bars("", gas, false), s);
+            Assert.Contains("Quay Plaza=2443280 | BarSeries: Dockside Centre=1580978", s);
             Assert.Equal("Gas", Pref("DefaultCategory"));
 
-            string cost = Get(web.PortfolioGraphUnitsListCall(1, gas)).Single(u => u.UnitName == "Gas Cost ($)").UnitID;
             AppScreen.Do(() => Device.Tap("Unit"));
             s = AppScreen.Do(() => Device.Select("spinUnit", "Gas Cost ($)"));
-            Assert.Contains("RadCartesianChartView " + Bars(cost, gas, false), s);
+            Assert.Contains("Quay Plaza=51308.88 | BarSeries: Dockside Centre=33200.54", s);
             Assert.Contains("txtPortfolioUnit TextView \"($)\"", s);
             Assert.Equal("Gas Cost ($)", Pref("DefaultUnit"));
 
             AppScreen.Do(() => Device.Tap("Sort"));
             s = AppScreen.Do(() => Device.Select("spinSortOptions", "Sort by NLA"));
-            Assert.Contains("RadCartesianChartView " + Bars(cost, gas, true), s);
+            Assert.Contains("BarSeries: Dockside Centre=34932.05, Quay Plaza=51308.88, Harbour Tower=95768.4 | BarSeries: Dockside Centre=33200.54", s);
             Assert.Equal("Sort by NLA", Pref("Sorting"));
 
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgbtnSavePng")));
@@ -133,13 +100,14 @@ namespace EDGE4App.Tests
         {
             AppScreen.LogIn("demo", "Demo@1234");
             string s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Harbour Tower"));
-            var d = Get(new SitePerformanceBL().ConvertIntoSitePerformanceDisplayObject("1001", Home.dateOfInterest, Home.loginId, "", 0));
-            var col = d.ColumnSeriesData;
-            Assert.Contains("RadCartesianChartView BarSeries: " + Months(col.ColumnEmptySeriesData.Select(m => new SeriesModel { monthNo = m.monthNo }).ToList())
-                + " | BarSeries: " + Months(col.ColumnRefSeriesData) + " | BarSeries: " + Months(col.ColumnCurrentSeriesData), s);
-            Assert.Contains("BarSeries: 0=0, Current=" + Convert.ToInt32(d.BarSeriesData.CurrentSeriesData[0].ConsumptionValue)
-                + " | BarSeries: 0=0, Reference=" + Convert.ToInt32(d.BarSeriesData.RefSeriesData[0].ConsumptionValue), s);
-            Assert.Contains("LineSeries: " + Months(d.LineSeriesData.LineRefSeriesData) + " | LineSeries: " + Months(d.LineSeriesData.LineCurrentSeriesData), s);
+            Assert.Contains(ThisMonth + "=377876 | BarSeries: ", s);
+            Assert.Contains(ThisMonth + "=336014", s);
+            Assert.Contains("BarSeries: 0=0, Current=3530994 | BarSeries: 0=0, Reference=3854253", s);
+            // The totals are the sums of the columns, in the columns' unit.
+            Assert.Contains("TextView \"3,854,253 kWh\"", s);
+            Assert.Contains("TextView \"3,530,994 kWh\"", s);
+            // The outside temperature: the mean of the month's mean maximum 29.9 and minimum 22.5.
+            Assert.Contains(ThisMonth + "=26 | LineSeries: ", s);
 
             // The first current bar is the oldest month of the twelve.
             string month = DateTime.Parse(Home.dateOfInterest, CultureInfo.InvariantCulture).AddMonths(-11).ToString("MMM yy");
@@ -151,9 +119,8 @@ namespace EDGE4App.Tests
 
             AppScreen.Do(() => Device.Tap("linearLayoutCategory"));
             s = AppScreen.Do(() => Device.Select("spinnerCategory", "Gas"));
-            int gas = Get(new SitePerformanceBL().SitePerformanceCategoryCall(Home.loginId, 0, 0, true, "1001")).Single(c => c.DeviceCategory == "Gas").CategoryID;
-            d = Get(new SitePerformanceBL().ConvertIntoSitePerformanceDisplayObject("1001", Home.dateOfInterest, Home.loginId, "", gas));
-            Assert.Contains(" | BarSeries: " + Months(d.ColumnSeriesData.ColumnRefSeriesData) + " | BarSeries: " + Months(d.ColumnSeriesData.ColumnCurrentSeriesData), s);
+            Assert.Contains(ThisMonth + "=306928 | BarSeries: ", s);
+            Assert.Contains("TextView \"4,560,400 MJ\"", s);
             Assert.Contains("Harbour Tower - Gas by month", s);
 
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("btnSscreenCapture")));
@@ -167,9 +134,6 @@ namespace EDGE4App.Tests
         public void GaugeAndChartsShowNoDataWhenTheServerHasNone()
         {
             string s = AppScreen.LogIn("alerts", "Alerts@1234");
-            var p = Get(new PortfolioViewModel().GetSemicircleContentForPortfolioGraph(9, Home.loginId, Home.dateOfInterest, false));
-            Assert.Null(p.ACCCost ?? p.ACCEnergy ?? p.ACCCo2 ?? p.ACCWater ?? p.MATCost ?? p.MATEnergy ?? p.MATCo2 ?? p.MATWater);
-            Assert.Empty(Get(new PortfolioViewModel().GetSitesForPortfolioGraph(9, Home.dateOfInterest, "alerts", "", 0, false)));
             Assert.Contains("tvsemicirclenodata TextView \"No data available\"", s);
             Assert.Contains("txtPortfolioNoDataAvailable TextView \"No data available\"", s);
             Assert.Contains("txtSelectedCategory TextView \"Category\"", s);

@@ -10,7 +10,6 @@ using TorreRa.Helpers;
 using TorreRa.Models;
 using TorreRa.Storage;
 using Xunit;
-using static TorreRa.CommonBL.CommonBL;
 
 namespace EDGE4App.Tests
 {
@@ -131,27 +130,27 @@ namespace EDGE4App.Tests
             Assert.Contains("\"Business Hours\"", s);
             Assert.Matches("valueListFromDayTextView TextView \"Monday\"\\s+valueListFromDayTimeTextView TextView \"07:00\"\\s+valueListTodayTextView TextView \"Friday\"", s);
             AppScreen.Do(Device.Back);
-            string query = "?LoginId=" + Encode("1") + "&pageItem={0}&siteRefNo=" + Encode("1002") + "&portfolioId=" + Encode("1") + "&uniqueIdentifier=";
-            Assert.Contains("edge/Settings" + string.Format(query, Encode("TIMESCHEDULE")), AppScreen.Do(() => Device.Tap("settingChildLinkImage")));
-            Assert.Contains("&URL=" + Encode("TimeSchedule/Index"), Device.Intents.Last());
-            Assert.Contains("edge/Settings" + string.Format(query, Encode("KPIDATAFIELDS")), AppScreen.Do(() => Device.Tap("settingAddLinkImage")));
-            Assert.Contains("&URL=" + Encode("KPIDataField/Index?id=0"), Device.Intents.Last());
+            string query = "?LoginId=MQ==&pageItem={0}&siteRefNo=MTAwMg==&portfolioId=MQ==&uniqueIdentifier=";
+            Assert.Contains("edge/Settings" + string.Format(query, "VElNRVNDSEVEVUxF"), AppScreen.Do(() => Device.Tap("settingChildLinkImage")));
+            Assert.Contains("&URL=VGltZVNjaGVkdWxlL0luZGV4", Device.Intents.Last());
+            Assert.Contains("edge/Settings" + string.Format(query, "S1BJREFUQUZJRUxEUw=="), AppScreen.Do(() => Device.Tap("settingAddLinkImage")));
+            Assert.Contains("&URL=S1BJRGF0YUZpZWxkL0luZGV4P2lkPTA=", Device.Intents.Last());
         }
 
         [Fact]
         public void SiteMenuOpensTheWebPagesWithEncodedParameters()
         {
             AppScreen.LogIn("demo", "Demo@1234");
-            AppScreen.Do(() => Device.Select("spinnerSitesHome", "Quay Plaza"));
-            string query = "?LoginId=" + Encode("1") + "&pageItem={0}&siteRefNo=" + Encode("1002") + "&portfolioId=" + Encode("1") + "&uniqueIdentifier=";
-            Assert.Contains("edge/ReviewMARSReport" + string.Format(query, Encode("ReviewMARSReport")), AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
-            Assert.Contains("edge/ViewAlerts" + string.Format(query, Encode("ViewAlerts")), AppScreen.Do(() => Device.Tap("btnViewAlert")));
+            Assert.Contains("btnMARSReviewAnResolve Button \"Review MARS Report\"", AppScreen.Do(() => Device.Select("spinnerSitesHome", "Quay Plaza")));
+            string query = "?LoginId=MQ==&pageItem={0}&siteRefNo=MTAwMg==&portfolioId=MQ==&uniqueIdentifier=";
+            Assert.Contains("edge/ReviewMARSReport" + string.Format(query, "UmV2aWV3TUFSU1JlcG9ydA=="), AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
+            Assert.Contains("edge/ViewAlerts" + string.Format(query, "Vmlld0FsZXJ0cw=="), AppScreen.Do(() => Device.Tap("btnViewAlert")));
             Assert.Null(Device.FindView("btnSetUpAlerts"));
             AppScreen.Do(() => Device.Select("spinnerPortfolioHome", "Renneren Portfolio"));
-            AppScreen.Do(() => Device.Select("spinnerSitesHome", "Renneren North"));
-            Assert.Contains("edge/ConsumptionGraph?siterefno=" + Encode("2001") + "&loginid=" + Encode("1") + "&PortFolioId=" + Encode("2") + "&IsDemo=" + Encode("false"),
+            Assert.Contains("btnMARSReviewAnResolve Button \"Consumption Graph\"", AppScreen.Do(() => Device.Select("spinnerSitesHome", "Renneren North")));
+            Assert.Contains("edge/ConsumptionGraph?siterefno=MjAwMQ==&loginid=MQ==&PortFolioId=Mg==&IsDemo=ZmFsc2U=",
                 AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
-            query = "?LoginId=" + Encode("1") + "&pageItem=" + Encode("AlertSetup") + "&siteRefNo=" + Encode("2001") + "&portfolioId=" + Encode("2") + "&uniqueIdentifier=";
+            query = "?LoginId=MQ==&pageItem=QWxlcnRTZXR1cA==&siteRefNo=MjAwMQ==&portfolioId=Mg==&uniqueIdentifier=";
             Assert.Contains("edge/AlertSetup" + query, AppScreen.Do(() => Device.Tap("btnSetUpAlerts")));
         }
 
@@ -199,12 +198,13 @@ namespace EDGE4App.Tests
         }
 
         [Fact]
-        public void HelpActivityStartedByClassNameShowsTheHelpPage()
+        public void HelpMenuShowsTheHelpPageAndBackReturnsHome()
         {
-            AppScreen.Start();
-            string s = AppScreen.Do(() => Device.StartActivity("HelpActivity"));
+            AppScreen.LogIn("demo", "Demo@1234");
+            string s = Menu("menuHelp");
             Assert.Contains("[HelpActivity \"Help\"]", s);
             Assert.Contains("helpContent WebView url=file:///android_asset/Help.htm", s);
+            Assert.StartsWith("[HomeActivity", AppScreen.Do(Device.Back));
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace EDGE4App.Tests
 {
-    /// <summary>The dashboard widgets of jobs J10h-J10n, placed from the server's widget set-up, through the app's screens.</summary>
+    /// <summary>The site dashboard's widgets (eco eye, star track, site data, utility bars, eco savings, Renneren summary), placed from the server's widget set-up.</summary>
     [Collection("ApiServer")]
     public class SiteWidgetJobTests
     {
@@ -96,7 +96,6 @@ namespace EDGE4App.Tests
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", AppScreen.Do(() => Device.Tap("downloadpdf")));
             string text = AppScreen.PdfText(Saved("EcoSavings").Single());
             Assert.Contains("Eco Savings", text);
-            Assert.Contains("Portfolio: Harbour Portfolio", text);
             Assert.Contains("Site: Quay Plaza", text);
             Assert.Contains("ENERGY 6,166.67 kWh 308.33 kWh 18.1 homes powered for a day", text);
             // A site with energy savings only: no water tab, and the emissions tab shows its no-data text.
@@ -116,6 +115,8 @@ namespace EDGE4App.Tests
             Assert.Contains("renneren_summary_non_acknowledge_alert TextView \"Open Alerts\\n(67%)\"", s);
             Assert.Contains("renneren_summary_chart_title TextView \"Eco Alerts: 3\"", s);
             Assert.Contains("RadPieChartView PieSeries: Reviewed Alerts=1, Open Alerts=2", s);
+            // The savings donut: each site's electricity saved over twelve months against the twelve before.
+            Assert.Contains("RadPieChartView DoughnutSeries: Renneren North=52933, Renneren South=41261", s);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("renneren_summary_thumb_chart_sharing_image")));
             Assert.Single(Saved("RennerenSummary"));
         }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace EDGE4App.Tests
 {
-    /// <summary>The dashboard widgets of jobs J10a-J10g (MARS, donut, weather, case study, leaderboard, generation, eco track).</summary>
+    /// <summary>The portfolio dashboard's widgets (MARS summary, savings donut, weather, case study, leaderboard) and the site generation and eco track widgets.</summary>
     [Collection("ApiServer")]
     public class WidgetJobTests
     {
@@ -77,7 +77,7 @@ namespace EDGE4App.Tests
             Assert.True(graph.IndexOf("\"Quay Plaza\"") < graph.IndexOf("\"Dockside Centre\""), "the donut's sites come first in the portfolio chart");
             Assert.Contains("lv_legend ListView 2 rows", AppScreen.Do(() => Device.Tap("image_view")));
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imageDownload_view")));
-            Assert.Contains("SavingsChart", Saved("SavingsChart"));
+            Assert.True(new FileInfo(Saved("SavingsChart")).Length > 0);
         }
 
         [Fact]
@@ -130,7 +130,7 @@ namespace EDGE4App.Tests
             Assert.Contains("\"Max Load\"", s);
             Assert.Equal(24, Part(s, "SplineAreaSeries", "\n").Split(", ").Length);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgTopRightIcon")));
-            Assert.Contains("SiteGeneration", Saved("SiteGeneration"));
+            Assert.True(new FileInfo(Saved("SiteGeneration")).Length > 0);
         }
 
         [Fact]

@@ -214,7 +214,7 @@ namespace EDGE4App.Droid
             for (var page = 0; page < raw.Length; page++)
             {
                 raw[page].Document.Save(documentStream);
-                documentStream.FlushAsync();
+                documentStream.Flush();
                 documentStream.Dispose();
             }
             var uri = Android.Net.Uri.FromFile(new Java.IO.File(path));

@@ -369,7 +369,7 @@ namespace EDGE4App.Droid
             for (int i = 0; i < outputInfo.Length; i++)
             {
                 outputInfo[i].Document.Save(localOutputStream);
-                localOutputStream.FlushAsync();
+                localOutputStream.Flush();
                 localOutputStream.Dispose();
             }
 

@@ -446,7 +446,7 @@ namespace EDGE4App.Droid
                 for (int i = 0; i < InfoArray.Length; i++)
                 {
                     InfoArray[i].Document.Save(os);
-                    os.FlushAsync();
+                    os.Flush();
                     os.Dispose();
                 }
 

@@ -1220,7 +1220,7 @@ namespace EDGE4App.Droid
 			// DirectoryPath, so the file on disk is built only from what is written through
 			// outputFileStream1.
 			outputInfoMARS[i].Document.Save(outputFileStream1);
-            outputFileStream1.FlushAsync();
+            outputFileStream1.Flush();
             outputFileStream1.Dispose();
         }
 

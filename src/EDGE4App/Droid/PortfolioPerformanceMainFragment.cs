@@ -81,10 +81,10 @@ namespace EDGE4App.Droid
         {
           activity.siteMenu.Visibility = Android.Views.ViewStates.Visible;
           if (IsRenneren) {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnDashboardGraph).Text = "Consumption Graph";
+            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Consumption Graph";
             }
           else {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnDashboardGraph).Text = "Review MARS Report";
+            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Review MARS Report";
             }
         }
         SiteGraphFragment siteFragment = new SiteGraphFragment();

@@ -479,17 +479,6 @@ namespace EDGE4App.Droid
                             // list gives the default 0.
                             double BarTitleValue = Convert.ToDouble(siteDataDisplay.BarSeriesData.RefSeriesData.Select(p => p.ConsumptionValue).FirstOrDefault());
                             double BarValue = Convert.ToDouble(siteDataDisplay.BarSeriesData.CurrentSeriesData.Select(p => p.ConsumptionValue).FirstOrDefault());
-                            // If the last word of the unit contains "k", the values are scaled by
-                            // 1000 and only the first word of the unit is kept. For example, a
-                            // total of 12.5 with a unit of "x kWh" shows as 12,500 "x". The checks
-                            // below still compare the raw value for unit types other than "2000".
-                            if (barUnits.Split(' ')[barUnits.Split(' ').Length - 1].Contains("k"))
-                            {
-                                BarValue *= 1000;
-                                BarTitleValue *= 1000;
-                                barUnits = barUnits.Split(' ')[0];
-                            }
-
                             // Unit type "2000" puts the unit before the number. All other types
                             // put it after. Values of 100 or more drop decimals and smaller values
                             // keep up to two. For example, 1234.56 shows as 1,235 and 12.345 as

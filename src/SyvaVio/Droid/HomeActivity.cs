@@ -211,6 +211,10 @@ namespace EDGE4App.Droid
                             {
                                 ShowNotificationSettings();
                             }
+                            else if (arg1.Item.TitleFormatted.ToString() == GetText(Resource.String.HelpScreenHeader))
+                            {
+                                StartActivity(new Intent(this, typeof(HelpActivity)));
+                            }
                             else
                             {
                                 menu.Dismiss();

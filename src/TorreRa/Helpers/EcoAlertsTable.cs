@@ -91,7 +91,7 @@ namespace TorreRa.Helpers
             return new OutputInfo[] { new OutputInfo(document, fileName) };
         }
 
-        private static PdfFlowContent BuildHeaderFirstLine()
+        internal static PdfFlowContent BuildHeaderFirstLine(string title = "Eco Alerts")
         {
             // create fonts
             PdfStandardFont fontTitle = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 13);
@@ -101,7 +101,7 @@ namespace TorreRa.Helpers
             table.OuterMargins = new PdfFlowContentMargins(10, 10, 10, 0);
 
             // add row to table
-            PdfFlowTableRow row = table.Rows.AddRowWithCells("Eco Alerts");
+            PdfFlowTableRow row = table.Rows.AddRowWithCells(title);
 
             // set style to first row, first cell
             PdfFlowTableStringCell cell = row.Cells[0] as PdfFlowTableStringCell;
@@ -132,7 +132,7 @@ namespace TorreRa.Helpers
             return table;
         }
 
-        private static PdfFlowContent BuildHeaderSecondLine(string name, bool IsPortfolio)
+        internal static PdfFlowContent BuildHeaderSecondLine(string name, bool IsPortfolio)
         {
             // create fonts
             PdfStandardFont fontRow1 = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 9);

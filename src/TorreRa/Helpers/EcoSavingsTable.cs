@@ -8,7 +8,7 @@ using TorreRa.Models;
 namespace TorreRa.Helpers
 {
     /// <summary>
-    /// Builds the eco savings report as a table based PDF document, like EcoAlertsTable.
+    /// Builds the eco savings report as a table based PDF document, with EcoAlertsTable's page set-up, headers and footer.
     /// </summary>
     public class EcoSavingsTable
     {
@@ -22,77 +22,15 @@ namespace TorreRa.Helpers
             PdfFlowDocument document = new PdfFlowDocument();
             document.PageCreated += new EventHandler<PdfFlowPageCreatedEventArgs>(EcoAlertsTable.Document_PageCreated);
 
-            document.AddContent(BuildHeaderFirstLine());
-            document.AddContent(BuildHeaderSecondLine(PortfolioName, SiteName));
+            document.AddContent(EcoAlertsTable.BuildHeaderFirstLine("Eco Savings"));
+            // As in the eco alerts report, a site report names the site and a portfolio report the portfolio.
+            bool IsPortfolio = string.IsNullOrEmpty(SiteName);
+            document.AddContent(EcoAlertsTable.BuildHeaderSecondLine(IsPortfolio ? PortfolioName : SiteName, IsPortfolio));
             document.AddContent(BuildSavingsList(listData));
             document.AddContent(EcoAlertsTable.BuildFooter());
 
-            // The document is handed back unsaved together with its target path.
+            // The document is handed back unsaved; the caller writes the file.
             return new OutputInfo[] { new OutputInfo(document, fileName) };
-        }
-
-        private static PdfFlowContent BuildHeaderFirstLine()
-        {
-            PdfStandardFont fontTitle = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 13);
-
-            // create table object with 1 column
-            PdfFlowTableContent table = new PdfFlowTableContent(1);
-            table.OuterMargins = new PdfFlowContentMargins(10, 10, 10, 0);
-
-            PdfFlowTableRow row = table.Rows.AddRowWithCells("Eco Savings");
-            PdfFlowTableStringCell cell = row.Cells[0] as PdfFlowTableStringCell;
-            cell.Font = fontTitle;
-            row.Cells[0].HorizontalAlign = PdfGraphicAlign.Near;
-
-            return table;
-        }
-
-        private static PdfFlowContent BuildHeaderSecondLine(string PortfolioName, string SiteName)
-        {
-            PdfStandardFont fontRow1 = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 9);
-            PdfStandardFont fontRow2 = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
-
-            // create table object with 3 columns: label, name and report date
-            PdfFlowTableContent table = new PdfFlowTableContent(3);
-            table.OuterMargins = new PdfFlowContentMargins(10, 10, 10, 0);
-
-            table.Columns[0].VerticalAlign = PdfGraphicAlign.Center;
-            table.Columns[0].Width = 45;
-            table.Columns[0].WidthIsRelativeToTable = false;
-
-            table.Columns[1].VerticalAlign = PdfGraphicAlign.Center;
-            table.Columns[1].Width = 260;
-            table.Columns[1].WidthIsRelativeToTable = false;
-
-            table.Columns[2].VerticalAlign = PdfGraphicAlign.Center;
-            table.Columns[2].Width = 410;
-            table.Columns[2].WidthIsRelativeToTable = false;
-
-            AddHeaderRow(table, "Portfolio:", PortfolioName, String.Format("Report Date: {0}", DateTime.Now), fontRow1, fontRow2);
-            if (!string.IsNullOrEmpty(SiteName))
-            {
-                AddHeaderRow(table, "Site:", SiteName, "", fontRow1, fontRow2);
-            }
-
-            return table;
-        }
-
-        private static void AddHeaderRow(PdfFlowTableContent table, string label, string name, string date, PdfStandardFont fontRow1, PdfStandardFont fontRow2)
-        {
-            PdfFlowTableRow row = table.Rows.AddRowWithCells(label, name, date);
-
-            PdfFlowTableStringCell cell = row.Cells[0] as PdfFlowTableStringCell;
-            cell.Font = fontRow1;
-            cell.Color = new PdfBrush(PdfRgbColor.SlateGray);
-            row.Cells[0].HorizontalAlign = PdfGraphicAlign.Near;
-
-            PdfFlowTableStringCell cell2 = row.Cells[1] as PdfFlowTableStringCell;
-            cell2.Font = fontRow1;
-            row.Cells[1].HorizontalAlign = PdfGraphicAlign.Near;
-
-            PdfFlowTableStringCell cell3 = row.Cells[2] as PdfFlowTableStringCell;
-            cell3.Font = fontRow2;
-            row.Cells[2].HorizontalAlign = PdfGraphicAlign.Far;
         }
 
         private static PdfFlowContent BuildSavingsList(List<EcoSavingsModel> listData)

@@ -3,17 +3,15 @@ using Xfinium.Pdf;
 namespace TorreRa.Helpers
 {
     /// <summary>
-    /// A built PDF document, not yet saved, and the file name it is meant for.
+    /// A built PDF document, not yet saved. The file name is chosen by the caller that saves it.
     /// </summary>
     public class OutputInfo
     {
         public OutputInfo(PdfDocument document, string fileName)
         {
             Document = document;
-            FileName = fileName;
         }
 
         public PdfDocument Document { get; }
-        public string FileName { get; }
     }
 }
