@@ -56,6 +56,13 @@ namespace EDGE4App.Tests
             }
         }
 
+        /// <summary>The files the app saved to the device's Download folder whose names start with <paramref name="prefix"/>.</summary>
+        public static string[] Saved(string prefix)
+        {
+            string downloads = Path.Combine(Device.Dir, "sdcard", "Download");
+            return Directory.Exists(downloads) ? Directory.GetFiles(downloads, prefix + "*") : new string[0];
+        }
+
         private static string Settle()
         {
             Assert.True(Device.Drain(), "the app did not settle");

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using Android.Runtime;
 using EDGE4App.Droid;
 using TorreRa.Helpers;
@@ -19,8 +18,6 @@ namespace EDGE4App.Tests
         private static HomeActivity Home => (HomeActivity)Device.TopActivity;
 
         private static string Pref(string key) => new AppPreferences(Android.App.Application.Context).getKey(key);
-
-        private static string[] Saved(string prefix) => Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*");
 
         private static readonly string ThisMonth = DateTime.Now.ToString("MMM");
 
@@ -68,7 +65,7 @@ namespace EDGE4App.Tests
             Assert.Equal("Sort by NLA", Pref("Sorting"));
 
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgbtnSavePng")));
-            Assert.Single(Saved("PortfolioGraph"));
+            Assert.Single(AppScreen.Saved("PortfolioGraph"));
         }
 
         [Fact]
@@ -124,7 +121,7 @@ namespace EDGE4App.Tests
             Assert.Contains("Harbour Tower - Gas by month", s);
 
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("btnSscreenCapture")));
-            Assert.Single(Saved("SiteGraph"));
+            Assert.Single(AppScreen.Saved("SiteGraph"));
             Device.Offline = true;
             Assert.Contains("toast: No internet connection.", AppScreen.Do(() => Device.Tap("linearLayoutUnit")));
             Device.Offline = false;

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Android.Runtime;
@@ -16,9 +15,6 @@ namespace EDGE4App.Tests
             AppScreen.LogIn("demo", "Demo@1234");
             return AppScreen.Do(() => Device.Select("spinnerSitesHome", site));
         }
-
-        private static string[] Saved(string prefix) => Directory.Exists(Path.Combine(Device.Dir, "sdcard", "Download"))
-            ? Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*") : new string[0];
 
         private static int Count(string s, string part) => s.Split(part).Length - 1;
 
@@ -55,7 +51,7 @@ namespace EDGE4App.Tests
             Assert.Equal(9, Count(stars, "@drawable/blackstar20"));
             Assert.Equal(3, Count(stars, "@drawable/blankstar20"));
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgTopRightIcon")));
-            Assert.Single(Saved("SiteData"));
+            Assert.Single(AppScreen.Saved("SiteData"));
         }
 
         [Fact]
@@ -67,7 +63,7 @@ namespace EDGE4App.Tests
             Assert.Contains("[AlertDialog]", s);
             Assert.Contains("BarSeries \"Reference\": Electricity=", s);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imageViewDownload")));
-            Assert.Single(Saved("Electricity"));
+            Assert.Single(AppScreen.Saved("Electricity"));
         }
 
         [Fact]
@@ -79,7 +75,7 @@ namespace EDGE4App.Tests
             s = AppScreen.Do(() => Device.Tap("ImageViewMaxWidgetGasWater"));
             Assert.Matches("\\[AlertDialog\\][\\s\\S]*linearLayoutGraphWater#2 LinearLayout\\s+RadCartesianChartView BarSeries: Water=[\\s\\S]*linearLayoutGraphGas#2 LinearLayout\\s+RadCartesianChartView BarSeries: Gas=", s);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("ImageViewMaxWidgetGasWater", 2)));
-            Assert.Single(Saved("GasWater"));
+            Assert.Single(AppScreen.Saved("GasWater"));
         }
 
         [Fact]
@@ -94,7 +90,7 @@ namespace EDGE4App.Tests
             Assert.Contains("ecosavings_pager ViewPager page 1 of 3 \"Emissions\"", s);
             Assert.Matches("NumberOfEq(#\\d+)? TextView \"1,435.3\"", s);
             Assert.Contains("toast: Pdf has been saved to MyFiles on this device", AppScreen.Do(() => Device.Tap("downloadpdf")));
-            string text = AppScreen.PdfText(Saved("EcoSavings").Single());
+            string text = AppScreen.PdfText(AppScreen.Saved("EcoSavings").Single());
             Assert.Contains("Eco Savings", text);
             Assert.Contains("Site: Quay Plaza", text);
             Assert.Contains("ENERGY 6,166.67 kWh 308.33 kWh 18.1 homes powered for a day", text);
@@ -118,7 +114,7 @@ namespace EDGE4App.Tests
             // The savings donut: each site's electricity saved over twelve months against the twelve before.
             Assert.Contains("RadPieChartView DoughnutSeries: Renneren North=52933, Renneren South=41261", s);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("renneren_summary_thumb_chart_sharing_image")));
-            Assert.Single(Saved("RennerenSummary"));
+            Assert.Single(AppScreen.Saved("RennerenSummary"));
         }
 
         [Fact]
@@ -144,7 +140,7 @@ namespace EDGE4App.Tests
                 Assert.DoesNotContain("[AlertDialog]", s);
                 Assert.DoesNotContain("intent:", s);
             }
-            Assert.Empty(Saved(""));
+            Assert.Empty(AppScreen.Saved(""));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace EDGE4App.Tests
             return s.Substring(i, (j < 0 ? s.Length : j) - i);
         }
 
-        private static string Saved(string prefix) => Directory.GetFiles(Path.Combine(Device.Dir, "sdcard", "Download"), prefix + "*").Single();
+        private static string Saved(string prefix) => AppScreen.Saved(prefix).Single();
 
         // Taps the view named `id` that lies inside the view named `inside`, or the last one of that name.
         private static string Tap(string id, string inside = null)
