@@ -118,9 +118,13 @@ namespace Android.Support.V4.App
 
         internal void Remove(Fragment f)
         {
-            if (!added.Remove(f) || !f.Created || f.Detached) return;
-            f.OnPause();
-            (f.View?.Parent as ViewGroup)?.RemoveView(f.View);
+            if (!added.Remove(f)) return;
+            if (f.Created && !f.Detached)
+            {
+                f.OnPause();
+                (f.View?.Parent as ViewGroup)?.RemoveView(f.View);
+            }
+            f.Activity = null; // a removed fragment is detached from its activity
         }
 
         internal void Replace(Fragment f, int id, string tag)

@@ -79,6 +79,22 @@ namespace Android.Runtime
             }
         }
 
+        // Runs the UI loop until an HTTP call is outstanding, so that a test can act while a screen is still loading.
+        // Returns false if the app settles or the timeout passes first.
+        public static bool RunUntilHttp(int timeoutMs = 60000)
+        {
+            long end = System.Environment.TickCount64 + timeoutMs;
+            while (Http == 0)
+            {
+                var loop = Loop;
+                if (System.Environment.TickCount64 > end) return false;
+                if (loop.Take(loop.Ops == 0, out var cb, out var st)) Run(() => cb(st));
+                else if (loop.Ops == 0) return false;
+                else loop.Wait(20);
+            }
+            return true;
+        }
+
         // The top activity's view tree and the windows over it, then what was recorded since the last call.
         public static string Screen()
         {
