@@ -54,10 +54,10 @@ namespace EdgeApi
             };
         }
 
-        /// <summary>GET: sign-in (loginname+loginpassword), reset mail (+fullname, emailaddress) or the forgot-password look-up; POST: device details.</summary>
+        /// <summary>POST: sign-in (loginname, loginpassword in the body) or device details; GET: reset mail (loginname, fullname, emailaddress) or the forgot-password look-up.</summary>
         private object Login(Q q)
         {
-            if (q.Body != null)
+            if (q.Body != null && !q.Has("loginpassword"))
             {
                 var devices = (JArray)(data["devices"] ??= new JArray());
                 devices.Add(q.Body);

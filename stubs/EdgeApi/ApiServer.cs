@@ -38,8 +38,9 @@ namespace EdgeApi
         public JToken Body;
         public string Base;
 
-        public bool Has(params string[] names) => names.All(n => Query.ContainsKey(n));
-        public string S(string name) => Query.TryGetValue(name, out var v) ? (string)v ?? "" : "";
+        // A value comes from the query string, or from a posted JSON object (as the passwords are).
+        public bool Has(params string[] names) => names.All(n => Query.ContainsKey(n) || (Body as JObject)?[n] != null);
+        public string S(string name) => Query.TryGetValue(name, out var v) ? (string)v ?? "" : (string)(Body as JObject)?[name] ?? "";
         public int I(string name) => int.TryParse(S(name).Trim(), out int i) ? i : 0;
         public bool B(string name) => bool.TryParse(S(name).Trim(), out bool b) && b;
         public double D(string name) => double.TryParse(S(name).Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : 0;

@@ -58,6 +58,7 @@ namespace Android.App
         internal void DoPause() { if (resumed) { resumed = false; Fragments(false); OnPause(); } }
         // The activity's fragments are resumed and paused with it, as FragmentActivity dispatches them.
         internal virtual void Fragments(bool resume) { }
+        internal virtual void Destroy() { }
         internal void DoStop() { DoPause(); if (started) { started = false; OnStop(); } }
 
         void AddBarItem(MenuItem i)

@@ -52,6 +52,7 @@ namespace Android.Support.V4.App
 
         public virtual FragmentManager SupportFragmentManager => manager ??= new Manager(this);
         internal override void Fragments(bool resume) => (manager as Manager)?.Dispatch(resume);
+        internal override void Destroy() => (manager as Manager)?.DetachAll();
     }
 
     public abstract class FragmentManager : Java.Lang.Object
@@ -140,6 +141,12 @@ namespace Android.Support.V4.App
             if (!f.Created) return;
             f.OnPause();
             (f.View?.Parent as ViewGroup)?.RemoveView(f.View);
+        }
+
+        // The activity is destroyed: its fragments are detached from it.
+        internal void DetachAll()
+        {
+            foreach (var f in added) f.Activity = null;
         }
 
         internal void Attach(Fragment f)

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Http;
 using Android.Runtime;
 using Android.Widget;
 using TorreRa.Helpers;
@@ -9,6 +13,8 @@ namespace EDGE4App.Tests
     [Collection("ApiServer")]
     public class AccountJobTests
     {
+        private readonly UrlLog sent = new UrlLog();
+
         [Fact]
         public void FirstRunShowsTheEulaAndAgreeOpensLogin()
         {
@@ -32,6 +38,7 @@ namespace EDGE4App.Tests
             Assert.Equal("Your account is locked. Please contact your administrator.", SavedLoginOpens("locked", "Locked@1234", "[LoginActivity"));
             Device.Offline = true;
             Assert.Contains("lblIsRegistered TextView \"Your device is offline.", AppScreen.Do(() => Device.StartActivity("MainActivity")));
+            sent.NoPassword();
         }
 
         [Fact]
@@ -54,6 +61,7 @@ namespace EDGE4App.Tests
             Assert.Equal("", Saved("XDATA"));
             Assert.StartsWith("[HomeActivity", AppScreen.LogIn("demo", "Demo@1234"));
             Assert.Equal("demo Demo@1234", Saved("XDATA") + " " + Saved("YDATA"));
+            sent.NoPassword();
         }
 
         [Fact]
@@ -68,12 +76,19 @@ namespace EDGE4App.Tests
                 Assert.Contains("lblIsRegistered TextView \"" + message, AppScreen.Do(() => Device.Tap("buttonForgotPassword")));
             }
             Device.Type("txtLoginName", "demo");
+            string url = Environment.GetEnvironmentVariable("EDGE_API_URL");
+            Environment.SetEnvironmentVariable("EDGE_API_URL", "http://127.0.0.1:9/");
+            Assert.Contains("lblIsRegistered TextView \"No response from the server.", AppScreen.Do(() => Device.Tap("buttonForgotPassword")));
+            Environment.SetEnvironmentVariable("EDGE_API_URL", url);
             string s = AppScreen.Do(() => Device.Tap("buttonForgotPassword"));
             Assert.Contains("txtUserDisplayName TextView \"Hi Dana,\"", s);
             Assert.Contains("txtEmailAddress TextView \"dana.mills@edge.example\"", s);
             s = AppScreen.Do(() => Device.Tap("btnResetPassword"));
             Assert.StartsWith("[LoginActivity", s);
             Assert.Contains("notification: #0 Reset Password: Please check your e-mail for the link", s);
+            Device.Type("txtLoginName", "plus");
+            AppScreen.Do(() => Device.Tap("buttonForgotPassword"));
+            Assert.Contains("notification: #0 Reset Password: Please check your e-mail for the link", AppScreen.Do(() => Device.Tap("btnResetPassword")));
         }
 
         [Fact]
@@ -90,6 +105,7 @@ namespace EDGE4App.Tests
             Assert.StartsWith("[LoginActivity", s);
             Assert.Contains("notification: #0 Change Password: Your password has been changed.", s);
             Assert.StartsWith("[HomeActivity", AppScreen.LogIn("changer", "Better123"));
+            sent.NoPassword();
         }
 
         private static string SavedLoginOpens(string name, string pwd, string screen)
@@ -103,6 +119,53 @@ namespace EDGE4App.Tests
         }
 
         private static string Saved(string key) => new AppPreferences(Android.App.Application.Context).getKey(key);
+
+        // The URLs of the requests the app sends; a password goes in a request's body, where logs of URLs do not keep it.
+        private sealed class UrlLog : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            private readonly List<string> urls = new List<string>();
+
+            public UrlLog()
+            {
+                DiagnosticListener.AllListeners.Subscribe(this);
+            }
+
+            public void NoPassword()
+            {
+                lock (urls)
+                {
+                    Assert.NotEmpty(urls);
+                    Assert.DoesNotContain(urls, u => u.Contains("password=", StringComparison.OrdinalIgnoreCase));
+                }
+            }
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this);
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) is HttpRequestMessage request)
+                {
+                    lock (urls)
+                    {
+                        urls.Add(request.RequestUri.ToString());
+                    }
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+        }
 
         private static string Change(string newPwd, string confirm)
         {

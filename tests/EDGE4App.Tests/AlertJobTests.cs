@@ -52,6 +52,15 @@ namespace EDGE4App.Tests
             s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Lab Annex"));
             Assert.Contains("Eco_NoAlertTxtView TextView \"No alerts\"", s);
             Assert.Contains("Eco_DownloadIcon ImageView (disabled)", s);
+
+            // Export tapped while a site's alerts load does nothing, and logging out then ends the load quietly.
+            Device.Select("spinnerSitesHome", "Lab East");
+            Assert.True(Device.RunUntilHttp("EcoAlertsApi"));
+            Device.Tap("Eco_DownloadIcon");
+            Device.Tap("imgBtnMenu");
+            Device.Tap("menuLogout");
+            Assert.Contains("url=file:///android_asset/EULA2.html", AppScreen.Do(() => Device.Tap("LOG OUT")));
+            Assert.Empty(AppScreen.Saved("EcoAlerts"));
         }
 
         [Fact]
@@ -112,14 +121,20 @@ namespace EDGE4App.Tests
             AlertThreshold current = Server.GetTemporaryThreshold(9509).Result;
             Open("9903", 9509);
             AppScreen.Do(() => Device.Tap("eco_alerts_children_action_alert"));
-            string s = AppScreen.Do(() => Device.Tap("alertContEvent"));
-            Assert.Contains("[AlertDialog \"Change Alert Threshold\"]", s);
+            string s = AppScreen.Do(() =>
+            {
+                Device.Tap("alertContEvent");
+                Device.Tap("alertContEvent");
+            });
+            Assert.Single(s.Split("[AlertDialog \"Change Alert Threshold\"]").Skip(1));
             Assert.Contains("contEventDate EditText \"" + current.ValidTo.Value.ToShortDateString() + "\"", s);
             Assert.Contains("Existing Threshold (kWh)", s);
             Assert.Contains("contEventExistingThreshold EditText \"280.5\"", s);
 
             AppScreen.Do(() => Device.Type("contEventExistingThreshold", ""));
             Assert.Contains("contEventExistingThreshold EditText  error=\"Value can't be empty\"", AppScreen.Do(() => Device.Tap("btnSave")));
+            AppScreen.Do(() => Device.Type("contEventExistingThreshold", "29O"));
+            Assert.Contains("contEventExistingThreshold EditText \"29O\" error=\"Value can't be empty\"", AppScreen.Do(() => Device.Tap("btnSave")));
             AppScreen.Do(() => Device.Type("contEventExistingThreshold", "290"));
             Assert.Contains("DatePicker " + current.ValidTo.Value.ToString("yyyy-MM-dd"), AppScreen.Do(() => Device.Tap("contEventDate")));
             AppScreen.Do(() => Device.Type("DatePicker", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));

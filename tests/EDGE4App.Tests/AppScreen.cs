@@ -56,11 +56,13 @@ namespace EDGE4App.Tests
             }
         }
 
-        /// <summary>The files the app saved to the device's Download folder whose names start with <paramref name="prefix"/>.</summary>
+        /// <summary>The files the app saved to the device's Download folder whose names start with <paramref name="prefix"/>; shared storage takes no ':' in a name.</summary>
         public static string[] Saved(string prefix)
         {
             string downloads = Path.Combine(Device.Dir, "sdcard", "Download");
-            return Directory.Exists(downloads) ? Directory.GetFiles(downloads, prefix + "*") : new string[0];
+            string[] files = Directory.Exists(downloads) ? Directory.GetFiles(downloads, prefix + "*") : new string[0];
+            Assert.All(files, f => Assert.DoesNotContain(":", Path.GetFileName(f)));
+            return files;
         }
 
         private static string Settle()

@@ -97,9 +97,9 @@ namespace EDGE4App.Droid
                         progress.SetCancelable(false);
                         progress.Show();
 
-                        string requestUrl = string.Format("api/LoginChangeApi?loginname={0}&newpassword={1}", System.Uri.EscapeDataString(lblLoginname.Text.Trim()), System.Uri.EscapeDataString(txtNewPassword.Text.Trim()));
+                        string requestUrl = string.Format("api/LoginChangeApi?loginname={0}", System.Uri.EscapeDataString(lblLoginname.Text.Trim()));
                         WebApiCall webApiCall = new WebApiCall();                      
-                        var resultUrl = await webApiCall.DoApiCall(requestUrl, false);
+                        var resultUrl = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
                         if (resultUrl != null)
                         {
                             var resultsContent = await resultUrl.Content.ReadAsStringAsync();

@@ -99,7 +99,7 @@ namespace EDGE4App.Droid
             var imgDownload = view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon);
             imgDownload.Click += delegate (object s, System.EventArgs e)
             {
-                if (!IsDownloading)
+                if (!IsDownloading && this.Alerts != null)
                 {
                     Utils utils = new Utils();
                     var currentApiLevel = (int)Build.VERSION.SdkInt;
@@ -129,6 +129,11 @@ namespace EDGE4App.Droid
             try
             {
                 var alerts = await widgetViewModel.AllAlerts(int.Parse(this.portfolioId), this.siteRefNo, ((HomeActivity)Activity).loginId);
+                if (this.Activity == null)
+                {
+                    progressDialog.Dismiss();
+                    return;
+                }
 
                 this.Alerts = alerts.Where(a => a.IsAcknowledged != true).ToList();
                 if (this.Alerts.Count() > 0)
@@ -185,11 +190,11 @@ namespace EDGE4App.Droid
             }
 
             Date date = new Date();
-            Android.Text.Format.DateFormat.Format("yyyy-MM-dd_hh:mm:ss", date);
+            string nowStr = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 
 
             var dir1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            var LocationHistoricalPdf = "EcoAlerts" + date + ".pdf";
+            var LocationHistoricalPdf = "EcoAlerts" + nowStr + ".pdf";
             var path = System.IO.Path.Combine(dir1, LocationHistoricalPdf);
             if (System.IO.File.Exists(path))
             {

@@ -27,6 +27,7 @@ namespace EDGE4App.Droid
         WidgetViewModel widgetViewModel;
         DateTime date;
         AlertDialog SimpleFieldEdit;
+        bool IsOpeningDialog;
         #endregion
 
         #region Constructor & onCreate
@@ -186,11 +187,11 @@ namespace EDGE4App.Droid
                 };
                 this.view.FindViewById<Button>(Resource.Id.alertContEvent).Click += (s, e) =>
                 {
-                    // Opens a new dialog only when none exists or the previous one is closed, so
-                    // quick repeated taps don't stack several dialogs.
-                    if (
+                    // Opens a new dialog only when none is being opened and none exists or the
+                    // previous one is closed, so quick repeated taps don't stack several dialogs.
+                    if (!this.IsOpeningDialog && (
                         (this.SimpleFieldEdit != null && this.SimpleFieldEdit.IsShowing == false) ||
-                        (this.SimpleFieldEdit == null))
+                        (this.SimpleFieldEdit == null)))
                     {
                         this.ShowContinuingEventDialog();
                     }
@@ -210,6 +211,7 @@ namespace EDGE4App.Droid
         {
             try
             {               
+                this.IsOpeningDialog = true;
                 // Building Dialog Box
                 AlertDialog.Builder builder = new AlertDialog.Builder(this.Activity);
 
@@ -258,15 +260,10 @@ namespace EDGE4App.Droid
                 }
                 this.layout.FindViewById<Button>(Resource.Id.btnSave).Click += async (s, e) =>
                 {
-                    // newThreshold stays 0 when the field is empty; the error set below then
-                    // blocks saving. Single.Parse throws on text that isn't a number, and nothing
-                    // inside the handler catches it.
+                    // newThreshold stays 0 when the field is empty or not a number; the error set
+                    // below then blocks saving.
                     float newThreshold = 0;
-                    if (!string.IsNullOrEmpty(this.layout.FindViewById<EditText>(Resource.Id.contEventExistingThreshold).Text))
-                    {
-                        newThreshold = Single.Parse(this.layout.FindViewById<EditText>(Resource.Id.contEventExistingThreshold).Text);
-                    }
-                    else
+                    if (!Single.TryParse(this.layout.FindViewById<EditText>(Resource.Id.contEventExistingThreshold).Text, out newThreshold))
                     {
                         this.layout.FindViewById<EditText>(Resource.Id.contEventExistingThreshold).RequestFocus();
                         this.layout.FindViewById<EditText>(Resource.Id.contEventExistingThreshold).SetError("Value can't be empty", Android.Graphics.Drawables.Drawable.CreateFromPath(string.Empty));
@@ -318,6 +315,7 @@ namespace EDGE4App.Droid
             catch
             {
             }
+            this.IsOpeningDialog = false;
         }
 
         #region Hyperlink WebView Client

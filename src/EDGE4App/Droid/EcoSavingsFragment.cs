@@ -334,10 +334,9 @@ namespace EDGE4App.Droid
                 Directory.CreateDirectory(dir);
             }
             Java.Util.Date time = new Java.Util.Date();
-            // formatted is never used; the filename takes the Date's default string form instead.
-            var formatted = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_hh:mm:ss", time);
+            var formatted = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", time);
             var documentsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            var filename = "EcoSavings" + time + ".pdf";
+            var filename = "EcoSavings" + formatted + ".pdf";
             var filePath = System.IO.Path.Combine(documentsPath, filename);
             // Any earlier file with the same name is removed, so the new report replaces it rather
             // than being merged into it.

@@ -402,13 +402,11 @@ namespace EDGE4App.Droid
 
                 // File Location and Name 
                 Java.Util.Date now = new Java.Util.Date();
-                String nowStr = DateFormat.Format("yyyy-MM-dd_hh:mm:ss", now).ToString();
+                String nowStr = DateFormat.Format("yyyy-MM-dd_HH-mm-ss", now).ToString();
                 string folderPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-                // The name is built from the Date object's own string form, not from nowStr, so it
-                // contains spaces and colons. Because every export gets a time-based name, the
-                // delete of an existing file below only matters for two exports within the same
-                // second.
-                string fileName = "LeaderBoard" + now + ".pdf";
+                // Because every export gets a time-based name, the delete of an existing file below
+                // only matters for two exports within the same second.
+                string fileName = "LeaderBoard" + nowStr + ".pdf";
                 string filePath = System.IO.Path.Combine(folderPath, fileName);
 
                 if (System.IO.File.Exists(filePath))

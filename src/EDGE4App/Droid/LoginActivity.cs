@@ -113,7 +113,7 @@ namespace EDGE4App.Droid
                      }
                      prg.Hide();
                     
-                     if (lblUserMessage.Text != GetText(Resource.String.jsonNullReturnMessage))
+                     if (response2 != null)
                      {
 
                          if (returnvalue.EmailAddress != "NA")
@@ -201,17 +201,17 @@ namespace EDGE4App.Droid
                     prg.SetCancelable(false);
                     prg.Show();
 
-                    string result = string.Format("api/LoginApi?loginname={0}&loginpassword={1}", Uri.EscapeDataString(txtLoginName.Text.Trim()), Uri.EscapeDataString(txtPassword.Text.Trim()));
+                    string result = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
                     WebApiCall api = new WebApiCall();
 
 
-                    HttpResponseMessage response = await api.DoApiCall(result);
+                    HttpResponseMessage response = await api.DoApiCallPost(result, new { loginpassword = txtPassword.Text.Trim() });
 
                     if (response != null)
                     {
                         
                         string robj = await response.Content.ReadAsStringAsync();
-                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj));
+                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj)) ?? string.Empty;
 
                     }
                     else

@@ -58,7 +58,7 @@ namespace EDGE4App.Droid
                 prg.SetCancelable(false);
                 prg.Show();
 
-                string result = string.Format("api/LoginApi?loginname={0}&loginpassword={1}", Uri.EscapeDataString(luserid), Uri.EscapeDataString(lpassword ?? "")); 
+                string result = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(luserid));
                 WebApiCall api = new WebApiCall();
 
                 string returnMessage = string.Empty;
@@ -67,12 +67,12 @@ namespace EDGE4App.Droid
                 if (Utils.IsNetworkAvailable)
                 {
 
-                    HttpResponseMessage response = await api.DoApiCall(result);
+                    HttpResponseMessage response = await api.DoApiCallPost(result, new { loginpassword = lpassword ?? "" });
 
                     if (response != null)
                     {
                         string robj = await response.Content.ReadAsStringAsync();
-                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj));
+                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj)) ?? string.Empty;
                     }
                     else
                     {

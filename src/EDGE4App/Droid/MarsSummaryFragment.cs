@@ -1176,12 +1176,11 @@ namespace EDGE4App.Droid
 		{ System.IO.Directory.CreateDirectory(sdcard); }
 
 		Java.Util.Date date = new Java.Util.Date();
-		// timeStamp is formatted in 12-hour form with colons.
-		string timeStamp = (string)Android.Text.Format.DateFormat.Format("yyyy-MM-dd_hh:mm:ss", date);
+		string timeStamp = (string)Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 		string downloadsdirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-		// FileName builds the name from the Date object's string form. The name is reused both for
+		// FileName builds the name from timeStamp. The name is reused both for
 		// the path on disk and as the title passed to OutputInfoMARS.
-		string FileName = "MARSSummary" + date + ".pdf";
+		string FileName = "MARSSummary" + timeStamp + ".pdf";
 		string DirectoryPath = System.IO.Path.Combine(downloadsdirectory, FileName);
 
 		#region Check if the file exits. Delete if Exists

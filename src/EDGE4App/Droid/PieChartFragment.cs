@@ -563,9 +563,9 @@ namespace EDGE4App.Droid
         private void Download_PieChart()
         {
             Java.Util.Date date = new Java.Util.Date();
-            var CurrentTime = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_hh:mm:ss", date).ToString();
+            var CurrentTime = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date).ToString();
             var Download_Path_To_Save = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            string fileName = "SavingsChart" + date + ".jpg";
+            string fileName = "SavingsChart" + CurrentTime + ".jpg";
             string full_path_TO_save = System.IO.Path.Combine(Download_Path_To_Save, fileName);
             // An existing file is deleted because FileMode.CreateNew throws when the file is
             // already there.

@@ -1152,7 +1152,7 @@ namespace EDGE4App.Droid
 
             Date now = new Date();
             string ExternalStorePath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            string fileName = "PortfolioGraph " + now + ".png";
+            string fileName = "PortfolioGraph " + Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", now) + ".png";
             string path = System.IO.Path.Combine(ExternalStorePath, fileName);
             // The file name contains the current time as text. An existing file with the same name
             // is deleted first, because FileMode.CreateNew throws if the file exists.

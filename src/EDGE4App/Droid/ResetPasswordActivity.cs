@@ -49,10 +49,8 @@ namespace EDGE4App.Droid
         progress.SetMessage(GetText(Resource.String.PleaseWait));
         progress.SetCancelable(false);
         progress.Show();
-        // The values are put into the query string without URL encoding, so characters such as &
-        // or spaces in them change the request.
         string relativeUrl = String.Format("api/LoginApi?loginname={0}&fullname={1}&emailaddress={2}",
-            loginname, fullname, emailAddress);
+            Uri.EscapeDataString(loginname), Uri.EscapeDataString(fullname), Uri.EscapeDataString(emailAddress));
         //Rest Api Call
       WebApiCall webApi = new WebApiCall();
       // A null response is read as having no connection.

@@ -1073,7 +1073,7 @@ namespace EDGE4App.Droid
         {
             Date date = new Date();
             string externalStorage = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            string pngName = "SiteGraph" + " " + date + ".png";
+            string pngName = "SiteGraph" + " " + Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date) + ".png";
             string PngUploadUrl = Path.Combine(externalStorage, pngName);
             if (IOFile.Exists(PngUploadUrl))
             {

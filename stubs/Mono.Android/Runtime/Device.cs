@@ -24,6 +24,7 @@ namespace Android.Runtime
         internal static Loop Loop = new Loop();
         internal static int Http, PendingLaunches;
         internal static long LastHttp;
+        internal static string LastUrl;
         static readonly int[] shown = new int[4];
         static int shownBadge;
 
@@ -79,12 +80,13 @@ namespace Android.Runtime
             }
         }
 
-        // Runs the UI loop until an HTTP call is outstanding, so that a test can act while a screen is still loading.
-        // Returns false if the app settles or the timeout passes first.
-        public static bool RunUntilHttp(int timeoutMs = 60000)
+        // Runs the UI loop until an HTTP call is outstanding (one whose URL holds `path`, if given), so that a test can act
+        // while a screen is still loading. Returns false if the app settles or the timeout passes first.
+        public static bool RunUntilHttp(string path = null, int timeoutMs = 60000)
         {
             long end = System.Environment.TickCount64 + timeoutMs;
-            while (Http == 0)
+            LastUrl = null;
+            while (Http == 0 || path != null && LastUrl?.Contains(path) != true)
             {
                 var loop = Loop;
                 if (System.Environment.TickCount64 > end) return false;
@@ -269,6 +271,7 @@ namespace Android.Runtime
             Post(() =>
             {
                 a.DoStop();
+                a.Destroy();
                 Windows.RemoveAll(w => w.Activity == a);
                 if (PendingLaunches == 0) TopActivity?.DoResume();
             });
@@ -283,7 +286,11 @@ namespace Android.Runtime
 
             public void OnNext(KeyValuePair<string, object> e)
             {
-                if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref Http);
+                if (e.Key == "System.Net.Http.Request")
+                {
+                    LastUrl = (e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) as System.Net.Http.HttpRequestMessage)?.RequestUri?.ToString();
+                    Interlocked.Increment(ref Http);
+                }
                 else { LastHttp = System.Environment.TickCount64; Interlocked.Decrement(ref Http); }
             }
 

@@ -39,9 +39,9 @@ namespace EDGE4App.Droid.Helpers
 				Java.Util.Date now = new Java.Util.Date();
 
 				string folder = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-				// The file name ends in the string form of the current date, so each call normally
+				// The file name ends in the current date and time, so each call normally
 				// gets a new name; a clash within the same second is handled by the delete below.
-				string fileName = name + now + ".png";
+				string fileName = name + Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", now) + ".png";
 				string imagePath = System.IO.Path.Combine(folder, fileName);
 
 				if (System.IO.File.Exists(imagePath))
@@ -97,7 +97,7 @@ namespace EDGE4App.Droid.Helpers
 			Java.Util.Date now = new Java.Util.Date();
 
 			string folder = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-			string fileName = name + now + ".png";
+			string fileName = name + Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", now) + ".png";
 			string imagePath = System.IO.Path.Combine(folder, fileName);
 			try
 			{
