@@ -59,6 +59,9 @@ namespace EDGE4App.Tests
         {
             string s = Open("9902", 9503);
             Assert.Contains("eco_alerts_children_suggested_value EditText \"52.0\"", s);
+            AppScreen.Do(() => Device.Type("eco_alerts_children_suggested_value", "52 kW"));
+            s = AppScreen.Do(() => Device.Tap("eco_alerts_children_action_alert"));
+            Assert.Contains("error=\"Value can't be empty\"", s);
             AppScreen.Do(() => Device.Type("eco_alerts_children_suggested_value", ""));
             s = AppScreen.Do(() => Device.Tap("eco_alerts_children_action_alert"));
             Assert.Contains("error=\"Value can't be empty\"", s);

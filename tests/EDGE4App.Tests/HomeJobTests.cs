@@ -198,6 +198,29 @@ namespace EDGE4App.Tests
         }
 
         [Fact]
+        public void OfflinePickShowsTheNetworkToastAndClosesTheWait()
+        {
+            AppScreen.LogIn("demo", "Demo@1234");
+            Device.Offline = true;
+            string s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Quay Plaza"));
+            Assert.Contains("toast: No network connection. Please try again.", s);
+            Assert.DoesNotContain("[ProgressDialog]", s);
+            s = AppScreen.Do(() => Device.Select("spinnerPortfolioHome", "Renneren Portfolio"));
+            Assert.Contains("toast: No network connection. Please try again.", s);
+            Assert.DoesNotContain("[ProgressDialog]", s);
+        }
+
+        [Fact]
+        public void SiteStoredWithSurroundingSpacesOpensItsPageAndTheMenu()
+        {
+            AppScreen.LogIn("spaced", "Spaced@1234");
+            string s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Spaced Annex"));
+            Assert.Contains("siteMenu LinearLayout", s);
+            Assert.DoesNotContain("[ProgressDialog]", s);
+            Assert.Contains("menuMonthPicker", AppScreen.Do(() => Device.Tap("imgBtnMenu")));
+        }
+
+        [Fact]
         public void HelpMenuShowsTheHelpPageAndBackReturnsHome()
         {
             AppScreen.LogIn("demo", "Demo@1234");

@@ -116,7 +116,7 @@ namespace EDGE4App.Droid
                         // is flagged IsRenneren. For Portfolio Overview, siteRefNo is empty.
                         if (!string.IsNullOrEmpty(siteRefNo))
                         {
-                            if (sitesList.Where(p => p.SiteName == selectedSite).FirstOrDefault().IsRenneren)
+                            if (sitesList.Where(p => p.SiteName.Trim() == selectedSite).FirstOrDefault().IsRenneren)
                             {
                                 menu.Menu.FindItem(Resource.Id.Mars).SetVisible(true);
                             }
@@ -400,7 +400,8 @@ namespace EDGE4App.Droid
         }
         /// <summary>
         /// Every failure path here clears the stored keys and returns to login with a message.
-        /// Exceptions are swallowed.
+        /// An exception closes the progress dialog, lets another portfolio be picked and shows a
+        /// toast.
         /// </summary>
         public async void LoadSites(string LoginName, string portfolioId)
         {
@@ -497,7 +498,12 @@ namespace EDGE4App.Droid
 
 
             }
-            catch { }
+            catch
+            {
+                progressDialog.Dismiss();
+                spinnerPortfoliolist.Enabled = true;
+                Toast.MakeText(this, GetText(Resource.String.ServiceErrorMessage), ToastLength.Long).Show();
+            }
         }
         protected override async void OnResume()
         {
@@ -631,7 +637,7 @@ namespace EDGE4App.Droid
                 string uId = CommonBL.Encode(Convert.ToString(System.Guid.NewGuid()));
                 string url = string.Empty;
                 var btnSetUpAlerts = FindViewById<Button>(Resource.Id.btnSetUpAlerts);
-                if (FindViewById<Button>(Resource.Id.btnViewAlert).Tag != null)
+                if (btnSetUpAlerts.Tag != null)
                 {
                     url = string.Format("{0}LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}", btnSetUpAlerts.Tag.ToString(), CommonBL.Encode(Convert.ToString(loginId)),
                      CommonBL.Encode(Convert.ToString("AlertSetup")), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
@@ -647,7 +653,7 @@ namespace EDGE4App.Droid
         }
         bool SearchSiteName(AccessBasedSiteListModel p)
         {
-            return p.SiteName == selectedSite;
+            return p.SiteName.Trim() == selectedSite;
         }
 
         /// <summary>
@@ -693,6 +699,7 @@ namespace EDGE4App.Droid
                     }
                     else
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this,GetText(Resource.String.networkMessage),ToastLength.Long).Show();
                     }
                    
@@ -728,8 +735,8 @@ namespace EDGE4App.Droid
                         if (selectedSite != "Portfolio Overview")
                         {
 
-                            // The site is looked up by its exact name in SearchSiteName, without
-                            // trimming. The Renneren check further down trims both sides.
+                            // The site is looked up by its trimmed name in SearchSiteName, as the
+                            // spinner shows it. The Renneren check further down trims both sides.
                             siteRefNo = sitesList.Where(SearchSiteName).FirstOrDefault().SiteRefNo;
 
 
@@ -786,6 +793,7 @@ namespace EDGE4App.Droid
                     }
                     else
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, GetText(Resource.String.networkMessage), ToastLength.Long).Show();
                     }
                 }

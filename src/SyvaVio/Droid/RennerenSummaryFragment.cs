@@ -112,14 +112,19 @@ namespace EDGE4App.Droid
 
             }
 
+            if (Activity == null)
+            {
+                progressDialog.Dismiss();
+                return;
+            }
             // Runs whether the load succeeded, failed or returned null, so each panel counts once.
             // The count is capped at WidgetNo and never exceeds it.
             if ((Activity.Application as MyApplication).WidgetCount < (Activity.Application as MyApplication).WidgetNo)
             {
                 (Activity.Application as MyApplication).WidgetCount++;
             }
-            // The dialog is not cancelable, so this is the only place it closes. It runs after the
-            // try/catch, so it still closes when the fetch throws.
+            // The dialog is not cancelable, so it closes only here or above when the panel was
+            // removed. It runs after the try/catch, so it still closes when the fetch throws.
             progressDialog.Dismiss();
         }
 
@@ -145,8 +150,8 @@ namespace EDGE4App.Droid
             // This must stay in the same order as the items added in InitData.
             var styles = new List<SliceStyle>() { earn, exp };
             treemapModel.SliceStyles = styles;
-            // Starts at 270 degrees and sweeps 360, so the slices draw as a chart.
-            treemapModel.AngleRange = new Com.Telerik.Widget.Chart.Engine.ChartAreas.AngleRange(270, 360);
+            // Starts at 180 degrees and sweeps 180, so the slices draw as a half-pie.
+            treemapModel.AngleRange = new Com.Telerik.Widget.Chart.Engine.ChartAreas.AngleRange(180, 180);
             var tooltipBehavior = new ChartTooltipBehavior(Activity);
             tooltipBehavior.SetContentAdapter(new ContentAdapterMARSSummary(Activity,0));
             tooltipBehavior.ApplyDefaultStyles = false;

@@ -100,6 +100,10 @@ namespace EDGE4App.Droid
             catch { }
             dialog.Dismiss();
 
+            if (Activity == null)
+            {
+                return;
+            }
             // Counts widgets that have finished loading, whether or not they had data, and stops
             // at WidgetNo so the count never passes it.
             if (((MyApplication)Activity.Application).WidgetCount < ((MyApplication)Activity.Application).WidgetNo)

@@ -20,7 +20,7 @@ namespace EDGE4App.Droid.Helpers
         private bool _hasClear = false;
 
         /// <summary>
-        /// Holds no context, date or listener; OnCreateDialog needs the full constructor's fields.
+        /// Holds no context, date or listener; OnCreateDialog then takes the host activity as context.
         /// </summary>
         public DatePickerFragment()
         {
@@ -37,7 +37,7 @@ namespace EDGE4App.Droid.Helpers
         public override Dialog OnCreateDialog(Bundle savedInstanceState) 
         { 
             // DateTime months run 1 to 12 but the dialog takes 0 to 11, so March is passed as 2.
-            return new DatePickerDialog(_context, _listener, _date.Year, _date.Month - 1, _date.Day); 
+            return new DatePickerDialog(_context ?? Activity, _listener, _date.Year, _date.Month - 1, _date.Day); 
         }
     }
 }

@@ -85,11 +85,20 @@ namespace EDGE4App.Droid.Helpers
                     // popup activity.
                     if (_dictGroup[holder.Position].sourceId == 6)
                     {
-                        // An empty field shows an error instead of calling the service. Text that
-                        // is not a number makes double.Parse throw.
-                        if (!string.IsNullOrEmpty(holder.SuggestedTh.Text))
+                        // An empty field, or text that is not a number, shows an error instead of
+                        // calling the service. A failed call shows the Unknown Error toast.
+                        double suggested;
+                        if (double.TryParse(holder.SuggestedTh.Text, out suggested))
                         {
-                            int result = await (((Android.App.Activity)_activity).Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), double.Parse(holder.SuggestedTh.Text), ((EcoAlertsFragment)frag).loginId);
+                            int result;
+                            try
+                            {
+                                result = await (((Android.App.Activity)_activity).Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), suggested, ((EcoAlertsFragment)frag).loginId);
+                            }
+                            catch (Exception)
+                            {
+                                result = -1;
+                            }
                             switch (result)
                             {
                                 case 1:
