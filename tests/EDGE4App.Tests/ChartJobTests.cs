@@ -30,6 +30,8 @@ namespace EDGE4App.Tests
             Assert.Contains("costmavsVal TextView \"$139,740\"", s);
             Assert.Contains("tvmenergyval TextView \"582\"", s);
             Assert.Contains("tvmenergyValUOM2 TextView \"8.2%\"", s);
+            Assert.Contains("co2UOMVal TextView \"t CO2-e\"", s);
+            Assert.Contains("waterUOMVal TextView \"kL\"", s);
 
             s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Harbour Tower"));
             Assert.Contains("listview ListView 6 rows", s);
@@ -38,6 +40,32 @@ namespace EDGE4App.Tests
             // The half ring: a grey half of 50, electricity 8, HVAC 13 and lighting 5 scaled to fill the other half.
             Assert.Contains("RadPieChartView DoughnutSeries: 0=50, 1=15.384615384615385, 2=25, 3=9.615384615384615", s);
             Assert.Contains("toast: Electricity: 323,259 kWh saved (8.4%)", AppScreen.Do(() => Device.Item("listview", 1)));
+        }
+
+        [Fact]
+        public void GaugeOfASiteWithGasOnlyDrawsTheSiteRing()
+        {
+            AppScreen.LogIn("gasworks", "Gasworks@1234");
+            string s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Gasworks Depot"));
+            Assert.Contains("saveNameChildTextView TextView \"Gas\"", s);
+            // Gas is listed but not charted: the grey half and the site ring's 25/25/50 placeholder.
+            Assert.Contains("semiGraph FrameLayout", s);
+            Assert.Contains("RadPieChartView DoughnutSeries: 0=50, 1=12.5, 2=12.5, 3=25", s);
+        }
+
+        [Fact]
+        public void UnitPickerOpenedBeforeTheUnitsLoadOffersNoData()
+        {
+            AppScreen.Start();
+            AppScreen.Do(() => Device.Tap("buttonAgree"));
+            Device.Type("txtLoginName", "demo");
+            Device.Type("txtPassword", "Demo@1234");
+            Device.Tap("buttonLogin");
+            while (Device.FindView("Unit") == null && Device.RunUntilHttp())
+            {
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.Contains("spinUnit Spinner \"No Data Available\" [No Data Available]", AppScreen.Do(() => Device.Tap("Unit")));
         }
 
         [Fact]

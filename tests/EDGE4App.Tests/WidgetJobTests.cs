@@ -39,6 +39,14 @@ namespace EDGE4App.Tests
 
         private static bool Within(View v, View box) => v == box || v.Parent is View p && Within(p, box);
 
+        // Puts a file where the device's Download folder goes, so that nothing can be saved there until it is deleted.
+        private static string BlockDownloads()
+        {
+            string sdcard = Directory.CreateDirectory(Path.Combine(Device.Dir, "sdcard")).FullName, blocked = Path.Combine(sdcard, "Download");
+            File.WriteAllText(blocked, "");
+            return blocked;
+        }
+
         [Fact]
         public void MarsSummaryShowsTheMonthsItemsAndExportsThePortfolioTable()
         {
@@ -118,7 +126,17 @@ namespace EDGE4App.Tests
             Assert.Contains("\"Reduction ( % )\"", s);
             Assert.True(s.IndexOf("\"Harbour Tower\"") < s.IndexOf("\"Dockside Centre\""));
             Assert.Contains("popup_lead_item_energy TextView \"8.39\"", AppScreen.Do(() => Device.Tap("imageLeaderBoardExport")));
-            AppScreen.Do(() => Device.Tap("imagePopupExportDownload"));
+            string blocked = BlockDownloads();
+            s = AppScreen.Do(() => Device.Tap("imagePopupExportDownload"));
+            Assert.Contains("toast: The file '" + blocked + "' already exists.", s);
+            Assert.DoesNotContain("Pdf has been saved", s);
+            File.Delete(blocked);
+            // The popup opened a second time writes the PDF once per download tap.
+            AppScreen.Do(Device.Back);
+            AppScreen.Do(() => Device.Tap("imageLeaderBoardExport"));
+            s = AppScreen.Do(() => Device.Tap("imagePopupExportDownload"));
+            Assert.Single(s.Split('\n'), l => l.StartsWith("toast: "));
+            Assert.Contains("toast: Pdf has been saved to MyFiles on this device", s);
             Assert.Contains("8.39", AppScreen.PdfText(Saved("LeaderBoard")));
         }
 
@@ -129,6 +147,9 @@ namespace EDGE4App.Tests
             Assert.Contains("lblSiteTitle TextView \"Dockside Rooftop Solar\"", s);
             Assert.Contains("\"Max Load\"", s);
             Assert.Equal(24, Part(s, "SplineAreaSeries", "\n").Split(", ").Length);
+            string blocked = BlockDownloads();
+            Assert.Contains("toast: The file '" + blocked + "' already exists.", AppScreen.Do(() => Device.Tap("imgTopRightIcon")));
+            File.Delete(blocked);
             Assert.Contains("toast: Image has been saved to this device", AppScreen.Do(() => Device.Tap("imgTopRightIcon")));
             Assert.True(new FileInfo(Saved("SiteGeneration")).Length > 0);
         }
@@ -143,6 +164,21 @@ namespace EDGE4App.Tests
             Assert.Contains("txtYAxisName TextView \"kWh\"", s);
             Assert.Contains("intent: VIEW http://", AppScreen.Do(() => Device.Tap("imgViewReport")));
             Assert.EndsWith("/edge/reports/ecotrack/1001", Device.Intents.Last());
+        }
+
+        [Fact]
+        public void ReloadingThePageWhileItLoadsPlacesTheReloadedWidgets()
+        {
+            Home();
+            Device.Tap("imgBtnMenu");
+            Device.Tap("menuPortfolioPerformance");
+            Assert.True(Device.RunUntilHttp());
+            Device.Tap("imgBtnMenu");
+            Device.Tap("menuPortfolioPerformance");
+            Assert.True(Device.Drain());
+            // The page and widgets left while loading record no crash; the reloaded widgets are placed.
+            Assert.DoesNotContain(Device.Errors, e => e.Contains("WidgetLayoutFragment") || e.Contains("PortfolioGraphFragment"));
+            Assert.Contains("\"$26,500\"", Part(Device.Screen(), "frameWidget1 ", "frameWidget2 "));
         }
 
         [Fact]

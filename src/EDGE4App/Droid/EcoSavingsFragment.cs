@@ -263,11 +263,12 @@ namespace EDGE4App.Droid
             progressDialog.SetCanceledOnTouchOutside(false);
             progressDialog.Show();
 
+            bool loaded = false;
             try
             {
                 // Runs before the try's later steps, so a failed fetch leaves the previous list in
                 // place and the saved period unchanged. Any exception here or in the rebinding
-                // below is swallowed, and the dialog is still dismissed.
+                // below is shown as a toast, and the dialog is still dismissed.
                 this.ecoSavings = await widgetViewModel.GetEcoSavings(int.Parse(portfolioId), siteRefNo, ((HomeActivity)Activity).loginId, periodType);
                 // The period is saved only after the fetch returns, so the next visit reopens on
                 // the last period that loaded, not merely the last one tapped.
@@ -304,11 +305,11 @@ namespace EDGE4App.Droid
                     view.FindViewById<ImageView>(Resource.Id.year_down).SetBackgroundColor(Color.ParseColor("#DEDEDE"));
                 }
                 BindWidget();
-
-                
+                loaded = true;
             }
             catch (Exception)
             {
+                Toast.MakeText(Activity, GetText(Resource.String.ErrorMessage), ToastLength.Long).Show();
             }
             // The application-wide widget counter is bumped on every load, including failed ones,
             // but never past WidgetNo.
@@ -317,10 +318,10 @@ namespace EDGE4App.Droid
                 ((MyApplication)(this.Activity).Application).WidgetCount = ((MyApplication)(this.Activity).Application).WidgetCount + 1;
 
             }
-            // Reached on both success and failure, because the catch above swallows everything, so
+            // Reached on both success and failure, because the catch above handles everything, so
             // the non-cancelable dialog cannot stay on screen after a failed fetch.
             progressDialog.Dismiss();
-            return true;
+            return loaded;
 
         }
 
@@ -396,6 +397,10 @@ namespace EDGE4App.Droid
         private int position;
         private List<TorreRa.Models.EcoSavingsModel> ecoSavings;
 
+
+        public EcoSavingsTabFragment()
+        {
+        }
 
         public EcoSavingsTabFragment(int position, List<TorreRa.Models.EcoSavingsModel> ecoSavings)
             : base()

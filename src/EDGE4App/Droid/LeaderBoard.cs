@@ -63,6 +63,25 @@ namespace EDGE4App.Droid
             var imgLeaderBoardExport = rootView.FindViewById<ImageView>(Resource.Id.imageLeaderBoardExport);
 
             imgLeaderBoardExport.Click += ImgLeaderBoardExport_Click;
+            // The download handler is attached once, to the popup layout inflated above, so one
+            // download tap writes the PDF once however often the popup is opened.
+            popupLayout.FindViewById<ImageView>(Resource.Id.imagePopupExportDownload).Click += delegate(object s, EventArgs e)
+            {
+                var utils = new EDGE4App.Droid.Helpers.Utils();
+                // Below API 23, storage access is granted at install time; from API 23 on it has
+                // to be granted at runtime before writing.
+                if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+                {
+                    download_LeaderBoardPDF(sitesListForPdf);
+                }
+                else
+                {
+                    if (utils.CreateSaveBitmapPermissionAsync(this.Activity))
+                    {
+                        download_LeaderBoardPDF(sitesListForPdf);
+                    }
+                }
+            };
             // Export stays disabled until BindLeaderboard has produced a ranking with at least one
             // site.
             imgLeaderBoardExport.Enabled = false;
@@ -361,26 +380,6 @@ namespace EDGE4App.Droid
                 popupLayout.FindViewById<TextView>(Resource.Id.consumptionvalue).Text = str.Replace("\n", "").ToString();
                 unitName = sitesListForPdf[0].Value;
             }
-            // This handler is attached to the shared popupLayout on every export tap, so each tap
-            // adds another subscriber, and one download tap can then write the PDF several times.
-            popupLayout.FindViewById<ImageView>(Resource.Id.imagePopupExportDownload).Click += delegate(object s, EventArgs e)
-            {
-                var utils = new EDGE4App.Droid.Helpers.Utils();
-                // Below API 23, storage access is granted at install time; from API 23 on it has
-                // to be granted at runtime before writing.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 23)
-                {
-                    download_LeaderBoardPDF(sitesListForPdf);
-                }
-                else
-                {
-                    if (utils.CreateSaveBitmapPermissionAsync(this.Activity))
-                    {
-                        download_LeaderBoardPDF(sitesListForPdf);
-                    }
-                }
-            };
-
             var listView = popupLayout.FindViewById<ListView>(Resource.Id.PopupListView);
             // Entries named "Site" are excluded from the popup list; this appears to drop the
             // header entry.
@@ -461,7 +460,7 @@ namespace EDGE4App.Droid
             }
             catch (Exception exe)
             {
-                var exep = exe.Message;
+                Toast.MakeText(Activity, exe.Message, ToastLength.Long).Show();
             }
         }
 

@@ -147,7 +147,7 @@ namespace EDGE4App.Droid
 
         /// <summary>
         /// async void: the loop calls this without awaiting it, so the fetch runs on after the call
-        /// returns and its exceptions do not reach the caller.
+        /// returns; a failed fetch is caught here, as its exceptions do not reach the caller.
         /// </summary>
         public async void ProcessGettingAlerts()
         {
@@ -156,7 +156,16 @@ namespace EDGE4App.Droid
             {
                 // Get Notification
 
-                RennerenSummaryModel widgetData = await WidgetViewModel.GetRennerenSummary(0, "", loginId);
+                RennerenSummaryModel widgetData;
+                try
+                {
+                    widgetData = await WidgetViewModel.GetRennerenSummary(0, "", loginId);
+                }
+                catch (Exception)
+                {
+                    // A failed fetch skips this cycle; the loop polls again after the next wait.
+                    return;
+                }
                 string message = string.Format("You have received {0} non-acknowledged alerts.", widgetData.TotalNonAcknowledgeAlerts);
 
                 var resultIntent = new Intent(this, typeof(MainActivity));

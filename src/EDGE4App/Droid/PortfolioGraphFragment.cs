@@ -382,6 +382,10 @@ namespace EDGE4App.Droid
                 SetInitialCategoryParameter();
             }
 
+            if (Activity == null)
+            {
+                return;
+            }
             // reload the widgets for the whole portfolio
             if (NeedWidgetsRefresh)
             {
@@ -1514,7 +1518,7 @@ namespace EDGE4App.Droid
                 else
                 {
                     // With no units loaded, a single "No Data Available" entry is offered.
-                    Units.Add("No Data Available");
+                    Units = new List<string> { "No Data Available" };
                 }
                 // STEPref19.9.3 - create spinner (declare spinner using findviewbyid recefer the id in .axml)
                 Spinner spinner = rootView.FindViewById<Spinner>(Resource.Id.spinUnit);

@@ -191,15 +191,16 @@ namespace EDGE4App.Droid
         semiCircleDataListForGraph = itemlist;
         semiCircleDataList = data;
         rootView.RemoveView(v);
-        // With zero or one item, a new chart is built only when the values sum to zero, the list
-        // is empty, or the item has UtilityID 1. Otherwise v keeps the view that was just removed,
-        // and that view is added back.
+        // With zero or one item, the placeholder chart is built when the values sum to zero, the
+        // list is empty, or the item has UtilityID 1; any other single item gets the site chart.
         if (data.Count <= 1)
         {
           // data.Count == 0 is only reached after Sum has run; Sum of an empty list is 0, so the
           // first test already covers that case.
           if (data.Sum(m => m.Value) == 0 || data.Count == 0 || data.Any(p => p.UtilityID == 1))
             v = createChart();
+          else
+            v = CreateSiteChart();
         }
         else
           v = CreateSiteChart();

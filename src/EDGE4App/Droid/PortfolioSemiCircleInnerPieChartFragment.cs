@@ -324,7 +324,6 @@ namespace EDGE4App.Droid
                                 {
                                     co2UOMVal.Visibility = ViewStates.Gone;
                                 }
-                                co2UOMVal.Visibility = ViewStates.Gone;
                             }
                             else
                             {
@@ -352,7 +351,6 @@ namespace EDGE4App.Droid
                                 {
                                     waterUOMVal.Visibility = ViewStates.Gone;
                                 }
-                                waterUOMVal.Visibility = ViewStates.Gone;
                             }
                             else
                             {

@@ -173,6 +173,10 @@ namespace EDGE4App.Droid
             containers.Add(new WidgetTrack { ContainerId = Resource.Id.frameWidget7, IsOccupied = false });
             containers.Add(new WidgetTrack { ContainerId = Resource.Id.frameWidget8, IsOccupied = false });
 
+            if (this.Activity == null)
+            {
+                return;
+            }
             (((Activity)this.Activity).Application as MyApplication).WidgetList = new List<string>();
 
             // Entries with an empty name are dropped here. The blank branch inside the loop is

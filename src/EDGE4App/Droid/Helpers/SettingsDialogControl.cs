@@ -61,12 +61,13 @@ namespace EDGE4App.Droid.Helpers
                 {
                     listView.SetAdapter(new SettingsAdapter(Context, data));
                     // Opens the first group; an empty list makes ExpandGroup(0) throw, and the
-                    // catch below swallows it.
+                    // catch below shows the error message.
                     listView.ExpandGroup(0);
                 }
             }
             catch(Exception)
             {
+                Toast.MakeText(Context, Context.GetText(Resource.String.ErrorMessage), ToastLength.Long).Show();
             }
 
         }

@@ -30,7 +30,7 @@ namespace EDGE4App.Droid.Helpers
 	{
 		/// <summary>
 		/// Saves a snapshot of the view to the public Downloads folder and asks the media scanner
-		/// to index it. Any exception is swallowed, and the toast is then not shown.
+		/// to index it. Any exception is shown as a toast in place of the saved message.
 		/// </summary>
 		public void CreateSaveBitmapAsync(Activity context, View rootView, string name)
 		{
@@ -82,15 +82,16 @@ namespace EDGE4App.Droid.Helpers
 			}
 			catch (Exception ex)
 			{
-				var message = ex.Message;
+				Android.Widget.Toast.MakeText(context, ex.Message, ToastLength.Long).Show();
 			}
 		}
 
 
 
 		/// <summary>
-		/// Same steps as CreateSaveBitmapAsync, but it shows no toast and returns the path. The
-		/// path is returned even when saving failed, so the file may not exist.
+		/// Same steps as CreateSaveBitmapAsync, but it shows no saved message and returns the path.
+		/// The path is returned even when saving failed, after the failure is shown as a toast, so
+		/// the file may not exist.
 		/// </summary>
 		public static string CreateBitmapAsync(Activity context, View rootView, string name)
 		{
@@ -131,7 +132,7 @@ namespace EDGE4App.Droid.Helpers
 			}
 			catch (Exception ex)
 			{
-				var message = ex.Message;
+				Android.Widget.Toast.MakeText(context, ex.Message, ToastLength.Long).Show();
 			}
 			return imagePath;
 		}
@@ -358,10 +359,10 @@ namespace EDGE4App.Droid.Helpers
 		}
 
 		/// <summary>
-		/// The offsets are value parameters, so the values computed here never reach the caller.
+		/// The offsets are passed by reference, so the values computed here reach the caller.
 		/// The view must have at least three ancestors above it, or the chained Parent calls throw.
 		/// </summary>
-		public static void SetXYOffset(View v, int xOffset, int yOffset)
+		public static void SetXYOffset(View v, ref int xOffset, ref int yOffset)
 		{
 			Android.Graphics.Rect scrollBounds = new Android.Graphics.Rect();
 
