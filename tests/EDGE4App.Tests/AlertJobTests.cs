@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Android.Runtime;
 using TorreRa.Models;
 using TorreRa.ViewModels;
@@ -10,7 +12,7 @@ namespace EDGE4App.Tests
 {
     /// <summary>
     /// The eco alerts list, its actions and its export through the app's screens, only on user "alerts" and its portfolio 9 (sites
-    /// Lab East 9901, West 9902, North 9903, Annex 9904 without alerts; alerts 9501-9509) that no other test reads.
+    /// Lab East 9901, West 9902, North 9903, Annex 9904 without alerts; alerts 9501-9510) that no other test reads.
     /// </summary>
     [Collection("ApiServer")]
     public class AlertJobTests
@@ -144,6 +146,32 @@ namespace EDGE4App.Tests
         }
 
         [Fact]
+        public void ThresholdAndAcknowledgementKeepTheirTimesOnAGermanDevice()
+        {
+            // 9510 (Lab North, the oldest alert) is read by this test only.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                DateTime to = DateTime.Today.AddDays(20).AddHours(15);
+                Assert.NotEqual(0, Server.UpdateTemporaryTheshold(9510, DateTime.Now, to, 75.5f, 20).Result);
+                AlertThreshold saved = Server.GetTemporaryThreshold(9510).Result;
+                Assert.Equal(to, saved.ValidTo);
+                Assert.Equal(75.5, saved.Threshold);
+                DateTime at = DateTime.Today.AddHours(14).AddMinutes(5);
+                Assert.Equal(1, Server.UpdateAlert(9510, true, "", 20, at).Result);
+                Assert.Equal(at, Alert("9903", 9510).AcknowledgedDate);
+                // The graph's cursor is the alert's time, in the form the web page reads.
+                string cursor = Alert("9903", 9510).AlertDate.ToString("dd/MM/yyyy hh:mm:00 tt", CultureInfo.InvariantCulture);
+                Assert.Contains("&cursorPosition=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(cursor)) + "&", Server.GetAlertURLForGraph(9510, 301, 20, "9").Result);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ExportSavesThePortfolioOrSiteAlertsShownAsPdf()
         {
             AppScreen.LogIn("alerts", "Alerts@1234");
@@ -186,7 +214,10 @@ namespace EDGE4App.Tests
             AppScreen.Do(Device.Back);
             AppScreen.Do(() => Device.Item("Eco_List", 2));
             AppScreen.Do(() => Device.Item("Eco_ExpandableList", 0));
-            Assert.Contains("North retired meter", AppScreen.Do(() => Device.Tap("eco_alerts_children_action_alert")));
+            s = AppScreen.Do(() => Device.Tap("eco_alerts_children_action_alert"));
+            Assert.Contains("North retired meter", s);
+            // A source 3 alert has no graph type of its own: the day graph "D", encoded once.
+            Assert.Contains("&graphType=RA==&", s);
             Assert.Contains("toast: Unknown Error", AppScreen.Do(() => Device.Tap("alertAcknowledge")));
             AppScreen.Do(() => Device.Tap("alertContEvent"));
             s = AppScreen.Do(() => Device.Tap("btnSave"));

@@ -141,5 +141,18 @@ namespace EDGE4App.Tests
             Assert.Contains("textViewNoData TextView \"No data available\"", s);
             Assert.Contains("btnSscreenCapture ImageView (disabled)", s);
         }
+
+        [Fact]
+        public void SiteChartShowsAUnitWithoutBracketsOrWithoutAName()
+        {
+            // User "units": Steam Plant's unit is a plain "t"; Air Plant's unit has no name and only this year's readings.
+            AppScreen.LogIn("units", "Units@1234");
+            string s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Steam Plant"));
+            Assert.Contains("BarSeries: 0=0, Current=5580 | BarSeries: 0=0, Reference=5460", s);
+            Assert.Contains("textViewUnitLabel TextView \"(t)\"", s);
+            s = AppScreen.Do(() => Device.Select("spinnerSitesHome", "Air Plant"));
+            Assert.Contains("BarSeries: 0=0, Current=7800 | BarSeries: 0=0, Reference=0", s);
+            Assert.DoesNotContain("textViewNoData TextView \"No data available\"", s);
+        }
     }
 }

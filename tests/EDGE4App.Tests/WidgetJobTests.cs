@@ -60,6 +60,18 @@ namespace EDGE4App.Tests
             Assert.Contains("popup_mars_wid_item_desc TextView \"Cooling tower bleed valve leak\"", AppScreen.Do(() => Device.Tap("Image_exportMARSSummary")));
             Tap("ImageView");
             Assert.Contains("Cooling tower bleed valve leak", AppScreen.PdfText(Saved("MARSSummary")));
+
+            // Five months back the AHU item (closed four months ago) was open and the leak not yet issued.
+            AppScreen.Do(() => Device.Tap("imgBtnMenu"));
+            AppScreen.Do(() => Device.Tap("menuMonthPicker"));
+            DateTime then = DateTime.Now.AddMonths(-5);
+            Device.Select("yearSpinner", (5 - DateTime.Now.Year + then.Year).ToString());
+            Device.Select("monthSpinner", (then.Month - 1).ToString());
+            AppScreen.Do(() => Device.Tap("btnSave"));
+            string s = AppScreen.Do(() => Device.Tap("Image_exportMARSSummary"));
+            s = s.Substring(s.LastIndexOf("[PopupWindow]"));
+            Assert.Contains("TextView \"AHU 4 economy cycle fault\"", s);
+            Assert.DoesNotContain("Cooling tower bleed valve leak", s);
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace TorreRa.AveragePortfolioRating
                     break;
                 else
                 {
-                    StarsArrray[i] = ((decimal)i+1) - rating;
+                    StarsArrray[i] = rating - i;
                     break;
                 }
             }

@@ -12,7 +12,7 @@ namespace TorreRa.CaseStudy
 		WebApiCall objWebApi = new WebApiCall();
 		/// <summary>
 		/// Splits the case-study rows into the card for the given rank and title entries for every
-		/// other rank. If no row has that rank, the first row is null and the code below throws.
+		/// other rank. If no row has that rank, the card has no site, file or title.
 		/// </summary>
 		public  CaseStudyDisplayModel ConvertCaseStudyWidgetObject(IList<CaseStudyModel> caseStudies,int Rank,string siteRefNo)
 		{
@@ -48,9 +48,9 @@ namespace TorreRa.CaseStudy
 
 			}
             CaseStudyModel first = filteredData.FirstOrDefault();
-			string siteName = Convert.ToString(first.siteName);
-            byte[] filecontent = first.fileContent;
-			string filename =  Convert.ToString(first.caseStudyFileName);
+			string siteName = Convert.ToString(first?.siteName);
+            byte[] filecontent = first?.fileContent;
+			string filename =  Convert.ToString(first?.caseStudyFileName);
 			string caseStudyTitle = Convert.ToString(filteredData.Where(p => p.DataFieldName == "Case Study Title").Select(p=>p.DataFieldValue).FirstOrDefault());
             CaseStudyTopGridDisplayModel topgrid = new CaseStudyTopGridDisplayModel
             {

@@ -23,12 +23,11 @@ namespace TorreRa.Leaderboard
             if (newObjSitesInternal != null)
             {
                 valueUnitName = newObjSitesInternal.Where(p => p.IsRefPeriod == false).Distinct().Select(p => p.UnitName).FirstOrDefault();
-                if (!string.IsNullOrEmpty(valueUnitName))
+                if (!string.IsNullOrEmpty(valueUnitName) && valueUnitName.Contains("("))
                 {
                     string[] spliValueUnitName = valueUnitName.Split('(');
                     // Puts the bracketed part of the unit on its own line, e.g. "Energy (kWh)"
-                    // becomes "Energy \n(kWh)"; a unit with no '(' has no second element and
-                    // throws here.
+                    // becomes "Energy \n(kWh)"; a unit with no '(' is kept as it is.
                     valueUnitName = spliValueUnitName[0] + "\n" + "(" + spliValueUnitName[1];
                 }
                 IList<SiteDataModel> SiteData = new List<SiteDataModel>();

@@ -20,10 +20,9 @@ namespace TorreRa.Mars
         /// <returns></returns>
         public async Task<IList<MARSSiteInfoModel>> MarsSummarySiteInfoCall(string dateOfInterest, int loginId, string siterefno)
         {
-            // The dateOfInterest argument is always overwritten here, so the request is for the
-            // first day of the current month. For example, a call made on 17 March 2024 sends
-            // periodMonth 2024-03-01.
-            dateOfInterest = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-01");
+            // The request is for the first day of the month of dateOfInterest. For example,
+            // 2024-03-17 sends periodMonth 2024-03-01.
+            dateOfInterest = Convert.ToDateTime(dateOfInterest).ToString("yyyy-MM-01");
             // The siterefno value is placed into the query string without encoding.
             string url = string.Format("api/MarssummaryInfoApi?periodMonth={0}&loginId={1}&siterefno={2}", dateOfInterest, loginId, siterefno);
 

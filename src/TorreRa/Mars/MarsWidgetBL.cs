@@ -342,7 +342,14 @@ namespace TorreRa.Mars
                 col1TitleWidth = 248;
                 padding = 5;
                 // The open-items section continues on the page where the summary table ended, one
-                // line below its last row.
+                // line below its last row, unless its heading, header and first row would cross
+                // page.Height - 25; then it starts on a new page.
+                if ((tableTop + 4 * lineHeight) > (page.Height - bottomPosition))
+                {
+                    page.Graphics.CompressAndClose();
+                    page = doc.Pages.Add();
+                    tableTop = top;
+                }
                 tableTop += lineHeight;
                 // The heading is drawn with its top at tableTop, and the header line that follows
                 // starts one lineHeight lower.

@@ -79,7 +79,7 @@ namespace TorreRa.SiteData
                             GroupId = item.GroupId,
                             ParameterName = Convert.ToString(item.ParameterName) == "" ? "-" : item.ParameterName,
                             CurrentValue = Convert.ToString(item.CurrentValue) == "" ? "-" : item.CurrentValue,
-                            ReferenceValue = Convert.ToString(RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()) == "" ? "-" : RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()
+                            ReferenceValue = string.IsNullOrEmpty(RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()) ? "-" : RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()
                         });
                     }
                     var allcombofirstyearlist = model.Select(p => p.ParameterName).Distinct().ToList();

@@ -118,27 +118,26 @@ namespace TorreRa.SiteGeneration
                         }
                         else
                         {
-                            // Every device other than 1 is handled as one group: the UtilityID of
-                            // its first row picks the series, and all its rows land in one list.
-                            // With several such devices the same list is rebuilt on each pass, and
-                            // it overwrites whatever device 1 put in that series.
-                            var utilityId = response.Where(p => p.IdPerDevice != 1).Select(p => p.UtilityID).FirstOrDefault();
+                            // Each other device is handled on its own pass: the UtilityID of its
+                            // first row picks the series, and its rows are added after what that
+                            // series already holds, so device 1's rows are kept.
+                            var utilityId = response.Where(p => p.IdPerDevice == data).Select(p => p.UtilityID).FirstOrDefault();
                             if (utilityId == 2)
                             {
-                                generationData1 = response.Where(p => p.IdPerDevice != 1).Select(p => new GenerationData
+                                generationData1 = generationData1.Concat(response.Where(p => p.IdPerDevice == data).Select(p => new GenerationData
                                 {
                                     TimeValue = Convert.ToString(p.Time1),
                                     Increament = Convert.ToDouble(p.Increment),
-                                }).ToList();
+                                })).ToList();
 
                             }
                             else
                             {
-                                generationData = response.Where(p => p.IdPerDevice != 1).Select(p => new GenerationData
+                                generationData = generationData.Concat(response.Where(p => p.IdPerDevice == data).Select(p => new GenerationData
                                 {
                                     TimeValue = Convert.ToString(p.Time1),
                                     Increament = Convert.ToDouble(p.Increment),
-                                }).ToList();
+                                })).ToList();
 
                             }
 

@@ -151,10 +151,9 @@ namespace TorreRa.SitePerformance
                 // Unit, label and heading texts all come from the first row, so every row is
                 // assumed to share them.
                 string categoryParameter = string.IsNullOrEmpty(columnSeriesDataList.Select(p => p.UnitName).FirstOrDefault()) ? string.Empty : columnSeriesDataList.Select(p => p.UnitName).FirstOrDefault();
-                // Convert.ToString turns a null into an empty string, so Trim cannot meet a null
-                // here.
-                string UnitName = Convert.ToString(columnSeriesDataList.Select(p => p.DisplayUnitName).FirstOrDefault()).Trim();
-                string CategoryLabelTxt = Convert.ToString(columnSeriesDataList.Select(p => p.DeviceCategoryName).FirstOrDefault()).Trim();
+                // A null name becomes an empty string before Trim.
+                string UnitName = Convert.ToString(columnSeriesDataList.Select(p => p.DisplayUnitName).FirstOrDefault() ?? string.Empty).Trim();
+                string CategoryLabelTxt = Convert.ToString(columnSeriesDataList.Select(p => p.DeviceCategoryName).FirstOrDefault() ?? string.Empty).Trim();
                 string SubHeadingTxt = !string.IsNullOrEmpty(columnSeriesDataList.Select(p => p.DataHeadingText).FirstOrDefault()) ? columnSeriesDataList.Select(p => p.DataHeadingText).FirstOrDefault() : "";
 
                 /* Data assinging */
@@ -301,9 +300,8 @@ namespace TorreRa.SitePerformance
                 if (!string.IsNullOrEmpty(unit))
                 {
                     // This takes the text inside the first pair of parentheses, so "Electricity
-                    // (kWh)" gives "kWh". A non-empty unit name without "(" makes this index
-                    // throw.
-                    unit = unit.Split('(')[1].Split(')')[0].Trim();
+                    // (kWh)" gives "kWh". A unit name without "(" is kept whole.
+                    unit = unit.Contains("(") ? unit.Split('(')[1].Split(')')[0].Trim() : unit.Trim();
                 }
                 else
                 {

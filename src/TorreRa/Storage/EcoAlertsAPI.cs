@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using TorreRa.Interfaces;
@@ -76,8 +77,8 @@ namespace TorreRa.Storage
 
                 // The comment is escaped because it is free text; an empty comment is sent when it
                 // is null. The date uses a 12-hour clock with AM/PM, e.g. 14:05 becomes "02:05:00
-                // PM", and the "/" separator follows the current culture.
-                var relativeUrl = $"api/EcoAlertsApi?alertId={alertId}&isAcknowledged={IsAcknowledged}&comments={Uri.EscapeDataString(Comment ?? string.Empty)}&loginId={loginId}&acknowledgedDate={AcknowledgedDate.ToString("dd/MM/yyyy hh:mm:ss tt")}";
+                // PM", in the invariant culture whatever the device's culture.
+                var relativeUrl = $"api/EcoAlertsApi?alertId={alertId}&isAcknowledged={IsAcknowledged}&comments={Uri.EscapeDataString(Comment ?? string.Empty)}&loginId={loginId}&acknowledgedDate={AcknowledgedDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture)}";
                 var webApiCall = new WebApiCall();
                 var apiResult = await webApiCall.DoApiCall(relativeUrl);
 
@@ -101,9 +102,9 @@ namespace TorreRa.Storage
         public async Task<int> UpdateTemporaryTheshold(int AlertId, DateTime ValidFromDate, DateTime ValidToDate, float NewThreshold, int loginId)
         {
             int returnMessage = 0;
-            // NewThreshold is formatted with the current culture, so 1.5 may be sent as "1,5". The
-            // dates are not escaped, so their spaces go into the URL as written.
-            var relativeUrl = $"api/EcoAlertsApi?AlertId={AlertId}&ValidFromDate={ValidFromDate.ToString("dd/MM/yyyy hh:mm:ss tt")}&ValidToDate={ValidToDate.ToString("dd/MM/yyyy hh:mm:ss tt")}&NewThreshold={NewThreshold}&loginId={loginId}";
+            // NewThreshold and the dates are formatted in the invariant culture, so 1.5 is sent as
+            // "1.5". The dates are not escaped, so their spaces go into the URL as written.
+            var relativeUrl = $"api/EcoAlertsApi?AlertId={AlertId}&ValidFromDate={ValidFromDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture)}&ValidToDate={ValidToDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture)}&NewThreshold={NewThreshold.ToString(CultureInfo.InvariantCulture)}&loginId={loginId}";
             var webApiCall = new WebApiCall();
             var apiResult = await webApiCall.DoApiCall(relativeUrl);
 
@@ -123,8 +124,8 @@ namespace TorreRa.Storage
         public async Task<int> UpdateSuggestedTheshold(int AlertId, double NewThreshold, int loginId)
         {
             int returnMessage = 0;
-            // The double is formatted with the current culture, as in UpdateTemporaryTheshold.
-            var relativeUrl = $"api/EcoAlertsApi?AlertId={AlertId}&NewThreshold={NewThreshold}&loginId={loginId}";
+            // The double is formatted in the invariant culture, as in UpdateTemporaryTheshold.
+            var relativeUrl = $"api/EcoAlertsApi?AlertId={AlertId}&NewThreshold={NewThreshold.ToString(CultureInfo.InvariantCulture)}&loginId={loginId}";
             var webApiCall = new WebApiCall();
             var apiResult = await webApiCall.DoApiCall(relativeUrl);
 

@@ -28,9 +28,8 @@ namespace TorreRa.ViewModels
         }
         private List<MenuLinkToWebApplicationModel> MenuLinks;
         /// <summary>
-        /// This is captured once, when the instance is built. The savings cache check compares it
-        /// with the current date, so after midnight the cached branch never matches again for this
-        /// instance.
+        /// The day the savings cache was filled. The savings cache check compares it with the
+        /// current date, and a fetch on a later day starts a new cache from that day.
         /// </summary>
         private string Today = DateTime.Today.ToString("ddMMyyyy");
         public async Task<EcoAlertsWidgetDataModel> ConvertIntoEcoAlertsModel(int portfolioId, string siteRefNo, int loginId)
@@ -151,9 +150,10 @@ namespace TorreRa.ViewModels
                 }
                 else
                 {
-                    if (ecoSavingsModel == null)
+                    if (ecoSavingsModel == null || Today != System.DateTime.Today.ToString("ddMMyyyy"))
                     {
                         ecoSavingsModel = new List<EcoSavingsModel>();
+                        Today = System.DateTime.Today.ToString("ddMMyyyy");
                     }
                     var listOfEcoSavings = await apiStorage.EcoSavingsAPI.GetEcoSavings(portfolioId, siteRefNo, loginId, periodType);
                     if (listOfEcoSavings != null)
@@ -644,15 +644,15 @@ namespace TorreRa.ViewModels
             }
             // Utility 27 puts the cursor at noon on the alert day. Monthly and yearly graphs below
             // always use the full alert time instead.
-            string date = (uId == "27" == true) ? (defaultalertDate.ToString("dd/MM/yyyy") + " 12:00:00 PM") : defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt");
+            string date = (uId == "27" == true) ? (defaultalertDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:00:00 PM") : defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
             if (graphTypeDynamic == "M" || graphTypeDynamic == "Y")
             {
-                date = defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt");
+                date = defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
             }
             date = CommonBL.CommonBL.Encode(date);
             if (String.IsNullOrEmpty(graphTypeDynamic))
             {
-                graphTypeDynamic = CommonBL.CommonBL.Encode("D");
+                graphTypeDynamic = "D";
             }
             dateList.Add(newAlertDateForGraph.ToString("yyyy-MM-dd"));
             string dates = CommonBL.CommonBL.Encode(string.Join(",", dateList));
