@@ -114,6 +114,7 @@ namespace Java.IO
     public abstract class OutputStream : Java.Lang.Object
     {
         public virtual void Write(byte[] buffer) { }
+        public virtual void Close() { }
     }
 
     public class FileOutputStream : OutputStream

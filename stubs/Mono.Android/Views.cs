@@ -76,6 +76,7 @@ namespace Android.Views
         }
 
         public virtual bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) { Device.Post(action.Run, delayMillis); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { Device.Post(action, delayMillis); return true; }
         public virtual float Rotation { get; set; }
         public virtual float PivotX { get; set; }
         public virtual TextAlignment TextAlignment { get; set; }

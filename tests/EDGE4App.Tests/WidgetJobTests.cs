@@ -26,18 +26,35 @@ namespace EDGE4App.Tests
 
         private static string Saved(string prefix) => AppScreen.Saved(prefix).Single();
 
-        // Taps the view named `id` that lies inside the view named `inside`, or the last one of that name.
-        private static string Tap(string id, string inside = null)
+        // Taps the view named `id` that lies inside the view named `inside`, or the last one of that name, then does `then`.
+        private static string Tap(string id, string inside = null, Action then = null)
         {
             int n = 1;
             var box = inside == null ? null : Device.FindView(inside);
             for (; Device.FindView(id, n) is View v && (box == null ? Device.FindView(id, n + 1) != null : !Within(v, box)); n++)
             {
             }
-            return AppScreen.Do(() => Device.Tap(id, n));
+            return AppScreen.Do(() => { Device.Tap(id, n); then?.Invoke(); });
         }
 
         private static bool Within(View v, View box) => v == box || v.Parent is View p && Within(p, box);
+
+        // Runs the app one HTTP call at a time, as the screen is while it loads, until `seen` holds for the screen; false if it settles first.
+        private static bool Seen(Func<string, bool> seen)
+        {
+            do
+            {
+                string s = Device.Screen();
+                Assert.DoesNotContain("error:", s);
+                if (seen(s))
+                {
+                    return true;
+                }
+                System.Threading.Thread.Sleep(2);
+            }
+            while (Device.RunUntilHttp());
+            return false;
+        }
 
         [Fact]
         public void MarsSummaryShowsTheMonthsItemsAndExportsThePortfolioTable()
@@ -66,8 +83,10 @@ namespace EDGE4App.Tests
         public void ChoosingAnotherDonutFiltersWeatherAndMarsAndTheEnlargedDonutIsSaved()
         {
             Home();
-            string s = AppScreen.Do(() => Device.Tap("Tower & Quay Cost"));
+            // The strip's indicator shows once the chosen donut is bound, and is hidden only later.
+            string s = AppScreen.Do(() => { Device.Tap("Tower & Quay Cost"); Assert.True(Seen(t => Part(t, "frameWidget2 ", "frameWidget3 ").Contains("ivQvbottom")), "the strip's indicator never shows"); });
             string donut = Part(s, "frameWidget2 ", "frameWidget3 ");
+            Assert.DoesNotContain("ivQvbottom", donut);
             Assert.Contains("text_import_details TextView \"Tower & Quay Cost\\nMAT - ", donut);
             Assert.Contains("DoughnutSeries: Harbour Tower=", donut);
             Assert.DoesNotContain("Dockside Centre=", donut);
@@ -84,8 +103,10 @@ namespace EDGE4App.Tests
         public void PickingAnotherWeatherStationShowsItAndFiltersMars()
         {
             Home();
-            string s = AppScreen.Do(() => Device.Tap("Sydney Airport"));
+            // The swipe hint shows once the station is bound, and is hidden only later.
+            string s = AppScreen.Do(() => { Device.Tap("Sydney Airport"); Assert.True(Seen(t => Part(t, "frameWidget3 ", "frameWidget4 ").Contains("swipelefticon")), "the swipe hint never shows"); });
             string weather = Part(s, "frameWidget3 ", "frameWidget4 ");
+            Assert.DoesNotContain("swipelefticon", weather);
             Assert.Contains("station_name TextView \"Sydney Airport\"", weather);
             Assert.Contains("TextView \"Sydney Observatory Hill\"", Part(weather, "inner_other_stations", "\n>"));
             string mars = Part(s, "frameWidget1 ", "frameWidget2 ");
@@ -97,7 +118,9 @@ namespace EDGE4App.Tests
         public void AnotherCaseStudyIsShownAndItsPdfIsSavedAndOpened()
         {
             Assert.Contains("\"LED lighting upgrade\"", Part(Home(), "tblMainCaseStudy", "newscaseStudyImg"));
-            string s = Tap("Quay Plaza", "layoutMoreCaseStudy");
+            // The strip's hint shows once the tapped case study is bound (while a donut is chosen too), and is hidden only later.
+            string s = Tap("Quay Plaza", "layoutMoreCaseStudy", () => { Device.Tap("Tower & Quay Cost"); Assert.True(Seen(t => t.Contains("rennerenImg")), "the case study hint never shows"); });
+            Assert.DoesNotContain("rennerenImg", s);
             Assert.Contains("\"$ 27,500\"", Part(s, "tblMainCaseStudy", "newscaseStudyImg"));
             Assert.Contains("\"LED lighting upgrade\"", Part(s, "layoutMoreCaseStudy", "frameWidget6 "));
             Assert.Contains("type=application/pdf", AppScreen.Do(() => Device.Tap("newscaseStudyImg")));

@@ -260,8 +260,7 @@ namespace EDGE4App.Droid
                             layout_pannable_area.Visibility = ViewStates.Visible;
                             var rotateAnimation = AnimationUtils.LoadAnimation(Activity, Resource.Animation.renneren_animation);
                             layout_pannable_area.StartAnimation(rotateAnimation);
-                            System.Threading.Thread.Sleep(500);
-                            layout_pannable_area.Visibility = ViewStates.Invisible;
+                            layout_pannable_area.PostDelayed(() => layout_pannable_area.Visibility = ViewStates.Invisible, 500);
                         }
                         else
                         {
@@ -296,10 +295,16 @@ namespace EDGE4App.Droid
                     imgBrandRelative.Visibility = ViewStates.Gone;
                 }
             }
-            catch(Java.Lang.Exception e)
+            catch(System.Exception e)
             {
                 ImageView exportButton = (ImageView)rootView.FindViewById(Resource.Id.newscaseStudyImg);
                 exportButton.Enabled = false;
+                Toast.MakeText(rootView.Context, rootView.Context.GetText(Resource.String.ErrorMessage), ToastLength.Long).Show();
+            }
+
+            if (Activity == null)
+            {
+                return;
             }
 
             // The shared widget counter is bumped once per load, capped at WidgetNo. This runs
@@ -404,7 +409,14 @@ namespace EDGE4App.Droid
                 return;
             }
             Java.IO.OutputStream stream = new Java.IO.FileOutputStream(targetFile);
-            stream.Write(byteArray);
+            try
+            {
+                stream.Write(byteArray);
+            }
+            finally
+            {
+                stream.Close();
+            }
             Android.Net.Uri docUri = Android.Net.Uri.FromFile(targetFile);
             Android.Content.Intent intent = new Android.Content.Intent(Intent.ActionView);
             intent.SetFlags(ActivityFlags.ClearTop);

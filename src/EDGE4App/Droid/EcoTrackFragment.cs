@@ -102,7 +102,7 @@ namespace EDGE4App.Droid
 			{
                                 
 				// Casts the host to HomeActivity to read the login id. Any other host makes this
-				// null and throws, which the catch below swallows, leaving the chart empty.
+				// null and throws, and the catch below shows the no-data message instead of a chart.
 				var ecoTrackData = await objEcoTrackBL.ConvertToEcoTrackDisplayModel(siteRefNo,widgetSetUpId,dateOfInterest, (Activity as HomeActivity).loginId);
 				
                 // Sets the upper-cased default name first so a title shows even when no data
@@ -127,10 +127,15 @@ namespace EDGE4App.Droid
 			}
 			catch
 			{
-
+                view.FindViewById<TextView>(Resource.Id.txtSavingChartNoData).Visibility = ViewStates.Visible;
 			}
 
 
+            if (Activity == null)
+            {
+                uiAlert.Dismiss();
+                return;
+            }
             // Runs after the try/catch so a failed load still counts toward the widget total. The
             // check keeps WidgetCount from going past WidgetNo.
             var myApplication = Activity.Application as MyApplication;
@@ -139,8 +144,7 @@ namespace EDGE4App.Droid
                 myApplication.WidgetCount++;
             }
 
-            // The dialog is dismissed only on this path, after the load, whether it succeeded or
-            // failed.
+            // The dialog is dismissed after the load, whether it succeeded or failed.
             uiAlert.Dismiss();
 
 

@@ -124,7 +124,7 @@ namespace EDGE4App.Droid
 
         /// <summary>
         /// async void: callers cannot await this method or catch its errors. Only code inside the
-        /// try is protected, and the counter and scroll steps after it run unguarded.
+        /// try is protected, and the counter and scroll steps after it run only while attached.
         /// dateOfInterest is stored first so that the download button uses the month that was last
         /// requested.
         /// </summary>
@@ -181,6 +181,11 @@ namespace EDGE4App.Droid
             }
 
 
+            if (this.Activity == null)
+            {
+                progressDialog.Dismiss();
+                return;
+            }
             // The app-wide widget counter only rises while it is below WidgetNo, so reloading this
             // widget never pushes it past that limit.
             if ((((MyApplication)this.Activity.Application)).WidgetCount < (((MyApplication)this.Activity.Application)).WidgetNo)

@@ -114,7 +114,7 @@ namespace EDGE4App.Droid
             progress.SetCanceledOnTouchOutside(false);
             progress.Show();
 
-            // The totals are reset before fetching. If a fetch throws and the catch below swallows
+            // The totals are reset before fetching. If a fetch throws and the catch below reports
             // it, the no-data test still sees zero rather than the previous month's totals.
             sumOfBothColumnSeries = 0;
             sumOfBothColumnSeriesGas = 0;
@@ -175,7 +175,11 @@ namespace EDGE4App.Droid
                     electircityLinerarLayout.Visibility = ViewStates.Gone;
                 }
             }
-            catch { }
+            catch
+            {
+                siteGraphsWaterData = new TorreRa.Models.ElectricityDisplayModel();
+                Toast.MakeText(view.Context, view.Context.GetText(Resource.String.ErrorMessage), ToastLength.Long).Show();
+            }
 
             try
             {
@@ -214,7 +218,11 @@ namespace EDGE4App.Droid
                     electircityLinerarLayout.Visibility = ViewStates.Gone;
                 }
             }
-            catch { }
+            catch
+            {
+                siteGraphsGasData = new TorreRa.Models.ElectricityDisplayModel();
+                Toast.MakeText(view.Context, view.Context.GetText(Resource.String.ErrorMessage), ToastLength.Long).Show();
+            }
 
             // The notice appears when neither type has data, or when both have data flagged but
             // both totals are zero. If only one type is empty, its section is hidden and no notice
@@ -224,6 +232,11 @@ namespace EDGE4App.Droid
                 TextView textViewNoData;
                 textViewNoData = (TextView)view.FindViewById(Resource.Id.textViewNoDataAvailableTop);
                 textViewNoData.Visibility = ViewStates.Visible;
+            }
+            if (Activity == null)
+            {
+                progress.Dismiss();
+                return;
             }
             // WidgetCount rises by one per completed load but never past WidgetNo, which caps the
             // counter at the configured widget number.

@@ -109,6 +109,11 @@ namespace EDGE4App.Droid
         {
         }
 
+		if (Activity == null)
+		{
+			progressDialog.Dismiss();
+			return;
+		}
 		// WidgetCount is capped at WidgetNo, so each finished widget load advances a shared
 		// counter on the application object without ever exceeding the expected number.
 		if ((Activity.Application as MyApplication).WidgetCount < (Activity.Application as MyApplication).WidgetNo)

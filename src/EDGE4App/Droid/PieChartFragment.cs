@@ -176,10 +176,10 @@ namespace EDGE4App.Droid
                                 donutChartId = savingChartWidgetData.topGridData.DonutChartSetupID;
                                 if (Helpers.Utils.IsNetworkAvailable && DoughnutId != donutChartId)
                                 {
+                                    DoughnutId = donutChartId;
                                     RefreshWeather(savingChartWidgetData.topGridData.DonutChartSetupID);
                                     RefreshMARS(savingChartWidgetData.topGridData.DonutChartSetupID);
                                     RefreshPortfolio(savingChartWidgetData.topGridData.DonutChartSetupID);
-                                    DoughnutId = donutChartId;
                                 }
                             }
                         };
@@ -243,6 +243,11 @@ namespace EDGE4App.Droid
                 view.FindViewById<TextView>(Resource.Id.text_import_details).Visibility = ViewStates.Gone;
                 string msg = ex.Message;
                 view.FindViewById<HorizontalScrollView>(Resource.Id.linearLayoutHor).Visibility = ViewStates.Gone;
+            }
+            if (Activity == null)
+            {
+                progressDialog.Dismiss();
+                return;
             }
             // WidgetCount goes up once per load, whether it succeeded or failed, and never goes
             // past WidgetNo.
@@ -499,8 +504,7 @@ namespace EDGE4App.Droid
                 ivLastComponent.Visibility = ViewStates.Visible;
                 Animation anim = AnimationUtils.LoadAnimation(Activity, Resource.Animation.blink);
                 ivLastComponent.StartAnimation(anim);
-                System.Threading.Thread.Sleep(500);
-                ivLastComponent.Visibility = ViewStates.Invisible;
+                ivLastComponent.PostDelayed(() => ivLastComponent.Visibility = ViewStates.Invisible, 500);
             }
             else
             {
@@ -526,10 +530,10 @@ namespace EDGE4App.Droid
             {
                 if (Utils.IsNetworkAvailable && DoughnutId != station.Id)
                 {
+                    DoughnutId = station.Id;
                     RefreshWeather(station.Id);
                     RefreshMARS(station.Id);
                     RefreshPortfolio(station.Id);
-                    DoughnutId = station.Id;
                 }
             }
           

@@ -128,6 +128,10 @@ namespace EDGE4App.Droid
             catch
             { }
 
+            if (this.Activity == null)
+            {
+                return;
+            }
             // Runs whether the load succeeded or failed, so each widget adds to the shared count
             // exactly once per load. The count is capped at WidgetNo.
             MyApplication app = this.Activity.Application as MyApplication;

@@ -79,7 +79,7 @@ namespace EDGE4App.Droid
         /// <summary>
         /// Any exception from the fetch, from parsing portfolioId or widgetSetupId with int.Parse,
         /// or from building the table or chart falls to the catch and shows the no-data label. The
-        /// widget count and dismissing the dialog happen on every path.
+        /// dialog is dismissed on every path, and the widget is counted unless the fragment was removed.
         /// </summary>
         private async void LoadSiteGenerationWidget()
         {
@@ -255,6 +255,11 @@ namespace EDGE4App.Droid
                 lblNoCommunityDataFound.SetPadding(0, 100, 0, 0);
             }
 
+            if (this.Activity == null)
+            {
+                progressDialog.Dismiss();
+                return;
+            }
             MyApplication app = this.Activity.Application as MyApplication;
 
             if (app.WidgetCount < app.WidgetNo)

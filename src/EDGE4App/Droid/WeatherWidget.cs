@@ -120,6 +120,11 @@ namespace EDGE4App.Droid
                 rootView.FindViewById<Android.Widget.TableLayout>(Resource.Id.other_stations_table).Enabled = false;
             }
 
+            if (Activity == null)
+            {
+                progressDialog.Dismiss();
+                return true;
+            }
             // Counts this widget as loaded on the application object, capped at WidgetNo. It runs
             // after success, empty data or failure alike, so each load counts exactly once up to
             // the cap.
@@ -128,8 +133,8 @@ namespace EDGE4App.Droid
                 ((MyApplication)Activity.Application).WidgetCount++;
             }
             
-            // Reached on every path, because the catch swallows all exceptions, so the
-            // non-cancelable dialog is always dismissed.
+            // The catch swallows all exceptions, so the non-cancelable dialog is always
+            // dismissed.
             progressDialog.Dismiss();
             return true;
         }
@@ -260,8 +265,7 @@ namespace EDGE4App.Droid
                 animus1.Visibility = ViewStates.Visible;
                 Android.Views.Animations.Animation objAnimation = AnimationUtils.LoadAnimation(this.Activity, Resource.Animation.animate);
                 animus1.StartAnimation(objAnimation);
-                System.Threading.Thread.Sleep(500);
-                animus1.Visibility = ViewStates.Invisible;
+                animus1.PostDelayed(() => animus1.Visibility = ViewStates.Invisible, 500);
             }
             else
             {
