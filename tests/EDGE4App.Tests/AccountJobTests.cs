@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Net.Http;
+using System.Linq;
 using Android.Runtime;
 using Android.Widget;
 using TorreRa.Helpers;
@@ -13,7 +11,7 @@ namespace EDGE4App.Tests
     [Collection("ApiServer")]
     public class AccountJobTests
     {
-        private readonly UrlLog sent = new UrlLog();
+        private readonly int sentBefore = Device.Urls.Count;
 
         [Fact]
         public void FirstRunShowsTheEulaAndAgreeOpensLogin()
@@ -38,7 +36,7 @@ namespace EDGE4App.Tests
             Assert.Equal("Your account is locked. Please contact your administrator.", SavedLoginOpens("locked", "Locked@1234", "[LoginActivity"));
             Device.Offline = true;
             Assert.Contains("lblIsRegistered TextView \"Your device is offline.", AppScreen.Do(() => Device.StartActivity("MainActivity")));
-            sent.NoPassword();
+            NoPasswordInUrls();
         }
 
         [Fact]
@@ -61,7 +59,7 @@ namespace EDGE4App.Tests
             Assert.Equal("", Saved("XDATA"));
             Assert.StartsWith("[HomeActivity", AppScreen.LogIn("demo", "Demo@1234"));
             Assert.Equal("demo Demo@1234", Saved("XDATA") + " " + Saved("YDATA"));
-            sent.NoPassword();
+            NoPasswordInUrls();
         }
 
         [Fact]
@@ -105,7 +103,7 @@ namespace EDGE4App.Tests
             Assert.StartsWith("[LoginActivity", s);
             Assert.Contains("notification: #0 Change Password: Your password has been changed.", s);
             Assert.StartsWith("[HomeActivity", AppScreen.LogIn("changer", "Better123"));
-            sent.NoPassword();
+            NoPasswordInUrls();
         }
 
         private static string SavedLoginOpens(string name, string pwd, string screen)
@@ -120,50 +118,14 @@ namespace EDGE4App.Tests
 
         private static string Saved(string key) => new AppPreferences(Android.App.Application.Context).getKey(key);
 
-        // The URLs of the requests the app sends; a password goes in a request's body, where logs of URLs do not keep it.
-        private sealed class UrlLog : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        // No request sent since the test began carries a password in its URL: a password goes in a request's body, where
+        // logs of URLs do not keep it.
+        private void NoPasswordInUrls()
         {
-            private readonly List<string> urls = new List<string>();
-
-            public UrlLog()
+            lock (Device.Urls)
             {
-                DiagnosticListener.AllListeners.Subscribe(this);
-            }
-
-            public void NoPassword()
-            {
-                lock (urls)
-                {
-                    Assert.NotEmpty(urls);
-                    Assert.DoesNotContain(urls, u => u.Contains("password=", StringComparison.OrdinalIgnoreCase));
-                }
-            }
-
-            public void OnNext(DiagnosticListener listener)
-            {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
-                {
-                    listener.Subscribe(this);
-                }
-            }
-
-            public void OnNext(KeyValuePair<string, object> e)
-            {
-                if (e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) is HttpRequestMessage request)
-                {
-                    lock (urls)
-                    {
-                        urls.Add(request.RequestUri.ToString());
-                    }
-                }
-            }
-
-            public void OnCompleted()
-            {
-            }
-
-            public void OnError(Exception error)
-            {
+                Assert.NotEmpty(Device.Urls.Skip(sentBefore));
+                Assert.DoesNotContain(Device.Urls.Skip(sentBefore), u => u.Contains("password=", StringComparison.OrdinalIgnoreCase));
             }
         }
 

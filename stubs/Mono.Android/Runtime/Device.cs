@@ -18,13 +18,14 @@ namespace Android.Runtime
         public const int ScreenWidth = 1920, ScreenHeight = 1200;
         public const float Density = 2f, Dpi = 224f;
         public static readonly List<string> Toasts = new List<string>(), Notifications = new List<string>(), Intents = new List<string>(), Errors = new List<string>();
+        // The URL of every request the app has sent, kept across starts.
+        public static readonly List<string> Urls = new List<string>();
         internal static readonly List<Activity> Stack = new List<Activity>();
         internal static readonly List<Win> Windows = new List<Win>();
         internal static readonly object Gate = new object();
         internal static Loop Loop = new Loop();
         internal static int Http, PendingLaunches;
         internal static long LastHttp;
-        internal static string LastUrl;
         static readonly int[] shown = new int[4];
         static int shownBadge;
 
@@ -85,8 +86,8 @@ namespace Android.Runtime
         public static bool RunUntilHttp(string path = null, int timeoutMs = 60000)
         {
             long end = System.Environment.TickCount64 + timeoutMs;
-            LastUrl = null;
-            while (Http == 0 || path != null && LastUrl?.Contains(path) != true)
+            int start = Urls.Count;
+            while (Http == 0 || path != null && !LastSent(start, path))
             {
                 var loop = Loop;
                 if (System.Environment.TickCount64 > end) return false;
@@ -95,6 +96,11 @@ namespace Android.Runtime
                 else loop.Wait(20);
             }
             return true;
+        }
+
+        static bool LastSent(int start, string path)
+        {
+            lock (Urls) return Urls.Count > start && Urls[^1].Contains(path);
         }
 
         // The top activity's view tree and the windows over it, then what was recorded since the last call.
@@ -288,7 +294,7 @@ namespace Android.Runtime
             {
                 if (e.Key == "System.Net.Http.Request")
                 {
-                    LastUrl = (e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) as System.Net.Http.HttpRequestMessage)?.RequestUri?.ToString();
+                    Record(Urls, (e.Value?.GetType().GetProperty("Request")?.GetValue(e.Value) as System.Net.Http.HttpRequestMessage)?.RequestUri?.ToString());
                     Interlocked.Increment(ref Http);
                 }
                 else { LastHttp = System.Environment.TickCount64; Interlocked.Decrement(ref Http); }
