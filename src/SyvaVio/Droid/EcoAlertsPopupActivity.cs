@@ -1,4 +1,3 @@
-using System;
 using Android.App;
 using Android.Content;
 using Android.Views;
@@ -11,9 +10,7 @@ using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Android.Graphics;
 using Android.Widget;
 using Java.IO;
-using Android.Net;
 using TorreRa.Models;
-using TorreRa.Helpers;
 using TorreRa.ViewModels;
 
 namespace EDGE4App.Droid

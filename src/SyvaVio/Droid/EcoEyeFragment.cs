@@ -1,24 +1,13 @@
 using System;
-using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using Xfinium.Pdf;
-using Android.Views;
-using Xfinium.Pdf.Actions;
-using Xfinium.Pdf.Content;
-using Xfinium.Pdf.Drawing;
-using Xfinium.Pdf.FloatingBody;
-using Xfinium.Pdf.Graphics;
-using Xfinium.Pdf.Graphics.Text;
 using TorreRa.Ecoeye;
 using TorreRa.Models;
 using System.Collections.Generic;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Content.Res;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 

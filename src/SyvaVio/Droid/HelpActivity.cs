@@ -1,12 +1,6 @@
 using Android.App;
-using Xfinium.Pdf;
-using Java.IO;
 using Android.Content.PM;
-using Android.Views;
-using Android.Widget;
 using Android.OS;
-using Android.Preferences;
-using Android.Support.V4.Content;
 
 namespace EDGE4App.Droid
 {

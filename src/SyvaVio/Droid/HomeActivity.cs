@@ -6,8 +6,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V4.App;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using EDGE4App.Droid.Helpers;

@@ -1,17 +1,13 @@
 using System;
 using Android.App;
 using Android.OS;
-using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 using Android.Graphics;
 using EDGE4App.Droid.Helpers;
 using Java.Util;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 using System.Collections.Generic;
 using TorreRa.ViewModels;
-using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using TorreRa.Models;

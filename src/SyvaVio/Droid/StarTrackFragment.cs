@@ -11,7 +11,6 @@ using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Java.Lang;
-using Java.Util;
 using TorreRa.Models;
 using TorreRa.StarTrack;
 

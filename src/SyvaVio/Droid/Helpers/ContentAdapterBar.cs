@@ -8,7 +8,6 @@ using Com.Telerik.Widget.Chart.Engine.DataPoints;
 using Com.Telerik.Widget.Chart.Engine.ElementTree;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
-using Java.Lang;
 
 #endregion
 

@@ -3,14 +3,11 @@ using Android.Widget;
 using Android.Support.V4.App;
 using Android.Views;
 using TorreRa.Models;
-using TorreRa.ViewModels;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Views.InputMethods;
-using Android.App;
-using Android.OS;
 
 namespace EDGE4App.Droid.Helpers
 {

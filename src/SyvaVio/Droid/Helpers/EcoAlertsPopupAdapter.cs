@@ -1,14 +1,6 @@
 #region
 
-using Android.Content;
-using Android.Views;
-using Android.Widget;
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Android.Runtime;
-using Android.App;
-using TorreRa.Models;
 using Android.Support.V4.App;
 using DK.Ostebaronen.Droid.ViewPagerIndicator.Interfaces;
 using Java.Lang;

@@ -1,15 +1,11 @@
 #region
 
 using Android.Content;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
-using System;
 using System.Collections.Generic;
-using Android.Runtime;
 using Android.App;
 using TorreRa.Models;
-using Android.Graphics.Drawables;
 
 #endregion
 

@@ -3,9 +3,7 @@
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using System;
 using System.Collections.Generic;
-using Android.Runtime;
 using Android.App;
 using TorreRa.Models;
 
