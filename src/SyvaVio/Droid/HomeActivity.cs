@@ -572,7 +572,7 @@ namespace EDGE4App.Droid
                     if (!IsRenneren)
                     {
                         url = string.Format("{0}LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}", btnMARS.Tag.ToString(), CommonBL.Encode(Convert.ToString(loginId)),
-                            CommonBL.Encode(Convert.ToString("ReviewMARSReport")), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
+                            CommonBL.Encode("ReviewMARSReport"), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
                         var uri1 = Android.Net.Uri.Parse(url);
                         var intent1 = new Intent(Intent.ActionView, uri1);
                         this.StartActivity(intent1);
@@ -615,7 +615,7 @@ namespace EDGE4App.Droid
                     // Every value is passed through CommonBL.Encode before it goes into the query
                     // string.
                     url = string.Format("{0}LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}", ViewAlerts.Tag.ToString(), CommonBL.Encode(Convert.ToString(loginId)),
-                      CommonBL.Encode(Convert.ToString("ViewAlerts")), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
+                      CommonBL.Encode("ViewAlerts"), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
                     var uri = Android.Net.Uri.Parse(url);
                     var intent = new Intent(Intent.ActionView, uri);
                     this.StartActivity(intent);
@@ -638,7 +638,7 @@ namespace EDGE4App.Droid
                 if (btnSetUpAlerts.Tag != null)
                 {
                     url = string.Format("{0}LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}", btnSetUpAlerts.Tag.ToString(), CommonBL.Encode(Convert.ToString(loginId)),
-                     CommonBL.Encode(Convert.ToString("AlertSetup")), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
+                     CommonBL.Encode("AlertSetup"), CommonBL.Encode(siteRefNo), CommonBL.Encode(portfolioId), uId);
                     var uri = Android.Net.Uri.Parse(url);
                     var intent = new Intent(Intent.ActionView, uri);
                     this.StartActivity(intent);

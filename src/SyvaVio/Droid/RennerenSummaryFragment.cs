@@ -86,8 +86,7 @@ namespace EDGE4App.Droid
                 // int.Parse throws on a null or non-numeric portfolioId. That exception, like any
                 // failed fetch, is swallowed by the empty catch, so the panel simply keeps its
                 // layout defaults.
-                var tempVariable2 = await widgetViewModel.GetRennerenSummary(int.Parse(portfolioId), siteRefNo, ((HomeActivity)Activity).loginId);
-                rennerenSummary = tempVariable2;
+                rennerenSummary = await widgetViewModel.GetRennerenSummary(int.Parse(portfolioId), siteRefNo, ((HomeActivity)Activity).loginId);
                 if (rennerenSummary != null)
                 {
                     view.FindViewById<TextView>(Resource.Id.renneren_summary_total_alert_count).Text = rennerenSummary.TotalAcknowledgeAlerts.ToString();

@@ -69,7 +69,7 @@ namespace EDGE4App.Droid
         /// </summary>
         public async void LoadStarTrackWidget()
         {
-            ProgressDialog dialog = new ProgressDialog(Activity, 1);
+            ProgressDialog dialog = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
             dialog.SetMessage("Please wait...");
             // The dialog cannot be cancelled, so the user waits until the load ends and Dismiss
             // runs.
@@ -222,7 +222,7 @@ namespace EDGE4App.Droid
                 vertAxis.Minimum = starTrackData.MinScale;
                 vertAxis.Maximum = starTrackData.MaxScale;
                 chart.VerticalAxis = vertAxis;
-                chart.HorizontalAxis = (CategoricalAxis)horizAxis;
+                chart.HorizontalAxis = horizAxis;
                 ViewGroup.LayoutParams chartParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
                 // A new chart is added on every bind, so binding twice on the same view stacks two
                 // charts in layoutChartView.

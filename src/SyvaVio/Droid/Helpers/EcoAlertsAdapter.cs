@@ -61,7 +61,7 @@ namespace EDGE4App.Droid.Helpers
             if (holder == null)
             {
 
-                convertView = ((Android.App.Activity)_activity).LayoutInflater.Inflate(Resource.Layout.list_eco_alerts_children_list, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.list_eco_alerts_children_list, null);
                 holder = new ChildViewHolder
                 {
                     Description = convertView.FindViewById<TextView>(Resource.Id.eco_alerts_children_description),
@@ -90,7 +90,7 @@ namespace EDGE4App.Droid.Helpers
                             int result;
                             try
                             {
-                                result = await (((Android.App.Activity)_activity).Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), suggested, ((EcoAlertsFragment)frag).loginId);
+                                result = await (_activity.Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), suggested, ((EcoAlertsFragment)frag).loginId);
                             }
                             catch (Exception)
                             {
@@ -106,15 +106,15 @@ namespace EDGE4App.Droid.Helpers
                                     ((EcoAlertsFragment)frag).listviewExpand.CollapseGroup(holder.Position);
 
                                     ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = _dictGroup.Count().ToString();
-                                    Toast.MakeText((Android.Content.Context)_activity, "Threshold has been applied and acknowledged.", ToastLength.Long).Show();
+                                    Toast.MakeText(_activity, "Threshold has been applied and acknowledged.", ToastLength.Long).Show();
                                     break;
                                 // -99 means the alert was already acknowledged; the list is left
                                 // unchanged.
                                 case -99:
-                                    Toast.MakeText((Android.Content.Context)_activity, "This Alert has been already acknowledged.", ToastLength.Long).Show();
+                                    Toast.MakeText(_activity, "This Alert has been already acknowledged.", ToastLength.Long).Show();
                                     break;
                                 case -1:
-                                    Toast.MakeText((Android.Content.Context)_activity, "Unknown Error", ToastLength.Long).Show();
+                                    Toast.MakeText(_activity, "Unknown Error", ToastLength.Long).Show();
                                     break;
                             }
 
@@ -127,22 +127,22 @@ namespace EDGE4App.Droid.Helpers
 
                         // Hides the soft keyboard after either branch, but only when some view has
                         // focus.
-                        var view = ((Android.App.Activity)_activity).CurrentFocus;
+                        var view = _activity.CurrentFocus;
                         if (view != null)
                         {
-                            InputMethodManager inputMethodManager = (InputMethodManager)((Context)_activity).GetSystemService(Context.InputMethodService);
+                            InputMethodManager inputMethodManager = (InputMethodManager)_activity.GetSystemService(Context.InputMethodService);
                             inputMethodManager.HideSoftInputFromWindow(view.WindowToken, 0);
                         }
                     }
                     else {
-                    Intent popup = new Intent((Context)_activity, typeof(EcoAlertsPopupActivity));
+                    Intent popup = new Intent(_activity, typeof(EcoAlertsPopupActivity));
                     // The whole alert model goes to the popup as JSON; the host must be a
                     // HomeActivity to supply loginId and portfolioId.
                     popup.PutExtra("alert", JsonConvert.SerializeObject(_dictGroup[holder.Position]));
-                    popup.PutExtra("loginId", ((EDGE4App.Droid.HomeActivity)_activity).loginId);
-                    popup.PutExtra("portfolioId", ((EDGE4App.Droid.HomeActivity)_activity).portfolioId);
+                    popup.PutExtra("loginId", ((HomeActivity)_activity).loginId);
+                    popup.PutExtra("portfolioId", ((HomeActivity)_activity).portfolioId);
 
-                    ((Context)_activity).StartActivity(popup);
+                    _activity.StartActivity(popup);
                     }
 
                 };
@@ -211,7 +211,7 @@ namespace EDGE4App.Droid.Helpers
             var theModel = _dictGroup[groupPosition];
             if (convertView == null)
             {
-                convertView = ((Android.App.Activity)_activity).LayoutInflater.Inflate(Resource.Layout.list_eco_alert_group, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.list_eco_alert_group, null);
             }
             // A minus icon shows an expanded group and a plus icon a collapsed one.
             if (isExpanded)
