@@ -167,13 +167,13 @@ namespace EDGE4App.Droid
                             {
                                 // The month picker gets the current portfolio, site, month and
                                 // Renneren flag, so it starts from what is on screen.
-                                MonthPickerFragment objMultipleCheckSelect = new MonthPickerFragment();
-                                objMultipleCheckSelect.portfolioId = portfolioId;
-                                objMultipleCheckSelect.dateOfInterest = dateOfInterest;
-                                objMultipleCheckSelect.siteRefNo = siteRefNo;
-                                objMultipleCheckSelect.IsRenneren = IsRenneren;
+                                MonthPickerFragment monthPicker = new MonthPickerFragment();
+                                monthPicker.portfolioId = portfolioId;
+                                monthPicker.dateOfInterest = dateOfInterest;
+                                monthPicker.siteRefNo = siteRefNo;
+                                monthPicker.IsRenneren = IsRenneren;
                                 FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
-                                objMultipleCheckSelect.Show(ft, "DD");                              
+                                monthPicker.Show(ft, "DD");                              
                                 menu.Dismiss();
                             }
                             else if (arg1.Item.TitleFormatted.ToString() == GetText(Resource.String.PortfolioPerformanceHeader))
