@@ -130,29 +130,29 @@ namespace EDGE4App.Droid
             // stacking a second one.
             view.FindViewById<LinearLayout>(Resource.Id.renneren_summary_chart_holder_layout).RemoveAllViews();
             InitData(rennerenSummary);
-            var treemapModel = new MarsSummaryFragment.DashboardConverter();
+            var pieSeries = new MarsSummaryFragment.DashboardConverter();
             var newChart = new RadPieChartView(Activity);
             // Slice sizes come from each MonthResult's "Result" property.
-            treemapModel.ValueBinding = new MarsSummaryFragment.MonthResultDataBinding("Result");
-            treemapModel.Data = RennerenSummaryResults;
-            var earn = new SliceStyle();
-            earn.FillColor = Color.Rgb(0, 168, 225);
+            pieSeries.ValueBinding = new MarsSummaryFragment.MonthResultDataBinding("Result");
+            pieSeries.Data = RennerenSummaryResults;
+            var reviewedStyle = new SliceStyle();
+            reviewedStyle.FillColor = Color.Rgb(0, 168, 225);
 
-            var exp = new SliceStyle();
-            exp.FillColor = Color.Rgb(255, 182, 15);
+            var openStyle = new SliceStyle();
+            openStyle.FillColor = Color.Rgb(255, 182, 15);
 
             // Colors are matched to data points by position: blue for reviewed, amber for open.
             // This must stay in the same order as the items added in InitData.
-            var styles = new List<SliceStyle>() { earn, exp };
-            treemapModel.SliceStyles = styles;
+            var styles = new List<SliceStyle>() { reviewedStyle, openStyle };
+            pieSeries.SliceStyles = styles;
             // Starts at 180 degrees and sweeps 180, so the slices draw as a half-pie.
-            treemapModel.AngleRange = new Com.Telerik.Widget.Chart.Engine.ChartAreas.AngleRange(180, 180);
+            pieSeries.AngleRange = new Com.Telerik.Widget.Chart.Engine.ChartAreas.AngleRange(180, 180);
             var tooltipBehavior = new ChartTooltipBehavior(Activity);
             tooltipBehavior.SetContentAdapter(new ContentAdapterMARSSummary(Activity,0));
             tooltipBehavior.ApplyDefaultStyles = false;
             newChart.Behaviors.Add(tooltipBehavior);
 
-            newChart.Series.Add(treemapModel);
+            newChart.Series.Add(pieSeries);
             view.FindViewById<LinearLayout>(Resource.Id.renneren_summary_chart_holder_layout).AddView(newChart);
 
             // With zero alerts the percentages mean nothing and the pie has nothing to draw, so
@@ -172,11 +172,11 @@ namespace EDGE4App.Droid
         /// The order here (reviewed first, then open) has to match the order of the slice styles in
         /// GenerateGraph.
         /// </summary>
-        private void InitData(RennerenSummaryModel rennerenList)
+        private void InitData(RennerenSummaryModel summary)
         {
             RennerenSummaryResults = new Java.Util.ArrayList();
-            RennerenSummaryResults.Add(new MarsSummaryFragment.MonthResult("Reviewed Alerts", rennerenList.TotalAcknowledgeAlerts));
-            RennerenSummaryResults.Add(new MarsSummaryFragment.MonthResult("Open Alerts", rennerenList.TotalNonAcknowledgeAlerts));
+            RennerenSummaryResults.Add(new MarsSummaryFragment.MonthResult("Reviewed Alerts", summary.TotalAcknowledgeAlerts));
+            RennerenSummaryResults.Add(new MarsSummaryFragment.MonthResult("Open Alerts", summary.TotalNonAcknowledgeAlerts));
         }
     }
 }
