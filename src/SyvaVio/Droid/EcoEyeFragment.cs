@@ -248,21 +248,21 @@ namespace EDGE4App.Droid
         // Get Chart Data
         private Java.Util.ArrayList GetChartData(IList<TorreRa.Models.EcoEyeDataModel> data, string param)
         {
-            System.Collections.Generic.IList<EcoEyeResult> randomData = new global::System.Collections.Generic.List<EcoEyeResult>();
+            IList<EcoEyeResult> results = new List<EcoEyeResult>();
 
             // Each point keeps its interval as the category text and the value truncated to an
             // int, e.g. 12.7 KW becomes 12. With an empty param, every value is plotted as 0.
             for (int i = 0; i < data.Count; i++)
             {
                 if (param == "")
-                    randomData.Add(new EcoEyeResult(data[i].TimeInterval.ToString(), 0));
+                    results.Add(new EcoEyeResult(data[i].TimeInterval.ToString(), 0));
                 else
-                    randomData.Add(new EcoEyeResult(data[i].TimeInterval.ToString(), Convert.ToInt32(data[i].Value)));
+                    results.Add(new EcoEyeResult(data[i].TimeInterval.ToString(), Convert.ToInt32(data[i].Value)));
             }
             // The Telerik series takes a Java list, so the results are copied into a
             // Java.Util.ArrayList before binding.
             var dataList = new Java.Util.ArrayList();
-            foreach (var i in randomData)
+            foreach (var i in results)
             {
                 dataList.Add(i);
             }
