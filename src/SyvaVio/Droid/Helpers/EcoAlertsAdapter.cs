@@ -19,11 +19,11 @@ namespace EDGE4App.Droid.Helpers
     {
         private FragmentActivity _activity;
         private Android.Support.V4.App.Fragment frag;
-        private List<EcoAlertsDataModel> _dictGroup;
+        private List<EcoAlertsDataModel> _alerts;
 
-        public EcoAlertsAdapter(FragmentActivity activity, Android.Support.V4.App.Fragment frag, List<EcoAlertsDataModel> dictGroup)
+        public EcoAlertsAdapter(FragmentActivity activity, Android.Support.V4.App.Fragment frag, List<EcoAlertsDataModel> alerts)
         {
-            _dictGroup = dictGroup;
+            _alerts = alerts;
             _activity = activity;
             this.frag = frag;
         }
@@ -33,7 +33,7 @@ namespace EDGE4App.Droid.Helpers
         /// </summary>
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
         {
-            return _dictGroup[groupPosition].AlertEmailMessage;
+            return _alerts[groupPosition].AlertEmailMessage;
         }
 
         public override long GetChildId(int groupPosition, int childPosition)
@@ -53,7 +53,7 @@ namespace EDGE4App.Droid.Helpers
         {
             ChildViewHolder holder = null;
 
-            string element = _dictGroup[groupPosition].AlertEmailMessage;
+            string element = _alerts[groupPosition].AlertEmailMessage;
             if (convertView != null)
                 holder = convertView.Tag as ChildViewHolder;
             // A row is inflated and the click handler attached only when no recycled holder
@@ -80,7 +80,7 @@ namespace EDGE4App.Droid.Helpers
                 {
                     // Alerts with sourceId 6 apply a suggested threshold here; all others open the
                     // popup activity.
-                    if (_dictGroup[holder.Position].sourceId == 6)
+                    if (_alerts[holder.Position].sourceId == 6)
                     {
                         // An empty field, or text that is not a number, shows an error instead of
                         // calling the service. A failed call shows the Unknown Error toast.
@@ -90,7 +90,7 @@ namespace EDGE4App.Droid.Helpers
                             int result;
                             try
                             {
-                                result = await (_activity.Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_dictGroup[holder.Position].AlertID), suggested, ((EcoAlertsFragment)frag).loginId);
+                                result = await (_activity.Application as MyApplication).WidgetViewModel.UpdateSuggestedTheshold(Convert.ToInt32(_alerts[holder.Position].AlertID), suggested, ((EcoAlertsFragment)frag).loginId);
                             }
                             catch (Exception)
                             {
@@ -101,11 +101,11 @@ namespace EDGE4App.Droid.Helpers
                                 case 1:
                                     // On success the alert leaves the list, the view refreshes,
                                     // the group collapses and the count label shows the new total.
-                                    _dictGroup.RemoveAt(holder.Position);
+                                    _alerts.RemoveAt(holder.Position);
                                     this.NotifyDataSetChanged();
                                     ((EcoAlertsFragment)frag).listviewExpand.CollapseGroup(holder.Position);
 
-                                    ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = _dictGroup.Count().ToString();
+                                    ((EcoAlertsFragment)frag).view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = _alerts.Count().ToString();
                                     Toast.MakeText(_activity, "Threshold has been applied and acknowledged.", ToastLength.Long).Show();
                                     break;
                                 // -99 means the alert was already acknowledged; the list is left
@@ -138,7 +138,7 @@ namespace EDGE4App.Droid.Helpers
                     Intent popup = new Intent(_activity, typeof(EcoAlertsPopupActivity));
                     // The whole alert model goes to the popup as JSON; the host must be a
                     // HomeActivity to supply loginId and portfolioId.
-                    popup.PutExtra("alert", JsonConvert.SerializeObject(_dictGroup[holder.Position]));
+                    popup.PutExtra("alert", JsonConvert.SerializeObject(_alerts[holder.Position]));
                     popup.PutExtra("loginId", ((HomeActivity)_activity).loginId);
                     popup.PutExtra("portfolioId", ((HomeActivity)_activity).portfolioId);
 
@@ -156,11 +156,11 @@ namespace EDGE4App.Droid.Helpers
                 holder.Position = groupPosition;
             }
 
-            if (_dictGroup[groupPosition].sourceId == 6)
+            if (_alerts[groupPosition].sourceId == 6)
             {
                 // The Apply button is enabled only when IsUpdateTHAccess is true; null and false
                 // both disable it.
-                if(_dictGroup[groupPosition].IsUpdateTHAccess.HasValue && _dictGroup[groupPosition].IsUpdateTHAccess.GetValueOrDefault())
+                if(_alerts[groupPosition].IsUpdateTHAccess.HasValue && _alerts[groupPosition].IsUpdateTHAccess.GetValueOrDefault())
                 {
                     holder.ActionButton.Enabled = true;
                     
@@ -176,10 +176,10 @@ namespace EDGE4App.Droid.Helpers
                 holder.Description.Visibility = ViewStates.Gone;
                 // The editable field starts at AlertValue as the suggested threshold, and the
                 // current Threshold is shown beside it.
-                holder.SuggestedTh.Text = _dictGroup[groupPosition].AlertValue.ToString();
-                holder.ExistingTh.Text = _dictGroup[groupPosition].Threshold.ToString();
-                holder.txtSuggestedTh.Text = $"Suggested Threshold ({_dictGroup[groupPosition].UnitName}):";
-                holder.txtExistingTh.Text = $"Existing Threshold ({_dictGroup[groupPosition].UnitName}):";
+                holder.SuggestedTh.Text = _alerts[groupPosition].AlertValue.ToString();
+                holder.ExistingTh.Text = _alerts[groupPosition].Threshold.ToString();
+                holder.txtSuggestedTh.Text = $"Suggested Threshold ({_alerts[groupPosition].UnitName}):";
+                holder.txtExistingTh.Text = $"Existing Threshold ({_alerts[groupPosition].UnitName}):";
             }
             else
             {
@@ -196,7 +196,7 @@ namespace EDGE4App.Droid.Helpers
 
         public override Java.Lang.Object GetGroup(int groupPosition)
         {
-            return _dictGroup[groupPosition].ToString();
+            return _alerts[groupPosition].ToString();
         }
 
         public override long GetGroupId(int groupPosition)
@@ -208,7 +208,7 @@ namespace EDGE4App.Droid.Helpers
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
         {
-            var theModel = _dictGroup[groupPosition];
+            var theModel = _alerts[groupPosition];
             if (convertView == null)
             {
                 convertView = _activity.LayoutInflater.Inflate(Resource.Layout.list_eco_alert_group, null);
@@ -236,7 +236,7 @@ namespace EDGE4App.Droid.Helpers
         {
             get
             {
-                return _dictGroup.Count;
+                return _alerts.Count;
             }
         }
 
