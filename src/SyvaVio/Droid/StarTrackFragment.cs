@@ -145,41 +145,41 @@ namespace EDGE4App.Droid
                 // empty series adds no line.
                 if (starTrackData.Series[0] != null && starTrackData.Series[0].Count > 0)
                 {
-                    LineSeries barSeriesTarget1 = new LineSeries();
-                    barSeriesTarget1.CategoryBinding = new CategoryBinding();
-                    barSeriesTarget1.ValueBinding = new ValueBinding();
-                    barSeriesTarget1.Data = GetChartData(starTrackData.Series[0], "Target1");
+                    LineSeries lineSeriesTarget1 = new LineSeries();
+                    lineSeriesTarget1.CategoryBinding = new CategoryBinding();
+                    lineSeriesTarget1.ValueBinding = new ValueBinding();
+                    lineSeriesTarget1.Data = GetChartData(starTrackData.Series[0], "Target1");
                     // The palette is turned off so the fixed StrokeColor is used and each line
                     // matches its legend colour.
-                    barSeriesTarget1.CanApplyPalette = false;
-                    barSeriesTarget1.StrokeThickness = 2;
-                    barSeriesTarget1.StrokeColor = (Color.ParseColor("#d4444a"));
-                    chart.Series.Add(barSeriesTarget1);
+                    lineSeriesTarget1.CanApplyPalette = false;
+                    lineSeriesTarget1.StrokeThickness = 2;
+                    lineSeriesTarget1.StrokeColor = (Color.ParseColor("#d4444a"));
+                    chart.Series.Add(lineSeriesTarget1);
                 }
                 if (starTrackData.Series[1] != null && starTrackData.Series[1].Count > 0)
                 {
-                    LineSeries barSeriesTarget2 = new LineSeries();
-                    barSeriesTarget2.CategoryBinding = new CategoryBinding();
-                    barSeriesTarget2.ValueBinding = new ValueBinding();
-                    barSeriesTarget2.Data = GetChartData(starTrackData.Series[1], "Target2");
-                    barSeriesTarget2.CanApplyPalette = false;
-                    barSeriesTarget2.StrokeThickness = 2;
-                    barSeriesTarget2.StrokeColor = (Color.ParseColor("#458B00"));
-                    chart.Series.Add(barSeriesTarget2);
+                    LineSeries lineSeriesTarget2 = new LineSeries();
+                    lineSeriesTarget2.CategoryBinding = new CategoryBinding();
+                    lineSeriesTarget2.ValueBinding = new ValueBinding();
+                    lineSeriesTarget2.Data = GetChartData(starTrackData.Series[1], "Target2");
+                    lineSeriesTarget2.CanApplyPalette = false;
+                    lineSeriesTarget2.StrokeThickness = 2;
+                    lineSeriesTarget2.StrokeColor = (Color.ParseColor("#458B00"));
+                    chart.Series.Add(lineSeriesTarget2);
                 }
                 // Targets 1 and 2 always keep their legend rows; the rows for targets 3 to 5 are
                 // hidden with Gone when that series is empty, so they free their space.
                 if (starTrackData.Series[2] != null && starTrackData.Series[2].Count > 0)
                 {
                     view.FindViewById<LinearLayout>(Resource.Id.layoutTarget3).Visibility = ViewStates.Visible;
-                    LineSeries barSeriesTarget3 = new LineSeries();
-                    barSeriesTarget3.CategoryBinding = new CategoryBinding();
-                    barSeriesTarget3.ValueBinding = new ValueBinding();
-                    barSeriesTarget3.Data = GetChartData(starTrackData.Series[2], "Target3");
-                    barSeriesTarget3.CanApplyPalette = false;
-                    barSeriesTarget3.StrokeThickness = 2;
-                    barSeriesTarget3.StrokeColor = (Color.ParseColor("#5EBBFB"));
-                    chart.Series.Add(barSeriesTarget3);
+                    LineSeries lineSeriesTarget3 = new LineSeries();
+                    lineSeriesTarget3.CategoryBinding = new CategoryBinding();
+                    lineSeriesTarget3.ValueBinding = new ValueBinding();
+                    lineSeriesTarget3.Data = GetChartData(starTrackData.Series[2], "Target3");
+                    lineSeriesTarget3.CanApplyPalette = false;
+                    lineSeriesTarget3.StrokeThickness = 2;
+                    lineSeriesTarget3.StrokeColor = (Color.ParseColor("#5EBBFB"));
+                    chart.Series.Add(lineSeriesTarget3);
                 }
                 else
                 {
@@ -188,14 +188,14 @@ namespace EDGE4App.Droid
                 if (starTrackData.Series[3] != null && starTrackData.Series[3].Count > 0)
                 {
                     view.FindViewById<LinearLayout>(Resource.Id.layoutTarget4).Visibility = ViewStates.Visible;
-                    LineSeries barSeriesTarget4 = new LineSeries();
-                    barSeriesTarget4.CategoryBinding = new CategoryBinding();
-                    barSeriesTarget4.ValueBinding = new ValueBinding();
-                    barSeriesTarget4.Data = GetChartData(starTrackData.Series[3], "Target4");
-                    barSeriesTarget4.CanApplyPalette = false;
-                    barSeriesTarget4.StrokeThickness = 2;
-                    barSeriesTarget4.StrokeColor = (Color.ParseColor("#6C62C8"));
-                    chart.Series.Add(barSeriesTarget4);
+                    LineSeries lineSeriesTarget4 = new LineSeries();
+                    lineSeriesTarget4.CategoryBinding = new CategoryBinding();
+                    lineSeriesTarget4.ValueBinding = new ValueBinding();
+                    lineSeriesTarget4.Data = GetChartData(starTrackData.Series[3], "Target4");
+                    lineSeriesTarget4.CanApplyPalette = false;
+                    lineSeriesTarget4.StrokeThickness = 2;
+                    lineSeriesTarget4.StrokeColor = (Color.ParseColor("#6C62C8"));
+                    chart.Series.Add(lineSeriesTarget4);
                 }
                 else
                 {
@@ -204,14 +204,14 @@ namespace EDGE4App.Droid
                 if (starTrackData.Series[4] != null && starTrackData.Series[4].Count > 0)
                 {
                     view.FindViewById<LinearLayout>(Resource.Id.layoutTarget5).Visibility = ViewStates.Visible;
-                    LineSeries barSeriesTarget5 = new LineSeries();
-                    barSeriesTarget5.CategoryBinding = new CategoryBinding();
-                    barSeriesTarget5.ValueBinding = new ValueBinding();
-                    barSeriesTarget5.Data = GetChartData(starTrackData.Series[4], "Target5");
-                    barSeriesTarget5.CanApplyPalette = false;
-                    barSeriesTarget5.StrokeThickness = 2;
-                    barSeriesTarget5.StrokeColor = (Color.ParseColor("#FDB265"));
-                    chart.Series.Add(barSeriesTarget5);
+                    LineSeries lineSeriesTarget5 = new LineSeries();
+                    lineSeriesTarget5.CategoryBinding = new CategoryBinding();
+                    lineSeriesTarget5.ValueBinding = new ValueBinding();
+                    lineSeriesTarget5.Data = GetChartData(starTrackData.Series[4], "Target5");
+                    lineSeriesTarget5.CanApplyPalette = false;
+                    lineSeriesTarget5.StrokeThickness = 2;
+                    lineSeriesTarget5.StrokeColor = (Color.ParseColor("#FDB265"));
+                    chart.Series.Add(lineSeriesTarget5);
                 }
                 else
                 {
