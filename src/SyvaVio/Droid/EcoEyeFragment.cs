@@ -140,7 +140,7 @@ namespace EDGE4App.Droid
         /// </summary>
         private void BindChart(EcoEyeWidgetDisplayModel savingChartWidgetDat)
         {
-            view.FindViewById<TextView>(Resource.Id.tvCircleSKW).Text  ="KW";
+            view.FindViewById<TextView>(Resource.Id.tvCircleSKW).Text = "KW";
             view.FindViewById<TextView>(Resource.Id.tvCircleTemp).Text = "°C";
             view.FindViewById<TextView>(Resource.Id.tvLegenD1).Visibility = ViewStates.Gone;
             view.FindViewById<TextView>(Resource.Id.tvLegenD2).Visibility = ViewStates.Gone;
@@ -219,7 +219,7 @@ namespace EDGE4App.Droid
                 lineSeries3.HorizontalAxis = horizontalAxis2;
                 lineSeries3.CanApplyPalette = false;
                 lineSeries3.StrokeThickness = 2;
-                lineSeries3.StrokeColor =Color.ParseColor("#D2691E"); // 210,105,30
+                lineSeries3.StrokeColor = Color.ParseColor("#D2691E"); // 210,105,30
 
                 chart.Series.Add(lineSeries3);
             }

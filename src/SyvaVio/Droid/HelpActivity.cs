@@ -8,7 +8,7 @@ namespace EDGE4App.Droid
     /// Locked to landscape, with rotation following the sensor between the two landscape
     /// directions.
     /// </summary>
-    [Activity(Label = "@string/HelpScreenHeader",ScreenOrientation =ScreenOrientation.SensorLandscape)]
+    [Activity(Label = "@string/HelpScreenHeader", ScreenOrientation = ScreenOrientation.SensorLandscape)]
     public class HelpActivity : Android.App.Activity
     {
         protected override void OnCreate(Bundle savedInstanceState)

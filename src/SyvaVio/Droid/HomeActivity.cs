@@ -237,8 +237,8 @@ namespace EDGE4App.Droid
         private void ShowNotificationSettings()
         {
             var root = new Android.Graphics.Rect();
-              // The visible display frame is read into root here.
-              Window.DecorView.GetWindowVisibleDisplayFrame(root);
+            // The visible display frame is read into root here.
+            Window.DecorView.GetWindowVisibleDisplayFrame(root);
             Context context = Application.Context;
             var data = new AppPreferences(context);
             AlertDialog.Builder mydialog = new AlertDialog.Builder(this, AlertDialog.ThemeHoloLight);
@@ -360,7 +360,7 @@ namespace EDGE4App.Droid
                             returnMessage = GetText(Resource.String.PortfolioNotFoundMessage);
                             AppPreferences data1 = new AppPreferences(global::Android.App.Application.Context);
                             data1.deleteKey("XDATA");
-                             data1.deleteKey("YDATA");
+                            data1.deleteKey("YDATA");
                             Intent i = new Intent(this, typeof(LoginActivity));
                             i.PutExtra("LoginErrorMessage", returnMessage);
                             StartActivity(i);
@@ -373,7 +373,7 @@ namespace EDGE4App.Droid
                         returnMessage = GetText(Resource.String.ServiceErrorMessage);
                         AppPreferences data1 = new AppPreferences(global::Android.App.Application.Context);
                         data1.deleteKey("XDATA");
-                         data1.deleteKey("YDATA");
+                        data1.deleteKey("YDATA");
                         Intent i = new Intent(this, typeof(LoginActivity));
                         i.PutExtra("LoginErrorMessage", returnMessage);
                         StartActivity(i);
@@ -385,7 +385,7 @@ namespace EDGE4App.Droid
                     returnMessage = GetText(Resource.String.PortfolioNotFoundMessage);
                     AppPreferences data1 = new AppPreferences(global::Android.App.Application.Context);
                     data1.deleteKey("XDATA");
-                     data1.deleteKey("YDATA");
+                    data1.deleteKey("YDATA");
                     Intent i = new Intent(this, typeof(LoginActivity));
                     i.PutExtra("LoginErrorMessage", returnMessage);
                     StartActivity(i);
@@ -431,7 +431,7 @@ namespace EDGE4App.Droid
                                 objTabViewFragment.siteRefNo = string.Empty;
                                 // When no single site is chosen, the Renneren flag comes from
                                 // IsAllRennerenSite for the whole portfolio.
-                                objTabViewFragment.IsRenneren = IsRenneren =newObjSites.IsAllRennerenSite;
+                                objTabViewFragment.IsRenneren = IsRenneren = newObjSites.IsAllRennerenSite;
                                 FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
                                 ft.Detach(objTabViewFragment);
                                 ft.Replace(Resource.Id.frameLayoutpagesFragholder, objTabViewFragment);
@@ -463,7 +463,7 @@ namespace EDGE4App.Droid
                             returnMessage = GetText(Resource.String.SiteNotFoundMessage);
                             AppPreferences data1 = new AppPreferences(global::Android.App.Application.Context);
                             data1.deleteKey("XDATA");
-                             data1.deleteKey("YDATA");
+                            data1.deleteKey("YDATA");
                             Intent i = new Intent(this, typeof(LoginActivity));
                             i.PutExtra("LoginErrorMessage", returnMessage);
                             StartActivity(i);
@@ -487,7 +487,7 @@ namespace EDGE4App.Droid
                     returnMessage = GetText(Resource.String.SiteNotFoundMessage);
                     AppPreferences data1 = new AppPreferences(global::Android.App.Application.Context);
                     data1.deleteKey("XDATA");
-                     data1.deleteKey("YDATA");
+                    data1.deleteKey("YDATA");
                     Intent i = new Intent(this, typeof(LoginActivity));
                     i.PutExtra("LoginErrorMessage", returnMessage);
                     StartActivity(i);
@@ -753,7 +753,7 @@ namespace EDGE4App.Droid
                                 objTabViewFragment.portfolioId = portfolioId;
                                 objTabViewFragment.dateOfInterest = dateOfInterest;
                                 objTabViewFragment.siteRefNo = string.Empty;
-                                objTabViewFragment.IsRenneren =IsRenneren=  newObjSites.IsAllRennerenSite;
+                                objTabViewFragment.IsRenneren = IsRenneren = newObjSites.IsAllRennerenSite;
                                 FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
                                 ft.Detach(objTabViewFragment);
                                 ft.Replace(Resource.Id.frameLayoutpagesFragholder, objTabViewFragment);
@@ -773,11 +773,11 @@ namespace EDGE4App.Droid
                             objTabViewFragment.siteRefNo = siteRefNo;
                             if (sitesList.Where(p => p.SiteName.Trim() == selectedSite.Trim()).FirstOrDefault().IsRenneren)
                             {
-                                objTabViewFragment.IsRenneren =IsRenneren= true;
+                                objTabViewFragment.IsRenneren = IsRenneren = true;
                             }
                             else
                             {
-                                objTabViewFragment.IsRenneren =IsRenneren= false;
+                                objTabViewFragment.IsRenneren = IsRenneren = false;
                             }
                             FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
                             ft.Detach(objTabViewFragment);

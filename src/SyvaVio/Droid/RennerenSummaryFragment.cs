@@ -46,7 +46,7 @@ namespace EDGE4App.Droid
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
-            view= inflater.Inflate(Resource.Layout.RennerenSummary, container,false);
+            view = inflater.Inflate(Resource.Layout.RennerenSummary, container, false);
             TextView RennerenSummaryDescription = view.FindViewById<TextView>(Resource.Id.renneren_summary_description);
             // Shows the start of the 30-day window, for example "Since 05 Mar 24" when today is 04
             // Apr 24. It uses device-local time and the current culture's month names.

@@ -135,14 +135,14 @@ namespace EDGE4App.Droid.Helpers
                         }
                     }
                     else {
-                    Intent popup = new Intent(_activity, typeof(EcoAlertsPopupActivity));
-                    // The whole alert model goes to the popup as JSON; the host must be a
-                    // HomeActivity to supply loginId and portfolioId.
-                    popup.PutExtra("alert", JsonConvert.SerializeObject(_alerts[holder.Position]));
-                    popup.PutExtra("loginId", ((HomeActivity)_activity).loginId);
-                    popup.PutExtra("portfolioId", ((HomeActivity)_activity).portfolioId);
+                        Intent popup = new Intent(_activity, typeof(EcoAlertsPopupActivity));
+                        // The whole alert model goes to the popup as JSON; the host must be a
+                        // HomeActivity to supply loginId and portfolioId.
+                        popup.PutExtra("alert", JsonConvert.SerializeObject(_alerts[holder.Position]));
+                        popup.PutExtra("loginId", ((HomeActivity)_activity).loginId);
+                        popup.PutExtra("portfolioId", ((HomeActivity)_activity).portfolioId);
 
-                    _activity.StartActivity(popup);
+                        _activity.StartActivity(popup);
                     }
 
                 };
