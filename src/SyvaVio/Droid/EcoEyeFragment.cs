@@ -145,7 +145,7 @@ namespace EDGE4App.Droid
             view.FindViewById<TextView>(Resource.Id.tvLegenD1).Visibility = ViewStates.Gone;
             view.FindViewById<TextView>(Resource.Id.tvLegenD2).Visibility = ViewStates.Gone;
 
-            // Initialize grph
+            // Initialize graph
             RadCartesianChartView chart = new RadCartesianChartView(Activity);
 
             // Initialize axes
@@ -208,7 +208,7 @@ namespace EDGE4App.Droid
             }
 
 
-            // Chart 2
+            // Temperature series, on the second pair of axes
             if (savingChartWidgetDat.ReportDateTempSeries.Count > 0)
             {
                 var lineSeries3 = new Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical.LineSeries();
