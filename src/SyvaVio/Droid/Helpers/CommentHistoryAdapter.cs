@@ -62,9 +62,9 @@ namespace EDGE4App.Droid.Helpers
             {
                 convertView = inflator.Inflate(Resource.Layout.list_eco_alert_comment_history, null);
                 viewholder = new ViewHolder();
-                viewholder.Commnets = convertView.FindViewById<TextView>(Resource.Id.comment_history_comments);
-                viewholder.CommnetsBy = convertView.FindViewById<TextView>(Resource.Id.comment_history_commentedBy);
-                viewholder.CommnetDate = convertView.FindViewById<TextView>(Resource.Id.comment_history_datetime);
+                viewholder.Comments = convertView.FindViewById<TextView>(Resource.Id.comment_history_comments);
+                viewholder.CommentedBy = convertView.FindViewById<TextView>(Resource.Id.comment_history_commentedBy);
+                viewholder.CommentDate = convertView.FindViewById<TextView>(Resource.Id.comment_history_datetime);
                 convertView.Tag = viewholder;
             }
             else
@@ -73,9 +73,9 @@ namespace EDGE4App.Droid.Helpers
             }
             // All three fields are set on every call, because a recycled row still shows the
             // previous entry's text.
-            viewholder.Commnets.Text = items[position].Comments;
-            viewholder.CommnetsBy.Text = items[position].CommentedBy;
-            viewholder.CommnetDate.Text = items[position].CommentDateTime;
+            viewholder.Comments.Text = items[position].Comments;
+            viewholder.CommentedBy.Text = items[position].CommentedBy;
+            viewholder.CommentDate.Text = items[position].CommentDateTime;
 
             return convertView;
         }
@@ -87,9 +87,9 @@ namespace EDGE4App.Droid.Helpers
 
         class ViewHolder : Java.Lang.Object
         {
-            public TextView Commnets;
-            public TextView CommnetsBy;
-            public TextView CommnetDate;
+            public TextView Comments;
+            public TextView CommentedBy;
+            public TextView CommentDate;
         }
     }
 }
