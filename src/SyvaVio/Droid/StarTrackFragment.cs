@@ -88,7 +88,7 @@ namespace EDGE4App.Droid
                     ReportUrl = StarTrackData.ReportURL;
                     view.FindViewById<TextView>(Resource.Id.txtInfoContent).Visibility = ViewStates.Invisible;
                     view.FindViewById<LinearLayout>(Resource.Id.layoutSetup).Visibility = ViewStates.Visible;
-                    BindChartAndLAbels(StarTrackData);
+                    BindChartAndLabels(StarTrackData);
                 }
                 else
                 {
@@ -122,7 +122,7 @@ namespace EDGE4App.Droid
         /// Expects at least five entries in Series; a shorter list throws at the first missing
         /// index, the catch swallows it, and the chart is never added.
         /// </summary>
-        private void BindChartAndLAbels(StarTrackWidgetDisplayModel starTrackData)
+        private void BindChartAndLabels(StarTrackWidgetDisplayModel starTrackData)
         {
             try
             {
