@@ -37,7 +37,7 @@ namespace TorreRa.Models
         /// <summary>
         /// When this is false, the series lists may be empty or unset.
         /// </summary>
-        public bool IsDataAvailable { get; set; }   // V2-632 Changes
+        public bool IsDataAvailable { get; set; }
     }
 
     public class ConsumptionModel

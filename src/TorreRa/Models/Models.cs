@@ -38,7 +38,7 @@ namespace TorreRa.Models
     }
 
     /// <summary>
-    /// Model class for holding the list of Sites accessible by the user based on the organization and user level -V2 639
+    /// Model class for holding the list of Sites accessible by the user based on the organization and user level
     /// </summary>
     public partial class AccessBasedSiteListModel
     {

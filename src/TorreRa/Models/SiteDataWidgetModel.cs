@@ -31,7 +31,7 @@ namespace TorreRa.Models
         /// Check this flag before reading siteDataList, which may be empty or unset when no data is
         /// available.
         /// </summary>
-        public bool IsDataAvailable { get; set; }   // V2-632 Changes
+        public bool IsDataAvailable { get; set; }
     }
 
     public class SiteDataGridDataModel

@@ -13,7 +13,7 @@ namespace TorreRa.Models
         /// <summary>
         /// When this is false, topGridData and areaChartData may be unset.
         /// </summary>
-        public bool IsDataAvailable { get; set; }   // V2-632 Changes
+        public bool IsDataAvailable { get; set; }
     }
 
     /// <summary>

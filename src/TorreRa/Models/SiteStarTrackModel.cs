@@ -66,7 +66,7 @@ namespace TorreRa.Models
         public bool PreviousYear { get; set; }
         public bool MAT { get; set; }
         #endregion
-        public bool IsDataAvailable { get; set; }   // V2-632 Changes
+        public bool IsDataAvailable { get; set; }
     }
 
     public class StarTrackLineSeriesModel

@@ -31,7 +31,7 @@ namespace TorreRa.Models
     }
 
     /// <summary>
-    /// Weather Display model - holding the equivalent Display model for Weather Widget - V2-572
+    /// Weather Display model - holding the equivalent Display model for Weather Widget
     /// </summary>
     public class WeatherDisplayModel
     {

@@ -125,7 +125,7 @@ namespace TorreRa.SitePerformance
                         currentSeriesDataFinal.Add(new SeriesModel()
                         {
                             monthNo = item.monthNo,
-                            ConsumptionValue = null// Ticket 1803
+                            ConsumptionValue = null
                         });
                     }
                     else
@@ -140,7 +140,7 @@ namespace TorreRa.SitePerformance
                         refSeriesDataFinal.Add(new SeriesModel()
                         {
                             monthNo = item.monthNo,
-                            ConsumptionValue = null// Ticket 1803
+                            ConsumptionValue = null
                         });
                     }
                     else
@@ -237,7 +237,7 @@ namespace TorreRa.SitePerformance
                         {
                             monthNo = item.monthNo,
                             Year = 0,
-                            ConsumptionValue = null// Ticket 1803
+                            ConsumptionValue = null
                         });
                     }
                     else
@@ -250,7 +250,7 @@ namespace TorreRa.SitePerformance
                         {
                             monthNo = item.monthNo,
                             Year = 0,
-                            ConsumptionValue = null// Ticket 1803
+                            ConsumptionValue = null
                         });
                     }
                     else
