@@ -96,7 +96,5 @@ namespace TorreRa.EcoTrack
             return null;
 
         }
-          
-      
     }
 }

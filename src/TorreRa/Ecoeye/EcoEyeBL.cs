@@ -85,27 +85,27 @@ namespace TorreRa.Ecoeye
                         Value = Math.Round(Convert.ToDouble(p.PreviousTempData), 1)
                     }).ToList();
 
-                // Header fields and axis minimums come only from the first row; the other rows are
-                // assumed to carry the same values.
-                var obj = lsteco.Select(p => new
-                {
-                    p.WidgetTitle,
-                    p.ReportURL,
-                    p.CompareDate,
-                    p.time1,
-                    p.MinConsumption,
-                    p.MinTemp,
+                    // Header fields and axis minimums come only from the first row; the other rows are
+                    // assumed to carry the same values.
+                    var obj = lsteco.Select(p => new
+                    {
+                        p.WidgetTitle,
+                        p.ReportURL,
+                        p.CompareDate,
+                        p.time1,
+                        p.MinConsumption,
+                        p.MinTemp,
 
-                }).FirstOrDefault();
+                    }).FirstOrDefault();
 
-                WidgetTitle = Convert.ToString(obj.WidgetTitle);
-                ReportUrl = Convert.ToString(obj.ReportURL);
-                // Invariant culture keeps the "dd/MM/yy" output the same whatever the device
-                // locale is.
-                CompareDate = Convert.ToDateTime(obj.CompareDate).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
-                ReportDate = Convert.ToDateTime(obj.time1).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
-                MinTemp = Convert.ToDouble(obj.MinTemp);
-                MinConsumption = Convert.ToDouble(obj.MinConsumption);
+                    WidgetTitle = Convert.ToString(obj.WidgetTitle);
+                    ReportUrl = Convert.ToString(obj.ReportURL);
+                    // Invariant culture keeps the "dd/MM/yy" output the same whatever the device
+                    // locale is.
+                    CompareDate = Convert.ToDateTime(obj.CompareDate).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
+                    ReportDate = Convert.ToDateTime(obj.time1).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
+                    MinTemp = Convert.ToDouble(obj.MinTemp);
+                    MinConsumption = Convert.ToDouble(obj.MinConsumption);
                 }
                 else
                 {

@@ -10,7 +10,7 @@ using Android.Widget;
 using Android.Preferences;
 namespace TorreRa.Helpers
 {
-   public class AppPreferences
+    public class AppPreferences
     {
         ISharedPreferences mSharedPrefs;
         ISharedPreferencesEditor mPrefsEditor;

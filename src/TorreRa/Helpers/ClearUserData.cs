@@ -8,14 +8,14 @@ namespace TorreRa.Helpers
     {
         public void ClearUserDataAndExitApp()
         {
-                    // Both stored entries are removed and committed before the process is killed.
-                    // Exit(0) ends the process immediately without going through the activity
-                    // lifecycle.
-                    AppPreferences pref = new AppPreferences(Application.Context);
-                    pref.deleteKey("XDATA");
-                    pref.deleteKey("YDATA");
+            // Both stored entries are removed and committed before the process is killed.
+            // Exit(0) ends the process immediately without going through the activity
+            // lifecycle.
+            AppPreferences pref = new AppPreferences(Application.Context);
+            pref.deleteKey("XDATA");
+            pref.deleteKey("YDATA");
 
-                    System.Environment.Exit(0);
+            System.Environment.Exit(0);
         }
         public void ClearUserDataOnly()
         {

@@ -14,7 +14,7 @@ namespace TorreRa.Helpers
     /// </summary>
     public class EcoAlertsTable
     {
-	 	internal static void Document_PageCreated(object sender, PdfFlowPageCreatedEventArgs e)
+        internal static void Document_PageCreated(object sender, PdfFlowPageCreatedEventArgs e)
         {
             // margin setting
             e.PageDefaults.Margins.Left = 18;

@@ -273,7 +273,7 @@ namespace TorreRa.Leaderboard
                 else { leaderboardPage.Graphics.DrawRectangle(whiteBrush, leftMargin, y, (2 * COL_0_WIDTH) + COL_1_WIDTH, ROW_HEIGHT); }
 
                 for (int k = 0; k <= numCols; k++)
-                    {
+                {
                     if (k == 0) { c1Value = sitesListForPdf[pageNo].Rank ; }
                     if (k == 1) { c1Value = sitesListForPdf[pageNo].SiteName ; }
                     if (k == 2) { c1Value = sitesListForPdf[pageNo].Value ; }
@@ -282,7 +282,7 @@ namespace TorreRa.Leaderboard
                         textLayout.HorizontalAlign = PdfStringHorizontalAlign.Left;
 
                         if (k == 2)
-                            {
+                        {
                             textLayout.X = leftMargin + ((k - 1) * COL_0_WIDTH)+COL_1_WIDTH + 1;
                         }
                         else { textLayout.X = leftMargin + (k * COL_0_WIDTH) + 1; }

@@ -6,7 +6,7 @@ namespace TorreRa.Models
 	/// The alert together with its acknowledgement, push state and the device details it was pushed
 	/// to.
 	/// </summary>
-	public			partial class EDGENotificationAlertModel
+	public partial class EDGENotificationAlertModel
 	{
 		public string CustomerID { get; set; }
 		public int PortfolioID { get; set; }

@@ -29,18 +29,18 @@ namespace TorreRa.SiteData
             try
             {
 
-            
-               var model = await SiteDataWidgetCall(siteRefNo, time1,LoginId);
-            if (model != null && model.Count > 0)
-            {
-                IsDataAvailable = true;
-                // The newest and oldest Time1 define the two columns; rows are later matched to a
-                // column by comparing this same "MMM yy" text, so the format strings must stay
-                // identical.
-                CurYear = Convert.ToDateTime(model.Max(p => p.Time1)).ToString("MMM yy",System.Globalization.CultureInfo.InvariantCulture);
-                Refyear = Convert.ToDateTime(model.Min(p => p.Time1)).ToString("MMM yy",System.Globalization.CultureInfo.InvariantCulture);
 
-                
+                var model = await SiteDataWidgetCall(siteRefNo, time1,LoginId);
+                if (model != null && model.Count > 0)
+                {
+                    IsDataAvailable = true;
+                    // The newest and oldest Time1 define the two columns; rows are later matched to a
+                    // column by comparing this same "MMM yy" text, so the format strings must stay
+                    // identical.
+                    CurYear = Convert.ToDateTime(model.Max(p => p.Time1)).ToString("MMM yy",System.Globalization.CultureInfo.InvariantCulture);
+                    Refyear = Convert.ToDateTime(model.Min(p => p.Time1)).ToString("MMM yy",System.Globalization.CultureInfo.InvariantCulture);
+
+
 
                     // Sorting by Time1 within a parameter makes FirstOrDefault below pick the
                     // earliest reference row when a parameter has several.
@@ -113,7 +113,7 @@ namespace TorreRa.SiteData
                                     ParameterName = item.ParameterName,
                                     CurrentValue =  Convert.ToString(item.CurrentValue) == "" ? "-" : item.CurrentValue,
                                     ReferenceValue = "-"
-                               });
+                                });
                             }
                         }
 
