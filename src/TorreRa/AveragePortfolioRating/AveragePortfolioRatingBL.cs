@@ -3,7 +3,6 @@ using System;
 using System.Threading.Tasks;
 using TorreRa.Models;
 using Newtonsoft.Json;
-using System.Net.Http;
 namespace TorreRa.AveragePortfolioRating
 {
     public class AveragePortfolioRatingBL

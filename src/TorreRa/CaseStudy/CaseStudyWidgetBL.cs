@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using TorreRa.Models;
-using Newtonsoft.Json;
 
 namespace TorreRa.CaseStudy
 {

@@ -1,12 +1,4 @@
-using System.Collections.Generic;
-using System.Text;
-
-using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Android.Preferences;
 namespace TorreRa.Helpers
 {

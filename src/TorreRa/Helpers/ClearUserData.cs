@@ -1,6 +1,4 @@
 using Android.App;
-using System;
-using static Android.Widget.AbsListView;
 
 namespace TorreRa.Helpers
 {

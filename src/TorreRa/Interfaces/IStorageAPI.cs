@@ -1,5 +1,3 @@
-using TorreRa.Models;
-
 namespace TorreRa.Interfaces
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace TorreRa.Models
 {
 	public partial class AccessBasedSiteListModel

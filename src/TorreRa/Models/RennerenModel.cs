@@ -1,5 +1,3 @@
-using System;
-
 namespace TorreRa.Models
 {
     /// <summary>

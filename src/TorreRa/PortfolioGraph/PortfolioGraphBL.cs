@@ -1,8 +1,3 @@
-using TorreRa.Models;
-using Newtonsoft.Json;
-using System.Net.Http;
-using Android.Util;
-
 namespace TorreRa.PortfolioGraph
 {
     /// <summary>

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TorreRa;
 using TorreRa.Models;
 using System.Net.Http;
 using Newtonsoft.Json;
-
 
 namespace TorreRa.SavingsChart
 {

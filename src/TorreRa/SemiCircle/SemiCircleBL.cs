@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorreRa.Models;
-using TorreRa.CommonBL;
 namespace TorreRa.SemiCircle
 {
     public class SemiCircleBL

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TorreRa.Models;
-using TorreRa.Storage;
 
 namespace TorreRa.StarTrack
 {

@@ -1,4 +1,3 @@
-using System.Net.Http;
 using System.Threading.Tasks;
 using TorreRa.Interfaces;
 using TorreRa.Models;

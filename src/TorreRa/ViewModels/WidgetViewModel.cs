@@ -8,8 +8,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using TorreRa.CommonBL;
-using System.Security.Cryptography;
 
 namespace TorreRa.ViewModels
 {
