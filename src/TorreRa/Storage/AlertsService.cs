@@ -23,7 +23,7 @@ namespace TorreRa.Storage
 
         int cycleTimeout = FifteenSeconds;
 
-        private const int FiveMinutes = 60000;
+        private const int OneMinute = 60000;
         private const int OneHour = 3600000;
         private const int FifteenSeconds = 15000;
 
@@ -105,9 +105,8 @@ namespace TorreRa.Storage
 
                 }, ct);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var errorMessage = ex.Message;
             }
         }
 
@@ -118,7 +117,7 @@ namespace TorreRa.Storage
 
                 // Only updated when a poll happens. While disabled or offline, the loop keeps the
                 // last interval, which starts at FifteenSeconds.
-                cycleTimeout = IsApplicationRunning ? FiveMinutes : OneHour;
+                cycleTimeout = IsApplicationRunning ? OneMinute : OneHour;
 
                 // WebException is swallowed so a network failure does not end the loop. Any other
                 // exception faults the task and stops polling.
