@@ -47,17 +47,16 @@ namespace TorreRa.Ecoeye
                     IsDataAvailable = true;
 
                     // These Max calls assume at least one row; the Count check above guarantees
-                    // it. The "minTemp" local holds the largest previous consumption, not a
-                    // temperature.
+                    // it.
                     double maxUsage = Convert.ToDouble(lsteco.Max(p => p.YesterdayUsage));
-                    double minTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousConsumption));
+                    double maxPreviousUsage = Convert.ToDouble(lsteco.Max(p => p.PreviousConsumption));
                     double maxAvgTemp = Convert.ToDouble(lsteco.Max(p => p.YesterdayTemp));
-                    double minAvgTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousTempData));
+                    double maxPreviousAvgTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousTempData));
                     // The Y-axis top is the larger of both days' peaks plus fixed headroom, 10 for
                     // usage and 2 for temperature. With peaks of 42.3 and 38.0 the usage axis tops
                     // at 52.3.
-                    MaxConsumption = (maxUsage > minTemp ? maxUsage : minTemp) + 10;
-                    MaxTemp = (maxAvgTemp > minAvgTemp ? maxAvgTemp : minAvgTemp) + 2;
+                    MaxConsumption = (maxUsage > maxPreviousUsage ? maxUsage : maxPreviousUsage) + 10;
+                    MaxTemp = (maxAvgTemp > maxPreviousAvgTemp ? maxAvgTemp : maxPreviousAvgTemp) + 2;
                     // Every series takes its time axis from time1 of the same rows, so the four
                     // lists are always equal in length and aligned by index. Values are rounded to
                     // one decimal for display.
