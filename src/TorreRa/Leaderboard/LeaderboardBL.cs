@@ -53,24 +53,11 @@ namespace TorreRa.Leaderboard
 
                 if (type == "Savings")
                 {
-                    IList<SiteDataModel> basSiteData = new List<SiteDataModel>();
                     IList<SiteDataModel> refSiteData = new List<SiteDataModel>();
+                    IList<SiteDataModel> currentSiteData = new List<SiteDataModel>();
                     foreach (var SiteDataItem in newObjSitesInternal)
                     {
-                        // Rows flagged IsRefPeriod go into basSiteData and the others into
-                        // refSiteData, so in this block "bas" holds the reference period and "ref"
-                        // holds the current one.
                         if (SiteDataItem.IsRefPeriod == true)
-                        {
-                            basSiteData.Add(new SiteDataModel()
-                            {
-                                SiteRefNum = SiteDataItem.siterefno.Trim(),
-                                SiteName = SiteDataItem.SiteName.Trim(),
-                                Value = Convert.ToDouble(SiteDataItem.Consumptionvalue)
-                            }
-                                );
-                        }
-                        else
                         {
                             refSiteData.Add(new SiteDataModel()
                             {
@@ -80,24 +67,34 @@ namespace TorreRa.Leaderboard
                             }
                                 );
                         }
+                        else
+                        {
+                            currentSiteData.Add(new SiteDataModel()
+                            {
+                                SiteRefNum = SiteDataItem.siterefno.Trim(),
+                                SiteName = SiteDataItem.SiteName.Trim(),
+                                Value = Convert.ToDouble(SiteDataItem.Consumptionvalue)
+                            }
+                                );
+                        }
                     }
-                    basSiteData = basSiteData.OrderBy(p => p.SiteName).ToList();
                     refSiteData = refSiteData.OrderBy(p => p.SiteName).ToList();
-                    foreach (SiteDataModel refItem in basSiteData)
+                    currentSiteData = currentSiteData.OrderBy(p => p.SiteName).ToList();
+                    foreach (SiteDataModel refItem in refSiteData)
                     {
-                        double valueBas = Convert.ToDouble(refItem.Value);
+                        double valueRef = Convert.ToDouble(refItem.Value);
                         // Current values are matched to reference rows by trimmed site name, not
                         // reference number; a site missing from the current period gets 0, which
                         // the check below turns into a 0% saving.
-                        double valueRef = Convert.ToDouble(refSiteData.Where(p => p.SiteName == refItem.SiteName).Select(p => p.Value).FirstOrDefault());
+                        double valueCurrent = Convert.ToDouble(currentSiteData.Where(p => p.SiteName == refItem.SiteName).Select(p => p.Value).FirstOrDefault());
                         double valueSaving;
                         // A zero on either side yields 0 rather than dividing by zero or showing a
                         // full 100% saving for a site with no current data.
-                        if (valueBas == 0)
+                        if (valueRef == 0)
                         {
                             valueSaving = 0;
                         }
-                        else if (valueRef == 0)
+                        else if (valueCurrent == 0)
                         {
                             valueSaving = 0;
                         }
@@ -106,7 +103,7 @@ namespace TorreRa.Leaderboard
                             // Savings are the percentage drop from the reference period to the
                             // current one, e.g. reference 200 and current 150 give 100 - 75 =
                             // 25.00.
-                            valueSaving = Math.Round((100 - (100 * valueRef / valueBas)), 2);
+                            valueSaving = Math.Round((100 - (100 * valueCurrent / valueRef)), 2);
                         }
                         SiteData.Add(new SiteDataModel()
                         {
@@ -200,8 +197,7 @@ namespace TorreRa.Leaderboard
             // shown.
             DateTime dateValue = Convert.ToDateTime(dateOfInterest);
             string monthValue= dateValue.ToString("MMM",System.Globalization.CultureInfo.InvariantCulture);
-            DateTime dateYearValue= Convert.ToDateTime(dateOfInterest);
-            string yearValue=dateYearValue.Year.ToString();
+            string yearValue=dateValue.Year.ToString();
             leaderboardPage.Graphics.DrawString("Report Criteria: ", headerFont, slateBrush, leftMargin, 100);
             leaderboardPage.Graphics.DrawString(string.Format("As of {0} {1}", monthValue, yearValue), headerFont, blackBrush, (leftMargin +90), 100);
             //Savings Type
@@ -222,7 +218,7 @@ namespace TorreRa.Leaderboard
             // header is drawn separately; this changes the caller's list.
             sitesListForPdf.RemoveAt(0);
             //Enumarate datarows
-            for (int pageNo=0;pageNo< sitesListForPdf.Count; pageNo++)
+            for (int rowIndex=0;rowIndex< sitesListForPdf.Count; rowIndex++)
             {   //Build Headers Setup
                 if (isHeaderRow)
                 {
@@ -266,7 +262,7 @@ namespace TorreRa.Leaderboard
                 //Text Appearance Display Information
                 textAppearance2.Font = regularFont;
                 //draw the row rectangle
-                if (pageNo == 0 || pageNo % 2 == 0)
+                if (rowIndex == 0 || rowIndex % 2 == 0)
                 {
                     leaderboardPage.Graphics.DrawRectangle(lightSteelBrush, leftMargin, y, (2 * COL_0_WIDTH) + COL_1_WIDTH, ROW_HEIGHT);
                 }
@@ -274,9 +270,9 @@ namespace TorreRa.Leaderboard
 
                 for (int k = 0; k <= numCols; k++)
                 {
-                    if (k == 0) { c1Value = sitesListForPdf[pageNo].Rank ; }
-                    if (k == 1) { c1Value = sitesListForPdf[pageNo].SiteName ; }
-                    if (k == 2) { c1Value = sitesListForPdf[pageNo].Value ; }
+                    if (k == 0) { c1Value = sitesListForPdf[rowIndex].Rank ; }
+                    if (k == 1) { c1Value = sitesListForPdf[rowIndex].SiteName ; }
+                    if (k == 2) { c1Value = sitesListForPdf[rowIndex].Value ; }
                     if (k < numCols)
                     {
                         textLayout.HorizontalAlign = PdfStringHorizontalAlign.Left;
@@ -295,7 +291,7 @@ namespace TorreRa.Leaderboard
                 // Draw the bottom line of the table
                 leaderboardPage.Graphics.DrawLine(penBorder, leftMargin, y, leftMargin +( 2 * COL_0_WIDTH) +  COL_1_WIDTH , y);
                 //Page Break
-                if (((y + ROW_HEIGHT) > (leaderboardPage.Height - bottomMargin))&&(pageNo<(sitesListForPdf.Count-1)))
+                if (((y + ROW_HEIGHT) > (leaderboardPage.Height - bottomMargin))&&(rowIndex<(sitesListForPdf.Count-1)))
                 {
                     // Each page's graphics must be closed before the next page is added; the last
                     // page is closed after the footer is drawn.
@@ -310,10 +306,9 @@ namespace TorreRa.Leaderboard
 
             //Close the page
             leaderboardPage.Graphics.CompressAndClose();
-            OutputInfo[] outputLeaderboardPdf = new OutputInfo[]{
+            return new OutputInfo[]{
                     new OutputInfo(leaderboardPdf, fileName)
                 };
-            return outputLeaderboardPdf;
         }
     }
 }
