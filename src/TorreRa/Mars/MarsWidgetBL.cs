@@ -21,40 +21,40 @@ namespace TorreRa.Mars
         /// <summary>
         /// Convert the MARS summary object into actual object that be used to display data in widget
         /// </summary>
-        /// <param name="marsComments"></param>
+        /// <param name="marsSummary"></param>
         /// <returns></returns>
-        public MarsWidgetDataModel ConvertMarsSummaryWidgetObject(IList<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result> marsComments)
+        public MarsWidgetDataModel ConvertMarsSummaryWidgetObject(IList<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result> marsSummary)
         {
-            double helpercomments = 0, marscomments = 0;
-            helpercomments = Convert.ToDouble(marsComments.Sum(p => p.TotalEPTComments));
-            marscomments = Convert.ToDouble(marsComments.Sum(p => p.TotalClientComments));
-            double totalcomments = helpercomments + marscomments;
-            double helperPercent = Math.Round((helpercomments / totalcomments) * 100);
-            double marsPercent = Math.Round((marscomments / totalcomments) * 100);
+            double providerComments = 0, clientComments = 0;
+            providerComments = Convert.ToDouble(marsSummary.Sum(p => p.TotalEPTComments));
+            clientComments = Convert.ToDouble(marsSummary.Sum(p => p.TotalClientComments));
+            double totalcomments = providerComments + clientComments;
+            double providerPercent = Math.Round((providerComments / totalcomments) * 100);
+            double clientPercent = Math.Round((clientComments / totalcomments) * 100);
             List<MarsComments> commentList = new List<MarsComments>();
-            commentList.Add(new MarsComments { CommentBy = "RALRORO (" + helperPercent + "%)", Count = Convert.ToInt32(helpercomments) });
+            commentList.Add(new MarsComments { CommentBy = "RALRORO (" + providerPercent + "%)", Count = Convert.ToInt32(providerComments) });
             // The client count is forced to 0 whenever its rounded share is 0%, so a share under
             // 0.5% shows as 0 items. The provider count is always the raw total.
-            commentList.Add(new MarsComments { CommentBy = "Client (" + marsPercent + "%)", Count = marsPercent == 0 ? 0 : Convert.ToInt32(marscomments) });
+            commentList.Add(new MarsComments { CommentBy = "Client (" + clientPercent + "%)", Count = clientPercent == 0 ? 0 : Convert.ToInt32(clientComments) });
             // The currency symbol comes from the first row. It is null for an empty list, and
             // concatenating null adds nothing.
-            var currency = marsComments.Select(p => p.SavingsCurrency).FirstOrDefault();
+            var currency = marsSummary.Select(p => p.SavingsCurrency).FirstOrDefault();
             // if all 4 numbers (compared to 0.00) are equal to 0, dont show anything
-            bool dataAvailable = (marsComments.Sum(p => p.ItemOpenSavingsTotal) <= 0.00 && marsComments.Sum(p => p.ItemCloseSavingsTotal) <= 0.00 &&
-                marsComments.Sum(p => p.ItemCloseCountSavings) <= 0 && marsComments.Sum(p => p.ItemOpenCountSavings) <= 0) ? false : true;
+            bool dataAvailable = (marsSummary.Sum(p => p.ItemOpenSavingsTotal) <= 0.00 && marsSummary.Sum(p => p.ItemCloseSavingsTotal) <= 0.00 &&
+                marsSummary.Sum(p => p.ItemCloseCountSavings) <= 0 && marsSummary.Sum(p => p.ItemOpenCountSavings) <= 0) ? false : true;
 
             // The comments chart is flagged as available only if either comment total is positive.
-            bool dataCommentsAvailable = ((helpercomments > 0 || marscomments > 0) ? true : false);
+            bool dataCommentsAvailable = (providerComments > 0 || clientComments > 0);
 
             // Pending and achieved totals are summed over all sites before rounding to whole
             // units, so they can differ from the sum of the per-site figures shown in the site
             // table.
             return new MarsWidgetDataModel
             {
-                SavingsPendingTotal = currency + (ConvertToDisplayCost(Convert.ToDouble(marsComments.Sum(p => p.ItemOpenSavingsTotal)))),
-                OpenItemsCount = Convert.ToString(marsComments.Sum(p => p.ItemOpenCountSavings)),
-                SavingsAchievedTotal = currency + (ConvertToDisplayCost(Convert.ToDouble(marsComments.Sum(p => p.ItemCloseSavingsTotal)))),
-                ClosedItemsCount = Convert.ToString(marsComments.Sum(p => p.ItemCloseCountSavings)),
+                SavingsPendingTotal = currency + (ConvertToDisplayCost(Convert.ToDouble(marsSummary.Sum(p => p.ItemOpenSavingsTotal)))),
+                OpenItemsCount = Convert.ToString(marsSummary.Sum(p => p.ItemOpenCountSavings)),
+                SavingsAchievedTotal = currency + (ConvertToDisplayCost(Convert.ToDouble(marsSummary.Sum(p => p.ItemCloseSavingsTotal)))),
+                ClosedItemsCount = Convert.ToString(marsSummary.Sum(p => p.ItemCloseCountSavings)),
                 CommentsList = commentList,
                 IsDataAvailable = dataAvailable,
                 IsMarsCommentsDataAvailable = dataCommentsAvailable,
@@ -64,17 +64,17 @@ namespace TorreRa.Mars
         /// <summary>
         /// populate the model with site wise data
         /// </summary>
-        /// <param name="marsComments"></param>
+        /// <param name="marsSummary"></param>
         /// <returns></returns>
-        public IList<MarsWidgetDataSitesModel> ConvertMarSummaryWidgetObjectSiteWise(IList<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result> marsComments)
+        public IList<MarsWidgetDataSitesModel> ConvertMarSummaryWidgetObjectSiteWise(IList<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result> marsSummary)
         {
             IList<MarsWidgetDataSitesModel> marsWidgetDataSitesModel = new List<MarsWidgetDataSitesModel>();
             // The currency is taken from the first record only and is null when the list is null
             // or empty.
-            var currency = marsComments != null ? marsComments.Select(p => p.SavingsCurrency).FirstOrDefault() : null;
-            if (marsComments != null && marsComments.Count > 0)
+            var currency = marsSummary != null ? marsSummary.Select(p => p.SavingsCurrency).FirstOrDefault() : null;
+            if (marsSummary != null && marsSummary.Count > 0)
             {
-                foreach (var singleRecord in marsComments)
+                foreach (var singleRecord in marsSummary)
                 {
                     marsWidgetDataSitesModel.Add(new MarsWidgetDataSitesModel
                     {
@@ -116,11 +116,11 @@ namespace TorreRa.Mars
                 {
                     MARSItemId = Convert.ToString(mdf.itemid),
                     CategoryID = Convert.ToString(mdf.categoryid),
-                    Category = Convert.ToString(mdf.categoryName),
-                    Description = Convert.ToString(mdf.itemDescription),
-                    SavingsPotential = Convert.ToString(mdf.SavingsCurrency + Math.Round(Convert.ToDecimal(mdf.OpenItemSavingsTotal), 2).ToString("N", CultureInfo.CurrentCulture)),
-                    SavingsType = Convert.ToString(mdf.SavingsType),
-                    Currency = Convert.ToString(mdf.SavingsCurrency),
+                    Category = mdf.categoryName,
+                    Description = mdf.itemDescription,
+                    SavingsPotential = mdf.SavingsCurrency + Math.Round(Convert.ToDecimal(mdf.OpenItemSavingsTotal), 2).ToString("N", CultureInfo.CurrentCulture),
+                    SavingsType = mdf.SavingsType,
+                    Currency = mdf.SavingsCurrency,
                     DateIssued = dt.ToString("dd MMM yyyy hh:mm tt")
                 });
             }
@@ -139,17 +139,17 @@ namespace TorreRa.Mars
         /// Generate the PDF for Mars widget
         /// </summary>
         /// <param name="fileName"></param>
-        /// <param name="commentsList"></param>
+        /// <param name="sitesList"></param>
         /// <param name="portfolioName"></param>
         /// <param name="dateOfInterest"></param>
         /// <param name="MARSSiteInfoDisplayModels"></param>
         /// <returns></returns>
-        public OutputInfo[] OutputInfoMARS(string fileName, IList<MarsWidgetDataSitesModel> commentsList, string portfolioName, string dateOfInterest, List<MARSSiteInfoDisplayModel> MARSSiteInfoDisplayModels = null)
+        public OutputInfo[] OutputInfoMARS(string fileName, IList<MarsWidgetDataSitesModel> sitesList, string portfolioName, string dateOfInterest, List<MARSSiteInfoDisplayModel> MARSSiteInfoDisplayModels = null)
         {
             PdfFixedDocument doc = new PdfFixedDocument();
             double marginLeft = 18, marginTop = 18, bottomPosition = 25;
             double col0Width = 90, col1Width = 90, col1TitleWidth = 212;
-            int padding = 5, i = 0;
+            int columnCount = 5, i = 0;
             double lineHeight = 15;
 
             string pdfString = string.Empty, strData = string.Empty;
@@ -157,10 +157,10 @@ namespace TorreRa.Mars
             PdfStandardFont footerFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 7);
             PdfStandardFont boldFontS = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 9);
             PdfStandardFont boldFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 8);
-            PdfStandardFont boldFontmars = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
+            PdfStandardFont rowFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
             PdfStandardFont f1 = new PdfStandardFont(PdfStandardFontFace.Helvetica, 8);
             PdfStandardFont titleFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 13);           
-            PdfPen blackPen = new PdfPen(PdfRgbColor.SlateBlue, 0.5);
+            PdfPen borderPen = new PdfPen(PdfRgbColor.SlateBlue, 0.5);
             PdfBrush blackBrush = new PdfBrush();
             PdfBrush darkGrayBrush = new PdfBrush(PdfRgbColor.SlateGray);
             PdfBrush whiteBrush = new PdfBrush(PdfRgbColor.White);
@@ -179,7 +179,6 @@ namespace TorreRa.Mars
             // The invariant culture keeps month abbreviations in English ("Jan", "Feb") whatever
             // the device language.
             string month = dt.ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
-            dt = Convert.ToDateTime(dateOfInterest);
             string year = dt.Year.ToString();            
             page.Graphics.DrawString("Report Criteria: ", boldFontS, darkGrayBrush, marginLeft, 100);
             page.Graphics.DrawString(String.Format("As of {0} {1}",month,year), boldFontS, blackBrush, marginLeft + 80, 100);
@@ -194,9 +193,9 @@ namespace TorreRa.Mars
             PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions() { VerticalAlign = PdfStringVerticalAlign.Middle };
             bool markedHeaders = true;
 
-            // With an empty commentsList no table is drawn, and the footer lands at y = 140 on the
+            // With an empty sitesList no table is drawn, and the footer lands at y = 140 on the
             // first page.
-            for (int j = 0; j < commentsList.Count; j++)
+            for (int j = 0; j < sitesList.Count; j++)
             {
                 if (markedHeaders)
                 {
@@ -204,11 +203,11 @@ namespace TorreRa.Mars
                     markerAppearance.Font = boldFont;
                     layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
                     // The row width is 4 * 90 + 212 = 572, so lines run from x = 18 to x = 590.
-                    page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
+                    page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
 
-                    // The loop runs from 0 to padding (5), but only indices below padding are
-                    // drawn. This gives the five columns 0 to 4, and index 5 draws nothing.
-                    for (i = 0; i <= padding; i++)
+                    // The loop runs from 0 to columnCount (5), but only indices below it are drawn.
+                    // This gives the five columns 0 to 4, and index 5 draws nothing.
+                    for (i = 0; i <= columnCount; i++)
                     {
                         if (i == 0)
                         {
@@ -231,7 +230,7 @@ namespace TorreRa.Mars
                             pdfString = "Closed Items";
                         }
 
-                        if (i < padding)
+                        if (i < columnCount)
                         {
                             if (i < 2)
                             {
@@ -253,14 +252,14 @@ namespace TorreRa.Mars
                     }
                     tableTop += lineHeight;
 
-                    page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
+                    page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
                     markedHeaders = false;
                     // markerAppearance is left on the bold 9pt font after the header. Each header
                     // pass resets it to 8pt before drawing.
                     markerAppearance.Font = boldFontS;
                 }
                 layoutOptions.Y = tableTop + lineHeight / 2;
-                textAppearance.Font = boldFontmars;
+                textAppearance.Font = rowFont;
                 // Even-indexed rows get a light steel blue band and odd rows white, starting with
                 // the first data row.
                 if (j == 0 || j % 2 == 0)
@@ -273,30 +272,30 @@ namespace TorreRa.Mars
                 }
 
 
-                for (i = 0; i <= padding; i++)
+                for (i = 0; i <= columnCount; i++)
                 {
                     if (i == 0)
                     {
-                        strData = commentsList[j].SiteName;
+                        strData = sitesList[j].SiteName;
                     }
                     if (i == 1)
                     {
-                        strData = commentsList[j].SavingsPendingTotal;
+                        strData = sitesList[j].SavingsPendingTotal;
                     }
                     if (i == 2)
                     {
-                        strData = commentsList[j].OpenItemsCount;
+                        strData = sitesList[j].OpenItemsCount;
                     }
                     if (i == 3)
                     {
-                        strData = commentsList[j].SavingsAchievedTotal;
+                        strData = sitesList[j].SavingsAchievedTotal;
                     }
                     if (i == 4)
                     {
-                        strData = commentsList[j].ClosedItemsCount;
+                        strData = sitesList[j].ClosedItemsCount;
                     }
 
-                    if (i < padding)
+                    if (i < columnCount)
                     {
                         layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
                         if (i < 2)
@@ -313,12 +312,12 @@ namespace TorreRa.Mars
                 }
 
                 tableTop += lineHeight;
-                page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
+                page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + (4 * col0Width) + col1TitleWidth, tableTop);
 
                 // A new page is started only if the next row would cross page.Height - 25 and
                 // another row remains. The last row therefore never opens an empty page, and the
                 // footer stays on the page holding it.
-                if (((tableTop + lineHeight) > (page.Height - bottomPosition)) && (j < commentsList.Count - 1))
+                if (((tableTop + lineHeight) > (page.Height - bottomPosition)) && (j < sitesList.Count - 1))
                 {
                     // The current page's graphics are closed before the new page is added. Nothing
                     // is drawn on that page afterwards.
@@ -340,7 +339,7 @@ namespace TorreRa.Mars
                 col0Width = 88;
                 col1Width = 60;
                 col1TitleWidth = 248;
-                padding = 5;
+                columnCount = 5;
                 // The open-items section continues on the page where the summary table ended, one
                 // line below its last row, unless its heading, header and first row would cross
                 // page.Height - 25; then it starts on a new page.
@@ -361,9 +360,9 @@ namespace TorreRa.Mars
                         tableTop += lineHeight;
                         markerAppearance.Font = boldFont;
                         layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
-                        page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
+                        page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
 
-                        for (i = 0; i <= padding; i++)
+                        for (i = 0; i <= columnCount; i++)
                         {
                             if (i == 0)
                             {
@@ -386,7 +385,7 @@ namespace TorreRa.Mars
                                 pdfString = "Potential Savings";
                             }
 
-                            if (i < padding)
+                            if (i < columnCount)
                             {
                                 if (i == 0)
                                 {
@@ -412,12 +411,12 @@ namespace TorreRa.Mars
                         }
                         tableTop += lineHeight;
 
-                        page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
+                        page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
                         markedHeaders = false;
                         markerAppearance.Font = boldFontS;
                     }
                     layoutOptions.Y = tableTop + lineHeight / 2;
-                    textAppearance.Font = boldFontmars;
+                    textAppearance.Font = rowFont;
                     if (j == 0 || j % 2 == 0)
                     {
                         page.Graphics.DrawRectangle(lightsteelBlue, marginLeft, tableTop, 3 * col0Width + col1Width + col1TitleWidth, lineHeight);
@@ -427,7 +426,7 @@ namespace TorreRa.Mars
                         page.Graphics.DrawRectangle(whiteBrush, marginLeft, tableTop, 3 * col0Width + col1Width + col1TitleWidth, lineHeight);
                     }
 
-                    for (i = 0; i <= padding; i++)
+                    for (i = 0; i <= columnCount; i++)
                     {
                         if (i == 0)
                         {
@@ -460,7 +459,7 @@ namespace TorreRa.Mars
                             strData = MARSSiteInfoDisplayModels[j].SavingsPotential;
                         }
 
-                        if (i < padding)
+                        if (i < columnCount)
                         {
                             layoutOptions.HorizontalAlign = PdfStringHorizontalAlign.Left;
 
@@ -482,7 +481,7 @@ namespace TorreRa.Mars
                     }
 
                     tableTop += lineHeight;
-                    page.Graphics.DrawLine(blackPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
+                    page.Graphics.DrawLine(borderPen, marginLeft, tableTop, marginLeft + 3 * col0Width + col1Width + col1TitleWidth, tableTop);
 
                     // This uses the same page-break rule as the summary table, with the same
                     // bottom margin of 25.
