@@ -44,10 +44,10 @@ namespace TorreRa.SitePerformance
                 List<usp_EDGE4_getSitePerformanceMainGraphData_Result> columnSeriesDataList = resultSet.Where(p => p.UnitTypeID != 201 || p.UnitTypeID == null).ToList();
                 BuildColumnChartSeries(columnSeriesDataList);
 
-                List<usp_EDGE4_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList = resultSet.Where(p => p.UnitTypeID == 201).ToList();
+                List<usp_EDGE4_getSitePerformanceMainGraphData_Result> temperatureDataList = resultSet.Where(p => p.UnitTypeID == 201).ToList();
                 // This list can be empty while the column list is not, so LineSeriesData may be
                 // null even when column data exists.
-                BuildLineChartSeries(SortedTemperatureDataList);
+                BuildLineChartSeries(temperatureDataList);
 
                 // The bar totals use the same non-201 rows as the column chart, so the two charts
                 // always describe the same readings.
@@ -179,16 +179,16 @@ namespace TorreRa.SitePerformance
         /// <summary>
         /// Method to Construct Line chart from Given data set
         /// </summary>
-        /// <param name="SortedTemperatureDataList">List contains Temperature only data</param>
-        private void BuildLineChartSeries(IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> SortedTemperatureDataList)
+        /// <param name="temperatureDataList">List contains Temperature only data</param>
+        private void BuildLineChartSeries(IList<usp_EDGE4_getSitePerformanceMainGraphData_Result> temperatureDataList)
         {
-            if (SortedTemperatureDataList.Count > 0)
+            if (temperatureDataList.Count > 0)
             {
                 // Both lists are recreated on every call, so no readings carry over from an
                 // earlier site or period.
                 lineSeriesDataListCurrent = new List<SeriesModel>();
                 lineSeriesDataListRef = new List<SeriesModel>();
-                foreach (usp_EDGE4_getSitePerformanceMainGraphData_Result objResultOfTemp in SortedTemperatureDataList)
+                foreach (usp_EDGE4_getSitePerformanceMainGraphData_Result objResultOfTemp in temperatureDataList)
                 {
                     if (objResultOfTemp.IsRefPeriod == false)
                     {
@@ -381,9 +381,8 @@ namespace TorreRa.SitePerformance
                 }
                 return null;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
                 return null;
             }
         }
@@ -428,15 +427,14 @@ namespace TorreRa.SitePerformance
             IList<ConsumptionModel> CurrentconsumptionSeries = new List<ConsumptionModel>();
             IList<ConsumptionModel> RefconsumptionSeries = new List<ConsumptionModel>();
             string unitname = string.Empty;
-            // The flag becomes true only after rows arrive, and it stays true if a later
-            // conversion in the loop throws.
-            bool flag = false;
+            // True only once rows arrive; a failure while converting them sets it back to false.
+            bool isDataAvailable = false;
             try
             {
                 var dataResult = await SitePerformanceWidgetGraphsCall(siteRefno, dateOfInterest, utilityID, isMonthly);
                 if (dataResult != null && dataResult.Count > 0)
                 {
-                    flag = true;
+                    isDataAvailable = true;
                     // The unit comes from the first row, with a per-consumption-day suffix added.
                     // With no rows the unit name stays empty.
                     unitname = dataResult.Select(p => p.unitName).FirstOrDefault() + "/Cons. Day(s)";
@@ -463,12 +461,12 @@ namespace TorreRa.SitePerformance
                 }
                 else
                 {
-                    flag = false;
+                    isDataAvailable = false;
                 }
             }
             catch
             {
-                flag = false;
+                isDataAvailable = false;
             }
             // A model is always returned. The series lists are never null, but they may be empty
             // or partly filled when IsDataAvailable is false.
@@ -477,7 +475,7 @@ namespace TorreRa.SitePerformance
                 UnitName = unitname,
                 CurrentConsumptionSeries = CurrentconsumptionSeries,
                 RefConsumptionSeries = RefconsumptionSeries,
-                IsDataAvailable = flag
+                IsDataAvailable = isDataAvailable
             };
         }
         #endregion
