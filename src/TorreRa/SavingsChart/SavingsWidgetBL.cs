@@ -131,8 +131,7 @@ namespace TorreRa.SavingsChart
                 IsDataAvailable = false;
             }
 
-            TopGridModel topGridData;
-            topGridData = new TopGridModel
+            TopGridModel topGridData = new TopGridModel
             {
                 HeaderLabel = HeaderLabel,
                 DonutChartSetupID = DonutChartSetUpId,
@@ -232,8 +231,7 @@ namespace TorreRa.SavingsChart
                 IsDataAvailable = false;
             }
 
-            TopGridModel topGridData;
-            topGridData = new TopGridModel
+            TopGridModel topGridData = new TopGridModel
             {
                 HeaderLabel = HeaderLabel,
                 DonutChartSetupID = DonutChartSetUpId,
@@ -311,8 +309,7 @@ namespace TorreRa.SavingsChart
                 if (savingsChartData != null && savingsChartData.Count > 0)
                 {
                     // Title, unit and comparison type are read from the first row only; all rows
-                    // are taken to share them. A null field becomes an empty string through
-                    // Convert.ToString before Trim.
+                    // are taken to share them.
                     DonutChartTitle = Convert.ToString(savingsChartData.Select(p => p.DonutChartTitle).FirstOrDefault()).Trim();
                     UnitName = Convert.ToString(savingsChartData.Select(p => p.UnitName).FirstOrDefault()).Trim();
                     MatType = Convert.ToString(savingsChartData.Select(p => p.DataComparisonType).FirstOrDefault()).Trim();
@@ -369,9 +366,7 @@ namespace TorreRa.SavingsChart
 
                 // A body of "null" also deserializes to null, so callers check for null and for an
                 // empty list.
-                var result = JsonConvert.DeserializeObject<IList<usp_EDGE4_GetPortfolioDonutChartSetupsForApp_Result>>(responseString);
-
-                return result;
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_GetPortfolioDonutChartSetupsForApp_Result>>(responseString);
 
             }
 
@@ -398,9 +393,7 @@ namespace TorreRa.SavingsChart
             {
                 string responseString = await objHttpResponseMessage.Content.ReadAsStringAsync();
 
-                var result = JsonConvert.DeserializeObject<IList<usp_EDGE4_GetPortfolioDonutChartSetupData_Result>>(responseString);
-
-                return result;
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_GetPortfolioDonutChartSetupData_Result>>(responseString);
 
             }
 
@@ -423,9 +416,7 @@ namespace TorreRa.SavingsChart
             {
                 string responseString = await objHttpResponseMessage.Content.ReadAsStringAsync();
 
-                var result = JsonConvert.DeserializeObject<IList<usp_EDGE4_GetSiteDonutChartSetupsForApp_Result>>(responseString);
-
-                return result;
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_GetSiteDonutChartSetupsForApp_Result>>(responseString);
 
             }
 
@@ -500,9 +491,7 @@ namespace TorreRa.SavingsChart
             {
                 string responseString = await objHttpResponseMessage.Content.ReadAsStringAsync();
 
-                var result = JsonConvert.DeserializeObject<IList<usp_EDGE4_GetSiteDonutChartSetupData_Result>>(responseString);
-
-                return result;
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_GetSiteDonutChartSetupData_Result>>(responseString);
 
             }
 
