@@ -58,10 +58,10 @@ namespace TorreRa.SiteGeneration
 
                     // The date range spans every row across all devices. If no row has a Time1,
                     // .Value throws and the catch reports no data.
-                    var dtRange = response.Min(p => p.Time1);
-                    var dtTo = response.Max(p => p.Time1);
-                    DateTime dtFrom = Convert.ToDateTime(dtRange.Value);
-                    DateTime dtToo = Convert.ToDateTime(dtTo.Value);
+                    var minTime1 = response.Min(p => p.Time1);
+                    var maxTime1 = response.Max(p => p.Time1);
+                    DateTime dtFrom = Convert.ToDateTime(minTime1.Value);
+                    DateTime dtTo = Convert.ToDateTime(maxTime1.Value);
                     string dtOut = string.Empty;
 
                     // Period 1 shows the single start day, period 3 shows the month of the first
@@ -72,7 +72,7 @@ namespace TorreRa.SiteGeneration
                     else if (responsedata.GraphPeriodId == 3)
                         dtOut = dtFrom.ToString("MMM yy", CultureInfo.InvariantCulture);
                     else
-                        dtOut = dtFrom.ToString("dd MMM yy", CultureInfo.InvariantCulture) + " - " + dtToo.ToString("dd MMM yy", CultureInfo.InvariantCulture);
+                        dtOut = dtFrom.ToString("dd MMM yy", CultureInfo.InvariantCulture) + " - " + dtTo.ToString("dd MMM yy", CultureInfo.InvariantCulture);
 
                     topGridData = new SiteGenerationTopGridModel
                     {
@@ -88,10 +88,10 @@ namespace TorreRa.SiteGeneration
 
                     // Devices are visited in ascending order, so device 1 is handled before the
                     // others.
-                    var td = response.Select(p => p.IdPerDevice).Distinct().OrderBy(p => p);
-                    foreach (var data in td)
+                    var deviceIds = response.Select(p => p.IdPerDevice).Distinct().OrderBy(p => p);
+                    foreach (var deviceId in deviceIds)
                     {
-                        if (data == Convert.ToInt32(1))
+                        if (deviceId == 1)
                         {
 
                             var utilityId = response.Where(p => p.IdPerDevice == 1).Select(p => p.UtilityID).FirstOrDefault();
@@ -121,10 +121,10 @@ namespace TorreRa.SiteGeneration
                             // Each other device is handled on its own pass: the UtilityID of its
                             // first row picks the series, and its rows are added after what that
                             // series already holds, so device 1's rows are kept.
-                            var utilityId = response.Where(p => p.IdPerDevice == data).Select(p => p.UtilityID).FirstOrDefault();
+                            var utilityId = response.Where(p => p.IdPerDevice == deviceId).Select(p => p.UtilityID).FirstOrDefault();
                             if (utilityId == 2)
                             {
-                                generationData1 = generationData1.Concat(response.Where(p => p.IdPerDevice == data).Select(p => new GenerationData
+                                generationData1 = generationData1.Concat(response.Where(p => p.IdPerDevice == deviceId).Select(p => new GenerationData
                                 {
                                     TimeValue = Convert.ToString(p.Time1),
                                     Increament = Convert.ToDouble(p.Increment),
@@ -133,7 +133,7 @@ namespace TorreRa.SiteGeneration
                             }
                             else
                             {
-                                generationData = generationData.Concat(response.Where(p => p.IdPerDevice == data).Select(p => new GenerationData
+                                generationData = generationData.Concat(response.Where(p => p.IdPerDevice == deviceId).Select(p => new GenerationData
                                 {
                                     TimeValue = Convert.ToString(p.Time1),
                                     Increament = Convert.ToDouble(p.Increment),
