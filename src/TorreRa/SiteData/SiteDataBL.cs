@@ -82,11 +82,11 @@ namespace TorreRa.SiteData
                             ReferenceValue = string.IsNullOrEmpty(RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()) ? "-" : RefsiteDataList.Where(p => p.ParameterName == item.ParameterName).Select(p => p.ReferenceValue).FirstOrDefault()
                         });
                     }
-                    var allcombofirstyearlist = model.Select(p => p.ParameterName).Distinct().ToList();
-                    var alcombosecondyearlist = CombinedList.Select(p => p.ParameterName).Distinct().ToList();
+                    var allParameterNames = model.Select(p => p.ParameterName).Distinct().ToList();
+                    var combinedParameterNames = CombinedList.Select(p => p.ParameterName).Distinct().ToList();
                     // Only when some parameter lacks a current-month row are extra rows added;
                     // such rows show "-" for the current value.
-                    if (allcombofirstyearlist.Count() > alcombosecondyearlist.Count())
+                    if (allParameterNames.Count() > combinedParameterNames.Count())
                     {
                         foreach (var item in RefsiteDataList)
                         {
