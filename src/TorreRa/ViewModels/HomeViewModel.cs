@@ -19,8 +19,7 @@ namespace TorreRa.ViewModels
         /// </summary>
         public async Task<AccessBasedSiteListModelList> GetSites(string LoginName, string portfolioId)
         {
-            var list = await apiStorage.HomeAPI.LoadSites(LoginName, portfolioId);
-            return list ?? null;
+            return await apiStorage.HomeAPI.LoadSites(LoginName, portfolioId);
         }
 
         #endregion
@@ -65,8 +64,7 @@ namespace TorreRa.ViewModels
 
         public async Task<int> SaveUserDetails(UserLoginDetailsModel userDetails)
         {
-            var result = await apiStorage.HomeAPI.SaveUserLoginDetails(userDetails);
-            return result;
+            return await apiStorage.HomeAPI.SaveUserLoginDetails(userDetails);
         }
     }
 }

@@ -42,25 +42,21 @@ namespace TorreRa.ViewModels
         }
         public async Task<IList<EcoAlertsDataModel>> AllAlerts(int portfolioId, string siteRefNo, int loginId)
         {
-            AlertslistData = new List<EcoAlertsDataModel>();
-
-            AlertslistData = await apiStorage.EcoAlertsAPI.GetAlerts(portfolioId, siteRefNo, loginId) as IList<EcoAlertsDataModel>;
+            AlertslistData = await apiStorage.EcoAlertsAPI.GetAlerts(portfolioId, siteRefNo, loginId);
             return AlertslistData;
         }
         public IList<SitesWiseDataModel> BindPortfolioAlerts(IList<EcoAlertsDataModel> alertslistData)
         {
             // One row per site reference, holding the first alert's site name and that site's
             // alert count. An empty alert list gives an empty result.
-            var PortfolioAlertsList = (from x in alertslistData
-                                       group x by x.SiteRefNo into y
-                                       select new SitesWiseDataModel
-                                       {
-                                           SiteRefNo = y.Key,
-                                           SiteName = (from p in y select p.SiteName).FirstOrDefault(),
-                                           AlertsCount = (from p in y select p.AlertID).Count()
-                                       }).ToList();
-
-            return PortfolioAlertsList;
+            return (from x in alertslistData
+                    group x by x.SiteRefNo into y
+                    select new SitesWiseDataModel
+                    {
+                        SiteRefNo = y.Key,
+                        SiteName = (from p in y select p.SiteName).FirstOrDefault(),
+                        AlertsCount = (from p in y select p.AlertID).Count()
+                    }).ToList();
         }
         public OutputInfo[] CreateEcoAlertsPdf(string fileName, List<EcoAlertsDataModel> listData, string PortfolioName, bool IsPortfolio = false)
         {
@@ -69,8 +65,7 @@ namespace TorreRa.ViewModels
 
         public async Task<List<CommentsHistoryModel>> GetCommentHistory(int alertId)
         {
-            List<CommentsHistoryModel> CommentModel = new List<CommentsHistoryModel>();
-            CommentModel = await apiStorage.EcoAlertsAPI.GetCommentHistory(alertId);
+            List<CommentsHistoryModel> CommentModel = await apiStorage.EcoAlertsAPI.GetCommentHistory(alertId);
 
             foreach (var x in CommentModel)
             {
@@ -88,24 +83,19 @@ namespace TorreRa.ViewModels
             // Runs after encoding, so any space left in the encoded comment is sent as '+'.
             Comment = Comment.Replace(' ', '+');
 
-            var response = await apiStorage.EcoAlertsAPI.UpdateAlert(alertId, IsAcknowledged, Comment, loginId, AcknowledgedDate);
-
-            return response;
+            return await apiStorage.EcoAlertsAPI.UpdateAlert(alertId, IsAcknowledged, Comment, loginId, AcknowledgedDate);
         }
         public async Task<int> UpdateTemporaryTheshold(int AlertId, DateTime ValidFromDate, DateTime ValidToDate, float NewThreshold, int loginId)
         {
-            var response = await apiStorage.EcoAlertsAPI.UpdateTemporaryTheshold(AlertId, ValidFromDate, ValidToDate, NewThreshold, loginId);
-            return response;
+            return await apiStorage.EcoAlertsAPI.UpdateTemporaryTheshold(AlertId, ValidFromDate, ValidToDate, NewThreshold, loginId);
         }
         public async Task<int> UpdateSuggestedTheshold(int AlertId, double NewThreshold, int loginId)
         {
-            var response = await apiStorage.EcoAlertsAPI.UpdateSuggestedTheshold(AlertId, NewThreshold, loginId);
-            return response;
+            return await apiStorage.EcoAlertsAPI.UpdateSuggestedTheshold(AlertId, NewThreshold, loginId);
         }
         public async Task<AlertThreshold> GetTemporaryThreshold(int alertId)
         {
-            AlertThreshold result = new AlertThreshold();
-            result = await apiStorage.EcoAlertsAPI.GetTemporaryThreshold(alertId);
+            AlertThreshold result = await apiStorage.EcoAlertsAPI.GetTemporaryThreshold(alertId);
             if (result != null && result.Id != 0)
             {
                 // Thresholds are rounded to two places only for a record with a non-zero Id, so
@@ -117,7 +107,7 @@ namespace TorreRa.ViewModels
         }
         public async Task<RennerenSummaryModel> GetRennerenSummary(int portfolioId, string siteRefNo, int loginId)
         {
-            var rennerenSummaryData = await apiStorage.EcoAlertsAPI.GetRennerenSummary(portfolioId, siteRefNo, loginId) as RennerenSummaryModel;
+            var rennerenSummaryData = await apiStorage.EcoAlertsAPI.GetRennerenSummary(portfolioId, siteRefNo, loginId);
             // Percentages are rounded to whole numbers; for example, 3 acknowledged out of 8 gives
             // 37.5, which rounds to 38. With TotalAlerts at zero, the double division yields NaN
             // or infinity instead of throwing.
@@ -163,12 +153,12 @@ namespace TorreRa.ViewModels
                             // DataTypeID.
                             ecoSavingsModel.Add(item: new EcoSavingsModel
                             {
-                                ConsumptionUnit = Convert.ToString(value: MyEcoSavings.ConsumptionUnit),
+                                ConsumptionUnit = MyEcoSavings.ConsumptionUnit,
                                 CurrentPeriodConsumptionValue = Math.Round(Convert.ToDouble(MyEcoSavings.CurrentPeriodConsumptionValue), 2),
                                 EquivalentNumberOfObjects = Convert.ToDouble(MyEcoSavings.EquivalentNumberOfObjects),
-                                ObjectDescription = Convert.ToString(MyEcoSavings.ObjectDescription),
-                                ObjectName = Convert.ToString(MyEcoSavings.ObjectName),
-                                ParameterName = Convert.ToString(MyEcoSavings.ParameterName),
+                                ObjectDescription = MyEcoSavings.ObjectDescription,
+                                ObjectName = MyEcoSavings.ObjectName,
+                                ParameterName = MyEcoSavings.ParameterName,
                                 DataTypeID = Convert.ToInt32(MyEcoSavings.DataTypeID),
                                 SavingsValue = Convert.ToDouble(MyEcoSavings.SavingsValue),
                                 ObjectDetailDescription = CreateHtmlEcoSavings(MyEcoSavings.ObjectDetailDescription)
@@ -286,11 +276,11 @@ namespace TorreRa.ViewModels
             // The KPI row with DataFieldId 0 supplies the create link, and the rows with other ids
             // become the editable fields. The KPI list has to be non-empty and contain a row with
             // id 0, or the dereferences below throw.
-            var Bosdata = kpiValueData.Where(p => p.DataFieldId == 0).FirstOrDefault();
+            var kpiCreateRow = kpiValueData.Where(p => p.DataFieldId == 0).FirstOrDefault();
             settingsData.Add(item: new SettingsModel()
             {
                 GroupName = kpiValueData.FirstOrDefault().DataType.ToUpper() == "KPIDATAFIELDS" ? "KPI Data Fields" : kpiValueData.FirstOrDefault().DataType,
-                KPICreateLink = String.Format("{0}?LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}&URL={6}", Bosdata.EdgeBasicLink, CommonBL.CommonBL.Encode(loginId.ToString()), CommonBL.CommonBL.Encode(Bosdata.DataType), CommonBL.CommonBL.Encode(siteRefNo), CommonBL.CommonBL.Encode(portfolioID.ToString()), CommonBL.CommonBL.Encode(Guid.NewGuid().ToString()), CommonBL.CommonBL.Encode(Bosdata.EdgeParameterLink)),
+                KPICreateLink = String.Format("{0}?LoginId={1}&pageItem={2}&siteRefNo={3}&portfolioId={4}&uniqueIdentifier={5}&URL={6}", kpiCreateRow.EdgeBasicLink, CommonBL.CommonBL.Encode(loginId.ToString()), CommonBL.CommonBL.Encode(kpiCreateRow.DataType), CommonBL.CommonBL.Encode(siteRefNo), CommonBL.CommonBL.Encode(portfolioID.ToString()), CommonBL.CommonBL.Encode(Guid.NewGuid().ToString()), CommonBL.CommonBL.Encode(kpiCreateRow.EdgeParameterLink)),
                 ScheduleList = kpiValueData.Where(p => p.DataFieldId != 0).Select(data => new SchedulesModel
                 {
                     Name = data.DataFieldName,
@@ -493,7 +483,7 @@ namespace TorreRa.ViewModels
                                         // UtilityTypeId is reused here only as a holder for that
                                         // day; uId was already taken from it earlier, so the URL's
                                         // utility check is not affected.
-                                        string tempdate = (UtilityTypeId.ToString().Length == 1 == true) ? ("0" + int.Parse(daysCount.ToString())) : (UtilityTypeId.ToString());
+                                        string tempdate = (UtilityTypeId.ToString().Length == 1) ? ("0" + int.Parse(daysCount.ToString())) : (UtilityTypeId.ToString());
                                         newAlertDateForGraph = defaultalertDate.AddDays(Convert.ToInt32(-daysCount));
                                         string[] strAddedDAte = newAlertDateForGraph.ToString("yyyy-MM-dd").Split('-');
                                         // Keeps the year and month of the date shifted back by
@@ -517,11 +507,11 @@ namespace TorreRa.ViewModels
                                 else
                                 {
                                     newAlertDateForGraph = defaultalertDate.AddDays(-daysCount);
-                                    var d = newAlertDateForGraph.Month;
-                                    var d1 = newAlertDateForGraph.Year;
+                                    var month = newAlertDateForGraph.Month;
+                                    var year = newAlertDateForGraph.Year;
                                     // Snaps the shifted date to the first of its month. The string
                                     // is parsed with the current culture.
-                                    newAlertDateForGraph = Convert.ToDateTime(d1 + "-" + d + "-01");
+                                    newAlertDateForGraph = Convert.ToDateTime(year + "-" + month + "-01");
                                 }
                             }
                             else if (alarmSetupData.DateTypeID == 6) // Below or exceeding annual average
@@ -530,9 +520,9 @@ namespace TorreRa.ViewModels
                                 if (alarmSetupData.TimeTypeID == 2)
                                 {
                                     newAlertDateForGraph = defaultalertDate.AddDays(-daysCount);
-                                    var d = newAlertDateForGraph.Month;
-                                    var d1 = newAlertDateForGraph.Year;
-                                    newAlertDateForGraph = Convert.ToDateTime(d1 + "-" + d + "-01");
+                                    var month = newAlertDateForGraph.Month;
+                                    var year = newAlertDateForGraph.Year;
+                                    newAlertDateForGraph = Convert.ToDateTime(year + "-" + month + "-01");
                                 }
                             }
                         }
@@ -576,8 +566,7 @@ namespace TorreRa.ViewModels
                             stationList.Add(singleDevice[0] + singleDevice[1]);
                             for (int j = 2; j < singleDevice.Length; j++)
                             {
-                                string ParameterName = singleDevice[j];
-                                parameterList.Add(ParameterName);
+                                parameterList.Add(singleDevice[j]);
                             }
                         }
                         else
@@ -642,7 +631,7 @@ namespace TorreRa.ViewModels
             }
             // Utility 27 puts the cursor at noon on the alert day. Monthly and yearly graphs below
             // always use the full alert time instead.
-            string date = (uId == "27" == true) ? (defaultalertDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:00:00 PM") : defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
+            string date = (uId == "27") ? (defaultalertDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + " 12:00:00 PM") : defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
             if (graphTypeDynamic == "M" || graphTypeDynamic == "Y")
             {
                 date = defaultalertDate.ToString("dd/MM/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
