@@ -75,8 +75,8 @@ namespace TorreRa
         public async Task<IList<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result>> MarsSummaryWidgetCall(string portfolioId, string dateOfInterest, string siteList, int loginId, string siteRefNo)
         {
             var marsSummary = new List<usp_EDGE4_GetPortfolioMARSSummaryInfo_Result>();
-            string apiormURL = $"api/MarsSummaryWidgetApi?portfolioId={portfolioId}&dateOfInterest={dateOfInterest}&siteList={siteList}&loginId={loginId}&siteRefNo={siteRefNo}";
-            var responseMessage = await DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/MarsSummaryWidgetApi?portfolioId={portfolioId}&dateOfInterest={dateOfInterest}&siteList={siteList}&loginId={loginId}&siteRefNo={siteRefNo}";
+            var responseMessage = await DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -89,8 +89,8 @@ namespace TorreRa
         public async Task<IList<usp_EDGE4_getDeviceCategoriesForPortfolioPerformanceGraph_Result>> PortfolioGraphCategoryListCall(int LoginID, int LicenseID, int UtilityID, bool IsAllUtility, short portfolioId)
         {
             var categories = new List<usp_EDGE4_getDeviceCategoriesForPortfolioPerformanceGraph_Result>();
-            string apiormURL = $"api/PortfolioGraphApi?LoginID={LoginID}&LicenseID={LicenseID}&UtilityID={UtilityID}&IsAllUtility={IsAllUtility}&portfolioId={portfolioId}";
-            var responseMessage = await DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/PortfolioGraphApi?LoginID={LoginID}&LicenseID={LicenseID}&UtilityID={UtilityID}&IsAllUtility={IsAllUtility}&portfolioId={portfolioId}";
+            var responseMessage = await DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -103,8 +103,8 @@ namespace TorreRa
         public async Task<IList<usp_EDGE4_getAllUnitListForPortfolioCategory>> PortfolioGraphUnitsListCall(short portfolioId, int CategoryID)
         {
             var units = new List<usp_EDGE4_getAllUnitListForPortfolioCategory>();
-            string apiormURL = $"api/PortfolioGraphApi?portfolioId={portfolioId}&CategoryID={CategoryID}";
-            var responseMessage = await DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/PortfolioGraphApi?portfolioId={portfolioId}&CategoryID={CategoryID}";
+            var responseMessage = await DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -121,8 +121,8 @@ namespace TorreRa
         public async Task<int> RearrangeAndInsertUpdateWidgetOrderForPortfolioAndSiteForUser(int portfolioId, string widgetIdList, string siteRefNo, int loginId)
         {
             int result = 0;
-            string apiormURL = $"api/WidgetOrderApi?portfolioId={portfolioId}&widgetIdList={widgetIdList}&siteRefNo={siteRefNo}&loginId={loginId}";
-            var responseMessage = await DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/WidgetOrderApi?portfolioId={portfolioId}&widgetIdList={widgetIdList}&siteRefNo={siteRefNo}&loginId={loginId}";
+            var responseMessage = await DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

@@ -37,9 +37,9 @@ namespace TorreRa.CommonBL
         public async Task<List<string>> GetSitesAsPerDonutChartId(int donutChartSetupId)
         {
             var sites = new List<usp_EDGE4_getAllSitesForPortfolioDonutChartSetup_Result>();
-            string apiormURL = $"api/DonutChartSitesApi?donutChartSetupId={donutChartSetupId}";
+            string relativeUrl = $"api/DonutChartSitesApi?donutChartSetupId={donutChartSetupId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -56,9 +56,9 @@ namespace TorreRa.CommonBL
         public async Task<IList<string>> GetSitesBasedonWeatherStationId(int stationNumber, int portfolioId, int loginId)
         {
             var sites = new List<string>();
-            string apiormURL = $"api/WeatherStationSitesApi?stationNumber={stationNumber}&portfolioId={portfolioId}&loginId={loginId}";
+            string relativeUrl = $"api/WeatherStationSitesApi?stationNumber={stationNumber}&portfolioId={portfolioId}&loginId={loginId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

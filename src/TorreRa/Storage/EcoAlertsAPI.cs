@@ -47,7 +47,7 @@ namespace TorreRa.Storage
         public async Task<List<CommentsHistoryModel>> GetCommentHistory(int alertId)
         {
             string Details = string.Empty;
-            var alerts = new List<CommentsHistoryModel>();
+            var comments = new List<CommentsHistoryModel>();
             // The parameter spelling "showCommnets" is passed to the service exactly as written;
             // renaming it changes the request.
             var relativeUrl = $"api/EcoCommentsHistory?alertId={alertId}&showCommnets=true&showHistorySetup=false";
@@ -58,10 +58,10 @@ namespace TorreRa.Storage
             if (apiResult != null)
             {
                 Details = await apiResult.Content.ReadAsStringAsync();
-                alerts = JsonConvert.DeserializeObject<List<CommentsHistoryModel>>(Details);
+                comments = JsonConvert.DeserializeObject<List<CommentsHistoryModel>>(Details);
             }
 
-            return alerts;
+            return comments;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace TorreRa.Storage
         public async Task<AlarmGetSetupModel> AlarmGetSetupEx(int SetupID, int LoginID)
         {
             string Details = string.Empty;
-            var alermSetup = new AlarmGetSetupModel();
+            var alarmSetup = new AlarmGetSetupModel();
             var relativeUrl = $"api/AlarmGetSetupEx?SetupID={SetupID}&LoginID={LoginID}";
 
             var webApiCall = new WebApiCall();
@@ -201,16 +201,16 @@ namespace TorreRa.Storage
             if (apiResult != null)
             {
                 Details = await apiResult.Content.ReadAsStringAsync();
-                alermSetup = JsonConvert.DeserializeObject<AlarmGetSetupModel>(Details);
+                alarmSetup = JsonConvert.DeserializeObject<AlarmGetSetupModel>(Details);
             }
 
-            return alermSetup;
+            return alarmSetup;
         }
 
         public async Task<EDGENotificationAlertModel> GetAlert_Ver1(int AlertID)
         {
             string Details = string.Empty;
-            var alerm = new EDGENotificationAlertModel();
+            var alert = new EDGENotificationAlertModel();
             var relativeUrl = $"api/Alert_Ver1?AlertID={AlertID}";
 
             var webApiCall = new WebApiCall();
@@ -219,10 +219,10 @@ namespace TorreRa.Storage
             if (apiResult != null)
             {
                 Details = await apiResult.Content.ReadAsStringAsync();
-                alerm = JsonConvert.DeserializeObject<EDGENotificationAlertModel>(Details);
+                alert = JsonConvert.DeserializeObject<EDGENotificationAlertModel>(Details);
             }
 
-            return alerm;
+            return alert;
         }
 
     }

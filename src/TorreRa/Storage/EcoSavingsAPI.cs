@@ -23,11 +23,10 @@ namespace TorreRa.Storage
         /// </summary>
         public async Task<List<EcoSavingsModel>> GetEcoSavings(int portfolioId,string siteRefNo, int loginId, int periodType)
         {
-            var result = string.Empty;
             var ecoSavings = new List<EcoSavingsModel>();
-            string apiormURL = $"api/EcoSavings?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}&periodType={periodType}";
+            string relativeUrl = $"api/EcoSavings?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}&periodType={periodType}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

@@ -62,9 +62,8 @@ namespace TorreRa.Storage
                     returnMessage = JsonConvert.DeserializeObject<int>(Details);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string errorMessage = ex.Message;
             }
             return returnMessage;
         }

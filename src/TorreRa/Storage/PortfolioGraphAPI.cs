@@ -17,11 +17,10 @@ namespace TorreRa.Storage
         /// </summary>
         public async Task<List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>> GetSitesForPortfolioGraph(int PortfolioId, string CurrentPeriod, string loginname, string UnitId, int CategoryID)
         {
-            var result = string.Empty;
             var sites = new List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>();
-            string apiormURL = $"api/PortfolioPerformanceGraphApi_M_2_0/?portfolioid={PortfolioId}&CurrentPeriod={CurrentPeriod}&loginname={loginname}&UnitId={UnitId}&CategoryId={CategoryID}";
+            string relativeUrl = $"api/PortfolioPerformanceGraphApi_M_2_0/?portfolioid={PortfolioId}&CurrentPeriod={CurrentPeriod}&loginname={loginname}&UnitId={UnitId}&CategoryId={CategoryID}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -32,11 +31,10 @@ namespace TorreRa.Storage
         }
         public async Task<List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>> GetRennerenSitesForPortfolioGraph(int PortfolioId, string CurrentPeriod, string loginname, string UnitId, int CategoryID)
         {
-            var result = string.Empty;
             var sites = new List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>();
-            string apiormURL = $"api/PortfolioPerformanceGraphApi_M_1_0?portfolioid={PortfolioId}&CurrentPeriod={CurrentPeriod}&loginname={loginname}&UnitId={UnitId}&CategoryId={CategoryID}";
+            string relativeUrl = $"api/PortfolioPerformanceGraphApi_M_1_0?portfolioid={PortfolioId}&CurrentPeriod={CurrentPeriod}&loginname={loginname}&UnitId={UnitId}&CategoryId={CategoryID}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -52,11 +50,10 @@ namespace TorreRa.Storage
         /// </summary>
         public async Task<PortfolioSemiCircleModel> GetPortfolioSemiCircleGetData(string dateOfInterest, int portfolioId)
         {
-            var result = string.Empty;
             var portfolioSemiCircleModel = new PortfolioSemiCircleModel();
-            string apiormURL = $"api/PortfolioSemiCircleApi?date1={dateOfInterest}&portfolioId={portfolioId}";
+            string relativeUrl = $"api/PortfolioSemiCircleApi?date1={dateOfInterest}&portfolioId={portfolioId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -72,11 +69,10 @@ namespace TorreRa.Storage
         /// </summary>
         public async Task<PortfolioSemiCircleModel> GetRennerenPortfolioSemiCircleGetData( int portfolioId,int loginId, string DateOfInterest)
         {
-            var result = string.Empty;
             var heliosportfolioSemiCircleModel = new PortfolioSemiCircleModel();
-            string apiormURL = $"api/PortfolioSemiCircleApi?portfolioId={portfolioId}&loginId={loginId}&DateOfInterest={DateOfInterest}";
+            string relativeUrl = $"api/PortfolioSemiCircleApi?portfolioId={portfolioId}&loginId={loginId}&DateOfInterest={DateOfInterest}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

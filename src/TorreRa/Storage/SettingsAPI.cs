@@ -14,9 +14,9 @@ namespace TorreRa.Storage
         public async Task<List<SchedulesValueModel>> GetSettings(int portfolioID, string siteRefNo, int loginId)
         {
             var settings = new List<SchedulesValueModel>();
-            string apiormURL = $"api/SettingsApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
+            string relativeUrl = $"api/SettingsApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -32,9 +32,9 @@ namespace TorreRa.Storage
         public async Task<List<SchedulesValueModel>> GetKPISettings(int portfolioID, string siteRefNo, int loginId)
         {
             var kpiSettings = new List<SchedulesValueModel>();
-            string apiormURL = $"api/KPISettingsApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
+            string relativeUrl = $"api/KPISettingsApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

@@ -18,11 +18,10 @@ namespace TorreRa.Storage
         /// </summary>
         public async Task<List<MenuLinkToWebApplicationModel>> GetWebMenuLinks(int portfolioID, string siteRefNo,int loginId)
         {
-            var result = string.Empty;
             var menuLinks = new List<MenuLinkToWebApplicationModel>();
-            string apiormURL = $"api/SiteInfoApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
+            string relativeUrl = $"api/SiteInfoApi?portfolioId={portfolioID}&siteRefNo={siteRefNo}&loginId={loginId}";
             var apiCall = new WebApiCall();
-            var responseMessage = await apiCall.DoApiCall(apiormURL, false);
+            var responseMessage = await apiCall.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

@@ -20,8 +20,8 @@ namespace TorreRa.Weather
         public async Task<IList<WeatherWidgetModel>> WeatherWidgetCall(int donutChartSetupId, string portfolioId, string dateOfInterest, int loginId, string siteRefNo)
         {
             var weather = new List<WeatherWidgetModel>();
-            string apiormURL = $"api/WeatherWidgetApi?donutChartSetupId={donutChartSetupId}&portfolioId={portfolioId}&dateOfInterest={dateOfInterest}&loginId={loginId}&siteRefNo={siteRefNo}";
-            var responseMessage = await objWebApi.DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/WeatherWidgetApi?donutChartSetupId={donutChartSetupId}&portfolioId={portfolioId}&dateOfInterest={dateOfInterest}&loginId={loginId}&siteRefNo={siteRefNo}";
+            var responseMessage = await objWebApi.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();

@@ -16,8 +16,8 @@ namespace TorreRa.Widget
         public async Task<IList<usp_EDGE4_GetWidgetSetupListForSiteOrPortfolioForDisplay_Result>> GetWidgetSetUpList(short portfolioId, string siteRefNo, int loginId)
         {
             var widgets = new List<usp_EDGE4_GetWidgetSetupListForSiteOrPortfolioForDisplay_Result>();
-            string apiormURL = $"api/WidgetSetupApi?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}";
-            var responseMessage = await objWebApi.DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/WidgetSetupApi?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}";
+            var responseMessage = await objWebApi.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
@@ -30,8 +30,8 @@ namespace TorreRa.Widget
         public async Task<IList<usp_EDGE4_WidgetLayoutGetMultipleInstances_Result>> GetWidgetInstanceDetails(short portfolioId, string siteRefNo, int loginId)
         {
             var instances = new List<usp_EDGE4_WidgetLayoutGetMultipleInstances_Result>();
-            string apiormURL = $"api/WidgetInstanceApi?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}";
-            var responseMessage = await objWebApi.DoApiCall(apiormURL, false);
+            string relativeUrl = $"api/WidgetInstanceApi?portfolioId={portfolioId}&siteRefNo={siteRefNo}&loginId={loginId}";
+            var responseMessage = await objWebApi.DoApiCall(relativeUrl, false);
             if (responseMessage != null)
             {
                 var json = await responseMessage.Content.ReadAsStringAsync();
