@@ -10,19 +10,19 @@ namespace TorreRa.AveragePortfolioRating
         WebApiCall objWebApi = new WebApiCall();
         public async Task<AvgPortfolioRating> AverageNabersRatingWidgetCall(int portfolioId, string dateOfinterest, string siterefno)
         {
-            AvgPortfolioRating na;
+            AvgPortfolioRating rating;
             string apiUrl = "api/PortfolioRatingApi" + "?portfolioId=" + portfolioId + "&dateOfinterest=" + dateOfinterest + "&siteRefno=" + siterefno;
             var result = await objWebApi.DoApiCall(apiUrl, false);
             if (result != null)
             {
                 var resulttxt = await result.Content.ReadAsStringAsync();
-                na = JsonConvert.DeserializeObject<AvgPortfolioRating>(resulttxt);
+                rating = JsonConvert.DeserializeObject<AvgPortfolioRating>(resulttxt);
             }
             else
             {
-                na = null;
+                rating = null;
             }
-            return na;
+            return rating;
         }
         /// <summary>
         /// Builds per-star fill fractions. The array has length 5 when highestRating is 5 and 6

@@ -60,8 +60,7 @@ namespace TorreRa.CaseStudy
                 filename = filename
 
             };
-			var otherCaseStudiesList = otherCaseStudiesData.ToList();
-			foreach (var p in otherCaseStudiesList)
+			foreach (var p in otherCaseStudiesData)
 			{
 				list.Add(new OtherCaseStudiesModel()
 				{
@@ -70,12 +69,11 @@ namespace TorreRa.CaseStudy
 					Rank = p.HighestRank
 				});
 			}
-            var CaseStudyDisplayList = new CaseStudyDisplayModel
+            return new CaseStudyDisplayModel
             {
 				topGridModel = topgrid,
 				scrollListModel = list
             };
-			return CaseStudyDisplayList;
 		}
 	}
 }

@@ -90,8 +90,7 @@ namespace TorreRa.EcoTrack
             if (response != null)
             {
                 var responseStr = await response.Content.ReadAsStringAsync();
-                IList<usp_EDGE4_EcoTrackWidgetGetData_Result> ecoTrackWidget = Newtonsoft.Json.JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoTrackWidgetGetData_Result>>(responseStr);
-                return ecoTrackWidget;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoTrackWidgetGetData_Result>>(responseStr);
             }
             return null;
 

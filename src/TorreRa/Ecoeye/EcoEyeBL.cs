@@ -148,19 +148,19 @@ namespace TorreRa.Ecoeye
         /// </summary>
         public async Task<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>> EcoEyeWidgetCall(string siteRefNo, string dateOfInterest, int widgetSetupId, int LoginId)
         {
-            IList<usp_EDGE4_EcoEyeWidgetGetData_Result1> na;
+            IList<usp_EDGE4_EcoEyeWidgetGetData_Result1> rows;
             string apiUrl = string.Format("api/EcoEyeApi_M_1_0?siterefno={0}&dateOfInterest={1}&widgetsetupid={2}&loginid={3}", siteRefNo, dateOfInterest, widgetSetupId, LoginId);
             var result = await objWebApi.DoApiCall(apiUrl, false);
             if (result != null)
             {
                 var resulttxt = await result.Content.ReadAsStringAsync();
-                na = JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>>(resulttxt);
+                rows = JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>>(resulttxt);
             }
             else
             {
-                na = null;
+                rows = null;
             }
-            return na;
+            return rows;
         }
     }
 

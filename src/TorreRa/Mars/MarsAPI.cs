@@ -34,12 +34,11 @@ namespace TorreRa.Mars
             {
                 // The body is read whatever the HTTP status code is. An error response still
                 // reaches the deserializer below.
-                var model = await result.Content.ReadAsStringAsync();
+                var json = await result.Content.ReadAsStringAsync();
 
                 // A JSON body of "null" deserializes to null. A body that is not a JSON array
                 // throws a JsonSerializationException, which propagates to the caller.
-                IList<MARSSiteInfoModel> serviceResponse = JsonConvert.DeserializeObject<IList<MARSSiteInfoModel>>(model);
-                return serviceResponse;
+                return JsonConvert.DeserializeObject<IList<MARSSiteInfoModel>>(json);
             }
             return null; 
         }

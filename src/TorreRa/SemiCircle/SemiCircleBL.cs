@@ -39,7 +39,7 @@ namespace TorreRa.SemiCircle
                             Heading = Convert.ToString(item.CategoryName),
                             Value = Math.Round(Convert.ToDouble(item.ReportPeriodValue), 0),
                             UnitName = Convert.ToString(item.UnitText),
-                            LabelColor = Convert.ToString(ColorList[count]),
+                            LabelColor = ColorList[count],
                             TooltipText = item.CategoryFullName
                         });
                         count++;

@@ -58,8 +58,8 @@ namespace TorreRa.StarTrack
                         // The date range covers only the "MovingAnnualTotal" rows, parsed with the
                         // current culture. If there are none, Min throws, and the catch marks the
                         // data unavailable.
-                        DateTime mintime = Convert.ToDateTime(starTrackData.Where(p => p.ParameterName == "MovingAnnualTotal").Min(p => Convert.ToDateTime(p.Time1, CultureInfo.CurrentCulture)));
-                        DateTime maxtime = Convert.ToDateTime(starTrackData.Where(p => p.ParameterName == "MovingAnnualTotal").Max(p => Convert.ToDateTime(p.Time1, CultureInfo.CurrentCulture)));
+                        DateTime mintime = starTrackData.Where(p => p.ParameterName == "MovingAnnualTotal").Min(p => Convert.ToDateTime(p.Time1, CultureInfo.CurrentCulture));
+                        DateTime maxtime = starTrackData.Where(p => p.ParameterName == "MovingAnnualTotal").Max(p => Convert.ToDateTime(p.Time1, CultureInfo.CurrentCulture));
 
                         // The start month uses invariant names while the end uses the current
                         // culture, e.g. "Jan 23 - Dec 23" in English.
@@ -75,7 +75,7 @@ namespace TorreRa.StarTrack
                             {
                                 Series[count] = starTrackData.Where(p => p.ParameterName == item.ParameterName).Select(p => new StarTrackDataModel
                                 {
-                                    ParameterName = Convert.ToString(item.ParameterName),
+                                    ParameterName = item.ParameterName,
                                     TimeInterval = Convert.ToInt16(p.MonthOrder),
                                     Value = Convert.ToDouble(p.Val)
                                 }).ToList();
@@ -149,8 +149,7 @@ namespace TorreRa.StarTrack
             if (apiResult != null)
             {
                 var Details = await apiResult.Content.ReadAsStringAsync();
-                var starTrackDataList = JsonConvert.DeserializeObject<IList<usp_EDGE4_StarTrackGetWidgetData_M_1_0_Result>>(Details);
-                return starTrackDataList;
+                return JsonConvert.DeserializeObject<IList<usp_EDGE4_StarTrackGetWidgetData_M_1_0_Result>>(Details);
             }
             else
             {
