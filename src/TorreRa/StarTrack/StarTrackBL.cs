@@ -67,9 +67,9 @@ namespace TorreRa.StarTrack
 
                         // Series are filled from the highest OrderId down. One parameter name with
                         // two OrderIds would produce two entries and take two slots.
-                        var firstnames = starTrackData.Select(p => new { p.OrderId, p.ParameterName }).Distinct().OrderByDescending(p => p.OrderId).ToList();
+                        var parameterNames = starTrackData.Select(p => new { p.OrderId, p.ParameterName }).Distinct().OrderByDescending(p => p.OrderId).ToList();
                         int count = 0;
-                        foreach (var item in firstnames)
+                        foreach (var item in parameterNames)
                         {
                             if (count < 5)
                             {
