@@ -47,17 +47,16 @@ namespace TorreRa.Ecoeye
                     IsDataAvailable = true;
 
                     // These Max calls assume at least one row; the Count check above guarantees
-                    // it. The "minTemp" local holds the largest previous consumption, not a
-                    // temperature.
+                    // it.
                     double maxUsage = Convert.ToDouble(lsteco.Max(p => p.YesterdayUsage));
-                    double minTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousConsumption));
+                    double maxPreviousUsage = Convert.ToDouble(lsteco.Max(p => p.PreviousConsumption));
                     double maxAvgTemp = Convert.ToDouble(lsteco.Max(p => p.YesterdayTemp));
-                    double minAvgTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousTempData));
+                    double maxPreviousAvgTemp = Convert.ToDouble(lsteco.Max(p => p.PreviousTempData));
                     // The Y-axis top is the larger of both days' peaks plus fixed headroom, 10 for
                     // usage and 2 for temperature. With peaks of 42.3 and 38.0 the usage axis tops
                     // at 52.3.
-                    MaxConsumption = (maxUsage > minTemp ? maxUsage : minTemp) + 10;
-                    MaxTemp = (maxAvgTemp > minAvgTemp ? maxAvgTemp : minAvgTemp) + 2;
+                    MaxConsumption = (maxUsage > maxPreviousUsage ? maxUsage : maxPreviousUsage) + 10;
+                    MaxTemp = (maxAvgTemp > maxPreviousAvgTemp ? maxAvgTemp : maxPreviousAvgTemp) + 2;
                     // Every series takes its time axis from time1 of the same rows, so the four
                     // lists are always equal in length and aligned by index. Values are rounded to
                     // one decimal for display.
@@ -85,27 +84,27 @@ namespace TorreRa.Ecoeye
                         Value = Math.Round(Convert.ToDouble(p.PreviousTempData), 1)
                     }).ToList();
 
-                // Header fields and axis minimums come only from the first row; the other rows are
-                // assumed to carry the same values.
-                var obj = lsteco.Select(p => new
-                {
-                    p.WidgetTitle,
-                    p.ReportURL,
-                    p.CompareDate,
-                    p.time1,
-                    p.MinConsumption,
-                    p.MinTemp,
+                    // Header fields and axis minimums come only from the first row; the other rows are
+                    // assumed to carry the same values.
+                    var obj = lsteco.Select(p => new
+                    {
+                        p.WidgetTitle,
+                        p.ReportURL,
+                        p.CompareDate,
+                        p.time1,
+                        p.MinConsumption,
+                        p.MinTemp,
 
-                }).FirstOrDefault();
+                    }).FirstOrDefault();
 
-                WidgetTitle = Convert.ToString(obj.WidgetTitle);
-                ReportUrl = Convert.ToString(obj.ReportURL);
-                // Invariant culture keeps the "dd/MM/yy" output the same whatever the device
-                // locale is.
-                CompareDate = Convert.ToDateTime(obj.CompareDate).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
-                ReportDate = Convert.ToDateTime(obj.time1).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
-                MinTemp = Convert.ToDouble(obj.MinTemp);
-                MinConsumption = Convert.ToDouble(obj.MinConsumption);
+                    WidgetTitle = Convert.ToString(obj.WidgetTitle);
+                    ReportUrl = Convert.ToString(obj.ReportURL);
+                    // Invariant culture keeps the "dd/MM/yy" output the same whatever the device
+                    // locale is.
+                    CompareDate = Convert.ToDateTime(obj.CompareDate).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
+                    ReportDate = Convert.ToDateTime(obj.time1).ToString("dd/MM/yy", System.Globalization.CultureInfo.InvariantCulture);
+                    MinTemp = Convert.ToDouble(obj.MinTemp);
+                    MinConsumption = Convert.ToDouble(obj.MinConsumption);
                 }
                 else
                 {
@@ -149,19 +148,19 @@ namespace TorreRa.Ecoeye
         /// </summary>
         public async Task<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>> EcoEyeWidgetCall(string siteRefNo, string dateOfInterest, int widgetSetupId, int LoginId)
         {
-            IList<usp_EDGE4_EcoEyeWidgetGetData_Result1> na;
+            IList<usp_EDGE4_EcoEyeWidgetGetData_Result1> rows;
             string apiUrl = string.Format("api/EcoEyeApi_M_1_0?siterefno={0}&dateOfInterest={1}&widgetsetupid={2}&loginid={3}", siteRefNo, dateOfInterest, widgetSetupId, LoginId);
             var result = await objWebApi.DoApiCall(apiUrl, false);
             if (result != null)
             {
                 var resulttxt = await result.Content.ReadAsStringAsync();
-                na = JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>>(resulttxt);
+                rows = JsonConvert.DeserializeObject<IList<usp_EDGE4_EcoEyeWidgetGetData_Result1>>(resulttxt);
             }
             else
             {
-                na = null;
+                rows = null;
             }
-            return na;
+            return rows;
         }
     }
 

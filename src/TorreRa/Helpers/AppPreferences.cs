@@ -1,16 +1,8 @@
-using System.Collections.Generic;
-using System.Text;
-
-using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Android.Preferences;
 namespace TorreRa.Helpers
 {
-   public class AppPreferences
+    public class AppPreferences
     {
         ISharedPreferences mSharedPrefs;
         ISharedPreferencesEditor mPrefsEditor;

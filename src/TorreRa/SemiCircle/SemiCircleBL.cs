@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorreRa.Models;
-using TorreRa.CommonBL;
 namespace TorreRa.SemiCircle
 {
     public class SemiCircleBL
@@ -40,7 +39,7 @@ namespace TorreRa.SemiCircle
                             Heading = Convert.ToString(item.CategoryName),
                             Value = Math.Round(Convert.ToDouble(item.ReportPeriodValue), 0),
                             UnitName = Convert.ToString(item.UnitText),
-                            LabelColor = Convert.ToString(ColorList[count]),
+                            LabelColor = ColorList[count],
                             TooltipText = item.CategoryFullName
                         });
                         count++;

@@ -1,4 +1,3 @@
-using System.Net.Http;
 using System.Threading.Tasks;
 using TorreRa.Interfaces;
 using TorreRa.Models;
@@ -63,9 +62,8 @@ namespace TorreRa.Storage
                     returnMessage = JsonConvert.DeserializeObject<int>(Details);
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string errorMessage = ex.Message;
             }
             return returnMessage;
         }
