@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
-using Android.Support.V4;
 using Android.Support.V4.App;
 
 using Android.Views;
@@ -17,23 +14,16 @@ using Android.Widget;
 using Com.Telerik.Widget.Chart.Engine.ChartAreas;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Chart.Engine.DataPoints;
-using Com.Telerik.Widget.Chart.Engine.PaletteManaging;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using EDGE4App.Droid.Helpers;
 using TorreRa.CommonBL;
 using TorreRa.Helpers;
 using TorreRa.Models;
 using TorreRa.Mars;
-using Java.IO;
 using Java.Lang;
 using Java.Util;
-
-using Xfinium.Pdf;
-using Xfinium.Pdf.Graphics;
 
 namespace EDGE4App.Droid
 {

@@ -4,26 +4,20 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using TorreRa.Models;
-using Android.Support.V4.App;
 using TorreRa.CommonBL;
-using Newtonsoft.Json;
 using TorreRa.SavingsChart;
-using Java.Util;
 using Android.Graphics;
 using Com.Telerik.Widget.Chart.Visualization.PieChart; //Import Pie chart in Android project
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Java.Lang;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Primitives.Legend;
 using EDGE4App.Droid.Helpers;
 using Com.Telerik.Widget.Chart.Engine.DataPoints;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 
 namespace EDGE4App.Droid
 {

@@ -1,13 +1,8 @@
-using System;
 using System.Collections.Generic;
-using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Java.Lang;
 using Java.Util;
 using Android.Graphics;

@@ -1,10 +1,7 @@
-using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V4.App;
 
 namespace EDGE4App.Droid
 {

@@ -1,10 +1,7 @@
-using System;
-
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V4.App;
-using Android.Content;
 namespace EDGE4App.Droid
 {
 	/// <summary>

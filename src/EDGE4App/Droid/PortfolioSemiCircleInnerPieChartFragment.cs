@@ -1,24 +1,17 @@
 using System.Linq;
-using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using EDGE4App.Droid.Helpers;
 using TorreRa.Models;
 using TorreRa.SemiCircle;
 using TorreRa.ViewModels;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 using Java.Util;
-using Java.Lang;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Symbol = Android.Graphics.Color;
-using Javax.Security.Auth;
 using System.Collections.Generic;
-using Com.Telerik.Widget.Chart.Engine.Datapoints;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 
 namespace EDGE4App.Droid

@@ -1,11 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 using Android.App;
-using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Graphics;
 using Android.Util;
 using Android.Views;
@@ -14,7 +11,6 @@ using Android.Widget;
 using TorreRa.Models;
 using TorreRa.SiteGeneration;
 
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;

@@ -1,22 +1,15 @@
 using System;
 using System.Linq;
-using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Android.Graphics;
-using Java.Security;
-using Java.Security.Cert;
-using Javax.Net.Ssl;
 using Android.Support.V4.App;
 using TorreRa.Weather;
-using TorreRa.Mars;
 using TorreRa.Models;
 
 namespace EDGE4App.Droid

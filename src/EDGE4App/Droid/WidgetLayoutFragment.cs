@@ -13,7 +13,6 @@ namespace EDGE4App.Droid
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Com.Telerik.Widget.Chart.Visualization.Behaviors;
     using TorreRa.Widget;
 
     public class WidgetLayoutFragment : Android.Support.V4.App.Fragment, ScrollViewListener, View.IOnLongClickListener, View.IOnDragListener, IRunnable
