@@ -130,11 +130,3 @@ namespace Java.IO
         }
     }
 }
-
-namespace Java.Security { internal sealed class NamespaceMarker { } }
-
-namespace Java.Security.Cert { internal sealed class NamespaceMarker { } }
-
-namespace Javax.Net.Ssl { internal sealed class NamespaceMarker { } }
-
-namespace Javax.Security.Auth { internal sealed class NamespaceMarker { } }

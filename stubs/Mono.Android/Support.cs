@@ -7,8 +7,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 
-namespace Android.Support.V4 { internal sealed class NamespaceMarker { } }
-
 namespace Android.Support.V4.App
 {
     public class Fragment : Java.Lang.Object

@@ -60,29 +60,9 @@ namespace Com.Telerik.Widget.Chart.Engine.Series.Combination
     public enum ChartSeriesCombineMode { None, Cluster, Stack, Stack100 }
 }
 
-namespace Com.Telerik.Widget.Chart.Engine.Datapoints
-{
-    public sealed class EngineDatapointsMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Engine.PaletteManaging
-{
-    public sealed class EnginePaletteManagingMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Engine.Palettes
-{
-    public sealed class EnginePalettesMarker { }
-}
-
 namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Annotations
 {
     public sealed class CartesianAnnotationsMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Bindings
-{
-    public sealed class CartesianBindingsMarker { }
 }
 
 namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Renderer
