@@ -78,7 +78,7 @@ namespace EDGE4App.Droid
         {
         }
 
-        // STEP19.10 - ValueBindingPortfolioPerformance calss to bind the data in for the chart
+        // binds the site name (the category) or the value of a MonthResult for the chart
         class ValueBindingPortfolioPerformance : DataPointBinding
         {
             string propertyName;
@@ -111,7 +111,7 @@ namespace EDGE4App.Droid
 
         }
 
-        // STEP19.12 - MonthResult class to get the site name and result values
+        // one chart point: the site name and its value
         public class MonthResult : Java.Lang.Object
         {
             public double? Result { get; set; }
@@ -244,7 +244,7 @@ namespace EDGE4App.Droid
             }
         }
 
-        // STEP19.16 - getthe data to show in the chart. This method is called frpm the widget UX click(ie. all sites or a specific site)event
+        // get the data to show in the chart. This method is called from the weather widget click (i.e. all sites or a specific site) event
         public void RefreshPortfolioGraphFromWeatherWidget(string stationNumber)
         {
             SiteId = 0;
@@ -280,7 +280,7 @@ namespace EDGE4App.Droid
                         break;
                     }
             }
-            //STEP19.16.1 - assign isSelected property to false to highlight the website name in dark grey colour
+            // isSelected false: the site name is shown in dark grey
             RelativeLayout RPortfolioGraph = (RelativeLayout)rootView.FindViewById(Resource.Id.PGraph);
 
             TextView txtMainTitle = (TextView)rootView.FindViewById(Resource.Id.txtPortfolioTitle);
@@ -289,14 +289,13 @@ namespace EDGE4App.Droid
                 obj.IsSelected = false;
             }
 
-            //STEP19.16.2 -  assign isSelected property to true to highlight the website name in colour to users
+            // isSelected true: the site name is highlighted in colour
             foreach (usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result obj in weatherstationsitesList)
             {
                 obj.IsSelected = true;
             }
-            //STEP19.16.3 - concat the records for which isSelected is true 
+            // the selected records come first
             List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result> alllcat = weatherstationsitesList.Concat(LeftSitesLists).ToList();
-            // STEP19.16.4 -  call BindChartData
             BindChartData(alllcat, "", rootView, RPortfolioGraph, weatherstationsitesList.Distinct().Select(p => p.siterefno).Distinct().Count(), txtMainTitle);
         }
 
@@ -1041,7 +1040,7 @@ namespace EDGE4App.Droid
 
         #region User Interaction Events
 
-        // STEP19.20 - user click event on sort by option for chart 
+        // user click event on the sort by option of the chart
         private void barImage_click(object sender, EventArgs e)
         {
             if (tooltipBehavior != null)
@@ -1051,22 +1050,20 @@ namespace EDGE4App.Droid
             Sorting_Click();
         }
 
-        //STEP19.21 - sort click logic block
         private void Sorting_Click()
         {
             if (Utils.IsNetworkAvailable)
             {
                 Spinner spinnerSortOptions = rootView.FindViewById<Spinner>(Resource.Id.spinSortOptions);
-                //STEP19.21.1 - to create multiple sorting options used spinner.focus is on spinner
                 spinnerSortOptions.Touch += S_Touch;
                 isBarUnitAction = false;
-                //STEP19.21.2 - Get the last used sort options store in preference
+                // the last used sort option is stored in the preferences
                 AppPreferences data = new AppPreferences(mContext);
                 if (data.getKey("Sorting") == "")
                 {
                     data.saveKey("Sorting", "Sort by Region");
                 }
-                //STEP19.21.3 - bind the spinner to the adapter interface assign the value to it and select the default first value
+                // bind the spinner to the adapter and select the saved option
                 spinnerAdapter spnAdapter = new spinnerAdapter(Activity, Android.Resource.Layout.SimpleSpinnerDropDownItem, SortOptions); spnAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                 spinnerSortOptions.Adapter = spnAdapter;
                 if (!string.IsNullOrWhiteSpace(data.getKey("Sorting")))
@@ -1074,9 +1071,9 @@ namespace EDGE4App.Droid
                     spinnerSortOptions.SetSelection(spnAdapter.GetPosition(data.getKey("Sorting")));
                 }
 
-                //STEP 19.21.4 - perform click ot open  
+                // perform a click to open it
                 spinnerSortOptions.PerformClick();
-                // STEP19.21.5 - hide the spinner text not the dropdown items
+                // hide the spinner text, not the drop-down items
                 TextView txtView = (TextView)(spinnerSortOptions.GetChildAt(0));
                 {
                     if (txtView != null)
@@ -1096,16 +1093,14 @@ namespace EDGE4App.Droid
             isBarUnitAction = false;
         }
 
-        //STEP19.22 - locate the item and call sort and render
+        // locate the item, then sort and render
         private void Sorting_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            // STEP19.22.1 - create sender spinner and textview for hide text but show the opening items 
             Spinner spinner = (Spinner)sender;
 
-            // STEP19.22.2 - locate item using isBarUnitAction
             if (isBarUnitAction)
             {
-                //STEP19.22.3 - get the value frpm item at positon to sort
+                // get the value from the item at the position to sort by
                 AppPreferences data = new AppPreferences(mContext);
                 RelativeLayout RPortfolioGraph = rootView.FindViewById<RelativeLayout>(Resource.Id.PGraph);
 
@@ -1115,7 +1110,7 @@ namespace EDGE4App.Droid
                 rootView.FindViewById<TextView>(Resource.Id.txtSortBy).Text = selectedParam;
                 data.saveKey("Sorting", selectedParam);
 
-                // STEP19.22.4 - sort Chart by passing selected param in parameter
+                // sort the chart by the selected param
                 if (!((HomeActivity)Activity).progressDialog.IsShowing)
                 { ((HomeActivity)Activity).progressDialog.Show(); }
                 (Activity.Application as MyApplication).IsPortfolioLoad = false;
@@ -1126,10 +1121,10 @@ namespace EDGE4App.Droid
             }
             else
             {
-                //STEP19.22.5 - other wise assign the value to true
+                // the selection raised by attaching the adapter only arms the flag
                 isBarUnitAction = true;
             }
-            // STEP19.22.6 - call a textview for hide text but show the opening items 
+            // hide the spinner text but show the opening items
 
             TextView txtView = (TextView)(spinner.GetChildAt(0));
             if (txtView != null)
@@ -1137,17 +1132,17 @@ namespace EDGE4App.Droid
                 txtView.Visibility = ViewStates.Gone;
             }
 
-            // STEP19.22.7 - bring all to front 
+            // bring the option panels to the front
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Cat).BringToFront();
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Unit).BringToFront();
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Sort).BringToFront();
         }
 
 
-        //STEP19.18 - when user click to image  
+        // save the chart as an image
         private void CreateSaveBitmapAsync(View rootView)
         {
-            //STEP19.18.1 - to save chart as a img in the download folder in the device
+            // the image is saved in the Downloads folder of the device
 
             Date now = new Date();
             string ExternalStorePath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
@@ -1161,7 +1156,7 @@ namespace EDGE4App.Droid
             {
                 System.IO.Directory.CreateDirectory(ExternalStorePath);
             }
-            //STEP19.18.2 - we create a bitmap and set a background color (default background is transparent)
+            // set a background colour for the bitmap (the default background is transparent)
             rootView.DrawingCacheEnabled = true;
             rootView.SetBackgroundColor(Android.Graphics.Color.White);
 
@@ -1170,7 +1165,7 @@ namespace EDGE4App.Droid
             Android.Graphics.Bitmap bitmap = Android.Graphics.Bitmap.CreateBitmap(v1.GetDrawingCache(true));
             v1.DrawingCacheEnabled = false;
 
-            // STEP19.18.3 - open a FileStream and pass the path where you would like to save the Bitmap
+            // open a FileStream on the path the bitmap is saved to
             using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.CreateNew))
             {
                 /*This compresses the Bitmap into JPEG format and write/copy it into the FileStream/path*/
@@ -1184,17 +1179,16 @@ namespace EDGE4App.Droid
             scanFileIntent.SetData(contentUri);
             Activity.SendBroadcast(scanFileIntent);
 
-            // STEP19.18.4 - show successful message to user
             Toast.MakeText(Activity, "Image has been saved to this device", ToastLength.Long).Show();
 
         }
-        // STEP19.6 - onCreate to initialise viewmodel/PortfolioViewModel
+        // initialise the PortfolioViewModel
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
             portfolioViewModel = new PortfolioViewModel();
         }
-        // STEP19.7 - onCreateView for handle all the events on the portfolio graph page , or handle all the event for the graphs
+        // handle all the events of the portfolio graph page
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             rootView = inflater.Inflate(Resource.Layout.portfolioGraph_fragment_layout, container, false);
@@ -1209,9 +1203,8 @@ namespace EDGE4App.Droid
             SortOptions.Add("Sort by NLA");
             (Activity.Application as MyApplication).IsPortfolioLoad = false;
 
-            // STEP19.7.1 - call loadchartcontents to show and bind the graph
             LoadChartContents("", rootView, linearLayoutPortfolioGraph, "", category, tPorfolioTitle);
-            // STEP19.7.2 - call imageview save to download option for portfolio graph 
+            // save button: downloads the portfolio graph as an image
             ImageView imgbtnSavePng = (ImageView)rootView.FindViewById(Resource.Id.imgbtnSavePng);
             imgbtnSavePng.Click += (s, e) =>
             {
@@ -1220,41 +1213,40 @@ namespace EDGE4App.Droid
                 // image is only saved when the runtime permission check returns true.
                 if ((int)Build.VERSION.SdkInt < 23)
                 {
-                    //STEP19.7.2.1 - create Savebitmap as async , to save imgae saving
                     CreateSaveBitmapAsync(rootView);
                 }
                 else if (baseActivity.CreateSaveBitmapPermissionAsync(base.Activity))
                 {
                     CreateSaveBitmapAsync(rootView);
                 }
-                //STEP19.7.2.2 - set the background to null to download in white background
+                // set the background back to null; it was made white for the download
                 rootView.Background = null;
             };
-            // STEP19.7.3 - imageview for selecting category and loadCategoryOptions to load the options.
+            // the category panel loads the category options
             RelativeLayout panelCategory = (RelativeLayout)rootView.FindViewById(Resource.Id.Cat);
             panelCategory.Click += CategoryImage_Click;
 
-            // STEP19.7.4 - imageview for selecting unit and LoadUnitOptions to load the options.
+            // the unit panel loads the unit options
             RelativeLayout panelUnit = (RelativeLayout)rootView.FindViewById(Resource.Id.Unit);
             panelUnit.Click += UnitImage_Click;
 
-            // STEP19.7.5 - imageview for selecting sorting and Sorting_Click  to load the options.
+            // the sort panel loads the sort options
             RelativeLayout panelSort = (RelativeLayout)rootView.FindViewById(Resource.Id.Sort);
             panelSort.Click += barImage_click;
 
-            // STEP19.7.6 - Category spinner (Click event handle -when user select a category ref Category_ItemSelected method)
+            // category spinner (see Category_ItemSelected)
             Spinner spinerCategory = (Spinner)rootView.FindViewById(Resource.Id.spinCategory);
             spinerCategory.ItemSelected += Category_ItemSelected;
 
-            // STEP19.7.7 - Unit spinner( Click event handle -when user select a unit ref Unit_ItemSelected method) 
+            // unit spinner (see Unit_ItemSelected)
             Spinner spinnerUnit = (Spinner)rootView.FindViewById(Resource.Id.spinUnit);
             spinnerUnit.ItemSelected += Unit_ItemSelected;
 
-            // STEP19.7.8 - Sort spinner (Click event handle -when user select a sorting options ref Sorting_ItemSelected method)
+            // sort spinner (see Sorting_ItemSelected)
             Spinner spinnerSortOptions = (Spinner)rootView.FindViewById(Resource.Id.spinSortOptions);
             spinnerSortOptions.ItemSelected += Sorting_ItemSelected;
 
-            // STEP19.7.9 - relative layout when user click event handle on graph(when user click on graph it will close the tool tip)
+            // a click on the graph closes the tooltip
             RelativeLayout PGraph = (RelativeLayout)rootView.FindViewById(Resource.Id.portfolioGraphRoot);
             PGraph.Click += (s, e) =>
             {
@@ -1263,7 +1255,7 @@ namespace EDGE4App.Droid
                     tooltipBehavior.Close();
                 }
             };
-            //STEP19.7.10 - call observer for scroll view
+            // observe the horizontal scroll view
             rootView.FindViewById<ObservableHorizontalScrollView>(Resource.Id.hsView).setScrollViewListener(this);
             return rootView;
         }
@@ -1285,7 +1277,6 @@ namespace EDGE4App.Droid
             }
         }
 
-        // STEP19ref.0 bind the category to spinner and to select the last used value(ref STEP19.21 in L3)
         private void SetInitialCategoryParameter()
         {
             AppPreferences data = new AppPreferences(mContext);
@@ -1331,7 +1322,7 @@ namespace EDGE4App.Droid
             }
         }
 
-        // STEP19ref.1 Bind the Category values to Category spinner and hien all the option views in graph page(ref STEP19.22)
+        // bind the category values to the category spinner and open it
         public void LoadCategoryOptions(string CategoryName)
         {
             SetCategoryName = CategoryName;
@@ -1340,7 +1331,7 @@ namespace EDGE4App.Droid
                 isUserCategoryAction = false;
                 if (CategoryObj != null)
                 {
-                    // STEPref19.1.1 -using category obj(CategoryObj) assign a value to the list(Category) and prepending the Catname(if available)
+                    // fill Category from CategoryObj
                     Spinner spinner = rootView.FindViewById<Spinner>(Resource.Id.spinCategory);
                     Category = CategoryObj.Select(p => p.DeviceCategory.Trim()).OrderBy(p => p).ToList();
                     // With exactly one category, a placeholder is placed at the top. Selecting the
@@ -1349,7 +1340,7 @@ namespace EDGE4App.Droid
                     {
                         Category.Insert(0, "-- Select Category --");
                     }
-                    //STEPref19.1.2 - bind the category to the spinner, set the ui properties and set the default select property
+                    // bind the categories to the spinner and select the saved one
                     CategorySpinnerAdapter adapter = new CategorySpinnerAdapter(Activity, Android.Resource.Layout.SimpleSpinnerDropDownItem, Category); adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                     spinner.Adapter = adapter;
                     AppPreferences data = new AppPreferences(mContext);
@@ -1357,7 +1348,6 @@ namespace EDGE4App.Droid
                     {
                         spinner.SetSelection(adapter.GetPosition(data.getKey("DefaultCategory")));
                     }
-                    //STEPref19.1.3 - perfom click here 
                     spinner.PerformClick();
                     TextView txtView = (TextView)(spinner.GetChildAt(0));
                     if (txtView != null)
@@ -1380,7 +1370,6 @@ namespace EDGE4App.Droid
                 {
                     tooltipBehavior.Close();
                 }
-                // STEPref19.8 - Method to load the data to unit spinner
                 LoadUnitOptions(true);
             }
             else
@@ -1389,10 +1378,9 @@ namespace EDGE4App.Droid
             }
         }
 
-        // STEP19ref.3 - bind the units to the spinner
+        // load the units of the saved category
         public async Task<bool> BindUnits(bool isOpen)
         {
-            // STEP19ref.3.1 - intialise the elements
             ((RelativeLayout)rootView.FindViewById(Resource.Id.Unit)).Enabled = true;
             ((RelativeLayout)rootView.FindViewById(Resource.Id.Sort)).Enabled = true;
             AppPreferences data = new AppPreferences(mContext);
@@ -1413,10 +1401,10 @@ namespace EDGE4App.Droid
             {
                 catId = Convert.ToInt16(CategoryObj.FirstOrDefault().CategoryID);
             }
-            // STEPref19.9.2 - then get all the units and list the units
+            // then get all the units and list them
             UnitsObjs = await objWebApi.PortfolioGraphUnitsListCall(Convert.ToInt16(portfolioId), catId);
             UnitsObjs = UnitsObjs.OrderBy(m => m.UnitName).ToList();
-            // STEPref19.9.3 - select which is selected in drop down()
+            // keep the saved unit if it is in the list, otherwise take the first
             if (!(UnitsObjs.Select(p => p.UnitName).Contains(data.getKey("DefaultUnit"))))
             {
                 data.saveKey("DefaultUnit", UnitsObjs.Select(p => p.UnitName).FirstOrDefault());
@@ -1430,13 +1418,10 @@ namespace EDGE4App.Droid
         private async void Category_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             // NOTE - Every chart options we get the data newly where need to call from backing side(service || backing class || dbaccess)because the options will be changed as per category and unit names
-            // STEP19ref.9.1 - create sender spinner
             Spinner Sender = (Spinner)sender;
             if (isUserCategoryAction)
             {
-                //STEP19ref.9.2 - get the items and initilaise as a prefer value in default category
                 AppPreferences data = new AppPreferences(mContext);
-                // STEP19ref.9.2.1 - create rlpgraph to refer the chart, text(main title) 
                 RelativeLayout RPortfolioGraph = rootView.FindViewById<RelativeLayout>(Resource.Id.PGraph);
                 TextView txtMainTitle = (TextView)rootView.FindViewById(Resource.Id.txtPortfolioTitle);
 
@@ -1446,34 +1431,31 @@ namespace EDGE4App.Droid
                     if (selectedParam != "-- Select Category --")
                     {
                         rootView.FindViewById<TextView>(Resource.Id.txtSelectedCategory).Text = selectedParam;
-                        //STEP19ref.9.2.2 - save the value in the preferance because same value will be called from another place using data.getkey
+                        // save the value in the preferences, because it is read again elsewhere through data.getKey
                         //passing the value will help to identify the exact category for the respective graph
                         data.saveKey("DefaultCategory", selectedParam);
                         string Sortvalues = data.getKey("Sorting");
                         var selectedCat = CategoryObj.Where(x => x.DeviceCategory == selectedParam);
 
-                        // STEPref19.9.3 - get the unit
+                        // get the category id
                         string categoryId = "0";
                         if (selectedCat.Count() != 0)
                         {
                             categoryId = selectedCat.FirstOrDefault().CategoryID.ToString();
                         }
-                        // STEPref19.9.1 - call progress dialog until unit data fetch
+                        // show the progress dialog until the units are fetched
                         if (!((HomeActivity)Activity).progressDialog.IsShowing)
                         {
                             ((HomeActivity)Activity).progressDialog.Show();
                         }
 
-                        // STEP19ref.9.4 - awaite the model to get the units list (RefSTEP19ref.3)
+                        // wait for the unit list
                         IsUnitsLoaded = await BindUnits(false);
-                        // STEP19ref.9.5 - set NeedWidgetsRefresh to true because widget will be loaded again(when user random over the sites)
+                        // the widgets are loaded again, so NeedWidgetsRefresh is set
                         NeedWidgetsRefresh = true;
-                        // STEP19ref.9.6 - set site id to 0
                         SiteId = 0;
-                        // STEP19ref.9.7 - check unit load once  done
                         if (IsUnitsLoaded)
                         {
-                            // STEP19ref.9.8 - call loadchartcontents
                             LoadChartContents("", rootView, RPortfolioGraph, selectedParam, categoryId, txtMainTitle);
                         }
 
@@ -1499,13 +1481,11 @@ namespace EDGE4App.Droid
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Sort).BringToFront();
         }
 
-        //STEPref19.9 - bind the data to units whenever , idon frame load and idonCategoryChange
+        // bind the units to the unit spinner
         public void LoadUnitOptions(bool isOpen)
         {
-            // STEPref19.9.1 - to load the data to unit spinner
             try
             {
-                //STEPref19.9.2 bind units dataList
                 if (UnitsObjs != null && UnitsObjs.Count > 0)
                 {
                     Units = UnitsObjs.Select(p => p.UnitName).OrderBy(p => p).ToList();
@@ -1515,15 +1495,13 @@ namespace EDGE4App.Droid
                     // With no units loaded, a single "No Data Available" entry is offered.
                     Units = new List<string> { "No Data Available" };
                 }
-                // STEPref19.9.3 - create spinner (declare spinner using findviewbyid recefer the id in .axml)
                 Spinner spinner = rootView.FindViewById<Spinner>(Resource.Id.spinUnit);
                 // Touching the unit spinner clears the sort flag, not the unit flag.
                 spinner.Touch += S_Touch;
                 isUserUnitAction = false;
-                // STEPref19.9.4 - initilaise the unitspinneradapter and assign the layout and list to it
                 UnitsSpinnerAdapter adapter = new UnitsSpinnerAdapter(Activity, Android.Resource.Layout.SimpleSpinnerDropDownItem, Units); adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                 spinner.Adapter = adapter;
-                // STEPref19.9.5 - set the selected options for the unitname(which was previously selected will be shown to user )
+                // select the unit chosen before
                 AppPreferences data = new AppPreferences(mContext);
                 if (!string.IsNullOrWhiteSpace(data.getKey("DefaultUnit")))
                     spinner.SetSelection(adapter.GetPosition(data.getKey("DefaultUnit")));
@@ -1545,16 +1523,13 @@ namespace EDGE4App.Droid
             }
         }
 
-        // STEP19ref.10 - when user select a unit - like RAT , Louvre, etc from unit dropdown this method is called 
+        // called when the user selects a unit from the unit drop-down
         private void Unit_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            // STEP19ref.9.1 - create sender spinner
             Spinner spinner = (Spinner)sender;
             if (isUserUnitAction)
             {
-                //STEP19ref.9.2 - get the items and initilaise as a prefer value in default category
                 AppPreferences pref = new AppPreferences(mContext);
-                // STEP19ref.9.2.1 - create rlpgraph to refer the chart, text(main title) 
                 TextView txtMainTitle = (TextView)rootView.FindViewById(Resource.Id.txtPortfolioTitle);
                 RelativeLayout RPortfolioGraph = rootView.FindViewById<RelativeLayout>(Resource.Id.PGraph);
                 string selectedUnit = spinner.GetItemAtPosition(e.Position).ToString();
@@ -1563,29 +1538,28 @@ namespace EDGE4App.Droid
                 pref.saveKey("DefaultUnit", selectedUnit);
                 string Sortvalues = pref.getKey("Sorting");
                 string selectedCategory = pref.getKey("DefaultCategory");
-                // STEPref19.9.3 - get the CategoryID
+                // get the category id
                 var selectedCat = CategoryObj.Where(x => x.DeviceCategory == selectedCategory);
                 string categoryId = "0";
                 if (selectedCat.Count() != 0)
                 {
                     categoryId = selectedCat.FirstOrDefault().CategoryID.ToString();
                 }
-                // STEPref19.9.4 - get the UnitID
+                // get the unit id
                 var selectedUnitObj = UnitsObjs.Where(x => x.UnitName == selectedUnit);
                 string unitId = "0";
                 if (selectedUnitObj.Count() != 0)
                 {
                     unitId = selectedUnitObj.FirstOrDefault().UnitID.ToString();
                 }
-                // STEPref19.9.5 - once get the unit and category id then call progressdialog
+                // with both ids known, show the progress dialog
                 if (!((HomeActivity)Activity).progressDialog.IsShowing)
                 {
                     ((HomeActivity)Activity).progressDialog.Show();
                 }
-                // STEPref19.9.6 - set nesWidgetRefresh to true because widget need to refresh as per cat and unit selected same way set the siteid to 0
+                // the widgets must be refreshed for the chosen category and unit, and the site id is reset to 0
                 NeedWidgetsRefresh = true;
                 SiteId = 0;
-                // STEP19ref.9.7 - call loadcontent for chart
                 LoadChartContents(unitId, rootView, RPortfolioGraph, selectedUnit, categoryId, txtMainTitle);
 
             }
@@ -1595,39 +1569,36 @@ namespace EDGE4App.Droid
                 // The next selection saves the unit and reloads the chart.
                 isUserUnitAction = true;
             }
-            // STEP19ref.9.8 - call the view group to hide the spinner text 
+            // hide the spinner text
             TextView txtView = (TextView)(spinner.GetChildAt(0));
             if (txtView != null)
             {
                 txtView.Visibility = ViewStates.Gone;
             }
-            // STEP19ref.9.9 - set all the widget to front within square
+            // bring the option panels to the front
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Cat).BringToFront();
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Unit).BringToFront();
             rootView.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.Sort).BringToFront();
         }
 
-        //STEP19ref.12 - call from pieChartFragment ref(STEP15.25) from touch event the refreshPortfolioGraphFromPieChartClick
-        //is called in portfolioGraph(herealso from user defined chart int gets passed)
+        // called from PieChartFragment when a doughnut chart is tapped
         public async void RefreshPortfolioGraphFromPieChartClick(int doughnutId)
         {
-            // STEPref19.4 - declare all the elements to call
             SiteId = 0;
             // Marks this bind as coming from the pie chart, so BindChartData keeps the doughnut
             // selection.
             fromPie = true;
-            // STEPref19.4.1 - call the service or getinformation 
             sitesList = await objCommonBL.GetSitesAsPerDonutChartId(doughnutId);
             pieChartSitesList = new List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>();
             List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result> LeftSitesLists = new List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result>();
             RelativeLayout RPortfolioGraph = (RelativeLayout)rootView.FindViewById(Resource.Id.PGraph);
             TextView txtMainTitle = (TextView)rootView.FindViewById(Resource.Id.txtPortfolioTitle);
-            // STEPref19.4.2 add pie chart sites to list
+            // the sites of the tapped doughnut chart
             pieChartSitesList.AddRange(newObjSites.Join(sitesList, item => item.siterefno.Trim(), site => site.Trim(),
                 (item, site) => item));
-            // STEPref19.4.3 - add all the data which is present in newobjsites and which is not in pie chartsiteslist
+            // and all the other sites
             LeftSitesLists.AddRange(newObjSites.Where(item => !pieChartSitesList.Contains(item)));
-            // STEPref19.4.4 - sort the value(if sort by region then request with region id ref; sort by nla then ref nlavalue
+            // sort both lists by region or by NLA
             AppPreferences data = new AppPreferences(mContext);
             string sortParam = data.getKey("Sorting");
             switch (sortParam)
@@ -1652,24 +1623,22 @@ namespace EDGE4App.Droid
                     }
             }
 
-            //STEPref19.4.5 - assign isselected properties , pie chart visibying locations
+            // the other sites are not selected
             foreach (usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result obj in LeftSitesLists)
             {
                 obj.IsSelected = false;
             }
 
-            //STEPref19.4.6 - assign isselected properties as true for the other locations
+            // the doughnut chart's sites are selected
             foreach (usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result obj in pieChartSitesList)
             {
                 obj.IsSelected = true;
             }
 
-            //STEPref19.4.7 - concate both list
             List<usp_EDGE4_GetPortfolioPerformanceGraphData_V1_Result> allcat = pieChartSitesList.Concat(LeftSitesLists).ToList();
 
-            //STEPref19.4.8 - call the binchartdata method (ref STEP19.14)
             BindChartData(allcat, "", rootView, RPortfolioGraph, pieChartSitesList.Distinct().Select(p => p.siterefno).Distinct().Count(), txtMainTitle);
-            // STEPref19.4.9 - must to reset this value to empty if not will load full data  to widget
+            // this must be reset to empty, otherwise the full data is loaded into the widgets
             stationNumber = string.Empty;
         }
         #endregion
