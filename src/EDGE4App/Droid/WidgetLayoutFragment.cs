@@ -1,6 +1,5 @@
 namespace EDGE4App.Droid
 {
-    using Android.App;
     using Android.Content;
     using Android.OS;
     using Android.Support.V4.App;
@@ -45,8 +44,8 @@ namespace EDGE4App.Droid
         {
             base.OnCreate(savedInstanceState);
 
-            (((Activity)this.Activity).Application as MyApplication).WidgetCount = 0;
-            (((Activity)this.Activity).Application as MyApplication).WidgetNo = 0;
+            (this.Activity.Application as MyApplication).WidgetCount = 0;
+            (this.Activity.Application as MyApplication).WidgetNo = 0;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -176,7 +175,7 @@ namespace EDGE4App.Droid
             {
                 return;
             }
-            (((Activity)this.Activity).Application as MyApplication).WidgetList = new List<string>();
+            (this.Activity.Application as MyApplication).WidgetList = new List<string>();
 
             // Entries with an empty name are dropped here. The blank branch inside the loop is
             // therefore reached only by entries whose name is not empty and whose WidgetId is 0.
@@ -194,19 +193,19 @@ namespace EDGE4App.Droid
                 var rennerenAlertWi = widgets.Where(w => w.WidgetId == 14).FirstOrDefault();
                 if (rennerenAlertWi != null)
                 {
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Visible;
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Visible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Visible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Visible;
                 }
                 else
                 {
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Invisible;
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Invisible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Invisible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Invisible;
                 }
             }
             else
             {
-                (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Visible;
-                (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Invisible;
+                this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Visible;
+                this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Invisible;
             }
 
             // Each branch adds its fragment to the slot's frame, counts it in the application's
@@ -227,9 +226,9 @@ namespace EDGE4App.Droid
 
                     var marsTransaction = FragmentManager.BeginTransaction();
                     marsTransaction.Add(item.ContainerId, mars, "MARS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("MARS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("MARS");
                     marsTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
                     
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -246,9 +245,9 @@ namespace EDGE4App.Droid
                     pie.DefaultName = "DONUT CHART";
                     var pieTransaction = FragmentManager.BeginTransaction();
                     pieTransaction.Add(item.ContainerId, pie, "PIE");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("PIE");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("PIE");
                     pieTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -265,9 +264,9 @@ namespace EDGE4App.Droid
                     var weatherTransaction = FragmentManager.BeginTransaction();
                     this.weatherContainerId = item.ContainerId;
                     weatherTransaction.Add(item.ContainerId, weatherWidget, "WEATHER");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("WEATHER");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("WEATHER");
                     weatherTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -285,7 +284,7 @@ namespace EDGE4App.Droid
                     // No tag is given, so FindFragmentByTag cannot reach this fragment.
                     caseStudyTransaction.Add(item.ContainerId, caseStudy);
                     caseStudyTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -307,7 +306,7 @@ namespace EDGE4App.Droid
                     var leaderBoardTransaction = FragmentManager.BeginTransaction();
                     leaderBoardTransaction.Add(item.ContainerId, lb);
                     leaderBoardTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -336,7 +335,7 @@ namespace EDGE4App.Droid
                         sitegenerationTransaction.Commit();
                         SiteGenerationCountIncrement++;
                         SiteGenerationInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -349,7 +348,7 @@ namespace EDGE4App.Droid
                         var sitegenerationTransaction = FragmentManager.BeginTransaction();
                         sitegenerationTransaction.Add(item.ContainerId, siteGenerationFragment, "SITEGENERATION");
                         sitegenerationTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -374,11 +373,11 @@ namespace EDGE4App.Droid
                         ecoTrackFragment.DefaultName = ecoTrackInstanceList[EcoTrackCountIncrement].WidgetTitle;
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, ecoTrackFragment, "ECOTRACK" + EcoTrackCountIncrement);
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOTRACK" + EcoTrackCountIncrement);
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOTRACK" + EcoTrackCountIncrement);
                         widgetTransaction.Commit();
                         EcoTrackCountIncrement++;
                         EcoTrackInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -392,9 +391,9 @@ namespace EDGE4App.Droid
                         // The default instance uses the bare ECOTRACK tag. The scroll handler only
                         // looks for indexed tags, so it never matches this one.
                         widgetTransaction.Add(item.ContainerId, ecoTrackFragment, "ECOTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOTRACK");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -417,11 +416,11 @@ namespace EDGE4App.Droid
                         // Every ECOEYE slot shares one tag, so FindFragmentByTag returns only one
                         // of them.
                         widgetTransaction.Add(item.ContainerId, ecoEyeFragment, "ECOEYE");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOEYE");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOEYE");
                         widgetTransaction.Commit();
                         EcoEyeCountIncrement++;
                         EcoEyeInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -433,9 +432,9 @@ namespace EDGE4App.Droid
                         ecoEyeFragment.DefaultName = "ECO EYE";
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, ecoEyeFragment, "ECOEYE");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOEYE");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOEYE");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -455,9 +454,9 @@ namespace EDGE4App.Droid
                     // The tag spelling "SITEDATE" is also what is recorded in WidgetList, so any
                     // lookup must use this same spelling.
                     siteDataTransaction.Add(item.ContainerId, siteDataFragment, "SITEDATE");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("SITEDATE");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("SITEDATE");
                     siteDataTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -474,9 +473,9 @@ namespace EDGE4App.Droid
                     electricityConsumptionFragment.DefaultName = "ELECTRICITY";
                     var electricityTransaction = FragmentManager.BeginTransaction();
                     electricityTransaction.Add(item.ContainerId, electricityConsumptionFragment, "ELECTRICITY");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ELECTRICITY");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ELECTRICITY");
                     electricityTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -493,9 +492,9 @@ namespace EDGE4App.Droid
                     gasWaterConsumptionFragment.DefaultName = "WATER & GAS";
                     var gasWaterTransaction = FragmentManager.BeginTransaction();
                     gasWaterTransaction.Add(item.ContainerId, gasWaterConsumptionFragment, "GAS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("GAS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("GAS");
                     gasWaterTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack myContainer = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (myContainer != null)
@@ -516,11 +515,11 @@ namespace EDGE4App.Droid
                         starTrackFragment.DefaultName = starTrackInstanceList[StarTrackEyeCountIncrement].WidgetTitle;
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("STARTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
                         StarTrackEyeCountIncrement++;
                         StarTrackInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -532,9 +531,9 @@ namespace EDGE4App.Droid
                         starTrackFragment.DefaultName = "STAR TRACK";
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("STARTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -555,9 +554,9 @@ namespace EDGE4App.Droid
 
                     var ecoAlertWidgetTransaction = FragmentManager.BeginTransaction();
                     ecoAlertWidgetTransaction.Add(item.ContainerId, EcoaAlertsFragment, "ECOALERTS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOALERTS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ECOALERTS");
                     ecoAlertWidgetTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -575,9 +574,9 @@ namespace EDGE4App.Droid
 
                     var ecosavingsTransaction = FragmentManager.BeginTransaction();
                     ecosavingsTransaction.Add(item.ContainerId, EcoSavingsFragment, "ECOSAVINGS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOSAVINGS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ECOSAVINGS");
                     ecosavingsTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -597,9 +596,9 @@ namespace EDGE4App.Droid
 
                     var helioAlertWidgetTransaction = FragmentManager.BeginTransaction();
                     helioAlertWidgetTransaction.Add(item.ContainerId, helioAlertSummaryFragment, "HELIOSSUMMARY");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("HELIOSSUMMARY");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("HELIOSSUMMARY");
                     helioAlertWidgetTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -619,7 +618,7 @@ namespace EDGE4App.Droid
                         var blankTransaction = FragmentManager.BeginTransaction();
                         blankTransaction.Add(item.ContainerId, blank);
                         blankTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
 
                         WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                         if (container != null)
@@ -682,13 +681,13 @@ namespace EDGE4App.Droid
         {
             base.OnResume();
 
-            var alert = (((Activity)this.Activity).Application as MyApplication).Alert;
+            var alert = (this.Activity.Application as MyApplication).Alert;
 
             if (alert != null)
             {
                 if (alert.IsAcknowledged == false && !string.IsNullOrEmpty(alert.AcknowledgeComment))
                 {
-                    var response = await (((Activity)this.Activity).Application as MyApplication).
+                    var response = await (this.Activity.Application as MyApplication).
                         WidgetViewModel.UpdateAlert(Convert.ToInt32(alert.AlertID), false, alert.AcknowledgeComment,
                         ((HomeActivity)this.Activity).loginId, DateTime.Now);
                 }
@@ -697,7 +696,7 @@ namespace EDGE4App.Droid
                 // UpdateAlert is called twice.
                 if (alert.IsAcknowledgedWithoutCommnet == true && !string.IsNullOrEmpty(alert.AcknowledgeComment))
                 {
-                    var response = await (((Activity)this.Activity).Application as MyApplication).
+                    var response = await (this.Activity.Application as MyApplication).
                         WidgetViewModel.UpdateAlert(Convert.ToInt32(alert.AlertID), false, alert.AcknowledgeComment,
                         ((HomeActivity)this.Activity).loginId, DateTime.Now);
                 }
@@ -721,7 +720,7 @@ namespace EDGE4App.Droid
                 }
 
 
-                (((Activity)this.Activity).Application as MyApplication).Alert = null;
+                (this.Activity.Application as MyApplication).Alert = null;
             }
         }
 
@@ -824,8 +823,8 @@ namespace EDGE4App.Droid
             try
             {
 
-                if ((((Activity)this.Activity).Application as MyApplication).IsPortfolioLoad == true ||
-                    (((Activity)this.Activity).Application as MyApplication).IsSiteLoaded == true)
+                if ((this.Activity.Application as MyApplication).IsPortfolioLoad == true ||
+                    (this.Activity.Application as MyApplication).IsSiteLoaded == true)
                 {
                     //PieChartFragment
                     var pieChartFragment = this.FragmentManager.FindFragmentByTag("PIE");
@@ -834,7 +833,7 @@ namespace EDGE4App.Droid
                         var fragPieChart = (PieChartFragment)pieChartFragment;
                         if (fragPieChart != null && fragPieChart.tooltipBehavior != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragPieChart.tooltipBehavior).Close();
+                            fragPieChart.tooltipBehavior.Close();
                         }
                     }
                     // The same id-sorted instance list as in GenerateWidgets gives the count of
@@ -849,7 +848,7 @@ namespace EDGE4App.Droid
                             var fragEcoTrackChart = (EcoTrackFragment)ecoTrackFragment;
                             if (fragEcoTrackChart != null && fragEcoTrackChart.tooltipBehaviorLineEcoTrack != null)
                             {
-                                ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragEcoTrackChart.tooltipBehaviorLineEcoTrack).Close();
+                                fragEcoTrackChart.tooltipBehaviorLineEcoTrack.Close();
                             }
                         }
                     }
@@ -860,7 +859,7 @@ namespace EDGE4App.Droid
                         var fragElectricity = (ElectricityConsumptionFragment)electricityConsumptionFragment;
                         if (fragElectricity != null && fragElectricity.tooltipBehaviorElectricity != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragElectricity.tooltipBehaviorElectricity).Close();
+                            fragElectricity.tooltipBehaviorElectricity.Close();
                         }
                     }
                     var gasFragment = this.FragmentManager.FindFragmentByTag("GAS");
@@ -869,11 +868,11 @@ namespace EDGE4App.Droid
                         var fragGasWaterConsumtion = (GasWaterConsumtionFragment)gasFragment;
                         if (fragGasWaterConsumtion != null && fragGasWaterConsumtion.tooltipBehaviorGas != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragGasWaterConsumtion.tooltipBehaviorGas).Close();
+                            fragGasWaterConsumtion.tooltipBehaviorGas.Close();
                         }
                         if (fragGasWaterConsumtion != null && fragGasWaterConsumtion.tooltipBehaviorWater != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragGasWaterConsumtion.tooltipBehaviorWater).Close();
+                            fragGasWaterConsumtion.tooltipBehaviorWater.Close();
                         }
                     }
                     var marsFragment = this.FragmentManager.FindFragmentByTag("MARS");
@@ -882,7 +881,7 @@ namespace EDGE4App.Droid
                         var fragMarsChart = (MarsSummaryFragment)marsFragment;
                         if (fragMarsChart != null && fragMarsChart.tooltipBehaviorMars != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragMarsChart.tooltipBehaviorMars).Close();
+                            fragMarsChart.tooltipBehaviorMars.Close();
                         }
                     }
                 }
@@ -922,11 +921,10 @@ namespace EDGE4App.Droid
                             var targetView = (FrameLayout)v;
                             var sourceView = (View)e.LocalState;
 
-                            var childItem = ((FrameLayout)v);
                             // A target whose Tag is widget id 0 refuses the drop and no swap
                             // happens. A blank-filled frame has a null Tag and passes this test,
                             // but it has no drag listener, so it never receives a drop.
-                            if (childItem != null && childItem.Tag != null && childItem.Tag.ToString().Split('-')[0] == "0")
+                            if (targetView != null && targetView.Tag != null && targetView.Tag.ToString().Split('-')[0] == "0")
                             {
                                 return true;
                             }
@@ -963,16 +961,16 @@ namespace EDGE4App.Droid
                                     if (frameItem1.Tag != null && frameItem1.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem1.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout2 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget2);
@@ -985,17 +983,17 @@ namespace EDGE4App.Droid
                                     if (frameItem2.Tag != null && frameItem2.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem2.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
 
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout3 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget3);
@@ -1008,16 +1006,16 @@ namespace EDGE4App.Droid
                                     if (frameItem3.Tag != null && frameItem3.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem3.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout4 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget4);
@@ -1030,16 +1028,16 @@ namespace EDGE4App.Droid
                                     if (frameItem4.Tag != null && frameItem4.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem4.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout5 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget5);
@@ -1052,16 +1050,16 @@ namespace EDGE4App.Droid
                                     if (frameItem5.Tag != null && frameItem5.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem5.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout6 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget6);
@@ -1074,16 +1072,16 @@ namespace EDGE4App.Droid
                                     if (frameItem6.Tag != null && frameItem6.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem6.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout7 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget7);
@@ -1096,16 +1094,16 @@ namespace EDGE4App.Droid
                                     if (frameItem7.Tag != null && frameItem7.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem7.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout8 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget8);
@@ -1118,16 +1116,16 @@ namespace EDGE4App.Droid
                                     if (frameItem8.Tag != null && frameItem8.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem8.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
                             // This is always true here, because eight entries have been appended.
                             // Substring(1) drops only the leading comma.
