@@ -111,15 +111,15 @@ namespace EDGE4App.Droid
             // LoadChartContents is async void, so OnCreateView returns before any data arrives and
             // the handlers below are attached straight away.
             LoadChartContents("", rootView, layout, "", unit, category, tSiteTitle);
-            ImageView ScreenCapture = (ImageView)rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
+            ImageView ScreenCapture = rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
             ScreenCapture.Click += imgSreenCapture_Click;
-            RelativeLayout linearLayoutCategory = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutCategory);
+            RelativeLayout linearLayoutCategory = rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutCategory);
             linearLayoutCategory.Click += CategoryImage_Click;
-            RelativeLayout linearLayoutUnit = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutUnit);
+            RelativeLayout linearLayoutUnit = rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutUnit);
             linearLayoutUnit.Click += UnitImage_Click;
-            Spinner CategorySpinner = (Spinner)rootView.FindViewById<Spinner>(Resource.Id.spinnerCategory);
+            Spinner CategorySpinner = rootView.FindViewById<Spinner>(Resource.Id.spinnerCategory);
             CategorySpinner.ItemSelected += Category_ItemSelected;
-            Spinner UnitSpinner = (Spinner)rootView.FindViewById<Spinner>(Resource.Id.spinnerUnits);
+            Spinner UnitSpinner = rootView.FindViewById<Spinner>(Resource.Id.spinnerUnits);
             UnitSpinner.ItemSelected += Unit_ItemSelected;
 
 
@@ -139,7 +139,7 @@ namespace EDGE4App.Droid
             try
             {
                 ((MyApplication)this.Activity.Application).IsSiteLoaded = false;
-                ImageView ScreenCapture = (ImageView)rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
+                ImageView ScreenCapture = rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
                 ScreenCapture.Enabled = true;
                 // Legends and unit label are hidden while loading. SortAndBindChart shows them
                 // again only when there is data to plot.
@@ -786,7 +786,7 @@ namespace EDGE4App.Droid
 
                 // The electricity widget is found through the activity's SupportFragmentManager.
                 // The others use this fragment's FragmentManager.
-                var electricityFragment = ((HomeActivity)((HomeActivity)this.Activity)).SupportFragmentManager.FindFragmentByTag("ELECTRICITY");
+                var electricityFragment = ((HomeActivity)this.Activity).SupportFragmentManager.FindFragmentByTag("ELECTRICITY");
                 if (electricityFragment != null)
                 {
                     ElectricityConsumptionFragment fragView = (ElectricityConsumptionFragment)electricityFragment;
@@ -1064,10 +1064,10 @@ namespace EDGE4App.Droid
             Date date = new Date();
             string externalStorage = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
             string pngName = "SiteGraph" + " " + Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date) + ".png";
-            string PngUploadUrl = Path.Combine(externalStorage, pngName);
-            if (IOFile.Exists(PngUploadUrl))
+            string pngPath = Path.Combine(externalStorage, pngName);
+            if (IOFile.Exists(pngPath))
             {
-                IOFile.Delete(PngUploadUrl);
+                IOFile.Delete(pngPath);
             }
             if (!IODirectory.Exists(externalStorage))
             {
@@ -1078,20 +1078,19 @@ namespace EDGE4App.Droid
             // A white background is painted before capture so transparent areas do not come out
             // black in the JPEG.
             rootView.SetBackgroundColor(Android.Graphics.Color.White);
-            var rootImage = rootView;
-            var drawingCache = rootImage.GetDrawingCache(true);
+            var drawingCache = rootView.GetDrawingCache(true);
             // The drawing cache is copied before it is disabled, so the bitmap stays usable after
             // the cache is released.
             Bitmap bitmap2 = Bitmap.CreateBitmap(drawingCache);
-            rootImage.DrawingCacheEnabled = false;
+            rootView.DrawingCacheEnabled = false;
 
-            using (var os = new FileStream(PngUploadUrl, FileMode.CreateNew))
+            using (var os = new FileStream(pngPath, FileMode.CreateNew))
             {
                 bitmap2.Compress(Bitmap.CompressFormat.Jpeg, 95, os);
             }
             // The media scanner broadcast makes the new file show up in gallery apps.
             Intent scanIntent = new Intent(Intent.ActionMediaScannerScanFile);
-            Uri fileUri = Uri.FromFile(new JavaFile(PngUploadUrl));
+            Uri fileUri = Uri.FromFile(new JavaFile(pngPath));
 
             scanIntent.SetData(fileUri);
             Activity.SendBroadcast(scanIntent);
@@ -1120,10 +1119,8 @@ namespace EDGE4App.Droid
                     // item would already be selected and picking it would not fire a change.
                     // Category_ItemSelected ignores the placeholder.
                     if (CategoryObj.Count == 1) { Category.Insert(0, "-- Select Category --"); }
-                    // 17367049 is the raw Android resource id used for both the item and dropdown
-                    // layouts.
-                    var adapterCategoryList = new PortfolioGraphFragment.CategorySpinnerAdapter(Activity, 17367049, Category);
-                    adapterCategoryList.SetDropDownViewResource(17367049);
+                    var adapterCategoryList = new PortfolioGraphFragment.CategorySpinnerAdapter(Activity, Android.Resource.Layout.SimpleSpinnerDropDownItem, Category);
+                    adapterCategoryList.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                     spinnerCategoryPortfoliolist.Adapter = adapterCategoryList;
 
                     AppPreferences appData = new AppPreferences(mContext);
@@ -1243,8 +1240,8 @@ namespace EDGE4App.Droid
 
                 Spinner spinnerUnitPortfoliolist = rootView.FindViewById<Spinner>(Resource.Id.spinnerUnits);
 
-                var adapterUnitList = new PortfolioGraphFragment.UnitsSpinnerAdapter(Activity, 17367049, Units);
-                adapterUnitList.SetDropDownViewResource(17367049);
+                var adapterUnitList = new PortfolioGraphFragment.UnitsSpinnerAdapter(Activity, Android.Resource.Layout.SimpleSpinnerDropDownItem, Units);
+                adapterUnitList.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                 spinnerUnitPortfoliolist.Adapter = adapterUnitList;
 
                 AppPreferences appData = new AppPreferences(mContext);
@@ -1360,7 +1357,7 @@ namespace EDGE4App.Droid
             }
             rootView.FindViewById<ImageView>(Resource.Id.linearImageCategory).Visibility = ViewStates.Visible;
             rootView.FindViewById<ImageView>(Resource.Id.linearImageUnit).Visibility = ViewStates.Visible;
-            ImageView ScreenCapture = (ImageView)rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
+            ImageView ScreenCapture = rootView.FindViewById<ImageView>(Resource.Id.btnSscreenCapture);
             ScreenCapture.Enabled = false;
 
             rootView.FindViewById<View>(Resource.Id.view1).Visibility = ViewStates.Invisible;
