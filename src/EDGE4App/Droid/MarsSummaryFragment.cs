@@ -78,7 +78,7 @@ namespace EDGE4App.Droid
 
 	public async void LoadMARSSummaryData(string _dateOfInterest)
     {
-		ProgressDialog progressDialog = new ProgressDialog(Activity, 1);
+		ProgressDialog progressDialog = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
 		progressDialog.SetMessage("Please wait...");
 		progressDialog.SetCancelable(false);
 
@@ -583,7 +583,7 @@ namespace EDGE4App.Droid
 			if (string.IsNullOrEmpty(siteRefNo))
 				Portfolio_popup(imageClick);
 			else
-				Siet_popup(imageClick);
+				Site_popup(imageClick);
 		}
 		catch (System.Exception ex)
 		{
@@ -603,8 +603,8 @@ namespace EDGE4App.Droid
 		// Popup size is a fraction of the screen size read in OnCreate. For example, a 1080×1920
 		// screen gives a 918×1632 popup. Convert.ToInt16 throws above 32767 px, which is far
 		// beyond real screens.
-		int popViewWidth = (int)Convert.ToInt16(widthInpx * 0.85);
-		int popViewHeight = (int)Convert.ToInt16(heightInpx * 0.85);
+		int popViewWidth = Convert.ToInt16(widthInpx * 0.85);
+		int popViewHeight = Convert.ToInt16(heightInpx * 0.85);
 
 		dayPop.Width = popViewWidth;
 		dayPop.Height = popViewHeight;
@@ -861,7 +861,7 @@ namespace EDGE4App.Droid
 	#endregion
 
 	#region Site_popup
-	private void Siet_popup(ImageView imageClick)
+	private void Site_popup(ImageView imageClick)
 	{
 		LinearLayout vertical = new LinearLayout(base.Activity);
 		vertical.SetBackgroundColor(Color.ParseColor("#FFFFFF"));
@@ -869,8 +869,8 @@ namespace EDGE4App.Droid
 		PopupWindow dayPop = new PopupWindow(base.Activity);
 		#region Popup Dimensions
 		commentsList = objMarBL.ConvertMarSummaryWidgetObjectSiteWise(marsCommentsForPdf);
-		int popViewWidth = (int)Convert.ToInt16(widthInpx * 0.9);
-		int popViewHeight = (int)Convert.ToInt16(heightInpx * 0.85);
+		int popViewWidth = Convert.ToInt16(widthInpx * 0.9);
+		int popViewHeight = Convert.ToInt16(heightInpx * 0.85);
 
 		dayPop.Width = popViewWidth;
 		dayPop.Height = popViewHeight;
@@ -1107,7 +1107,7 @@ namespace EDGE4App.Droid
 		TableLayout MarsChartTableLayout = new TableLayout(base.Activity);
 		TableRow MarsChartTableRows = new TableRow(base.Activity);       
 
-		View view = ((Activity)base.Activity).LayoutInflater.Inflate(Resource.Layout.mars_comments_chart, null);
+		View view = base.Activity.LayoutInflater.Inflate(Resource.Layout.mars_comments_chart, null);
 
 		TableRow.LayoutParams viewparams = new TableRow.LayoutParams(popViewWidth, ViewGroup.LayoutParams.WrapContent);
 		MarsChartTableRows.AddView(view, viewparams);
@@ -1171,7 +1171,7 @@ namespace EDGE4App.Droid
 		{ System.IO.Directory.CreateDirectory(sdcard); }
 
 		Java.Util.Date date = new Java.Util.Date();
-		string timeStamp = (string)Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
+		string timeStamp = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 		string downloadsdirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 		// FileName builds the name from timeStamp. The name is reused both for
 		// the path on disk and as the title passed to OutputInfoMARS.
@@ -1277,9 +1277,9 @@ namespace EDGE4App.Droid
 		public double Result { get; set; }
 		public string CommentBy { get; set; }
 
-		public MonthResult(string month, double result)
+		public MonthResult(string commentBy, double result)
 		{
-			this.CommentBy = month;
+			this.CommentBy = commentBy;
 			this.Result = result;
 		}
 
