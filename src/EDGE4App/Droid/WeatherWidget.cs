@@ -75,7 +75,7 @@ namespace EDGE4App.Droid
         /// </summary>
         public async Task<bool> LoadWeatherWidget(int donutChartSetupID, string _dateOfInterest, Android.Widget.TableLayout tableLayout, Android.Widget.LinearLayout lSubStation, string weatherStationNumber, Android.Widget.LinearLayout rootLayout, Android.Widget.HorizontalScrollView hsv)
         {
-            ProgressDialog progressDialog = new ProgressDialog(Activity, 1);
+            ProgressDialog progressDialog = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
             progressDialog.SetMessage("Please wait...");
             progressDialog.SetCancelable(false);
             progressDialog.SetCanceledOnTouchOutside(false);
@@ -254,11 +254,11 @@ namespace EDGE4App.Droid
 
                 // Scrolls back to the first card after a rebuild.
                 rootLayout.FindViewById<HorizontalScrollView>(Resource.Id.scrollView12).FullScroll(FocusSearchDirection.Left);
-                var animus1 = rootView.FindViewById<ImageView>(Resource.Id.swipelefticon);
-                animus1.Visibility = ViewStates.Visible;
+                var swipeIcon = rootView.FindViewById<ImageView>(Resource.Id.swipelefticon);
+                swipeIcon.Visibility = ViewStates.Visible;
                 Android.Views.Animations.Animation objAnimation = AnimationUtils.LoadAnimation(this.Activity, Resource.Animation.animate);
-                animus1.StartAnimation(objAnimation);
-                animus1.PostDelayed(() => animus1.Visibility = ViewStates.Invisible, 500);
+                swipeIcon.StartAnimation(objAnimation);
+                swipeIcon.PostDelayed(() => swipeIcon.Visibility = ViewStates.Invisible, 500);
             }
             else
             {
@@ -373,34 +373,34 @@ namespace EDGE4App.Droid
             if (string.IsNullOrEmpty(siteRefNo))
             {
                 Android.Widget.TableLayout tv = (Android.Widget.TableLayout)sender;
-                int? stationition = Convert.ToInt32(tv.Id);
+                int? stationNumber = Convert.ToInt32(tv.Id);
                 Android.Widget.LinearLayout rootLayout = rootView.FindViewById<LinearLayout>(Resource.Id.tblView);
                 var tableMain = (Android.Widget.TableLayout)rootView.FindViewById(Resource.Id.other_stations_table);
 
-                if (stationition != null)
+                if (stationNumber != null)
                 {
                     // Re-selects the station from the weatherData already loaded, without another
                     // service call. The clicked station number replaces the empty selection used
                     // on first load.
-                    objModel = objWeatherBL.ConvertToWeatherWidgetObject(weatherData, stationition.ToString());
+                    objModel = objWeatherBL.ConvertToWeatherWidgetObject(weatherData, stationNumber.ToString());
                     BindWeatherWidget(objModel, rootLayout);
 
                     // The other fragments are refreshed only when the station actually changes.
                     // prevWeatherStationNumber records the last station pushed to them, so
                     // repeated clicks on the same station only re-bind this widget.
-                    if (prevWeatherStationNumber != stationition.Value.ToString())
+                    if (prevWeatherStationNumber != stationNumber.Value.ToString())
                     {
                         var MARSFragment = FragmentManager.FindFragmentByTag("MARS");
                         if (MARSFragment != null)
                         {
-                            ((MarsSummaryFragment)(MARSFragment)).RefreshMARSSummary(stationition.Value, "Weather");
+                            ((MarsSummaryFragment)(MARSFragment)).RefreshMARSSummary(stationNumber.Value, "Weather");
                         }
                         var fragment = FragmentManager.FindFragmentByTag("Portfolio");
                         if (fragment != null)
                         {
-                            ((PortfolioGraphFragment)(fragment)).RefreshPortfolioGraphFromWeatherWidget(stationition.Value.ToString());
+                            ((PortfolioGraphFragment)(fragment)).RefreshPortfolioGraphFromWeatherWidget(stationNumber.Value.ToString());
                         }
-                        prevWeatherStationNumber = stationition.Value.ToString();
+                        prevWeatherStationNumber = stationNumber.Value.ToString();
                     }
                 }
             }
@@ -414,11 +414,11 @@ namespace EDGE4App.Droid
                 // The Tag is set by BindTopGrid only when the top grid has rows. It holds the
                 // station number, which comes back from Java as a Java.Lang.String, so the cast
                 // relies on that call having already run.
-                string nsi = ((Java.Lang.String)tableLayout.Tag).ToString();
+                string stationNumber = ((Java.Lang.String)tableLayout.Tag).ToString();
 
                 // Compares against the same prevWeatherStationNumber as station_click, so both
                 // click paths share one "last pushed station".
-                if (prevWeatherStationNumber != nsi)
+                if (prevWeatherStationNumber != stationNumber)
                 {
                     // call MARS charts
                     var MARSFragment = FragmentManager.FindFragmentByTag("MARS");
@@ -432,7 +432,7 @@ namespace EDGE4App.Droid
                         ((PortfolioGraphFragment)(fragment)).RefreshPortfolioGraphFromWeatherWidget(((Java.Lang.String)tableLayout.Tag).ToString());
                     }
 
-                    prevWeatherStationNumber = nsi;
+                    prevWeatherStationNumber = stationNumber;
                 }
             }
         }
