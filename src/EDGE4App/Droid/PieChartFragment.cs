@@ -449,7 +449,7 @@ namespace EDGE4App.Droid
                     // Sizes are fractions of the main layout's height, e.g. a 1000 px height gives
                     // a 300 px minimum tile height. They are read while the layout is live, so
                     // they come out as zero before layout has happened.
-                    LstPieLayout.SetMinimumHeight((int)Convert.ToInt16(lmain.Height * 0.3));
+                    LstPieLayout.SetMinimumHeight(Convert.ToInt16(lmain.Height * 0.3));
                     LstPieLayout.SetBackgroundColor(Resources.GetColor(Android.Resource.Color.White));
                     TableRow SubPieRow1 = new TableRow(Activity);
                     LstPieLayout.Click += station_click;

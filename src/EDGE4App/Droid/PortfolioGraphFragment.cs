@@ -116,9 +116,9 @@ namespace EDGE4App.Droid
         {
             public double? Result { get; set; }
             public string SiteName { get; set; }
-            public MonthResult(string month, double result)
+            public MonthResult(string siteName, double result)
             {
-                SiteName = month;
+                SiteName = siteName;
                 Result = result;
             }
         }
@@ -1160,10 +1160,8 @@ namespace EDGE4App.Droid
             rootView.DrawingCacheEnabled = true;
             rootView.SetBackgroundColor(Android.Graphics.Color.White);
 
-            View v1 = rootView;
-
-            Android.Graphics.Bitmap bitmap = Android.Graphics.Bitmap.CreateBitmap(v1.GetDrawingCache(true));
-            v1.DrawingCacheEnabled = false;
+            Android.Graphics.Bitmap bitmap = Android.Graphics.Bitmap.CreateBitmap(rootView.GetDrawingCache(true));
+            rootView.DrawingCacheEnabled = false;
 
             // open a FileStream on the path the bitmap is saved to
             using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.CreateNew))

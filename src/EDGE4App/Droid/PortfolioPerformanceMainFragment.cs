@@ -78,10 +78,10 @@ namespace EDGE4App.Droid
         {
           activity.siteMenu.Visibility = Android.Views.ViewStates.Visible;
           if (IsRenneren) {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Consumption Graph";
+            activity.FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Consumption Graph";
             }
           else {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Review MARS Report";
+            activity.FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Review MARS Report";
             }
         }
         SiteGraphFragment siteFragment = new SiteGraphFragment();

@@ -451,7 +451,7 @@ namespace EDGE4App.Droid
                                 }
                                 if (values.Count() > 1)
                                 {
-                                    tvmwaterValUOM.Text = tvmwaterValUOM.Text = newObjSemiCircle.MATWater.ToString().Split('|')[1];
+                                    tvmwaterValUOM.Text = newObjSemiCircle.MATWater.ToString().Split('|')[1];
                                 }
                                 else
                                 {

@@ -52,7 +52,7 @@ namespace EDGE4App.Droid
             {
                 var fragment = FragmentManager.FindFragmentById(Resource.Id.widget_container);
                 if (fragment != null)
-                    Utils.NestedScroll((ScrollView)((WidgetLayoutFragment)fragment).mainScrollView, listview);
+                    Utils.NestedScroll(((WidgetLayoutFragment)fragment).mainScrollView, listview);
             }
 
             objSiteDataBL = new SiteDataBL();
