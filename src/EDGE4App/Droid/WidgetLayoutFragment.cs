@@ -109,7 +109,7 @@ namespace EDGE4App.Droid
             int EcoTrackCountIncrement = 0;
             int EcoTrackInstanceCount = 0;
 
-            int StarTrackEyeCountIncrement = 0;
+            int StarTrackCountIncrement = 0;
             int StarTrackInstanceCount = 0;
             if (level == "P")
             {
@@ -511,13 +511,13 @@ namespace EDGE4App.Droid
                         starTrackFragment.portfolioId = this.portfolioId;
                         starTrackFragment.dateOfInterest = this.dateOfInterest;
                         starTrackFragment.siteRefNo = this.siteRefNo;
-                        starTrackFragment.widgetSetUpId = starTrackInstanceList[StarTrackEyeCountIncrement].WidgetSetupID;
-                        starTrackFragment.DefaultName = starTrackInstanceList[StarTrackEyeCountIncrement].WidgetTitle;
+                        starTrackFragment.widgetSetUpId = starTrackInstanceList[StarTrackCountIncrement].WidgetSetupID;
+                        starTrackFragment.DefaultName = starTrackInstanceList[StarTrackCountIncrement].WidgetTitle;
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
                         (this.Activity.Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
-                        StarTrackEyeCountIncrement++;
+                        StarTrackCountIncrement++;
                         StarTrackInstanceCount--;
                         ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
@@ -545,15 +545,15 @@ namespace EDGE4App.Droid
                 else if (item.WidgetId == 14)
                 {
                     // OnResume reloads this fragment by the tag ECOALERTS.
-                    EcoAlertsFragment EcoaAlertsFragment = new EcoAlertsFragment();
-                    EcoaAlertsFragment.portfolioId = this.portfolioId;
-                    EcoaAlertsFragment.dateOfInterest = this.dateOfInterest;
-                    EcoaAlertsFragment.siteRefNo = this.siteRefNo;
-                    EcoaAlertsFragment.loginId = ((HomeActivity)this.Activity).loginId;
-                    EcoaAlertsFragment.DefaultName = "ECO ALERTS";
+                    EcoAlertsFragment ecoAlertsFragment = new EcoAlertsFragment();
+                    ecoAlertsFragment.portfolioId = this.portfolioId;
+                    ecoAlertsFragment.dateOfInterest = this.dateOfInterest;
+                    ecoAlertsFragment.siteRefNo = this.siteRefNo;
+                    ecoAlertsFragment.loginId = ((HomeActivity)this.Activity).loginId;
+                    ecoAlertsFragment.DefaultName = "ECO ALERTS";
 
                     var ecoAlertWidgetTransaction = FragmentManager.BeginTransaction();
-                    ecoAlertWidgetTransaction.Add(item.ContainerId, EcoaAlertsFragment, "ECOALERTS");
+                    ecoAlertWidgetTransaction.Add(item.ContainerId, ecoAlertsFragment, "ECOALERTS");
                     (this.Activity.Application as MyApplication).WidgetList.Add("ECOALERTS");
                     ecoAlertWidgetTransaction.Commit();
                     ((MyApplication)this.Activity.Application).WidgetNo++;
@@ -566,14 +566,14 @@ namespace EDGE4App.Droid
                 }
                 else if (item.WidgetId == 15)
                 {
-                    EcoSavingsFragment EcoSavingsFragment = new EcoSavingsFragment();
-                    EcoSavingsFragment.portfolioId = this.portfolioId;
-                    EcoSavingsFragment.dateOfInterest = this.dateOfInterest;
-                    EcoSavingsFragment.siteRefNo = this.siteRefNo;
-                    EcoSavingsFragment.DefaultName = "ECO SAVINGS";
+                    EcoSavingsFragment ecoSavingsFragment = new EcoSavingsFragment();
+                    ecoSavingsFragment.portfolioId = this.portfolioId;
+                    ecoSavingsFragment.dateOfInterest = this.dateOfInterest;
+                    ecoSavingsFragment.siteRefNo = this.siteRefNo;
+                    ecoSavingsFragment.DefaultName = "ECO SAVINGS";
 
                     var ecosavingsTransaction = FragmentManager.BeginTransaction();
-                    ecosavingsTransaction.Add(item.ContainerId, EcoSavingsFragment, "ECOSAVINGS");
+                    ecosavingsTransaction.Add(item.ContainerId, ecoSavingsFragment, "ECOSAVINGS");
                     (this.Activity.Application as MyApplication).WidgetList.Add("ECOSAVINGS");
                     ecosavingsTransaction.Commit();
                     ((MyApplication)this.Activity.Application).WidgetNo++;
