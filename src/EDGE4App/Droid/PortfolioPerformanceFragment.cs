@@ -105,17 +105,17 @@ namespace EDGE4App.Droid
         // Two equal slices of 50 each, so each half of the ring gets one color.
         series.Data = this.getData();
 
-        var highAlertApplies = new SliceStyle();
-        highAlertApplies.FillColor = Color.Rgb(6, 94, 168); //Blue Color
+        var blueHalf = new SliceStyle();
+        blueHalf.FillColor = Color.Rgb(6, 94, 168); //Blue Color
 
 
-        var noHighAlert = new SliceStyle();
-        noHighAlert.FillColor = Color.Rgb(249, 184, 46); //Yellow Color
+        var yellowHalf = new SliceStyle();
+        yellowHalf.FillColor = Color.Rgb(249, 184, 46); //Yellow Color
 
         var sliceStyles = new List<SliceStyle>();
 
-        sliceStyles.Add(highAlertApplies);
-        sliceStyles.Add(noHighAlert);
+        sliceStyles.Add(blueHalf);
+        sliceStyles.Add(yellowHalf);
 
 
         series.SliceStyles = sliceStyles;
