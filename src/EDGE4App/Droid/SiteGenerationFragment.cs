@@ -94,10 +94,10 @@ namespace EDGE4App.Droid
                 // happened by then, Height and Width are 0, so all of these come out as 0. At
                 // 1000px wide the columns are 330, 330 and 340px, which together fill the full
                 // width.
-                int l = Convert.ToInt32(this.rootView.Height * 0.40);
-                int l1 = Convert.ToInt32(this.rootView.Width * 0.33);
-                int l2 = Convert.ToInt32(this.rootView.Width * 0.33);
-                int l3 = Convert.ToInt32(this.rootView.Width * 0.34);
+                int noDataPadding = Convert.ToInt32(this.rootView.Height * 0.40);
+                int column1Width = Convert.ToInt32(this.rootView.Width * 0.33);
+                int column2Width = Convert.ToInt32(this.rootView.Width * 0.33);
+                int column3Width = Convert.ToInt32(this.rootView.Width * 0.34);
 
                 (rootView.FindViewById(Resource.Id.lblSiteTitle) as TextView).Text = DefaultName == "" ? "SITE GENERATION" : DefaultName.ToUpper();
 
@@ -152,7 +152,7 @@ namespace EDGE4App.Droid
                     tbMxDLValue.Gravity = GravityFlags.Left;
                     tbMxDLValue.SetTextSize(ComplexUnitType.Sp, 12.0f);
                     tbMxDLValue.SetPadding(5, 5, 5, 0);
-                    tbMxDLValue.SetWidth(l1);
+                    tbMxDLValue.SetWidth(column1Width);
 
                     r1.AddView(tbMxDLValue);
 
@@ -162,7 +162,7 @@ namespace EDGE4App.Droid
                     tbTotalValue.Gravity = GravityFlags.Left;
                     tbTotalValue.SetTextSize(ComplexUnitType.Sp, 12.0f);
                     tbTotalValue.SetPadding(5, 5, 5, 0);
-                    tbTotalValue.SetWidth(l2);
+                    tbTotalValue.SetWidth(column2Width);
 
                     TextView tbAvgValue = new TextView(this.Activity);
                     tbAvgValue.Text = "30 day Avg.";
@@ -170,7 +170,7 @@ namespace EDGE4App.Droid
                     tbAvgValue.Gravity = GravityFlags.Left;
                     tbAvgValue.SetTextSize(ComplexUnitType.Sp, 12.0f);
                     tbAvgValue.SetPadding(5, 5, 5, 0);
-                    tbAvgValue.SetWidth(l3);
+                    tbAvgValue.SetWidth(column3Width);
 
                     r1.AddView(tbTotalValue);
                     r1.AddView(tbAvgValue);
@@ -187,7 +187,7 @@ namespace EDGE4App.Droid
                     tbMaxDLValue.Gravity = GravityFlags.Left;
                     tbMaxDLValue.SetTextSize(ComplexUnitType.Sp, 12.0f);
                     tbMaxDLValue.SetPadding(5, 5, 5, 0);
-                    tbMaxDLValue.SetWidth(l1);
+                    tbMaxDLValue.SetWidth(column1Width);
 
                     r2.AddView(tbMaxDLValue);
 
@@ -205,8 +205,8 @@ namespace EDGE4App.Droid
                     tbAverageVal.SetTextSize(ComplexUnitType.Sp, 12.0f);
                     tbAverageVal.SetPadding(5, 5, 5, 0);
 
-                    tbTotValue.SetWidth(l2);
-                    tbAverageVal.SetWidth(l3);
+                    tbTotValue.SetWidth(column2Width);
+                    tbAverageVal.SetWidth(column3Width);
 
                     r2.AddView(tbTotValue);
                     r2.AddView(tbAverageVal);
@@ -237,7 +237,7 @@ namespace EDGE4App.Droid
                     (rootView.FindViewById(Resource.Id.llothers) as LinearLayout).SetVerticalGravity(GravityFlags.Center);
                     // Pushes the message down by 40% of the root height. Without a measured height
                     // this is 0.
-                    lblNoCommunityDataFound.SetPadding(0, l, 0, 0);
+                    lblNoCommunityDataFound.SetPadding(0, noDataPadding, 0, 0);
                 }
             }
             catch
@@ -318,8 +318,8 @@ namespace EDGE4App.Droid
             chart.VerticalAxis = verticalAxis;
             chart.HorizontalAxis = horizontalAxis;
 
-            int l = Convert.ToInt32(this.rootView.Height * 0.60);
-            ViewGroup.LayoutParams layoutParams = new ViewGroup.LayoutParams(Convert.ToInt32(this.rootView.Width * 0.9), l);
+            int chartHeight = Convert.ToInt32(this.rootView.Height * 0.60);
+            ViewGroup.LayoutParams layoutParams = new ViewGroup.LayoutParams(Convert.ToInt32(this.rootView.Width * 0.9), chartHeight);
             rootView.FindViewById<LinearLayout>(Resource.Id.llChart).AddView(chart, layoutParams);
             (rootView.FindViewById(Resource.Id.imgTopRightIcon) as ImageView).Enabled = true;
         }
