@@ -88,7 +88,6 @@ namespace EDGE4App.Droid
 		}
 
 		RadPieChartView createPieChart()
-
         {
             // The chart is always returned, even if building its series fails, so callers can add
             // it without a null check.

@@ -293,7 +293,6 @@ namespace EDGE4App.Droid
                         maxPosition = item.Position;
                 }
                 else if (item.WidgetId == 5)
-
                 {
                     LeaderBoard lb = new LeaderBoard();
                     lb.newSites = this.newSites;
