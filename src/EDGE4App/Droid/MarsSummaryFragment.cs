@@ -612,10 +612,10 @@ namespace EDGE4App.Droid
 		// This ties it to the current nesting of the host layouts: adding or removing one wrapper
 		// between the icon and that ancestor makes this cast throw, and the exception is swallowed
 		// in exportMARSSummary_click.
-		LinearLayout viewabc = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
+		LinearLayout anchorLayout = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
 
-		int popUpOffSetX = Convert.ToInt16(viewabc.Width * 0.10);
-		int popUpOffSetY = Convert.ToInt16(viewabc.Height * 0.04);
+		int popUpOffSetX = Convert.ToInt16(anchorLayout.Width * 0.10);
+		int popUpOffSetY = Convert.ToInt16(anchorLayout.Height * 0.04);
 
 		// The columns share the popup width as 30% for the site name, 4×14% for the figures and 2%
 		// for each divider. Each data row has five dividers, so the total is 30+56+10 = 96%,
@@ -678,8 +678,8 @@ namespace EDGE4App.Droid
 
 
 
-		TableRow hoArHe1 = new TableRow(base.Activity);
-		hoArHe1.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
+		TableRow asOfRow = new TableRow(base.Activity);
+		asOfRow.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 		TextView asOf = new TextView(base.Activity);
 		asOf.Text = string.Format("As of {0}", Convert.ToDateTime(DateTime.Now).ToString("MMM yy"));
 		asOf.SetTextColor(Color.ParseColor("#58585A"));
@@ -691,8 +691,8 @@ namespace EDGE4App.Droid
 		asOf.LayoutParameters = emptyParamsaas;
 		asOf.Gravity = GravityFlags.Left;
 
-		hoArHe1.AddView(asOf);
-		tabLay.AddView(hoArHe1, 1);
+		asOfRow.AddView(asOf);
+		tabLay.AddView(asOfRow, 1);
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
@@ -855,7 +855,7 @@ namespace EDGE4App.Droid
 
 		dayPop.OutsideTouchable = true;
 		dayPop.Touchable = true;
-		dayPop.ShowAtLocation(viewabc, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
+		dayPop.ShowAtLocation(anchorLayout, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
 		#endregion
 	}
 	#endregion
@@ -876,10 +876,10 @@ namespace EDGE4App.Droid
 		dayPop.Height = popViewHeight;
 		// The popup is anchored to the same twelve-level ancestor as in Portfolio_popup, so the
 		// same layout coupling applies.
-		LinearLayout viewabc = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
+		LinearLayout anchorLayout = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
 
-		int popUpOffSetX = Convert.ToInt16(viewabc.Width * 0.05);
-		int popUpOffSetY = Convert.ToInt16(viewabc.Height * 0.04);
+		int popUpOffSetX = Convert.ToInt16(anchorLayout.Width * 0.05);
+		int popUpOffSetY = Convert.ToInt16(anchorLayout.Height * 0.04);
 
 		short firstColumnWidth = Convert.ToInt16(dayPop.Width * 0.30);
 		short winFirstColumnWidth = Convert.ToInt16(dayPop.Width * 0.14);
@@ -935,8 +935,8 @@ namespace EDGE4App.Droid
 
 
 
-		TableRow hoArHe1 = new TableRow(base.Activity);
-		hoArHe1.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
+		TableRow asOfRow = new TableRow(base.Activity);
+		asOfRow.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 		TextView asOf = new TextView(base.Activity);
 		asOf.Text = string.Format("As of {0}", Convert.ToDateTime(DateTime.Now).ToString("MMM yy"));
 		asOf.SetTextColor(Color.ParseColor("#58585A"));
@@ -948,8 +948,8 @@ namespace EDGE4App.Droid
 		asOf.LayoutParameters = emptyParamsaas;
 		asOf.Gravity = GravityFlags.Left;
 
-		hoArHe1.AddView(asOf);
-		tabLay.AddView(hoArHe1, 1);
+		asOfRow.AddView(asOf);
+		tabLay.AddView(asOfRow, 1);
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
@@ -1133,7 +1133,7 @@ namespace EDGE4App.Droid
 
 		dayPop.OutsideTouchable = true;
 		dayPop.Touchable = true;
-		dayPop.ShowAtLocation(viewabc, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
+		dayPop.ShowAtLocation(anchorLayout, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
 		#endregion
 	}
 	#endregion
