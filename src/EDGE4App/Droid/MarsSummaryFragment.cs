@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Provider;
 using Android.Runtime;
-using Android.Support.V4;
 using Android.Support.V4.App;
 
 using Android.Views;
@@ -17,23 +14,16 @@ using Android.Widget;
 using Com.Telerik.Widget.Chart.Engine.ChartAreas;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Chart.Engine.DataPoints;
-using Com.Telerik.Widget.Chart.Engine.PaletteManaging;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using EDGE4App.Droid.Helpers;
 using TorreRa.CommonBL;
 using TorreRa.Helpers;
 using TorreRa.Models;
 using TorreRa.Mars;
-using Java.IO;
 using Java.Lang;
 using Java.Util;
-
-using Xfinium.Pdf;
-using Xfinium.Pdf.Graphics;
 
 namespace EDGE4App.Droid
 {
@@ -88,7 +78,7 @@ namespace EDGE4App.Droid
 
 	public async void LoadMARSSummaryData(string _dateOfInterest)
     {
-		ProgressDialog progressDialog = new ProgressDialog(Activity, 1);
+		ProgressDialog progressDialog = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
 		progressDialog.SetMessage("Please wait...");
 		progressDialog.SetCancelable(false);
 
@@ -593,7 +583,7 @@ namespace EDGE4App.Droid
 			if (string.IsNullOrEmpty(siteRefNo))
 				Portfolio_popup(imageClick);
 			else
-				Siet_popup(imageClick);
+				Site_popup(imageClick);
 		}
 		catch (System.Exception ex)
 		{
@@ -613,8 +603,8 @@ namespace EDGE4App.Droid
 		// Popup size is a fraction of the screen size read in OnCreate. For example, a 1080×1920
 		// screen gives a 918×1632 popup. Convert.ToInt16 throws above 32767 px, which is far
 		// beyond real screens.
-		int popViewWidth = (int)Convert.ToInt16(widthInpx * 0.85);
-		int popViewHeight = (int)Convert.ToInt16(heightInpx * 0.85);
+		int popViewWidth = Convert.ToInt16(widthInpx * 0.85);
+		int popViewHeight = Convert.ToInt16(heightInpx * 0.85);
 
 		dayPop.Width = popViewWidth;
 		dayPop.Height = popViewHeight;
@@ -622,10 +612,10 @@ namespace EDGE4App.Droid
 		// This ties it to the current nesting of the host layouts: adding or removing one wrapper
 		// between the icon and that ancestor makes this cast throw, and the exception is swallowed
 		// in exportMARSSummary_click.
-		LinearLayout viewabc = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
+		LinearLayout anchorLayout = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
 
-		int popUpOffSetX = Convert.ToInt16(viewabc.Width * 0.10);
-		int popUpOffSetY = Convert.ToInt16(viewabc.Height * 0.04);
+		int popUpOffSetX = Convert.ToInt16(anchorLayout.Width * 0.10);
+		int popUpOffSetY = Convert.ToInt16(anchorLayout.Height * 0.04);
 
 		// The columns share the popup width as 30% for the site name, 4×14% for the figures and 2%
 		// for each divider. Each data row has five dividers, so the total is 30+56+10 = 96%,
@@ -688,8 +678,8 @@ namespace EDGE4App.Droid
 
 
 
-		TableRow hoArHe1 = new TableRow(base.Activity);
-		hoArHe1.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
+		TableRow asOfRow = new TableRow(base.Activity);
+		asOfRow.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 		TextView asOf = new TextView(base.Activity);
 		asOf.Text = string.Format("As of {0}", Convert.ToDateTime(DateTime.Now).ToString("MMM yy"));
 		asOf.SetTextColor(Color.ParseColor("#58585A"));
@@ -701,8 +691,8 @@ namespace EDGE4App.Droid
 		asOf.LayoutParameters = emptyParamsaas;
 		asOf.Gravity = GravityFlags.Left;
 
-		hoArHe1.AddView(asOf);
-		tabLay.AddView(hoArHe1, 1);
+		asOfRow.AddView(asOf);
+		tabLay.AddView(asOfRow, 1);
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
@@ -865,13 +855,13 @@ namespace EDGE4App.Droid
 
 		dayPop.OutsideTouchable = true;
 		dayPop.Touchable = true;
-		dayPop.ShowAtLocation(viewabc, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
+		dayPop.ShowAtLocation(anchorLayout, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
 		#endregion
 	}
 	#endregion
 
 	#region Site_popup
-	private void Siet_popup(ImageView imageClick)
+	private void Site_popup(ImageView imageClick)
 	{
 		LinearLayout vertical = new LinearLayout(base.Activity);
 		vertical.SetBackgroundColor(Color.ParseColor("#FFFFFF"));
@@ -879,17 +869,17 @@ namespace EDGE4App.Droid
 		PopupWindow dayPop = new PopupWindow(base.Activity);
 		#region Popup Dimensions
 		commentsList = objMarBL.ConvertMarSummaryWidgetObjectSiteWise(marsCommentsForPdf);
-		int popViewWidth = (int)Convert.ToInt16(widthInpx * 0.9);
-		int popViewHeight = (int)Convert.ToInt16(heightInpx * 0.85);
+		int popViewWidth = Convert.ToInt16(widthInpx * 0.9);
+		int popViewHeight = Convert.ToInt16(heightInpx * 0.85);
 
 		dayPop.Width = popViewWidth;
 		dayPop.Height = popViewHeight;
 		// The popup is anchored to the same twelve-level ancestor as in Portfolio_popup, so the
 		// same layout coupling applies.
-		LinearLayout viewabc = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
+		LinearLayout anchorLayout = (LinearLayout)imageClick.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent.Parent;
 
-		int popUpOffSetX = Convert.ToInt16(viewabc.Width * 0.05);
-		int popUpOffSetY = Convert.ToInt16(viewabc.Height * 0.04);
+		int popUpOffSetX = Convert.ToInt16(anchorLayout.Width * 0.05);
+		int popUpOffSetY = Convert.ToInt16(anchorLayout.Height * 0.04);
 
 		short firstColumnWidth = Convert.ToInt16(dayPop.Width * 0.30);
 		short winFirstColumnWidth = Convert.ToInt16(dayPop.Width * 0.14);
@@ -945,8 +935,8 @@ namespace EDGE4App.Droid
 
 
 
-		TableRow hoArHe1 = new TableRow(base.Activity);
-		hoArHe1.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
+		TableRow asOfRow = new TableRow(base.Activity);
+		asOfRow.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 		TextView asOf = new TextView(base.Activity);
 		asOf.Text = string.Format("As of {0}", Convert.ToDateTime(DateTime.Now).ToString("MMM yy"));
 		asOf.SetTextColor(Color.ParseColor("#58585A"));
@@ -958,8 +948,8 @@ namespace EDGE4App.Droid
 		asOf.LayoutParameters = emptyParamsaas;
 		asOf.Gravity = GravityFlags.Left;
 
-		hoArHe1.AddView(asOf);
-		tabLay.AddView(hoArHe1, 1);
+		asOfRow.AddView(asOf);
+		tabLay.AddView(asOfRow, 1);
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
@@ -1117,7 +1107,7 @@ namespace EDGE4App.Droid
 		TableLayout MarsChartTableLayout = new TableLayout(base.Activity);
 		TableRow MarsChartTableRows = new TableRow(base.Activity);       
 
-		View view = ((Activity)base.Activity).LayoutInflater.Inflate(Resource.Layout.mars_comments_chart, null);
+		View view = base.Activity.LayoutInflater.Inflate(Resource.Layout.mars_comments_chart, null);
 
 		TableRow.LayoutParams viewparams = new TableRow.LayoutParams(popViewWidth, ViewGroup.LayoutParams.WrapContent);
 		MarsChartTableRows.AddView(view, viewparams);
@@ -1143,7 +1133,7 @@ namespace EDGE4App.Droid
 
 		dayPop.OutsideTouchable = true;
 		dayPop.Touchable = true;
-		dayPop.ShowAtLocation(viewabc, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
+		dayPop.ShowAtLocation(anchorLayout, GravityFlags.AxisPullAfter, popUpOffSetX, popUpOffSetY);
 		#endregion
 	}
 	#endregion
@@ -1181,7 +1171,7 @@ namespace EDGE4App.Droid
 		{ System.IO.Directory.CreateDirectory(sdcard); }
 
 		Java.Util.Date date = new Java.Util.Date();
-		string timeStamp = (string)Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
+		string timeStamp = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 		string downloadsdirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 		// FileName builds the name from timeStamp. The name is reused both for
 		// the path on disk and as the title passed to OutputInfoMARS.
@@ -1287,9 +1277,9 @@ namespace EDGE4App.Droid
 		public double Result { get; set; }
 		public string CommentBy { get; set; }
 
-		public MonthResult(string month, double result)
+		public MonthResult(string commentBy, double result)
 		{
-			this.CommentBy = month;
+			this.CommentBy = commentBy;
 			this.Result = result;
 		}
 

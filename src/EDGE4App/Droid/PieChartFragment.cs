@@ -4,26 +4,20 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using TorreRa.Models;
-using Android.Support.V4.App;
 using TorreRa.CommonBL;
-using Newtonsoft.Json;
 using TorreRa.SavingsChart;
-using Java.Util;
 using Android.Graphics;
 using Com.Telerik.Widget.Chart.Visualization.PieChart; //Import Pie chart in Android project
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Java.Lang;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Com.Telerik.Widget.Primitives.Legend;
 using EDGE4App.Droid.Helpers;
 using Com.Telerik.Widget.Chart.Engine.DataPoints;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 
 namespace EDGE4App.Droid
 {
@@ -455,7 +449,7 @@ namespace EDGE4App.Droid
                     // Sizes are fractions of the main layout's height, e.g. a 1000 px height gives
                     // a 300 px minimum tile height. They are read while the layout is live, so
                     // they come out as zero before layout has happened.
-                    LstPieLayout.SetMinimumHeight((int)Convert.ToInt16(lmain.Height * 0.3));
+                    LstPieLayout.SetMinimumHeight(Convert.ToInt16(lmain.Height * 0.3));
                     LstPieLayout.SetBackgroundColor(Resources.GetColor(Android.Resource.Color.White));
                     TableRow SubPieRow1 = new TableRow(Activity);
                     LstPieLayout.Click += station_click;

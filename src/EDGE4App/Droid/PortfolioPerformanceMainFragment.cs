@@ -1,10 +1,7 @@
-using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V4.App;
 
 namespace EDGE4App.Droid
 {
@@ -81,10 +78,10 @@ namespace EDGE4App.Droid
         {
           activity.siteMenu.Visibility = Android.Views.ViewStates.Visible;
           if (IsRenneren) {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Consumption Graph";
+            activity.FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Consumption Graph";
             }
           else {
-            ((HomeActivity)Activity).FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Review MARS Report";
+            activity.FindViewById<Button>(Resource.Id.btnMARSReviewAnResolve).Text = "Review MARS Report";
             }
         }
         SiteGraphFragment siteFragment = new SiteGraphFragment();

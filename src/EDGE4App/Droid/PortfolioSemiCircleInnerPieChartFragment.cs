@@ -1,24 +1,17 @@
 using System.Linq;
-using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using EDGE4App.Droid.Helpers;
 using TorreRa.Models;
 using TorreRa.SemiCircle;
 using TorreRa.ViewModels;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Com.Telerik.Widget.Chart.Visualization.PieChart;
 using Java.Util;
-using Java.Lang;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Symbol = Android.Graphics.Color;
-using Javax.Security.Auth;
 using System.Collections.Generic;
-using Com.Telerik.Widget.Chart.Engine.Datapoints;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 
 namespace EDGE4App.Droid
@@ -95,7 +88,6 @@ namespace EDGE4App.Droid
 		}
 
 		RadPieChartView createPieChart()
-
         {
             // The chart is always returned, even if building its series fails, so callers can add
             // it without a null check.
@@ -458,7 +450,7 @@ namespace EDGE4App.Droid
                                 }
                                 if (values.Count() > 1)
                                 {
-                                    tvmwaterValUOM.Text = tvmwaterValUOM.Text = newObjSemiCircle.MATWater.ToString().Split('|')[1];
+                                    tvmwaterValUOM.Text = newObjSemiCircle.MATWater.ToString().Split('|')[1];
                                 }
                                 else
                                 {

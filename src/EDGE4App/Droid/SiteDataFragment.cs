@@ -2,10 +2,8 @@ using System;
 using System.Linq;
 
 using Android.App;
-using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -54,7 +52,7 @@ namespace EDGE4App.Droid
             {
                 var fragment = FragmentManager.FindFragmentById(Resource.Id.widget_container);
                 if (fragment != null)
-                    Utils.NestedScroll((ScrollView)((WidgetLayoutFragment)fragment).mainScrollView, listview);
+                    Utils.NestedScroll(((WidgetLayoutFragment)fragment).mainScrollView, listview);
             }
 
             objSiteDataBL = new SiteDataBL();

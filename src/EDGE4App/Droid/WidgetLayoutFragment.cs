@@ -1,6 +1,5 @@
 namespace EDGE4App.Droid
 {
-    using Android.App;
     using Android.Content;
     using Android.OS;
     using Android.Support.V4.App;
@@ -13,7 +12,6 @@ namespace EDGE4App.Droid
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Com.Telerik.Widget.Chart.Visualization.Behaviors;
     using TorreRa.Widget;
 
     public class WidgetLayoutFragment : Android.Support.V4.App.Fragment, ScrollViewListener, View.IOnLongClickListener, View.IOnDragListener, IRunnable
@@ -46,8 +44,8 @@ namespace EDGE4App.Droid
         {
             base.OnCreate(savedInstanceState);
 
-            (((Activity)this.Activity).Application as MyApplication).WidgetCount = 0;
-            (((Activity)this.Activity).Application as MyApplication).WidgetNo = 0;
+            (this.Activity.Application as MyApplication).WidgetCount = 0;
+            (this.Activity.Application as MyApplication).WidgetNo = 0;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -111,7 +109,7 @@ namespace EDGE4App.Droid
             int EcoTrackCountIncrement = 0;
             int EcoTrackInstanceCount = 0;
 
-            int StarTrackEyeCountIncrement = 0;
+            int StarTrackCountIncrement = 0;
             int StarTrackInstanceCount = 0;
             if (level == "P")
             {
@@ -177,7 +175,7 @@ namespace EDGE4App.Droid
             {
                 return;
             }
-            (((Activity)this.Activity).Application as MyApplication).WidgetList = new List<string>();
+            (this.Activity.Application as MyApplication).WidgetList = new List<string>();
 
             // Entries with an empty name are dropped here. The blank branch inside the loop is
             // therefore reached only by entries whose name is not empty and whose WidgetId is 0.
@@ -195,19 +193,19 @@ namespace EDGE4App.Droid
                 var rennerenAlertWi = widgets.Where(w => w.WidgetId == 14).FirstOrDefault();
                 if (rennerenAlertWi != null)
                 {
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Visible;
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Visible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Visible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Visible;
                 }
                 else
                 {
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Invisible;
-                    (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Invisible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Invisible;
+                    this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Invisible;
                 }
             }
             else
             {
-                (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts)).Visibility = ViewStates.Visible;
-                (((Activity)((HomeActivity)this.Activity)).FindViewById<Button>(Resource.Id.btn_ExportRennerenActions)).Visibility = ViewStates.Invisible;
+                this.Activity.FindViewById<Button>(Resource.Id.btn_ExportEcoAlerts).Visibility = ViewStates.Visible;
+                this.Activity.FindViewById<Button>(Resource.Id.btn_ExportRennerenActions).Visibility = ViewStates.Invisible;
             }
 
             // Each branch adds its fragment to the slot's frame, counts it in the application's
@@ -228,9 +226,9 @@ namespace EDGE4App.Droid
 
                     var marsTransaction = FragmentManager.BeginTransaction();
                     marsTransaction.Add(item.ContainerId, mars, "MARS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("MARS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("MARS");
                     marsTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
                     
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -247,9 +245,9 @@ namespace EDGE4App.Droid
                     pie.DefaultName = "DONUT CHART";
                     var pieTransaction = FragmentManager.BeginTransaction();
                     pieTransaction.Add(item.ContainerId, pie, "PIE");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("PIE");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("PIE");
                     pieTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -266,9 +264,9 @@ namespace EDGE4App.Droid
                     var weatherTransaction = FragmentManager.BeginTransaction();
                     this.weatherContainerId = item.ContainerId;
                     weatherTransaction.Add(item.ContainerId, weatherWidget, "WEATHER");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("WEATHER");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("WEATHER");
                     weatherTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -286,7 +284,7 @@ namespace EDGE4App.Droid
                     // No tag is given, so FindFragmentByTag cannot reach this fragment.
                     caseStudyTransaction.Add(item.ContainerId, caseStudy);
                     caseStudyTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -295,7 +293,6 @@ namespace EDGE4App.Droid
                         maxPosition = item.Position;
                 }
                 else if (item.WidgetId == 5)
-
                 {
                     LeaderBoard lb = new LeaderBoard();
                     lb.newSites = this.newSites;
@@ -308,7 +305,7 @@ namespace EDGE4App.Droid
                     var leaderBoardTransaction = FragmentManager.BeginTransaction();
                     leaderBoardTransaction.Add(item.ContainerId, lb);
                     leaderBoardTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -337,7 +334,7 @@ namespace EDGE4App.Droid
                         sitegenerationTransaction.Commit();
                         SiteGenerationCountIncrement++;
                         SiteGenerationInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -350,7 +347,7 @@ namespace EDGE4App.Droid
                         var sitegenerationTransaction = FragmentManager.BeginTransaction();
                         sitegenerationTransaction.Add(item.ContainerId, siteGenerationFragment, "SITEGENERATION");
                         sitegenerationTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -375,11 +372,11 @@ namespace EDGE4App.Droid
                         ecoTrackFragment.DefaultName = ecoTrackInstanceList[EcoTrackCountIncrement].WidgetTitle;
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, ecoTrackFragment, "ECOTRACK" + EcoTrackCountIncrement);
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOTRACK" + EcoTrackCountIncrement);
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOTRACK" + EcoTrackCountIncrement);
                         widgetTransaction.Commit();
                         EcoTrackCountIncrement++;
                         EcoTrackInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -393,9 +390,9 @@ namespace EDGE4App.Droid
                         // The default instance uses the bare ECOTRACK tag. The scroll handler only
                         // looks for indexed tags, so it never matches this one.
                         widgetTransaction.Add(item.ContainerId, ecoTrackFragment, "ECOTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOTRACK");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -418,11 +415,11 @@ namespace EDGE4App.Droid
                         // Every ECOEYE slot shares one tag, so FindFragmentByTag returns only one
                         // of them.
                         widgetTransaction.Add(item.ContainerId, ecoEyeFragment, "ECOEYE");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOEYE");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOEYE");
                         widgetTransaction.Commit();
                         EcoEyeCountIncrement++;
                         EcoEyeInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -434,9 +431,9 @@ namespace EDGE4App.Droid
                         ecoEyeFragment.DefaultName = "ECO EYE";
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, ecoEyeFragment, "ECOEYE");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOEYE");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("ECOEYE");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -456,9 +453,9 @@ namespace EDGE4App.Droid
                     // The tag spelling "SITEDATE" is also what is recorded in WidgetList, so any
                     // lookup must use this same spelling.
                     siteDataTransaction.Add(item.ContainerId, siteDataFragment, "SITEDATE");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("SITEDATE");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("SITEDATE");
                     siteDataTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -475,9 +472,9 @@ namespace EDGE4App.Droid
                     electricityConsumptionFragment.DefaultName = "ELECTRICITY";
                     var electricityTransaction = FragmentManager.BeginTransaction();
                     electricityTransaction.Add(item.ContainerId, electricityConsumptionFragment, "ELECTRICITY");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ELECTRICITY");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ELECTRICITY");
                     electricityTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -494,9 +491,9 @@ namespace EDGE4App.Droid
                     gasWaterConsumptionFragment.DefaultName = "WATER & GAS";
                     var gasWaterTransaction = FragmentManager.BeginTransaction();
                     gasWaterTransaction.Add(item.ContainerId, gasWaterConsumptionFragment, "GAS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("GAS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("GAS");
                     gasWaterTransaction.Commit();
-                    (((Activity)this.Activity).Application as MyApplication).WidgetNo++;
+                    (this.Activity.Application as MyApplication).WidgetNo++;
 
                     WidgetTrack myContainer = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (myContainer != null)
@@ -513,15 +510,15 @@ namespace EDGE4App.Droid
                         starTrackFragment.portfolioId = this.portfolioId;
                         starTrackFragment.dateOfInterest = this.dateOfInterest;
                         starTrackFragment.siteRefNo = this.siteRefNo;
-                        starTrackFragment.widgetSetUpId = starTrackInstanceList[StarTrackEyeCountIncrement].WidgetSetupID;
-                        starTrackFragment.DefaultName = starTrackInstanceList[StarTrackEyeCountIncrement].WidgetTitle;
+                        starTrackFragment.widgetSetUpId = starTrackInstanceList[StarTrackCountIncrement].WidgetSetupID;
+                        starTrackFragment.DefaultName = starTrackInstanceList[StarTrackCountIncrement].WidgetTitle;
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("STARTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
-                        StarTrackEyeCountIncrement++;
+                        StarTrackCountIncrement++;
                         StarTrackInstanceCount--;
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
                     else
                     {
@@ -533,9 +530,9 @@ namespace EDGE4App.Droid
                         starTrackFragment.DefaultName = "STAR TRACK";
                         var widgetTransaction = FragmentManager.BeginTransaction();
                         widgetTransaction.Add(item.ContainerId, starTrackFragment, "STARTRACK");
-                        (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("STARTRACK");
+                        (this.Activity.Application as MyApplication).WidgetList.Add("STARTRACK");
                         widgetTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
                     }
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
@@ -547,18 +544,18 @@ namespace EDGE4App.Droid
                 else if (item.WidgetId == 14)
                 {
                     // OnResume reloads this fragment by the tag ECOALERTS.
-                    EcoAlertsFragment EcoaAlertsFragment = new EcoAlertsFragment();
-                    EcoaAlertsFragment.portfolioId = this.portfolioId;
-                    EcoaAlertsFragment.dateOfInterest = this.dateOfInterest;
-                    EcoaAlertsFragment.siteRefNo = this.siteRefNo;
-                    EcoaAlertsFragment.loginId = ((HomeActivity)this.Activity).loginId;
-                    EcoaAlertsFragment.DefaultName = "ECO ALERTS";
+                    EcoAlertsFragment ecoAlertsFragment = new EcoAlertsFragment();
+                    ecoAlertsFragment.portfolioId = this.portfolioId;
+                    ecoAlertsFragment.dateOfInterest = this.dateOfInterest;
+                    ecoAlertsFragment.siteRefNo = this.siteRefNo;
+                    ecoAlertsFragment.loginId = ((HomeActivity)this.Activity).loginId;
+                    ecoAlertsFragment.DefaultName = "ECO ALERTS";
 
                     var ecoAlertWidgetTransaction = FragmentManager.BeginTransaction();
-                    ecoAlertWidgetTransaction.Add(item.ContainerId, EcoaAlertsFragment, "ECOALERTS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOALERTS");
+                    ecoAlertWidgetTransaction.Add(item.ContainerId, ecoAlertsFragment, "ECOALERTS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ECOALERTS");
                     ecoAlertWidgetTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -568,17 +565,17 @@ namespace EDGE4App.Droid
                 }
                 else if (item.WidgetId == 15)
                 {
-                    EcoSavingsFragment EcoSavingsFragment = new EcoSavingsFragment();
-                    EcoSavingsFragment.portfolioId = this.portfolioId;
-                    EcoSavingsFragment.dateOfInterest = this.dateOfInterest;
-                    EcoSavingsFragment.siteRefNo = this.siteRefNo;
-                    EcoSavingsFragment.DefaultName = "ECO SAVINGS";
+                    EcoSavingsFragment ecoSavingsFragment = new EcoSavingsFragment();
+                    ecoSavingsFragment.portfolioId = this.portfolioId;
+                    ecoSavingsFragment.dateOfInterest = this.dateOfInterest;
+                    ecoSavingsFragment.siteRefNo = this.siteRefNo;
+                    ecoSavingsFragment.DefaultName = "ECO SAVINGS";
 
                     var ecosavingsTransaction = FragmentManager.BeginTransaction();
-                    ecosavingsTransaction.Add(item.ContainerId, EcoSavingsFragment, "ECOSAVINGS");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("ECOSAVINGS");
+                    ecosavingsTransaction.Add(item.ContainerId, ecoSavingsFragment, "ECOSAVINGS");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("ECOSAVINGS");
                     ecosavingsTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -598,9 +595,9 @@ namespace EDGE4App.Droid
 
                     var helioAlertWidgetTransaction = FragmentManager.BeginTransaction();
                     helioAlertWidgetTransaction.Add(item.ContainerId, helioAlertSummaryFragment, "HELIOSSUMMARY");
-                    (((Activity)this.Activity).Application as MyApplication).WidgetList.Add("HELIOSSUMMARY");
+                    (this.Activity.Application as MyApplication).WidgetList.Add("HELIOSSUMMARY");
                     helioAlertWidgetTransaction.Commit();
-                    ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                    ((MyApplication)this.Activity.Application).WidgetNo++;
 
                     WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                     if (container != null)
@@ -620,7 +617,7 @@ namespace EDGE4App.Droid
                         var blankTransaction = FragmentManager.BeginTransaction();
                         blankTransaction.Add(item.ContainerId, blank);
                         blankTransaction.Commit();
-                        ((EDGE4App.Droid.MyApplication)(((Activity)this.Activity).Application)).WidgetNo++;
+                        ((MyApplication)this.Activity.Application).WidgetNo++;
 
                         WidgetTrack container = containers.Where(c => c.ContainerId == item.ContainerId).FirstOrDefault();
                         if (container != null)
@@ -683,13 +680,13 @@ namespace EDGE4App.Droid
         {
             base.OnResume();
 
-            var alert = (((Activity)this.Activity).Application as MyApplication).Alert;
+            var alert = (this.Activity.Application as MyApplication).Alert;
 
             if (alert != null)
             {
                 if (alert.IsAcknowledged == false && !string.IsNullOrEmpty(alert.AcknowledgeComment))
                 {
-                    var response = await (((Activity)this.Activity).Application as MyApplication).
+                    var response = await (this.Activity.Application as MyApplication).
                         WidgetViewModel.UpdateAlert(Convert.ToInt32(alert.AlertID), false, alert.AcknowledgeComment,
                         ((HomeActivity)this.Activity).loginId, DateTime.Now);
                 }
@@ -698,7 +695,7 @@ namespace EDGE4App.Droid
                 // UpdateAlert is called twice.
                 if (alert.IsAcknowledgedWithoutCommnet == true && !string.IsNullOrEmpty(alert.AcknowledgeComment))
                 {
-                    var response = await (((Activity)this.Activity).Application as MyApplication).
+                    var response = await (this.Activity.Application as MyApplication).
                         WidgetViewModel.UpdateAlert(Convert.ToInt32(alert.AlertID), false, alert.AcknowledgeComment,
                         ((HomeActivity)this.Activity).loginId, DateTime.Now);
                 }
@@ -722,7 +719,7 @@ namespace EDGE4App.Droid
                 }
 
 
-                (((Activity)this.Activity).Application as MyApplication).Alert = null;
+                (this.Activity.Application as MyApplication).Alert = null;
             }
         }
 
@@ -825,8 +822,8 @@ namespace EDGE4App.Droid
             try
             {
 
-                if ((((Activity)this.Activity).Application as MyApplication).IsPortfolioLoad == true ||
-                    (((Activity)this.Activity).Application as MyApplication).IsSiteLoaded == true)
+                if ((this.Activity.Application as MyApplication).IsPortfolioLoad == true ||
+                    (this.Activity.Application as MyApplication).IsSiteLoaded == true)
                 {
                     //PieChartFragment
                     var pieChartFragment = this.FragmentManager.FindFragmentByTag("PIE");
@@ -835,7 +832,7 @@ namespace EDGE4App.Droid
                         var fragPieChart = (PieChartFragment)pieChartFragment;
                         if (fragPieChart != null && fragPieChart.tooltipBehavior != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragPieChart.tooltipBehavior).Close();
+                            fragPieChart.tooltipBehavior.Close();
                         }
                     }
                     // The same id-sorted instance list as in GenerateWidgets gives the count of
@@ -850,7 +847,7 @@ namespace EDGE4App.Droid
                             var fragEcoTrackChart = (EcoTrackFragment)ecoTrackFragment;
                             if (fragEcoTrackChart != null && fragEcoTrackChart.tooltipBehaviorLineEcoTrack != null)
                             {
-                                ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragEcoTrackChart.tooltipBehaviorLineEcoTrack).Close();
+                                fragEcoTrackChart.tooltipBehaviorLineEcoTrack.Close();
                             }
                         }
                     }
@@ -861,7 +858,7 @@ namespace EDGE4App.Droid
                         var fragElectricity = (ElectricityConsumptionFragment)electricityConsumptionFragment;
                         if (fragElectricity != null && fragElectricity.tooltipBehaviorElectricity != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragElectricity.tooltipBehaviorElectricity).Close();
+                            fragElectricity.tooltipBehaviorElectricity.Close();
                         }
                     }
                     var gasFragment = this.FragmentManager.FindFragmentByTag("GAS");
@@ -870,11 +867,11 @@ namespace EDGE4App.Droid
                         var fragGasWaterConsumtion = (GasWaterConsumtionFragment)gasFragment;
                         if (fragGasWaterConsumtion != null && fragGasWaterConsumtion.tooltipBehaviorGas != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragGasWaterConsumtion.tooltipBehaviorGas).Close();
+                            fragGasWaterConsumtion.tooltipBehaviorGas.Close();
                         }
                         if (fragGasWaterConsumtion != null && fragGasWaterConsumtion.tooltipBehaviorWater != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragGasWaterConsumtion.tooltipBehaviorWater).Close();
+                            fragGasWaterConsumtion.tooltipBehaviorWater.Close();
                         }
                     }
                     var marsFragment = this.FragmentManager.FindFragmentByTag("MARS");
@@ -883,7 +880,7 @@ namespace EDGE4App.Droid
                         var fragMarsChart = (MarsSummaryFragment)marsFragment;
                         if (fragMarsChart != null && fragMarsChart.tooltipBehaviorMars != null)
                         {
-                            ((Com.Telerik.Widget.Chart.Visualization.Behaviors.ChartPopupBehavior)fragMarsChart.tooltipBehaviorMars).Close();
+                            fragMarsChart.tooltipBehaviorMars.Close();
                         }
                     }
                 }
@@ -923,11 +920,10 @@ namespace EDGE4App.Droid
                             var targetView = (FrameLayout)v;
                             var sourceView = (View)e.LocalState;
 
-                            var childItem = ((FrameLayout)v);
                             // A target whose Tag is widget id 0 refuses the drop and no swap
                             // happens. A blank-filled frame has a null Tag and passes this test,
                             // but it has no drag listener, so it never receives a drop.
-                            if (childItem != null && childItem.Tag != null && childItem.Tag.ToString().Split('-')[0] == "0")
+                            if (targetView != null && targetView.Tag != null && targetView.Tag.ToString().Split('-')[0] == "0")
                             {
                                 return true;
                             }
@@ -964,16 +960,16 @@ namespace EDGE4App.Droid
                                     if (frameItem1.Tag != null && frameItem1.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem1.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout2 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget2);
@@ -986,17 +982,17 @@ namespace EDGE4App.Droid
                                     if (frameItem2.Tag != null && frameItem2.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem2.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
 
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout3 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget3);
@@ -1009,16 +1005,16 @@ namespace EDGE4App.Droid
                                     if (frameItem3.Tag != null && frameItem3.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem3.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout4 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget4);
@@ -1031,16 +1027,16 @@ namespace EDGE4App.Droid
                                     if (frameItem4.Tag != null && frameItem4.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem4.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout5 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget5);
@@ -1053,16 +1049,16 @@ namespace EDGE4App.Droid
                                     if (frameItem5.Tag != null && frameItem5.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem5.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout6 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget6);
@@ -1075,16 +1071,16 @@ namespace EDGE4App.Droid
                                     if (frameItem6.Tag != null && frameItem6.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem6.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout7 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget7);
@@ -1097,16 +1093,16 @@ namespace EDGE4App.Droid
                                     if (frameItem7.Tag != null && frameItem7.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem7.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
 
                             var containerLayout8 = (LinearLayout)targetParent.FindViewById(Resource.Id.containerWidget8);
@@ -1119,16 +1115,16 @@ namespace EDGE4App.Droid
                                     if (frameItem8.Tag != null && frameItem8.Tag.ToString().Split('-')[0] != "0")
                                         widgetList = widgetList + "," + frameItem8.Tag.ToString().Split('-')[0];
                                     else
-                                        widgetList = widgetList + "," + (int)0;
+                                        widgetList = widgetList + "," + 0;
                                 }
                                 else
                                 {
-                                    widgetList = widgetList + "," + (int)0;
+                                    widgetList = widgetList + "," + 0;
                                 }
                             }
                             else
                             {
-                                widgetList = widgetList + "," + (int)0;
+                                widgetList = widgetList + "," + 0;
                             }
                             // This is always true here, because eight entries have been appended.
                             // Substring(1) drops only the leading comma.
