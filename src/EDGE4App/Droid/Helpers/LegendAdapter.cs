@@ -3,8 +3,6 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using Android.OS;
-using TorreRa.ViewModels;
 using System.Collections.Generic;
 using TorreRa.Models;
 using Android.Graphics;

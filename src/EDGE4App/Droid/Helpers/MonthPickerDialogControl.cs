@@ -3,11 +3,7 @@ using Android.Content;
 using Android.App;
 using Android.Widget;
 using Android.Views;
-using TorreRa.ViewModels;
 using System.Collections.Generic;
-using Android.Support.V4.App;
-
-using Android.OS;
 
 namespace EDGE4App.Droid.Helpers
 {

@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Views;
 using Android.Util;
 using Android.Widget;
 

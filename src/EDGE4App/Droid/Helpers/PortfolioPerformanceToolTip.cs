@@ -1,16 +1,10 @@
-using System;
 using Android.Widget;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Android.App;
 using Android.Runtime;
 using Com.Telerik.Widget.Chart.Engine.DataPoints;
-using Com.Telerik.Widget.Chart.Engine.ElementTree;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Android.Content;
 using Android.Views;
-using Java.Lang;
-using Android.Graphics;
 
 namespace EDGE4App.Droid.Helpers
 {

@@ -3,19 +3,12 @@ using Android.Widget;
 using Android.Views;
 using System.Collections.Generic;
 using TorreRa.Models;
-using TorreRa.ViewModels;
 using Android.Content;
 using Android.App;
 using Android.Support.V4.App;
-using System.Linq;
-using Android.OS;
 using Android.Graphics.Drawables;
-using Android.Util;
 using AlertDialog = Android.App.AlertDialog;
-using Java.Lang;
 using Android.Net;
-using Android.Runtime;
-using Android.Graphics;
 
 namespace EDGE4App.Droid.Helpers
 {

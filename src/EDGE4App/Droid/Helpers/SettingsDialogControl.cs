@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using TorreRa.ViewModels;
 using TorreRa.Models;
-using Android.Content;
 using Android.App;
 using Android.Support.V4.App;
 using Android.Widget;

@@ -2,14 +2,8 @@ using Android.Widget;
 using Android.Views;
 using System.Collections.Generic;
 using TorreRa.Models;
-using TorreRa.ViewModels;
 using Android.Content;
 using Android.App;
-using Android.Support.V4.App;
-using AlertDialog = Android.App.AlertDialog;
-using Android.Runtime;
-using Android.OS;
-using Android.Graphics;
 using Android.Support.V7.Widget;
 
 namespace EDGE4App.Droid.Helpers

@@ -1,14 +1,9 @@
-using System;
 using Android.Widget;
 using Android.Views;
 using System.Collections.Generic;
 using TorreRa.Models;
-using TorreRa.ViewModels;
 using Android.Content;
 using Android.App;
-using Android.Support.V4.App;
-using AlertDialog = Android.App.AlertDialog;
-using Android.Runtime;
 using Android.Graphics;
 
 namespace EDGE4App.Droid.Helpers

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 using Android.App;
 using Android.Net;
-using Android.OS;
 using Android.Provider;
 using Android.Runtime;
 
@@ -15,12 +13,10 @@ using Com.Telerik.Widget.Chart.Engine.Axes;
 
 using Android.Graphics;
 
-using Java.IO;
 using Com.Telerik.Android.Common;
 using Android.Content;
 using Android.Support.V4.App;
 using Manifest = Android.Manifest;
-using Android.Support.V4.Content;
 using Android.Util;
 using Android.Gms.Common;
 
