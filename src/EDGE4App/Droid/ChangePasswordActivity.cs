@@ -2,15 +2,12 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using System;
-using Android.Support.V7.App;
 using Android.Text;
 using Android.Views;
 using Android.Content;
 using TorreRa.Helpers;
 using TorreRa;
 using Newtonsoft.Json;
-using System.Net.Http;
-using System.Net.Http.Headers;
 
 namespace EDGE4App.Droid
 {

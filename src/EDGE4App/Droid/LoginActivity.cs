@@ -3,14 +3,10 @@ using System.Net.Http;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Widget;
-using Android.Text;
-using EDGE4App.Droid.Helpers;
 using TorreRa;
 using TorreRa.Helpers;
-using TorreRa.Interfaces;
 using TorreRa.Models;
 using Newtonsoft.Json;
 

@@ -1,16 +1,11 @@
 using System;
-using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V4.Widget;
 using Android.Content.PM;
-using EDGE4App.Droid;
 using Newtonsoft.Json;
-using TorreRa.Models;
 using System.Net.Http;
 using TorreRa;
 
