@@ -1,26 +1,18 @@
-using Android;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 using Android.OS;
-using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Android.Graphics;
 using Android.Net;
 using TorreRa;
 using TorreRa.Models;
-using Android.Text;
-using Android.Provider;
 using Android.Views.Animations;
-using static Android.Graphics.Path;
 
 namespace EDGE4App.Droid
 {

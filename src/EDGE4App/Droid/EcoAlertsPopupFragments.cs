@@ -1,6 +1,5 @@
 using Android.App;
 using Android.OS;
-using Android.Support.V4.App;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Webkit;

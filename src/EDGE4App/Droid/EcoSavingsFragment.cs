@@ -12,9 +12,7 @@ using TorreRa.ViewModels;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using EDGE4App.Droid.Helpers;
 using System.IO;
-using Android.Support.V4.App;
 using TorreRa.Helpers;
-using Android.Media;
 using Android.Graphics;
 
 namespace EDGE4App.Droid

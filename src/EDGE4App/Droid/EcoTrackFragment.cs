@@ -1,28 +1,18 @@
-using System;
 using System.Collections.Generic;
 
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Graphics;
-using Android.Support.V4.View;
 using Android.Support.V4.App;
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
-
 
 using TorreRa.Models;
 using TorreRa.EcoTrack;
 
-using Java.Util;
-using System.Collections;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 

@@ -8,19 +8,11 @@ using TorreRa.Models;
 using System.Linq;
 using Android.App;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Com.Telerik.Android.Common;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Annotations;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Renderer;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 using System.Collections.Generic;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Java.Util;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Android.Graphics;
-using Android.Runtime;
 using Com.Telerik.Widget.Primitives.Legend;
 
 namespace EDGE4App.Droid

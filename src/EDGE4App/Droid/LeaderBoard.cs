@@ -6,28 +6,21 @@ namespace EDGE4App.Droid
     using System.Text;
     using System.IO;
 
-    using Android.App;
     using Android.Content;
     using Android.OS;
-    using Android.Text;
     using Android.Text.Format;
     using Android.Views;
     using Android.Widget;
     using Android.Support.V4.App;
     using Android.Util;
     using Android.Graphics;
-    using Android.Graphics.Drawables;
     using Android.Net;
-    using Android.Support.V4.Content;
 
     using EDGE4App.Droid.Helpers;
 
     using TorreRa.AveragePortfolioRating;
-    using TorreRa.Helpers;
     using TorreRa.Leaderboard;
     using TorreRa.Models;
-
-    using static Android.Views.View;
 
     public class LeaderBoard : Android.Support.V4.App.Fragment
     {

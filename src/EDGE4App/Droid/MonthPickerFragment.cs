@@ -2,17 +2,11 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Graphics.Drawables;
 using Android.Graphics;
-using Android.Views.Animations;
-using Android.Runtime;
-using Java.Lang;
 using System;
 
-using System.Net.Http;
 using System.Collections.Generic;
 using Android.Support.V4.App;
-using static Java.Util.Jar.Attributes;
 using TorreRa.Helpers;
 
 
