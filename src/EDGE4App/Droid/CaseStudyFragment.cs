@@ -261,7 +261,7 @@ namespace EDGE4App.Droid
                             Space space = (Space)rootView.FindViewById(Resource.Id.spacer);
                             space.Visibility = ViewStates.Gone;
 
-                            RelativeLayout imgBrandRelative = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
+                            RelativeLayout imgBrandRelative = rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
                             imgBrandRelative.Visibility = ViewStates.Gone;
                             tblMainCaseStudy.SetMinimumHeight(rootView.Height);
                         }
@@ -283,7 +283,7 @@ namespace EDGE4App.Droid
                     lblWarningMsg.Gravity = GravityFlags.Center;
                     ImageView exportButton = (ImageView)rootView.FindViewById(Resource.Id.newscaseStudyImg);
                     exportButton.Enabled = false;
-                    RelativeLayout imgBrandRelative = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
+                    RelativeLayout imgBrandRelative = rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
                     imgBrandRelative.Visibility = ViewStates.Gone;
                 }
             }

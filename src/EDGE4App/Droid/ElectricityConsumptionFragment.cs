@@ -253,7 +253,7 @@ namespace EDGE4App.Droid
             chart.Series.Add(barSeries);
             ViewGroup.LayoutParams layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
-            ((LinearLayout)view.FindViewById<LinearLayout>(Resource.Id.linearLayoutElectricity)).AddView(chart, layoutParams);
+            view.FindViewById<LinearLayout>(Resource.Id.linearLayoutElectricity).AddView(chart, layoutParams);
         }
 
         /// <summary>

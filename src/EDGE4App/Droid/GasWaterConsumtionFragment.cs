@@ -222,9 +222,9 @@ namespace EDGE4App.Droid
             }
             // WidgetCount rises by one per completed load but never past WidgetNo, which caps the
             // counter at the configured widget number.
-            if (((MyApplication)((Activity)Activity).Application).WidgetCount < ((MyApplication)((Activity)Activity).Application).WidgetNo)
+            if (((MyApplication)Activity.Application).WidgetCount < ((MyApplication)Activity.Application).WidgetNo)
             {
-                ((MyApplication)((Activity)Activity).Application).WidgetCount = ((MyApplication)((Activity)Activity).Application).WidgetCount + 1;
+                ((MyApplication)Activity.Application).WidgetCount = ((MyApplication)Activity.Application).WidgetCount + 1;
             }
 
             // The progress dialog is dismissed only at the end, after both loads and the notice
@@ -309,7 +309,7 @@ namespace EDGE4App.Droid
 
             // The dashboard axis is pinned to start at 0 so bar heights compare visually. The
             // popup lets the chart choose its own range.
-            if (!IsPopup) leftAxis.Minimum = (double)0;
+            if (!IsPopup) leftAxis.Minimum = 0;
 
 
 
@@ -386,7 +386,7 @@ namespace EDGE4App.Droid
             currentYearSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
             currentYearSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
 
-            if (!IsPopup) leftAxis.Minimum = (double)0;
+            if (!IsPopup) leftAxis.Minimum = 0;
 
 
 
@@ -426,7 +426,7 @@ namespace EDGE4App.Droid
         {
             AlertDialog.Builder builder1 = new AlertDialog.Builder(Activity);
 
-            layoutPopUp = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.GasWaterFragmentPopup, null);
+            layoutPopUp = Activity.LayoutInflater.Inflate(Resource.Layout.GasWaterFragmentPopup, null);
 
             ((TextView)layoutPopUp.FindViewById(Resource.Id.textViewGasWaterName)).Text = "WATER & GAS";
 

@@ -356,8 +356,8 @@ namespace EDGE4App.Droid
             PopupWindow popup = new PopupWindow(Activity);
             // The popup takes 70% of the screen width and 80% of its height. The values pass
             // through Int16, so any dimension above 32767 px would overflow.
-            popup.Width = (int)Convert.ToInt16(screenWidth * 0.7);
-            popup.Height = (int)Convert.ToInt16(screenHeight * 0.8);
+            popup.Width = Convert.ToInt16(screenWidth * 0.7);
+            popup.Height = Convert.ToInt16(screenHeight * 0.8);
 
             popup.ContentView = this.popupLayout;
             popup.OutsideTouchable = true;
@@ -378,7 +378,7 @@ namespace EDGE4App.Droid
             // header entry.
             listView.Adapter = new LeaderboardPopupAdapter(Activity, sitesListForPdf.Where(m => m.SiteName != "Site").ToList());
 
-            popup.ShowAtLocation(layout, GravityFlags.AxisPullAfter, (int)Convert.ToInt16(layout.Width * 0.1), (int)Convert.ToInt16(layout.Height * 0.04));
+            popup.ShowAtLocation(layout, GravityFlags.AxisPullAfter, Convert.ToInt16(layout.Width * 0.1), Convert.ToInt16(layout.Height * 0.04));
         }
 
         public void download_LeaderBoardPDF(IList<SiteDataDisplayModel> sitesListForPdf)

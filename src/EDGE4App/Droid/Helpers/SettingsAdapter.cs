@@ -68,7 +68,7 @@ namespace EDGE4App.Droid.Helpers
             }
             if (holder == null)
             {
-                convertView = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.SettingsChildLayout, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.SettingsChildLayout, null);
                 holder = new ChildViewHolder();
                 holder.Name = convertView.FindViewById<TextView>(Resource.Id.saveNameChildTextView);
                 holder.Link = convertView.FindViewById<ImageView>(Resource.Id.settingChildLinkImage);
@@ -84,7 +84,7 @@ namespace EDGE4App.Droid.Helpers
                     if (_dictGroup[holder.groupPosition].ScheduleList[holder.childPosition].Values!=null)
                     {
                         AlertDialog.Builder SimpleGroupEdit = new AlertDialog.Builder(_activity,AlertDialog.ThemeHoloLight);
-                        View promptview = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.CustomPopup, null);
+                        View promptview = _activity.LayoutInflater.Inflate(Resource.Layout.CustomPopup, null);
                         var title= promptview.FindViewById<TextView>(Resource.Id.txtInformationMsg);
                         title.Text = _dictGroup[holder.groupPosition].ScheduleList[holder.childPosition].Name;
                         var list = promptview.FindViewById<ListView>(Resource.Id.clvListView);
@@ -162,7 +162,7 @@ namespace EDGE4App.Droid.Helpers
             {
                 // The add-link handler is attached once; it reads holder.Position, which is
                 // updated on each rebind.
-                convertView = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.SettingsGroupLayout, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.SettingsGroupLayout, null);
                 holder = new ViewHolder();
                 holder.Name = convertView.FindViewById<TextView>(Resource.Id.saveNameChildTextView);
                 holder.Indicator = convertView.FindViewById<ImageView>(Resource.Id.groupPackUpImage);

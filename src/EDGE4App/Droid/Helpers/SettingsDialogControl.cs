@@ -26,14 +26,14 @@ namespace EDGE4App.Droid.Helpers
         {
             Rect displayFrame = new Rect();
 
-            var window = ((Activity)context).Window;
+            var window = context.Window;
             Context = context;
             window.DecorView.GetWindowVisibleDisplayFrame(displayFrame);
 
 
-            widgetViewModel = (((Activity)Context).Application as MyApplication).WidgetViewModel;
+            widgetViewModel = (Context.Application as MyApplication).WidgetViewModel;
             AlertDialog.Builder builder = new AlertDialog.Builder(context, AlertDialog.ThemeHoloLight);
-            View view = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.SettingsFragmentLayout, null);
+            View view = context.LayoutInflater.Inflate(Resource.Layout.SettingsFragmentLayout, null);
             // The dialog is at least 90% of the visible window height, e.g. 1800 px gives 1620.
             view.SetMinimumHeight((int)( displayFrame.Height()*0.9f));
             view.FindViewById<TextView>(Resource.Id.txtInformationMsg).Text = Title;
