@@ -1,4 +1,3 @@
-using Android.App;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
@@ -9,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Android.Net;
 using TorreRa;
 using TorreRa.Models;
 using Android.Views.Animations;

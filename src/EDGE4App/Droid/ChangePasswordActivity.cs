@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using System;
-using Android.Text;
 using Android.Views;
 using Android.Content;
 using TorreRa.Helpers;

@@ -11,9 +11,7 @@ using TorreRa.Models;
 using TorreRa.EcoTrack;
 
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 
 namespace EDGE4App.Droid

@@ -4,7 +4,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Content;
 using System.Collections.Generic;
 using TorreRa.Models;
 using Android.Support.V4.App;
@@ -15,7 +14,6 @@ using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 using Com.Telerik.Widget.Primitives.Legend;
-using EDGE4App.Droid.Helpers;
 
 using ElectricityResult = EDGE4App.Droid.ElectricityConsumptionFragment.ElectricityResult;
 using ChartResultDataBinding = EDGE4App.Droid.ElectricityConsumptionFragment.ChartResultDataBinding;

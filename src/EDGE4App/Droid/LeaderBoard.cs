@@ -14,7 +14,6 @@ namespace EDGE4App.Droid
     using Android.Support.V4.App;
     using Android.Util;
     using Android.Graphics;
-    using Android.Net;
 
     using EDGE4App.Droid.Helpers;
 

@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Graphics;
 using System;
 
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Runtime;
 using EDGE4App.Droid.Helpers;
 using TorreRa.Helpers;
 using TorreRa.Models;

@@ -4,11 +4,8 @@ using Android.Views;
 using System.Collections.Generic;
 using TorreRa.Models;
 using Android.Content;
-using Android.App;
 using Android.Support.V4.App;
-using Android.Graphics.Drawables;
 using AlertDialog = Android.App.AlertDialog;
-using Android.Net;
 
 namespace EDGE4App.Droid.Helpers
 {
