@@ -41,11 +41,11 @@ namespace EDGE4App.Droid
                 {
                      
                     txtNewPassword.RequestFocus();
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                 }
                 else
                 {
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
                 }
             };
             txtConfirmPassword.TextChanged += (object sender, Android.Text.TextChangedEventArgs e) =>
@@ -57,11 +57,11 @@ namespace EDGE4App.Droid
                             txtConfirmPassword.RequestFocus();
                         }
 
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                     }
                     else
                     {
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
                     }
                 };
 
@@ -73,14 +73,14 @@ namespace EDGE4App.Droid
                     if (!ValidateInput.isValidPasswordFormat(txtNewPassword.Text.Trim()))
                     {
                         txtNewPassword.RequestFocus();
-                        (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                         lblUserMessage.Text = GetText(Resource.String.invalid_pwd);
                     }
                     else if (txtNewPassword.Text.Trim() != txtConfirmPassword.Text.Trim())
                     {
                         lblUserMessage.Text = GetText(Resource.String.newpassword_mismatch);
                         txtConfirmPassword.RequestFocus();
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
 
                     }
                     else
@@ -108,7 +108,7 @@ namespace EDGE4App.Droid
                         progress.Hide();
                         if (returnMessage == "0")
                         {
-                            var even = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText((GetText(Resource.String.password_changed))).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
+                            var even = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText(GetText(Resource.String.password_changed)).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
 
                             var notificationManager = GetSystemService(Context.NotificationService) as NotificationManager;
                             notificationManager.Notify(0, even);
@@ -127,8 +127,8 @@ namespace EDGE4App.Droid
                 else
                 {
                     txtNewPassword.RequestFocus();
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
-                    (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                 }
             };
 

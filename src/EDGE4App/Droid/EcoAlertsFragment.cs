@@ -81,14 +81,14 @@ namespace EDGE4App.Droid
                     expList.Visibility = ViewStates.Gone;
                     var list = view.FindViewById<ListView>(Resource.Id.Eco_List);
                     list.Visibility = ViewStates.Visible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Gone;
-                    var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+                    view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Gone;
+                    var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
                     textHeading.Text = ("Since "+  DateTime.Now.AddDays(-4).ToString("dd MMM yy"));    
                     this.siteRefNo = "";
                     LoadData();
                 }
             };
-            (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Gone;
+            view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Gone;
 
             var imgDownload = view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon);
             imgDownload.Click += delegate (object s, System.EventArgs e)
@@ -132,31 +132,31 @@ namespace EDGE4App.Droid
                 this.Alerts = alerts.Where(a => a.IsAcknowledged != true).ToList();
                 if (this.Alerts.Count() > 0)
                 {
-                    (view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts)).Visibility = ViewStates.Visible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon)).Enabled = true;
-                    (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName)).Visibility = ViewStates.Visible;
-                    var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+                    view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts).Visibility = ViewStates.Visible;
+                    view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon).Enabled = true;
+                    view.FindViewById<TextView>(Resource.Id.Eco_DefaultName).Visibility = ViewStates.Visible;
+                    var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
                     textHeading.Text = ("Since " + DateTime.Now.AddDays(-4).ToString("dd MMM yy"));    
                     this.sites = widgetViewModel.BindPortfolioAlerts(this.Alerts).ToList();
                     if (this.siteRefNo != "")
                     {
-                        (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Visible;
-                        (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Gone;
+                        view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Visible;
+                        view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Gone;
                         LoadDataExpand(this.siteRefNo);
                     }
                     else
                     {
-                        (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Gone;
-                        (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Visible;
+                        view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Gone;
+                        view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Visible;
                         LoadData();
                     }
                 }
                 else
                 {
-                    (view.FindViewById<TextView>(Resource.Id.Eco_NoAlertTxtView)).Visibility = ViewStates.Visible;
-                    (view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts)).Visibility = ViewStates.Invisible;
-                    (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName)).Visibility = ViewStates.Invisible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon)).Enabled = false;
+                    view.FindViewById<TextView>(Resource.Id.Eco_NoAlertTxtView).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts).Visibility = ViewStates.Invisible;
+                    view.FindViewById<TextView>(Resource.Id.Eco_DefaultName).Visibility = ViewStates.Invisible;
+                    view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon).Enabled = false;
                 }
             }
 
@@ -228,10 +228,10 @@ namespace EDGE4App.Droid
         void Listview_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             var position = e.Position;
-            (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Visible;
-            (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Gone;
-            (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Visible;
-            var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+            view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Visible;
+            view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Gone;
+            view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Visible;
+            var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
             textHeading.Text = (sites[position].SiteName);
             this.listviewExpand = view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList);
             LoadDataExpand(sites[position].SiteRefNo);
@@ -249,7 +249,7 @@ namespace EDGE4App.Droid
             {
 
                 this.list = this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList();
-                (view.FindViewById<TextView>(Resource.Id.Eco_Count)).Text = this.list.Count().ToString();
+                view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = this.list.Count().ToString();
                 var listAdapter = new EcoAlertsAdapter(Activity, this, list);
 
 
@@ -266,7 +266,7 @@ namespace EDGE4App.Droid
         {
             try
             {
-                (view.FindViewById<TextView>(Resource.Id.Eco_Count)).Text = this.Alerts.Count().ToString();
+                view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = this.Alerts.Count().ToString();
                 var address = new EcoAlertsSitesAdapter(this.Activity, sites);
                 listview.Adapter = address;
 

@@ -311,9 +311,9 @@ namespace EDGE4App.Droid
             }
             // The application-wide widget counter is bumped on every load, including failed ones,
             // but never past WidgetNo.
-            if (((MyApplication)(this.Activity).Application).WidgetCount < ((MyApplication)(this.Activity).Application).WidgetNo)
+            if (((MyApplication)this.Activity.Application).WidgetCount < ((MyApplication)this.Activity.Application).WidgetNo)
             {
-                ((MyApplication)(this.Activity).Application).WidgetCount = ((MyApplication)(this.Activity).Application).WidgetCount + 1;
+                ((MyApplication)this.Activity.Application).WidgetCount = ((MyApplication)this.Activity.Application).WidgetCount + 1;
 
             }
             // Reached on both success and failure, because the catch above handles everything, so
@@ -353,10 +353,10 @@ namespace EDGE4App.Droid
             // the activity's site list, and the report gets a blank site name at portfolio level.
             if (siteRefNo != "")
             {
-                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)(this.Activity)).portfolioName, ((HomeActivity)(this.Activity)).sitesList.Where(p => p.SiteRefNo == siteRefNo).FirstOrDefault().SiteName);
+                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)this.Activity).portfolioName, ((HomeActivity)this.Activity).sitesList.Where(p => p.SiteRefNo == siteRefNo).FirstOrDefault().SiteName);
             }
             else {
-                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)(this.Activity)).portfolioName, "");
+                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)this.Activity).portfolioName, "");
             }
 
 

@@ -180,9 +180,9 @@ namespace EDGE4App.Droid
             }
             // The app-wide widget counter only rises while it is below WidgetNo, so reloading this
             // widget never pushes it past that limit.
-            if ((((MyApplication)this.Activity.Application)).WidgetCount < (((MyApplication)this.Activity.Application)).WidgetNo)
+            if (((MyApplication)this.Activity.Application).WidgetCount < ((MyApplication)this.Activity.Application).WidgetNo)
             {
-                (((MyApplication)this.Activity.Application)).WidgetCount = (((MyApplication)this.Activity.Application)).WidgetCount + 1;
+                ((MyApplication)this.Activity.Application).WidgetCount = ((MyApplication)this.Activity.Application).WidgetCount + 1;
             }
 
             // The dialog is dismissed after the try/catch, so it closes even when loading fails.
