@@ -1,7 +1,6 @@
 using Android.App;
 using Android.OS;
 using Android.Widget;
-using System;
 using Android.Views;
 using Android.Content;
 using TorreRa.Helpers;
@@ -99,7 +98,7 @@ namespace EDGE4App.Droid
                         if (resultUrl != null)
                         {
                             var resultsContent = await resultUrl.Content.ReadAsStringAsync();
-                                                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(resultsContent));
+                                                        returnMessage = JsonConvert.DeserializeObject<string>(resultsContent);
                         }
                         else
                         {                                                   

@@ -267,8 +267,7 @@ namespace EDGE4App.Droid
             try
             {
                 view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = this.Alerts.Count().ToString();
-                var address = new EcoAlertsSitesAdapter(this.Activity, sites);
-                listview.Adapter = address;
+                listview.Adapter = new EcoAlertsSitesAdapter(this.Activity, sites);
 
             }
             catch (Exception)

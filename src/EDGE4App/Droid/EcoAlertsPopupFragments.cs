@@ -89,9 +89,8 @@ namespace EDGE4App.Droid
                                                                     ((EcoAlertsPopupActivity)Activity).portfolioId,
                                                                     "");
 
-                    var strUrl = url;
                     web_view.SetWebViewClient(new HyperLinkWebViewClient());
-                    web_view.LoadUrl(strUrl);
+                    web_view.LoadUrl(url);
                     view.FindViewById<TextView>(Resource.Id.alertMessage).Text = alert.AlertEmailMessage;
                     // With no saved comment the edit box is shown directly; with a saved comment
                     // it is shown read-only first, and the add button swaps back to an empty edit
@@ -346,8 +345,7 @@ namespace EDGE4App.Droid
                 // The whole list is awaited. With an empty result no adapter is set, so the list
                 // stays blank. Errors are swallowed.
                 var objList = await widgetViewModel.GetCommentHistory(Convert.ToInt32(((EcoAlertsPopupActivity)Activity).alert.AlertID));
-                var result = objList;
-                result = result.ToList();
+                var result = objList.ToList();
                 if (result.Count>0)
                 {
                     this.view.FindViewById<Android.Widget.ListView>(Resource.Id.commentHistoryList).Adapter = (new CommentHistoryAdapter(Activity, result.ToList()));

@@ -207,7 +207,7 @@ namespace EDGE4App.Droid
                     {
                         
                         string robj = await response.Content.ReadAsStringAsync();
-                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj)) ?? string.Empty;
+                        returnMessage = JsonConvert.DeserializeObject<string>(robj) ?? string.Empty;
 
                     }
                     else

@@ -72,7 +72,7 @@ namespace EDGE4App.Droid
                     if (response != null)
                     {
                         string robj = await response.Content.ReadAsStringAsync();
-                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj)) ?? string.Empty;
+                        returnMessage = JsonConvert.DeserializeObject<string>(robj) ?? string.Empty;
                     }
                     else
                     {

@@ -56,7 +56,7 @@ namespace EDGE4App.Droid
         var results = await response.Content.ReadAsStringAsync();
         // The body is expected to be a JSON string literal. Its text is compared against the
         // resource strings below to decide the outcome.
-        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(results));
+        returnMessage = JsonConvert.DeserializeObject<string>(results);
         }
         else
         {

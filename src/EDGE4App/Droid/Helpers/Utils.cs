@@ -52,14 +52,13 @@ namespace EDGE4App.Droid.Helpers
 					System.IO.Directory.CreateDirectory(folder);
 				}
 
-				View root = rootView;
-				root.DrawingCacheEnabled = true;
+				rootView.DrawingCacheEnabled = true;
 
 				// The cache bitmap is copied so the drawing cache can be turned off at once while
 				// the copy is still written out.
-				using (Bitmap bmp = Bitmap.CreateBitmap(root.GetDrawingCache(true)))
+				using (Bitmap bmp = Bitmap.CreateBitmap(rootView.GetDrawingCache(true)))
 				{
-					root.DrawingCacheEnabled = false;
+					rootView.DrawingCacheEnabled = false;
 
 					using (FileStream stream = new FileStream(imagePath, FileMode.CreateNew))
 					{
@@ -108,12 +107,11 @@ namespace EDGE4App.Droid.Helpers
 					System.IO.Directory.CreateDirectory(folder);
 				}
 
-				View root = rootView;
-				root.DrawingCacheEnabled = true;
+				rootView.DrawingCacheEnabled = true;
 
-				using (Bitmap bmp = Bitmap.CreateBitmap(root.GetDrawingCache(true)))
+				using (Bitmap bmp = Bitmap.CreateBitmap(rootView.GetDrawingCache(true)))
 				{
-					root.DrawingCacheEnabled = false;
+					rootView.DrawingCacheEnabled = false;
 
 					using (FileStream stream = new FileStream(imagePath, FileMode.CreateNew))
 					{
@@ -174,9 +172,7 @@ namespace EDGE4App.Droid.Helpers
 			int width = size.WidthPixels;
 			int height = size.HeightPixels;
 			float density = size.Density;
-			float dpWidth = width / density;
-
-			return dpWidth;
+			return width / density;
 		}
 
 		/// <summary>
