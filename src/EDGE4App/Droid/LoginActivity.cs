@@ -93,8 +93,8 @@ namespace EDGE4App.Droid
 
                      WebApiCall api = new WebApiCall();
 
-                     string result2 = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
-                     HttpResponseMessage response2 = await api.DoApiCall(result2);
+                     string url = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
+                     HttpResponseMessage response2 = await api.DoApiCall(url);
 
                      LoginDetailsModel returnvalue = new LoginDetailsModel();
                      if (response2 != null)
@@ -197,11 +197,11 @@ namespace EDGE4App.Droid
                     prg.SetCancelable(false);
                     prg.Show();
 
-                    string result = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
+                    string url = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
                     WebApiCall api = new WebApiCall();
 
 
-                    HttpResponseMessage response = await api.DoApiCallPost(result, new { loginpassword = txtPassword.Text.Trim() });
+                    HttpResponseMessage response = await api.DoApiCallPost(url, new { loginpassword = txtPassword.Text.Trim() });
 
                     if (response != null)
                     {

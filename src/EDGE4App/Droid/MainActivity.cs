@@ -44,7 +44,7 @@ namespace EDGE4App.Droid
                 var button = FindViewById<Button>(Resource.Id.buttonAgree);
 
                 //This code will register button to launch event when clicked
-                button.Click += ls;
+                button.Click += ButtonAgree_Click;
             }
 
             //if saved details are found then check account details to detect if the account expired or login retries have exceeded and redirect to the relevant page
@@ -58,7 +58,7 @@ namespace EDGE4App.Droid
                 prg.SetCancelable(false);
                 prg.Show();
 
-                string result = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(luserid));
+                string url = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(luserid));
                 WebApiCall api = new WebApiCall();
 
                 string returnMessage = string.Empty;
@@ -67,7 +67,7 @@ namespace EDGE4App.Droid
                 if (Utils.IsNetworkAvailable)
                 {
 
-                    HttpResponseMessage response = await api.DoApiCallPost(result, new { loginpassword = lpassword ?? "" });
+                    HttpResponseMessage response = await api.DoApiCallPost(url, new { loginpassword = lpassword ?? "" });
 
                     if (response != null)
                     {
@@ -160,7 +160,7 @@ namespace EDGE4App.Droid
         }
 
         //when the EULA pages is launched select continue brings the user to login page
-        void ls(object sender, EventArgs args)
+        void ButtonAgree_Click(object sender, EventArgs args)
         {
             Intent intent = new Intent(this, typeof(LoginActivity));
             this.StartActivity(intent);
