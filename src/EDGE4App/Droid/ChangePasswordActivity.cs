@@ -94,10 +94,10 @@ namespace EDGE4App.Droid
 
                         string requestUrl = string.Format("api/LoginChangeApi?loginname={0}", System.Uri.EscapeDataString(lblLoginname.Text.Trim()));
                         WebApiCall webApiCall = new WebApiCall();                      
-                        var resultUrl = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
-                        if (resultUrl != null)
+                        var response = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
+                        if (response != null)
                         {
-                            var resultsContent = await resultUrl.Content.ReadAsStringAsync();
+                            var resultsContent = await response.Content.ReadAsStringAsync();
                                                         returnMessage = JsonConvert.DeserializeObject<string>(resultsContent);
                         }
                         else
@@ -107,10 +107,10 @@ namespace EDGE4App.Droid
                         progress.Hide();
                         if (returnMessage == "0")
                         {
-                            var even = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText(GetText(Resource.String.password_changed)).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
+                            var notification = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText(GetText(Resource.String.password_changed)).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
 
                             var notificationManager = GetSystemService(Context.NotificationService) as NotificationManager;
-                            notificationManager.Notify(0, even);
+                            notificationManager.Notify(0, notification);
 
                             var intent = new Intent(this, typeof(LoginActivity));
                             this.StartActivity(intent);
