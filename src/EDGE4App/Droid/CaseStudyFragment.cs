@@ -71,8 +71,8 @@ namespace EDGE4App.Droid
                 string ApiUrl = string.Format("api/CaseStudyApi?portfolioId={0}&siteRefNo={1}&loginId={2}&isPortfolio={3}&time1={4}&isCasestudyDownload={5}&fileName=",
                                         this.portfolioId, this.siteRefNo, 2, false, this.dateOfInterest, false);
 
-                WebApiCall d = new WebApiCall();
-                var apiResponse = await d.DoApiCall(ApiUrl,false);
+                WebApiCall api = new WebApiCall();
+                var apiResponse = await api.DoApiCall(ApiUrl,false);
                 // On a null response newObjCaseStudy is left unchanged, so the screen is rebuilt
                 // from whatever the previous call stored, or shows the empty state if nothing was
                 // ever loaded.
@@ -246,11 +246,11 @@ namespace EDGE4App.Droid
                             }
                             HorizontalScrollView scrollViewImage = (HorizontalScrollView)CaseStudyMainLayout.FindViewById(Resource.Id.horScrollCaseStudy);
                             scrollViewImage.FullScroll(FocusSearchDirection.Left);
-                            View layout_pannable_area = rootView.FindViewById<ImageView>(Resource.Id.rennerenImg);
-                            layout_pannable_area.Visibility = ViewStates.Visible;
+                            View rennerenImage = rootView.FindViewById<ImageView>(Resource.Id.rennerenImg);
+                            rennerenImage.Visibility = ViewStates.Visible;
                             var rotateAnimation = AnimationUtils.LoadAnimation(Activity, Resource.Animation.renneren_animation);
-                            layout_pannable_area.StartAnimation(rotateAnimation);
-                            layout_pannable_area.PostDelayed(() => layout_pannable_area.Visibility = ViewStates.Invisible, 500);
+                            rennerenImage.StartAnimation(rotateAnimation);
+                            rennerenImage.PostDelayed(() => rennerenImage.Visibility = ViewStates.Invisible, 500);
                         }
                         else
                         {
@@ -340,8 +340,8 @@ namespace EDGE4App.Droid
                 string ApiUrl = string.Format("api/CaseStudyApi?portfolioId={0}&siteRefNo={1}&loginId={2}&isPortfolio={3}&time1={4}&isCasestudyDownload={5}&fileName={6}",
                                            this.portfolioId, "", 2, true, this.dateOfInterest, true, fileName);
 
-                WebApiCall d = new WebApiCall();
-                var apiResponse = await d.DoApiCall(ApiUrl, false);
+                WebApiCall api = new WebApiCall();
+                var apiResponse = await api.DoApiCall(ApiUrl, false);
                 if (apiResponse != null)
                 {                    
                         var json = await apiResponse.Content.ReadAsStringAsync();
