@@ -187,27 +187,27 @@ namespace EDGE4App.Droid
             string nowStr = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 
 
-            var dir1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            var LocationHistoricalPdf = "EcoAlerts" + nowStr + ".pdf";
-            var path = System.IO.Path.Combine(dir1, LocationHistoricalPdf);
+            var folderPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            var fileName = "EcoAlerts" + nowStr + ".pdf";
+            var path = System.IO.Path.Combine(folderPath, fileName);
             if (System.IO.File.Exists(path))
             {
                 System.IO.File.Delete(path);
             }
-            if (!System.IO.Directory.Exists(dir1))
+            if (!System.IO.Directory.Exists(folderPath))
             {
-                System.IO.Directory.CreateDirectory(dir1);
+                System.IO.Directory.CreateDirectory(folderPath);
             }
 
 
             OutputInfo[] raw = null;
             if (siteNo != "")
             {
-                raw = widgetViewModel.CreateEcoAlertsPdf(LocationHistoricalPdf, this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList(), "",false);
+                raw = widgetViewModel.CreateEcoAlertsPdf(fileName, this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList(), "",false);
             }
             else
             {
-                raw = widgetViewModel.CreateEcoAlertsPdf(LocationHistoricalPdf, this.Alerts, ((HomeActivity)this.Activity).portfolioName,true);
+                raw = widgetViewModel.CreateEcoAlertsPdf(fileName, this.Alerts, ((HomeActivity)this.Activity).portfolioName,true);
             }
             var documentStream = new System.IO.FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
             for (var page = 0; page < raw.Length; page++)
@@ -217,9 +217,9 @@ namespace EDGE4App.Droid
                 documentStream.Dispose();
             }
             var uri = Android.Net.Uri.FromFile(new Java.IO.File(path));
-            var mediaScanIntent1 = new Intent(Intent.ActionMediaScannerScanFile);
-            mediaScanIntent1.SetData(uri);
-            this.Activity.SendBroadcast(mediaScanIntent1);
+            var mediaScanIntent = new Intent(Intent.ActionMediaScannerScanFile);
+            mediaScanIntent.SetData(uri);
+            this.Activity.SendBroadcast(mediaScanIntent);
             Android.Widget.Toast.MakeText(this.Activity, "Pdf has been saved to MyFiles on this device", Android.Widget.ToastLength.Long).Show();
 
             IsDownloading = false;
