@@ -28,7 +28,7 @@ namespace EDGE4App.Droid
         private View WaterTab;
         private List<TorreRa.Models.EcoSavingsModel> ecoSavings;
         private ViewPager mPager;
-        private TorreRa.Helpers.AppPreferences data;
+        private TorreRa.Helpers.AppPreferences appPreferences;
         public string portfolioId
         {
             get; set;
@@ -66,11 +66,11 @@ namespace EDGE4App.Droid
             view = localInflater.Inflate(Resource.Layout.EcoSavingsFrag, container, false);
 
             Context c = global::Android.App.Application.Context;
-            data = new TorreRa.Helpers.AppPreferences(c);
+            appPreferences = new TorreRa.Helpers.AppPreferences(c);
 
             // The saved "EcoTab" value is the period code 1 to 4 (day, week, month, year). With
             // nothing saved, the month view (3) is the default.
-            string key = data.getKey("EcoTab");
+            string key = appPreferences.getKey("EcoTab");
 
             if (string.IsNullOrEmpty(key))
             {
@@ -270,7 +270,7 @@ namespace EDGE4App.Droid
                 this.ecoSavings = await widgetViewModel.GetEcoSavings(int.Parse(portfolioId), siteRefNo, ((HomeActivity)Activity).loginId, periodType);
                 // The period is saved only after the fetch returns, so the next visit reopens on
                 // the last period that loaded, not merely the last one tapped.
-                data.saveKey("EcoTab", periodType.ToString());
+                appPreferences.saveKey("EcoTab", periodType.ToString());
                 // Exactly one period icon is highlighted (#DEDEDE); the rest are reset to white.
                 // Codes outside 1 to 4 leave the icons unchanged.
                 if (periodType == 1)
