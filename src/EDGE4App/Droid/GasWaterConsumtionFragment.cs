@@ -131,8 +131,8 @@ namespace EDGE4App.Droid
                     sumOfBothColumnSeries = Convert.ToDouble(xSeries + ySeries);
                     if (sumOfBothColumnSeries > 0)
                     {
-                        LinearLayout gasLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                        gasLinerarLayout.Visibility = ViewStates.Visible;
+                        LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                        waterLayout.Visibility = ViewStates.Visible;
                         view.FindViewById<TextView>(Resource.Id.textViewWater).Text = string.Format("Water ({0})", siteGraphsWaterData.UnitName);
                         // BindCharts rewrites textViewWater with a line break before the unit. Its
                         // text replaces the one set just above, so the order of these two lines
@@ -143,16 +143,16 @@ namespace EDGE4App.Droid
                     {
                         textView = (TextView)view.FindViewById(Resource.Id.textViewGasWaterName);
                         textView.Visibility = ViewStates.Visible;
-                        LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                        electircityLinerarLayout.Visibility = ViewStates.Gone;
+                        LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                        waterLayout.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
                     textView = (TextView)view.FindViewById(Resource.Id.textViewGasWaterName);
                     textView.Visibility = ViewStates.Visible;
-                    LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                    electircityLinerarLayout.Visibility = ViewStates.Gone;
+                    LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                    waterLayout.Visibility = ViewStates.Gone;
                 }
             }
             catch
@@ -178,8 +178,8 @@ namespace EDGE4App.Droid
 
                     if (sumOfBothColumnSeriesGas > 0)
                     {
-                        LinearLayout gasLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                        gasLinerarLayout.Visibility = ViewStates.Visible;
+                        LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                        gasLayout.Visibility = ViewStates.Visible;
 
                         view.FindViewById<TextView>(Resource.Id.textViewGas).Text = string.Format("Gas ({0})", siteGraphsGasData.UnitName);
                         // Same as water. BindCharts overwrites the "Gas (unit)" label with its
@@ -188,14 +188,14 @@ namespace EDGE4App.Droid
                     }
                     else
                     {
-                        LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                        electircityLinerarLayout.Visibility = ViewStates.Gone;
+                        LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                        gasLayout.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
-                    LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                    electircityLinerarLayout.Visibility = ViewStates.Gone;
+                    LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                    gasLayout.Visibility = ViewStates.Gone;
                 }
             }
             catch
@@ -230,9 +230,9 @@ namespace EDGE4App.Droid
             progress.Dismiss();
             // After loading, the hosting scroll view is sent back to the top. This only happens
             // when a fragment is present in the container.
-            var fragment3 = FragmentManager.FindFragmentById(Resource.Id.container);
-            if (fragment3 != null)
-            { ((WidgetLayoutFragment)fragment3).mainScrollView.FullScroll(FocusSearchDirection.Up); }
+            var fragment = FragmentManager.FindFragmentById(Resource.Id.container);
+            if (fragment != null)
+            { ((WidgetLayoutFragment)fragment).mainScrollView.FullScroll(FocusSearchDirection.Up); }
         }
 
         /// <summary>
@@ -282,28 +282,27 @@ namespace EDGE4App.Droid
             }
             else bottomAxis.LabelFitMode = Com.Telerik.Widget.Chart.Engine.Axes.Common.AxisLabelFitMode.Rotate;
 
-            // Despite its name, previouseYearSeries holds the current-period data in #00A8E1, and
-            // currentYearSeries holds the reference data in #FFB60F. The popup legend colours must
-            // match these.
-            BarSeries previouseYearSeries = new BarSeries();
-            previouseYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            previouseYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            previouseYearSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
-            previouseYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            // currentPeriodSeries holds the current-period data in #00A8E1, and refPeriodSeries
+            // holds the reference data in #FFB60F. The popup legend colours must match these.
+            BarSeries currentPeriodSeries = new BarSeries();
+            currentPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            currentPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            currentPeriodSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
+            currentPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
             // The palette is turned off so the explicit stroke and fill colours are used instead
             // of theme colours.
-            previouseYearSeries.CanApplyPalette = false;
-            previouseYearSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
-            previouseYearSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.CanApplyPalette = false;
+            currentPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
 
-            BarSeries currentYearSeries = new BarSeries();
-            currentYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            currentYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            currentYearSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
-            currentYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            currentYearSeries.CanApplyPalette = false;
-            currentYearSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
-            currentYearSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
+            BarSeries refPeriodSeries = new BarSeries();
+            refPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            refPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            refPeriodSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
+            refPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            refPeriodSeries.CanApplyPalette = false;
+            refPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
+            refPeriodSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
 
             // The dashboard axis is pinned to start at 0 so bar heights compare visually. The
             // popup lets the chart choose its own range.
@@ -332,8 +331,8 @@ namespace EDGE4App.Droid
 
             // Series are added reference first, so within each category cluster the reference bar
             // comes before the current bar.
-            chart.Series.Add(currentYearSeries);
-            chart.Series.Add(previouseYearSeries);
+            chart.Series.Add(refPeriodSeries);
+            chart.Series.Add(currentPeriodSeries);
 
 
             var layoutParams = new ViewGroup.LayoutParams(
@@ -366,23 +365,23 @@ namespace EDGE4App.Droid
             }
             else bottomAxis.LabelFitMode = Com.Telerik.Widget.Chart.Engine.Axes.Common.AxisLabelFitMode.Rotate;
 
-            BarSeries previouseYearSeries = new BarSeries();
-            previouseYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            previouseYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            previouseYearSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
-            previouseYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            previouseYearSeries.CanApplyPalette = false;
-            previouseYearSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
-            previouseYearSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
+            BarSeries currentPeriodSeries = new BarSeries();
+            currentPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            currentPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            currentPeriodSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
+            currentPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            currentPeriodSeries.CanApplyPalette = false;
+            currentPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
 
-            BarSeries currentYearSeries = new BarSeries();
-            currentYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            currentYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            currentYearSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
-            currentYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            currentYearSeries.CanApplyPalette = false;
-            currentYearSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
-            currentYearSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
+            BarSeries refPeriodSeries = new BarSeries();
+            refPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            refPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            refPeriodSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
+            refPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            refPeriodSeries.CanApplyPalette = false;
+            refPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
+            refPeriodSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
 
             if (!IsPopup) leftAxis.Minimum = 0;
 
@@ -405,8 +404,8 @@ namespace EDGE4App.Droid
             }
 
 
-            chart.Series.Add(currentYearSeries);
-            chart.Series.Add(previouseYearSeries);
+            chart.Series.Add(refPeriodSeries);
+            chart.Series.Add(currentPeriodSeries);
 
 
             var layoutParams = new ViewGroup.LayoutParams(
@@ -422,7 +421,7 @@ namespace EDGE4App.Droid
         /// </summary>
         private void ShowInputDialog(string _dateOfInterest)
         {
-            AlertDialog.Builder builder1 = new AlertDialog.Builder(Activity);
+            AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
 
             layoutPopUp = Activity.LayoutInflater.Inflate(Resource.Layout.GasWaterFragmentPopup, null);
 
@@ -446,35 +445,35 @@ namespace EDGE4App.Droid
 
             if (siteGraphsWaterData.IsDataAvailable)
             {
-                LinearLayout gasLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
-                gasLinerarLayout.Visibility = ViewStates.Visible;
+                LinearLayout waterLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
+                waterLayout.Visibility = ViewStates.Visible;
 
                 layoutPopUp.FindViewById<TextView>(Resource.Id.textViewWater).Text = string.Format("Water ({0})", siteGraphsWaterData.UnitName);
                 BindCharts_popup(siteGraphsWaterData, "Water");
             }
             else
             {
-                LinearLayout electircityLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
-                electircityLinerarLayout.Visibility = ViewStates.Gone;
+                LinearLayout waterLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
+                waterLayout.Visibility = ViewStates.Gone;
             }
 
             if (siteGraphsGasData.IsDataAvailable)
             {
-                LinearLayout gasLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
-                gasLinerarLayout.Visibility = ViewStates.Visible;
+                LinearLayout gasLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
+                gasLayout.Visibility = ViewStates.Visible;
 
                 layoutPopUp.FindViewById<TextView>(Resource.Id.textViewGas).Text = string.Format("Gas ({0})", siteGraphsGasData.UnitName);
                 BindCharts_popup(siteGraphsGasData, "Gas");
             }
             else
             {
-                LinearLayout electircityLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
-                electircityLinerarLayout.Visibility = ViewStates.Gone;
+                LinearLayout gasLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
+                gasLayout.Visibility = ViewStates.Gone;
             }
 
 
-            builder1.SetView(layoutPopUp);
-            SimpleFieldEdit = builder1.Create();
+            builder.SetView(layoutPopUp);
+            SimpleFieldEdit = builder.Create();
 
             // The handler is detached on dismiss. imagePopupView is a field that the next popup
             // overwrites.
