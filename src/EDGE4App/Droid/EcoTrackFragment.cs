@@ -48,7 +48,7 @@ namespace EDGE4App.Droid
             objEcoTrackBL = new EcoTrackBL();
 
 
-            #region LOAD ECO tRACK DATA
+            #region LOAD ECO TRACK DATA
 
             LoadEcoTrackWidget();
 

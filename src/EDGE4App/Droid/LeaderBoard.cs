@@ -179,18 +179,18 @@ namespace EDGE4App.Droid
 
             // rootView.Parent is cast straight to FrameLayout, so this fragment must be hosted in
             // a FrameLayout container, or the cast throws before the try block below can catch it.
-            var tabel = (FrameLayout)rootView.Parent;
+            var parentFrame = (FrameLayout)rootView.Parent;
             // Column widths are fractions of the parent FrameLayout's width: 0.1 + 0.52 + 0.03 +
             // 0.37 + 0.03 = 1.05, so the five columns together are slightly wider than the parent.
             // With a 1000 px parent they are 100, 520, 30, 370 and 30 px, and every row is 160 px
             // high. If the parent has not been laid out yet, its width is 0 and every cell
             // collapses to zero size.
-            var headerColW2 = Convert.ToInt32(tabel.Width * 0.1);
-            var headerColW3 = Convert.ToInt32(tabel.Width * 0.52);
-            var headerColW4 = Convert.ToInt32(tabel.Width * 0.03);
-            var headerColW5 = Convert.ToInt32(tabel.Width * 0.37);
-            var headerColW6 = Convert.ToInt32(tabel.Width * 0.03);
-            var headerColH = Convert.ToInt32(tabel.Width * 0.16);
+            var headerColW2 = Convert.ToInt32(parentFrame.Width * 0.1);
+            var headerColW3 = Convert.ToInt32(parentFrame.Width * 0.52);
+            var headerColW4 = Convert.ToInt32(parentFrame.Width * 0.03);
+            var headerColW5 = Convert.ToInt32(parentFrame.Width * 0.37);
+            var headerColW6 = Convert.ToInt32(parentFrame.Width * 0.03);
+            var headerColH = Convert.ToInt32(parentFrame.Width * 0.16);
             TableRow trHeader = new TableRow(Activity);
 
             // Clearing the table first lets the consumption and savings radio handlers rebind
@@ -199,7 +199,7 @@ namespace EDGE4App.Droid
 
             // The scroll area is given 45% of the parent's height. LoadAverageNabersRating later
             // resets it to MatchParent when neither an energy nor a water rating exists.
-            LinearLayout.LayoutParams wd = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, Convert.ToInt32(tabel.Height * 0.45));
+            LinearLayout.LayoutParams wd = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, Convert.ToInt32(parentFrame.Height * 0.45));
             scrollView.LayoutParameters = wd;
 
             try

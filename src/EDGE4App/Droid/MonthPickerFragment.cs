@@ -140,17 +140,17 @@ namespace EDGE4App.Droid
                     // Show is never issued.
                     if (!(Activity as HomeActivity).progressDialog.IsShowing)
                         (Activity as HomeActivity).progressDialog.Show();
-                    PortfolioPerformanceMainFragment editnamefrag = new PortfolioPerformanceMainFragment();
-                    editnamefrag.portfolioId = portfolioId;
-                    editnamefrag.dateOfInterest = dateOfInterest;
-                    editnamefrag.siteRefNo = siteRefNo;
-                    editnamefrag.IsRenneren = IsRenneren;
+                    PortfolioPerformanceMainFragment performanceFragment = new PortfolioPerformanceMainFragment();
+                    performanceFragment.portfolioId = portfolioId;
+                    performanceFragment.dateOfInterest = dateOfInterest;
+                    performanceFragment.siteRefNo = siteRefNo;
+                    performanceFragment.IsRenneren = IsRenneren;
                     // A new fragment receives the chosen date, portfolio, site and mode, then
                     // replaces the page in frameLayoutpagesFragholder.
                     Android.Support.V4.App.FragmentTransaction trans = FragmentManager.BeginTransaction();
-                    trans.Detach(editnamefrag);
-                    trans.Replace(Resource.Id.frameLayoutpagesFragholder,editnamefrag);
-                    trans.Attach(editnamefrag);
+                    trans.Detach(performanceFragment);
+                    trans.Replace(Resource.Id.frameLayoutpagesFragholder,performanceFragment);
+                    trans.Attach(performanceFragment);
                     trans.Commit();
 
                 }
