@@ -255,7 +255,7 @@ namespace EDGE4App.Droid
         {
             // The second argument is the dialog theme id. The dialog cannot be dismissed by the
             // user, so only the end of this method closes it.
-            ProgressDialog progressDialog = new ProgressDialog(Activity, 1);
+            ProgressDialog progressDialog = new ProgressDialog(Activity, Android.App.AlertDialog.ThemeTraditional);
             progressDialog.SetMessage("Please wait...");
             progressDialog.SetCancelable(false);
             progressDialog.SetCanceledOnTouchOutside(false);
@@ -527,7 +527,7 @@ namespace EDGE4App.Droid
             {
                 view.FindViewById<LinearLayout>(Resource.Id.datalayout).Visibility = ViewStates.Gone;
                 view.FindViewById<LinearLayout>(Resource.Id.numberofeq).Visibility = ViewStates.Gone;
-                view.FindViewById<TextView>(Resource.Id.nodata_msg).Visibility = ViewStates.Visible; ;
+                view.FindViewById<TextView>(Resource.Id.nodata_msg).Visibility = ViewStates.Visible;
             }
             else
             {

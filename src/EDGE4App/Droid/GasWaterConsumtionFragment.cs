@@ -88,7 +88,7 @@ namespace EDGE4App.Droid
         /// </summary>
         public async void LoadWaterGasWidget(string _dateOfInterest, bool _isMonthly)
         {
-            ProgressDialog progress = new ProgressDialog(Activity, 1);
+            ProgressDialog progress = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
             progress.SetMessage("Please wait...");
             progress.SetCancelable(false);
             progress.SetCanceledOnTouchOutside(false);
