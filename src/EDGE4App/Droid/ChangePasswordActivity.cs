@@ -93,15 +93,15 @@ namespace EDGE4App.Droid
                         progress.Show();
 
                         string requestUrl = string.Format("api/LoginChangeApi?loginname={0}", System.Uri.EscapeDataString(lblLoginname.Text.Trim()));
-                        WebApiCall webApiCall = new WebApiCall();                      
+                        WebApiCall webApiCall = new WebApiCall();
                         var response = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
                         if (response != null)
                         {
                             var resultsContent = await response.Content.ReadAsStringAsync();
-                                                        returnMessage = JsonConvert.DeserializeObject<string>(resultsContent);
+                            returnMessage = JsonConvert.DeserializeObject<string>(resultsContent);
                         }
                         else
-                        {                                                   
+                        {
                             lblUserMessage.Text = GetText(Resource.String.lblSectorCompare);
                         }
                         progress.Hide();

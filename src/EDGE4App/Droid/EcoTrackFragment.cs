@@ -155,8 +155,8 @@ namespace EDGE4App.Droid
             view.FindViewById<TextView>(Resource.Id.txtYAxisName).Text = savingChartWidgetDat.UntiName;
             view.FindViewById<TextView>(Resource.Id.txtOutputDate).Text = savingChartWidgetDat.DateRange;
 
-                view.FindViewById<View>(Resource.Id.vLegendOne).Visibility = ViewStates.Visible;
-                view.FindViewById<View>(Resource.Id.vLegendTwo).Visibility = ViewStates.Visible;
+            view.FindViewById<View>(Resource.Id.vLegendOne).Visibility = ViewStates.Visible;
+            view.FindViewById<View>(Resource.Id.vLegendTwo).Visibility = ViewStates.Visible;
 
             view.FindViewById<TextView>(Resource.Id.lbl_ActualLegend).Text = "Actual";
             view.FindViewById<TextView>(Resource.Id.lbl_KPILegend).Text = "KPI";

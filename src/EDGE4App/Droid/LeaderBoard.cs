@@ -83,7 +83,7 @@ namespace EDGE4App.Droid
             // must be one whenever it is found.
             if (Convert.ToInt16(Build.VERSION.SdkInt) < 21)
             {
-              var fragment = FragmentManager.FindFragmentById(Resource.Id.fragment2);
+                var fragment = FragmentManager.FindFragmentById(Resource.Id.fragment2);
                 if (fragment != null)
                 {
                     EDGE4App.Droid.Helpers.Utils.NestedScroll(((WidgetLayoutFragment)fragment).mainScrollView, rootView.FindViewById<TableLayout>(Resource.Id.leaderboardTable));
@@ -156,10 +156,10 @@ namespace EDGE4App.Droid
 
         public void BindLeaderboard(LeaderboardDisplayModel objLeaderboardModel, string param)
         {
-          // dateOfInterest must parse as a date. This runs outside the try block, so a null or
-          // unparsable value throws instead of reaching the fallback UI. For example, a date in
-          // March 2024 gives "MAT - Mar 24".
-          rootView.FindViewById<TextView>(Resource.Id.txtPortfoliosTitlemat).Text = string.Format("MAT - {0}", (Convert.ToDateTime(this.dateOfInterest).ToString("MMM yy")));
+            // dateOfInterest must parse as a date. This runs outside the try block, so a null or
+            // unparsable value throws instead of reaching the fallback UI. For example, a date in
+            // March 2024 gives "MAT - Mar 24".
+            rootView.FindViewById<TextView>(Resource.Id.txtPortfoliosTitlemat).Text = string.Format("MAT - {0}", (Convert.ToDateTime(this.dateOfInterest).ToString("MMM yy")));
             var ratingWindow = rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutForLabel);
             this.sitesListForPdf = objLeaderboardModel.SiteData;
             TableLayout leaderboardTable = ratingWindow.FindViewById<TableLayout>(Resource.Id.leaderboardTable);
@@ -494,7 +494,7 @@ namespace EDGE4App.Droid
                 {
                     if (!averageNabersRatingData.WaterRating.HasValue)
                     {
-                  var scrollView = rootView.FindViewById<ScrollView>(Resource.Id.scroll1);
+                        var scrollView = rootView.FindViewById<ScrollView>(Resource.Id.scroll1);
                         var table = (FrameLayout)rootView.Parent;
                         var tableRowLeaderboard = rootView.FindViewById<LinearLayout>(Resource.Id.tableRowAvgNabersRating);
                         tableRowLeaderboard.Visibility = ViewStates.Gone;
@@ -543,7 +543,7 @@ namespace EDGE4App.Droid
                     if (!averageNabersRatingData.EnergyRating.HasValue && !topData)
                     {
                         var table = (FrameLayout)rootView.Parent;
-                 rootView.FindViewById(Resource.Id.txtNoDataAvailable).Visibility = ViewStates.Visible;
+                        rootView.FindViewById(Resource.Id.txtNoDataAvailable).Visibility = ViewStates.Visible;
                         rootView.FindViewById<TableLayout>(Resource.Id.leaderboardTable).Visibility = ViewStates.Gone;
                         rootView.FindViewById<LinearLayout>(Resource.Id.linearLayoutAverageNabers).Visibility = ViewStates.Invisible;
                     }

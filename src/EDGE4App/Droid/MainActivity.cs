@@ -10,10 +10,6 @@ using Newtonsoft.Json;
 using System;
 using System.Net.Http;
 
-
-
-
-
 namespace EDGE4App.Droid
 {
     

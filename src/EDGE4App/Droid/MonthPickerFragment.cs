@@ -36,7 +36,7 @@ namespace EDGE4App.Droid
             var context = Android.App.Application.Context;
             Dialog.SetTitle("Select Period");
             
-                        AppPreferences AppPrefs = new AppPreferences(context);
+            AppPreferences AppPrefs = new AppPreferences(context);
 
             var view = inflater.Inflate(Resource.Layout.monthandyear, container, false);
             TextView txtErrMsg = (TextView)view.FindViewById(Resource.Id.txtErrorMessage);

@@ -187,8 +187,5 @@ namespace EDGE4App.Droid
             }
         }
 
-
-
-
     }
 }

@@ -47,16 +47,16 @@ namespace EDGE4App.Droid
         string relativeUrl = String.Format("api/LoginApi?loginname={0}&fullname={1}&emailaddress={2}",
             Uri.EscapeDataString(loginname), Uri.EscapeDataString(fullname), Uri.EscapeDataString(emailAddress));
         //Rest Api Call
-      WebApiCall webApi = new WebApiCall();
-      // A null response is read as having no connection.
-      HttpResponseMessage response = await webApi.DoApiCall(relativeUrl, false);
+        WebApiCall webApi = new WebApiCall();
+        // A null response is read as having no connection.
+        HttpResponseMessage response = await webApi.DoApiCall(relativeUrl, false);
         if (response != null)
         {
-        //Successfull Web Api Call
-        var results = await response.Content.ReadAsStringAsync();
-        // The body is expected to be a JSON string literal. Its text is compared against the
-        // resource strings below to decide the outcome.
-        returnMessage = JsonConvert.DeserializeObject<string>(results);
+          //Successfull Web Api Call
+          var results = await response.Content.ReadAsStringAsync();
+          // The body is expected to be a JSON string literal. Its text is compared against the
+          // resource strings below to decide the outcome.
+          returnMessage = JsonConvert.DeserializeObject<string>(results);
         }
         else
         {

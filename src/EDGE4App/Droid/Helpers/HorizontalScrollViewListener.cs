@@ -3,7 +3,7 @@ namespace EDGE4App.Droid.Helpers
     /// <summary>
     /// Called by ObservableHorizontalScrollView after each scroll change.
     /// </summary>
-    public interface HorizontalScrollViewListener 
+    public interface HorizontalScrollViewListener
     {
         void OnScrollChanged(ObservableHorizontalScrollView scrollView);
     }
