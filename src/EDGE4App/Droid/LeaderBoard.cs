@@ -217,22 +217,22 @@ namespace EDGE4App.Droid
                     var siteName = string.Empty;
                     var siteReading = string.Empty;
 
-                    TextView getDataTxt = new TextView(Activity);
-                    getDataTxt.Text = "";
-                    getDataTxt.SetWidth(headerColW2);
-                    getDataTxt.SetHeight(headerColH);
-                    trHeader.AddView(getDataTxt);
+                    TextView rankHeader = new TextView(Activity);
+                    rankHeader.Text = "";
+                    rankHeader.SetWidth(headerColW2);
+                    rankHeader.SetHeight(headerColH);
+                    trHeader.AddView(rankHeader);
 
-                    TextView getData = new TextView(Activity); // Header Cell Site Name
+                    TextView siteNameHeader = new TextView(Activity); // Header Cell Site Name
                     // The first SiteData entry supplies the header captions: its SiteName heads
                     // the name column and its Value heads the reading column.
-                    getData.Text = objLeaderboardModel.SiteData[0].SiteName;
-                    getData.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
-                    getData.Gravity = GravityFlags.Left;
-                    getData.SetTextSize(ComplexUnitType.Sp, 12);
-                    getData.SetHeight(headerColH);
-                    getData.SetWidth(headerColW3);
-                    trHeader.AddView(getData);
+                    siteNameHeader.Text = objLeaderboardModel.SiteData[0].SiteName;
+                    siteNameHeader.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
+                    siteNameHeader.Gravity = GravityFlags.Left;
+                    siteNameHeader.SetTextSize(ComplexUnitType.Sp, 12);
+                    siteNameHeader.SetHeight(headerColH);
+                    siteNameHeader.SetWidth(headerColW3);
+                    trHeader.AddView(siteNameHeader);
 
                     //// Header Cell for spase
                     TextView spaceColLabel = new TextView(Activity);
@@ -242,14 +242,14 @@ namespace EDGE4App.Droid
                     trHeader.AddView(spaceColLabel);
 
                     //// Header Cell for reading 
-                    TextView getData1 = new TextView(Activity);
-                    getData1.Text = objLeaderboardModel.SiteData[0].Value;
-                    getData1.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
-                    getData1.Gravity = GravityFlags.Left;
-                    getData1.SetTextSize(ComplexUnitType.Sp, 12);
-                    getData1.SetWidth(headerColW5);
-                    getData1.SetHeight(headerColH);
-                    trHeader.AddView(getData1);
+                    TextView readingHeader = new TextView(Activity);
+                    readingHeader.Text = objLeaderboardModel.SiteData[0].Value;
+                    readingHeader.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
+                    readingHeader.Gravity = GravityFlags.Left;
+                    readingHeader.SetTextSize(ComplexUnitType.Sp, 12);
+                    readingHeader.SetWidth(headerColW5);
+                    readingHeader.SetHeight(headerColH);
+                    trHeader.AddView(readingHeader);
                     //// Header Cell for spase
                     TextView spaceColLabel1 = new TextView(Activity);
                     spaceColLabel1.Text = "";
