@@ -151,7 +151,7 @@ namespace EDGE4App.Droid
                     // message is shown instead of an empty chart. For example, current 0 plus
                     // reference 0 shows the message, while current 0 plus reference 12.5 still
                     // draws the chart.
-                    if (Convert.ToDouble(sumCurrentValue + sumRefValue) > 0)
+                    if (sumCurrentValue + sumRefValue > 0)
                     {
                         BindChart(savingChartWidgetData);
                     }

@@ -128,7 +128,7 @@ namespace EDGE4App.Droid
                     // Both series are summed so a month whose current and reference values are all
                     // zero is treated as empty. For example, currents 0+0 and references 0+0 give
                     // 0, so the panel is hidden even though IsDataAvailable is true.
-                    sumOfBothColumnSeries = Convert.ToDouble(xSeries + ySeries);
+                    sumOfBothColumnSeries = xSeries + ySeries;
                     if (sumOfBothColumnSeries > 0)
                     {
                         LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
@@ -172,7 +172,7 @@ namespace EDGE4App.Droid
 
 
 
-                    sumOfBothColumnSeriesGas = Convert.ToDouble(xSeries + ySeries);
+                    sumOfBothColumnSeriesGas = xSeries + ySeries;
 
 
 

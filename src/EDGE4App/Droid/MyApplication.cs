@@ -122,7 +122,7 @@ namespace EDGE4App.Droid
                 token = new CancellationTokenSource();
                 var ct = token.Token;
 
-                var task = Task.Factory.StartNew(() =>
+                Task.Factory.StartNew(() =>
                 {
                     while (!ct.IsCancellationRequested)
                     {
