@@ -1,26 +1,16 @@
-using Android;
-using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 using Android.OS;
-using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Android.Graphics;
-using Android.Net;
 using TorreRa;
 using TorreRa.Models;
-using Android.Text;
-using Android.Provider;
 using Android.Views.Animations;
-using static Android.Graphics.Path;
 
 namespace EDGE4App.Droid
 {
@@ -81,8 +71,8 @@ namespace EDGE4App.Droid
                 string ApiUrl = string.Format("api/CaseStudyApi?portfolioId={0}&siteRefNo={1}&loginId={2}&isPortfolio={3}&time1={4}&isCasestudyDownload={5}&fileName=",
                                         this.portfolioId, this.siteRefNo, 2, false, this.dateOfInterest, false);
 
-                WebApiCall d = new WebApiCall();
-                var apiResponse = await d.DoApiCall(ApiUrl,false);
+                WebApiCall api = new WebApiCall();
+                var apiResponse = await api.DoApiCall(ApiUrl,false);
                 // On a null response newObjCaseStudy is left unchanged, so the screen is rebuilt
                 // from whatever the previous call stored, or shows the empty state if nothing was
                 // ever loaded.
@@ -256,11 +246,11 @@ namespace EDGE4App.Droid
                             }
                             HorizontalScrollView scrollViewImage = (HorizontalScrollView)CaseStudyMainLayout.FindViewById(Resource.Id.horScrollCaseStudy);
                             scrollViewImage.FullScroll(FocusSearchDirection.Left);
-                            View layout_pannable_area = rootView.FindViewById<ImageView>(Resource.Id.rennerenImg);
-                            layout_pannable_area.Visibility = ViewStates.Visible;
+                            View rennerenImage = rootView.FindViewById<ImageView>(Resource.Id.rennerenImg);
+                            rennerenImage.Visibility = ViewStates.Visible;
                             var rotateAnimation = AnimationUtils.LoadAnimation(Activity, Resource.Animation.renneren_animation);
-                            layout_pannable_area.StartAnimation(rotateAnimation);
-                            layout_pannable_area.PostDelayed(() => layout_pannable_area.Visibility = ViewStates.Invisible, 500);
+                            rennerenImage.StartAnimation(rotateAnimation);
+                            rennerenImage.PostDelayed(() => rennerenImage.Visibility = ViewStates.Invisible, 500);
                         }
                         else
                         {
@@ -269,7 +259,7 @@ namespace EDGE4App.Droid
                             Space space = (Space)rootView.FindViewById(Resource.Id.spacer);
                             space.Visibility = ViewStates.Gone;
 
-                            RelativeLayout imgBrandRelative = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
+                            RelativeLayout imgBrandRelative = rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
                             imgBrandRelative.Visibility = ViewStates.Gone;
                             tblMainCaseStudy.SetMinimumHeight(rootView.Height);
                         }
@@ -291,7 +281,7 @@ namespace EDGE4App.Droid
                     lblWarningMsg.Gravity = GravityFlags.Center;
                     ImageView exportButton = (ImageView)rootView.FindViewById(Resource.Id.newscaseStudyImg);
                     exportButton.Enabled = false;
-                    RelativeLayout imgBrandRelative = (RelativeLayout)rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
+                    RelativeLayout imgBrandRelative = rootView.FindViewById<RelativeLayout>(Resource.Id.caseBrandRelative);
                     imgBrandRelative.Visibility = ViewStates.Gone;
                 }
             }
@@ -350,8 +340,8 @@ namespace EDGE4App.Droid
                 string ApiUrl = string.Format("api/CaseStudyApi?portfolioId={0}&siteRefNo={1}&loginId={2}&isPortfolio={3}&time1={4}&isCasestudyDownload={5}&fileName={6}",
                                            this.portfolioId, "", 2, true, this.dateOfInterest, true, fileName);
 
-                WebApiCall d = new WebApiCall();
-                var apiResponse = await d.DoApiCall(ApiUrl, false);
+                WebApiCall api = new WebApiCall();
+                var apiResponse = await api.DoApiCall(ApiUrl, false);
                 if (apiResponse != null)
                 {                    
                         var json = await apiResponse.Content.ReadAsStringAsync();

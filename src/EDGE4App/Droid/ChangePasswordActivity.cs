@@ -1,16 +1,11 @@
 using Android.App;
 using Android.OS;
 using Android.Widget;
-using System;
-using Android.Support.V7.App;
-using Android.Text;
 using Android.Views;
 using Android.Content;
 using TorreRa.Helpers;
 using TorreRa;
 using Newtonsoft.Json;
-using System.Net.Http;
-using System.Net.Http.Headers;
 
 namespace EDGE4App.Droid
 {
@@ -45,11 +40,11 @@ namespace EDGE4App.Droid
                 {
                      
                     txtNewPassword.RequestFocus();
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                 }
                 else
                 {
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
                 }
             };
             txtConfirmPassword.TextChanged += (object sender, Android.Text.TextChangedEventArgs e) =>
@@ -61,11 +56,11 @@ namespace EDGE4App.Droid
                             txtConfirmPassword.RequestFocus();
                         }
 
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                     }
                     else
                     {
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, 0, 0);
                     }
                 };
 
@@ -77,14 +72,14 @@ namespace EDGE4App.Droid
                     if (!ValidateInput.isValidPasswordFormat(txtNewPassword.Text.Trim()))
                     {
                         txtNewPassword.RequestFocus();
-                        (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                         lblUserMessage.Text = GetText(Resource.String.invalid_pwd);
                     }
                     else if (txtNewPassword.Text.Trim() != txtConfirmPassword.Text.Trim())
                     {
                         lblUserMessage.Text = GetText(Resource.String.newpassword_mismatch);
                         txtConfirmPassword.RequestFocus();
-                        (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                        txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
 
                     }
                     else
@@ -98,24 +93,24 @@ namespace EDGE4App.Droid
                         progress.Show();
 
                         string requestUrl = string.Format("api/LoginChangeApi?loginname={0}", System.Uri.EscapeDataString(lblLoginname.Text.Trim()));
-                        WebApiCall webApiCall = new WebApiCall();                      
-                        var resultUrl = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
-                        if (resultUrl != null)
+                        WebApiCall webApiCall = new WebApiCall();
+                        var response = await webApiCall.DoApiCallPost(requestUrl, new { newpassword = txtNewPassword.Text.Trim() });
+                        if (response != null)
                         {
-                            var resultsContent = await resultUrl.Content.ReadAsStringAsync();
-                                                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(resultsContent));
+                            var resultsContent = await response.Content.ReadAsStringAsync();
+                            returnMessage = JsonConvert.DeserializeObject<string>(resultsContent);
                         }
                         else
-                        {                                                   
+                        {
                             lblUserMessage.Text = GetText(Resource.String.lblSectorCompare);
                         }
                         progress.Hide();
                         if (returnMessage == "0")
                         {
-                            var even = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText((GetText(Resource.String.password_changed))).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
+                            var notification = new Android.App.Notification.Builder(this).SetContentTitle(GetText(Resource.String.ChangePasswordScreenHeader)).SetContentText(GetText(Resource.String.password_changed)).SetDefaults(NotificationDefaults.Sound).SetSmallIcon(Resource.Drawable.ic_launcher).Build();
 
                             var notificationManager = GetSystemService(Context.NotificationService) as NotificationManager;
-                            notificationManager.Notify(0, even);
+                            notificationManager.Notify(0, notification);
 
                             var intent = new Intent(this, typeof(LoginActivity));
                             this.StartActivity(intent);
@@ -131,8 +126,8 @@ namespace EDGE4App.Droid
                 else
                 {
                     txtNewPassword.RequestFocus();
-                    (txtNewPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
-                    (txtConfirmPassword).SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtNewPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
+                    txtConfirmPassword.SetCompoundDrawablesWithIntrinsicBounds(0, 0, Resource.Drawable.exclamation, 0);
                 }
             };
 

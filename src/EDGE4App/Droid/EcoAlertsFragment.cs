@@ -3,18 +3,12 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Text.Format;
 using Android.Views;
 using Android.Widget;
 using TorreRa.ViewModels;
 using EDGE4App.Droid.Helpers;
 using TorreRa.Models;
-using Java.IO;
 using Java.Util;
-using Android.Net;
-using Android.Support.V7.App;
-using Android.Support.V7.Widget;
-using Android.Provider;
 using TorreRa.Helpers;
 using System.IO;
 using System.Collections.Generic;
@@ -87,14 +81,14 @@ namespace EDGE4App.Droid
                     expList.Visibility = ViewStates.Gone;
                     var list = view.FindViewById<ListView>(Resource.Id.Eco_List);
                     list.Visibility = ViewStates.Visible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Gone;
-                    var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+                    view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Gone;
+                    var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
                     textHeading.Text = ("Since "+  DateTime.Now.AddDays(-4).ToString("dd MMM yy"));    
                     this.siteRefNo = "";
                     LoadData();
                 }
             };
-            (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Gone;
+            view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Gone;
 
             var imgDownload = view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon);
             imgDownload.Click += delegate (object s, System.EventArgs e)
@@ -138,31 +132,31 @@ namespace EDGE4App.Droid
                 this.Alerts = alerts.Where(a => a.IsAcknowledged != true).ToList();
                 if (this.Alerts.Count() > 0)
                 {
-                    (view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts)).Visibility = ViewStates.Visible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon)).Enabled = true;
-                    (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName)).Visibility = ViewStates.Visible;
-                    var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+                    view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts).Visibility = ViewStates.Visible;
+                    view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon).Enabled = true;
+                    view.FindViewById<TextView>(Resource.Id.Eco_DefaultName).Visibility = ViewStates.Visible;
+                    var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
                     textHeading.Text = ("Since " + DateTime.Now.AddDays(-4).ToString("dd MMM yy"));    
                     this.sites = widgetViewModel.BindPortfolioAlerts(this.Alerts).ToList();
                     if (this.siteRefNo != "")
                     {
-                        (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Visible;
-                        (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Gone;
+                        view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Visible;
+                        view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Gone;
                         LoadDataExpand(this.siteRefNo);
                     }
                     else
                     {
-                        (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Gone;
-                        (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Visible;
+                        view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Gone;
+                        view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Visible;
                         LoadData();
                     }
                 }
                 else
                 {
-                    (view.FindViewById<TextView>(Resource.Id.Eco_NoAlertTxtView)).Visibility = ViewStates.Visible;
-                    (view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts)).Visibility = ViewStates.Invisible;
-                    (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName)).Visibility = ViewStates.Invisible;
-                    (view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon)).Enabled = false;
+                    view.FindViewById<TextView>(Resource.Id.Eco_NoAlertTxtView).Visibility = ViewStates.Visible;
+                    view.FindViewById<LinearLayout>(Resource.Id.Eco_NoAlerts).Visibility = ViewStates.Invisible;
+                    view.FindViewById<TextView>(Resource.Id.Eco_DefaultName).Visibility = ViewStates.Invisible;
+                    view.FindViewById<ImageView>(Resource.Id.Eco_DownloadIcon).Enabled = false;
                 }
             }
 
@@ -193,27 +187,27 @@ namespace EDGE4App.Droid
             string nowStr = Android.Text.Format.DateFormat.Format("yyyy-MM-dd_HH-mm-ss", date);
 
 
-            var dir1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
-            var LocationHistoricalPdf = "EcoAlerts" + nowStr + ".pdf";
-            var path = System.IO.Path.Combine(dir1, LocationHistoricalPdf);
+            var folderPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            var fileName = "EcoAlerts" + nowStr + ".pdf";
+            var path = System.IO.Path.Combine(folderPath, fileName);
             if (System.IO.File.Exists(path))
             {
                 System.IO.File.Delete(path);
             }
-            if (!System.IO.Directory.Exists(dir1))
+            if (!System.IO.Directory.Exists(folderPath))
             {
-                System.IO.Directory.CreateDirectory(dir1);
+                System.IO.Directory.CreateDirectory(folderPath);
             }
 
 
             OutputInfo[] raw = null;
             if (siteNo != "")
             {
-                raw = widgetViewModel.CreateEcoAlertsPdf(LocationHistoricalPdf, this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList(), "",false);
+                raw = widgetViewModel.CreateEcoAlertsPdf(fileName, this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList(), "",false);
             }
             else
             {
-                raw = widgetViewModel.CreateEcoAlertsPdf(LocationHistoricalPdf, this.Alerts, ((HomeActivity)this.Activity).portfolioName,true);
+                raw = widgetViewModel.CreateEcoAlertsPdf(fileName, this.Alerts, ((HomeActivity)this.Activity).portfolioName,true);
             }
             var documentStream = new System.IO.FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
             for (var page = 0; page < raw.Length; page++)
@@ -223,9 +217,9 @@ namespace EDGE4App.Droid
                 documentStream.Dispose();
             }
             var uri = Android.Net.Uri.FromFile(new Java.IO.File(path));
-            var mediaScanIntent1 = new Intent(Intent.ActionMediaScannerScanFile);
-            mediaScanIntent1.SetData(uri);
-            this.Activity.SendBroadcast(mediaScanIntent1);
+            var mediaScanIntent = new Intent(Intent.ActionMediaScannerScanFile);
+            mediaScanIntent.SetData(uri);
+            this.Activity.SendBroadcast(mediaScanIntent);
             Android.Widget.Toast.MakeText(this.Activity, "Pdf has been saved to MyFiles on this device", Android.Widget.ToastLength.Long).Show();
 
             IsDownloading = false;
@@ -234,10 +228,10 @@ namespace EDGE4App.Droid
         void Listview_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             var position = e.Position;
-            (view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList)).Visibility = ViewStates.Visible;
-            (view.FindViewById<ListView>(Resource.Id.Eco_List)).Visibility = ViewStates.Gone;
-            (view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage)).Visibility = ViewStates.Visible;
-            var textHeading = (view.FindViewById<TextView>(Resource.Id.Eco_DefaultName));
+            view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList).Visibility = ViewStates.Visible;
+            view.FindViewById<ListView>(Resource.Id.Eco_List).Visibility = ViewStates.Gone;
+            view.FindViewById<ImageView>(Resource.Id.Eco_ExpandArrowImage).Visibility = ViewStates.Visible;
+            var textHeading = view.FindViewById<TextView>(Resource.Id.Eco_DefaultName);
             textHeading.Text = (sites[position].SiteName);
             this.listviewExpand = view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList);
             LoadDataExpand(sites[position].SiteRefNo);
@@ -255,7 +249,7 @@ namespace EDGE4App.Droid
             {
 
                 this.list = this.Alerts.Where(s => s.SiteRefNo == siteNo).ToList();
-                (view.FindViewById<TextView>(Resource.Id.Eco_Count)).Text = this.list.Count().ToString();
+                view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = this.list.Count().ToString();
                 var listAdapter = new EcoAlertsAdapter(Activity, this, list);
 
 
@@ -272,9 +266,8 @@ namespace EDGE4App.Droid
         {
             try
             {
-                (view.FindViewById<TextView>(Resource.Id.Eco_Count)).Text = this.Alerts.Count().ToString();
-                var address = new EcoAlertsSitesAdapter(this.Activity, sites);
-                listview.Adapter = address;
+                view.FindViewById<TextView>(Resource.Id.Eco_Count).Text = this.Alerts.Count().ToString();
+                listview.Adapter = new EcoAlertsSitesAdapter(this.Activity, sites);
 
             }
             catch (Exception)

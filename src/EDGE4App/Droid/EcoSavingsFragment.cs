@@ -12,9 +12,7 @@ using TorreRa.ViewModels;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using EDGE4App.Droid.Helpers;
 using System.IO;
-using Android.Support.V4.App;
 using TorreRa.Helpers;
-using Android.Media;
 using Android.Graphics;
 
 namespace EDGE4App.Droid
@@ -30,7 +28,7 @@ namespace EDGE4App.Droid
         private View WaterTab;
         private List<TorreRa.Models.EcoSavingsModel> ecoSavings;
         private ViewPager mPager;
-        private TorreRa.Helpers.AppPreferences data;
+        private TorreRa.Helpers.AppPreferences appPreferences;
         public string portfolioId
         {
             get; set;
@@ -68,11 +66,11 @@ namespace EDGE4App.Droid
             view = localInflater.Inflate(Resource.Layout.EcoSavingsFrag, container, false);
 
             Context c = global::Android.App.Application.Context;
-            data = new TorreRa.Helpers.AppPreferences(c);
+            appPreferences = new TorreRa.Helpers.AppPreferences(c);
 
             // The saved "EcoTab" value is the period code 1 to 4 (day, week, month, year). With
             // nothing saved, the month view (3) is the default.
-            string key = data.getKey("EcoTab");
+            string key = appPreferences.getKey("EcoTab");
 
             if (string.IsNullOrEmpty(key))
             {
@@ -257,7 +255,7 @@ namespace EDGE4App.Droid
         {
             // The second argument is the dialog theme id. The dialog cannot be dismissed by the
             // user, so only the end of this method closes it.
-            ProgressDialog progressDialog = new ProgressDialog(Activity, 1);
+            ProgressDialog progressDialog = new ProgressDialog(Activity, Android.App.AlertDialog.ThemeTraditional);
             progressDialog.SetMessage("Please wait...");
             progressDialog.SetCancelable(false);
             progressDialog.SetCanceledOnTouchOutside(false);
@@ -272,7 +270,7 @@ namespace EDGE4App.Droid
                 this.ecoSavings = await widgetViewModel.GetEcoSavings(int.Parse(portfolioId), siteRefNo, ((HomeActivity)Activity).loginId, periodType);
                 // The period is saved only after the fetch returns, so the next visit reopens on
                 // the last period that loaded, not merely the last one tapped.
-                data.saveKey("EcoTab", periodType.ToString());
+                appPreferences.saveKey("EcoTab", periodType.ToString());
                 // Exactly one period icon is highlighted (#DEDEDE); the rest are reset to white.
                 // Codes outside 1 to 4 leave the icons unchanged.
                 if (periodType == 1)
@@ -313,9 +311,9 @@ namespace EDGE4App.Droid
             }
             // The application-wide widget counter is bumped on every load, including failed ones,
             // but never past WidgetNo.
-            if (((MyApplication)(this.Activity).Application).WidgetCount < ((MyApplication)(this.Activity).Application).WidgetNo)
+            if (((MyApplication)this.Activity.Application).WidgetCount < ((MyApplication)this.Activity.Application).WidgetNo)
             {
-                ((MyApplication)(this.Activity).Application).WidgetCount = ((MyApplication)(this.Activity).Application).WidgetCount + 1;
+                ((MyApplication)this.Activity.Application).WidgetCount = ((MyApplication)this.Activity.Application).WidgetCount + 1;
 
             }
             // Reached on both success and failure, because the catch above handles everything, so
@@ -355,10 +353,10 @@ namespace EDGE4App.Droid
             // the activity's site list, and the report gets a blank site name at portfolio level.
             if (siteRefNo != "")
             {
-                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)(this.Activity)).portfolioName, ((HomeActivity)(this.Activity)).sitesList.Where(p => p.SiteRefNo == siteRefNo).FirstOrDefault().SiteName);
+                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)this.Activity).portfolioName, ((HomeActivity)this.Activity).sitesList.Where(p => p.SiteRefNo == siteRefNo).FirstOrDefault().SiteName);
             }
             else {
-                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)(this.Activity)).portfolioName, "");
+                outputInfo = widgetViewModel.CreateEcoSavingsPdf(filename, ecoSavings, ((HomeActivity)this.Activity).portfolioName, "");
             }
 
 
@@ -529,7 +527,7 @@ namespace EDGE4App.Droid
             {
                 view.FindViewById<LinearLayout>(Resource.Id.datalayout).Visibility = ViewStates.Gone;
                 view.FindViewById<LinearLayout>(Resource.Id.numberofeq).Visibility = ViewStates.Gone;
-                view.FindViewById<TextView>(Resource.Id.nodata_msg).Visibility = ViewStates.Visible; ;
+                view.FindViewById<TextView>(Resource.Id.nodata_msg).Visibility = ViewStates.Visible;
             }
             else
             {

@@ -1,29 +1,17 @@
-using System;
 using System.Collections.Generic;
 
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Android.Graphics;
-using Android.Support.V4.View;
 using Android.Support.V4.App;
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
-
 
 using TorreRa.Models;
 using TorreRa.EcoTrack;
 
-using Java.Util;
-using System.Collections;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 
 namespace EDGE4App.Droid
@@ -60,7 +48,7 @@ namespace EDGE4App.Droid
             objEcoTrackBL = new EcoTrackBL();
 
 
-            #region LOAD ECO tRACK DATA
+            #region LOAD ECO TRACK DATA
 
             LoadEcoTrackWidget();
 
@@ -167,8 +155,8 @@ namespace EDGE4App.Droid
             view.FindViewById<TextView>(Resource.Id.txtYAxisName).Text = savingChartWidgetDat.UntiName;
             view.FindViewById<TextView>(Resource.Id.txtOutputDate).Text = savingChartWidgetDat.DateRange;
 
-                view.FindViewById<View>(Resource.Id.vLegendOne).Visibility = ViewStates.Visible;
-                view.FindViewById<View>(Resource.Id.vLegendTwo).Visibility = ViewStates.Visible;
+            view.FindViewById<View>(Resource.Id.vLegendOne).Visibility = ViewStates.Visible;
+            view.FindViewById<View>(Resource.Id.vLegendTwo).Visibility = ViewStates.Visible;
 
             view.FindViewById<TextView>(Resource.Id.lbl_ActualLegend).Text = "Actual";
             view.FindViewById<TextView>(Resource.Id.lbl_KPILegend).Text = "KPI";

@@ -8,19 +8,11 @@ using TorreRa.Models;
 using System.Linq;
 using Android.App;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
-using Com.Telerik.Android.Common;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Annotations;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Renderer;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 using System.Collections.Generic;
 using Com.Telerik.Widget.Chart.Engine.Databinding;
 using Java.Util;
-using Com.Telerik.Widget.Chart.Visualization.Common;
 using Android.Graphics;
-using Android.Runtime;
 using Com.Telerik.Widget.Primitives.Legend;
 
 namespace EDGE4App.Droid
@@ -159,7 +151,7 @@ namespace EDGE4App.Droid
                     // message is shown instead of an empty chart. For example, current 0 plus
                     // reference 0 shows the message, while current 0 plus reference 12.5 still
                     // draws the chart.
-                    if (Convert.ToDouble(sumCurrentValue + sumRefValue) > 0)
+                    if (sumCurrentValue + sumRefValue > 0)
                     {
                         BindChart(savingChartWidgetData);
                     }
@@ -188,9 +180,9 @@ namespace EDGE4App.Droid
             }
             // The app-wide widget counter only rises while it is below WidgetNo, so reloading this
             // widget never pushes it past that limit.
-            if ((((MyApplication)this.Activity.Application)).WidgetCount < (((MyApplication)this.Activity.Application)).WidgetNo)
+            if (((MyApplication)this.Activity.Application).WidgetCount < ((MyApplication)this.Activity.Application).WidgetNo)
             {
-                (((MyApplication)this.Activity.Application)).WidgetCount = (((MyApplication)this.Activity.Application)).WidgetCount + 1;
+                ((MyApplication)this.Activity.Application).WidgetCount = ((MyApplication)this.Activity.Application).WidgetCount + 1;
             }
 
             // The dialog is dismissed after the try/catch, so it closes even when loading fails.
@@ -261,7 +253,7 @@ namespace EDGE4App.Droid
             chart.Series.Add(barSeries);
             ViewGroup.LayoutParams layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
-            ((LinearLayout)view.FindViewById<LinearLayout>(Resource.Id.linearLayoutElectricity)).AddView(chart, layoutParams);
+            view.FindViewById<LinearLayout>(Resource.Id.linearLayoutElectricity).AddView(chart, layoutParams);
         }
 
         /// <summary>

@@ -2,38 +2,18 @@ using System;
 
 using Android.App;
 using Android.OS;
-using Android.Support.V7.Widget;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Newtonsoft.Json;
-using Android.Content;
 using System.Collections.Generic;
 using TorreRa.Models;
 using Android.Support.V4.App;
-using System.Net.Http;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Support.V4.Content;
-using Android.Bluetooth;
 using System.Linq;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Axes;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical;
 using Com.Telerik.Widget.Chart.Visualization.CartesianChart;
-using Java.Util;
-using Com.Telerik.Widget.Chart.Visualization.Common;
-using Com.Telerik.Widget.Chart.Visualization.Palettes;
-using Com.Telerik.Widget.Chart.Engine.Databinding;
-using Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Scatter;
-using Android.Text.Style;
-using Android.Text;
-using Com.Telerik.Android.Common;
 using Com.Telerik.Widget.Chart.Visualization.Behaviors;
 using Com.Telerik.Widget.Primitives.Legend;
-using Com.Telerik.Widget.Chart.Engine.Series.Combination;
-using EDGE4App.Droid.Helpers;
-using Android.Views.Animations;
-using Com.Telerik.Android.Primitives.Widget.Tooltip.Contracts;
 
 using ElectricityResult = EDGE4App.Droid.ElectricityConsumptionFragment.ElectricityResult;
 using ChartResultDataBinding = EDGE4App.Droid.ElectricityConsumptionFragment.ChartResultDataBinding;
@@ -108,7 +88,7 @@ namespace EDGE4App.Droid
         /// </summary>
         public async void LoadWaterGasWidget(string _dateOfInterest, bool _isMonthly)
         {
-            ProgressDialog progress = new ProgressDialog(Activity, 1);
+            ProgressDialog progress = new ProgressDialog(Activity, AlertDialog.ThemeTraditional);
             progress.SetMessage("Please wait...");
             progress.SetCancelable(false);
             progress.SetCanceledOnTouchOutside(false);
@@ -148,11 +128,11 @@ namespace EDGE4App.Droid
                     // Both series are summed so a month whose current and reference values are all
                     // zero is treated as empty. For example, currents 0+0 and references 0+0 give
                     // 0, so the panel is hidden even though IsDataAvailable is true.
-                    sumOfBothColumnSeries = Convert.ToDouble(xSeries + ySeries);
+                    sumOfBothColumnSeries = xSeries + ySeries;
                     if (sumOfBothColumnSeries > 0)
                     {
-                        LinearLayout gasLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                        gasLinerarLayout.Visibility = ViewStates.Visible;
+                        LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                        waterLayout.Visibility = ViewStates.Visible;
                         view.FindViewById<TextView>(Resource.Id.textViewWater).Text = string.Format("Water ({0})", siteGraphsWaterData.UnitName);
                         // BindCharts rewrites textViewWater with a line break before the unit. Its
                         // text replaces the one set just above, so the order of these two lines
@@ -163,16 +143,16 @@ namespace EDGE4App.Droid
                     {
                         textView = (TextView)view.FindViewById(Resource.Id.textViewGasWaterName);
                         textView.Visibility = ViewStates.Visible;
-                        LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                        electircityLinerarLayout.Visibility = ViewStates.Gone;
+                        LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                        waterLayout.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
                     textView = (TextView)view.FindViewById(Resource.Id.textViewGasWaterName);
                     textView.Visibility = ViewStates.Visible;
-                    LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
-                    electircityLinerarLayout.Visibility = ViewStates.Gone;
+                    LinearLayout waterLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_water);
+                    waterLayout.Visibility = ViewStates.Gone;
                 }
             }
             catch
@@ -192,14 +172,14 @@ namespace EDGE4App.Droid
 
 
 
-                    sumOfBothColumnSeriesGas = Convert.ToDouble(xSeries + ySeries);
+                    sumOfBothColumnSeriesGas = xSeries + ySeries;
 
 
 
                     if (sumOfBothColumnSeriesGas > 0)
                     {
-                        LinearLayout gasLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                        gasLinerarLayout.Visibility = ViewStates.Visible;
+                        LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                        gasLayout.Visibility = ViewStates.Visible;
 
                         view.FindViewById<TextView>(Resource.Id.textViewGas).Text = string.Format("Gas ({0})", siteGraphsGasData.UnitName);
                         // Same as water. BindCharts overwrites the "Gas (unit)" label with its
@@ -208,14 +188,14 @@ namespace EDGE4App.Droid
                     }
                     else
                     {
-                        LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                        electircityLinerarLayout.Visibility = ViewStates.Gone;
+                        LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                        gasLayout.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
-                    LinearLayout electircityLinerarLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
-                    electircityLinerarLayout.Visibility = ViewStates.Gone;
+                    LinearLayout gasLayout = view.FindViewById<LinearLayout>(Resource.Id.Linear_layout_gas);
+                    gasLayout.Visibility = ViewStates.Gone;
                 }
             }
             catch
@@ -240,9 +220,9 @@ namespace EDGE4App.Droid
             }
             // WidgetCount rises by one per completed load but never past WidgetNo, which caps the
             // counter at the configured widget number.
-            if (((MyApplication)((Activity)Activity).Application).WidgetCount < ((MyApplication)((Activity)Activity).Application).WidgetNo)
+            if (((MyApplication)Activity.Application).WidgetCount < ((MyApplication)Activity.Application).WidgetNo)
             {
-                ((MyApplication)((Activity)Activity).Application).WidgetCount = ((MyApplication)((Activity)Activity).Application).WidgetCount + 1;
+                ((MyApplication)Activity.Application).WidgetCount = ((MyApplication)Activity.Application).WidgetCount + 1;
             }
 
             // The progress dialog is dismissed only at the end, after both loads and the notice
@@ -250,9 +230,9 @@ namespace EDGE4App.Droid
             progress.Dismiss();
             // After loading, the hosting scroll view is sent back to the top. This only happens
             // when a fragment is present in the container.
-            var fragment3 = FragmentManager.FindFragmentById(Resource.Id.container);
-            if (fragment3 != null)
-            { ((WidgetLayoutFragment)fragment3).mainScrollView.FullScroll(FocusSearchDirection.Up); }
+            var fragment = FragmentManager.FindFragmentById(Resource.Id.container);
+            if (fragment != null)
+            { ((WidgetLayoutFragment)fragment).mainScrollView.FullScroll(FocusSearchDirection.Up); }
         }
 
         /// <summary>
@@ -302,32 +282,31 @@ namespace EDGE4App.Droid
             }
             else bottomAxis.LabelFitMode = Com.Telerik.Widget.Chart.Engine.Axes.Common.AxisLabelFitMode.Rotate;
 
-            // Despite its name, previouseYearSeries holds the current-period data in #00A8E1, and
-            // currentYearSeries holds the reference data in #FFB60F. The popup legend colours must
-            // match these.
-            BarSeries previouseYearSeries = new BarSeries();
-            previouseYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            previouseYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            previouseYearSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
-            previouseYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            // currentPeriodSeries holds the current-period data in #00A8E1, and refPeriodSeries
+            // holds the reference data in #FFB60F. The popup legend colours must match these.
+            BarSeries currentPeriodSeries = new BarSeries();
+            currentPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            currentPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            currentPeriodSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
+            currentPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
             // The palette is turned off so the explicit stroke and fill colours are used instead
             // of theme colours.
-            previouseYearSeries.CanApplyPalette = false;
-            previouseYearSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
-            previouseYearSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.CanApplyPalette = false;
+            currentPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
 
-            BarSeries currentYearSeries = new BarSeries();
-            currentYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            currentYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            currentYearSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
-            currentYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            currentYearSeries.CanApplyPalette = false;
-            currentYearSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
-            currentYearSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
+            BarSeries refPeriodSeries = new BarSeries();
+            refPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            refPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            refPeriodSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
+            refPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            refPeriodSeries.CanApplyPalette = false;
+            refPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
+            refPeriodSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
 
             // The dashboard axis is pinned to start at 0 so bar heights compare visually. The
             // popup lets the chart choose its own range.
-            if (!IsPopup) leftAxis.Minimum = (double)0;
+            if (!IsPopup) leftAxis.Minimum = 0;
 
 
 
@@ -352,8 +331,8 @@ namespace EDGE4App.Droid
 
             // Series are added reference first, so within each category cluster the reference bar
             // comes before the current bar.
-            chart.Series.Add(currentYearSeries);
-            chart.Series.Add(previouseYearSeries);
+            chart.Series.Add(refPeriodSeries);
+            chart.Series.Add(currentPeriodSeries);
 
 
             var layoutParams = new ViewGroup.LayoutParams(
@@ -386,25 +365,25 @@ namespace EDGE4App.Droid
             }
             else bottomAxis.LabelFitMode = Com.Telerik.Widget.Chart.Engine.Axes.Common.AxisLabelFitMode.Rotate;
 
-            BarSeries previouseYearSeries = new BarSeries();
-            previouseYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            previouseYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            previouseYearSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
-            previouseYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            previouseYearSeries.CanApplyPalette = false;
-            previouseYearSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
-            previouseYearSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
+            BarSeries currentPeriodSeries = new BarSeries();
+            currentPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            currentPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            currentPeriodSeries.Data = GetChartData(graphData.CurrentConsumptionSeries, "CurrentPeriod");
+            currentPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            currentPeriodSeries.CanApplyPalette = false;
+            currentPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#00A8E1");
+            currentPeriodSeries.FillColor = (Int32)Color.ParseColor("#00A8E1");
 
-            BarSeries currentYearSeries = new BarSeries();
-            currentYearSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
-            currentYearSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
-            currentYearSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
-            currentYearSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
-            currentYearSeries.CanApplyPalette = false;
-            currentYearSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
-            currentYearSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
+            BarSeries refPeriodSeries = new BarSeries();
+            refPeriodSeries.ValueBinding = new ChartResultDataBinding("ConsumptionValue");
+            refPeriodSeries.CategoryBinding = new ChartResultDataBinding("DeviceCategory");
+            refPeriodSeries.Data = GetChartData(graphData.RefConsumptionSeries, "RefPeriod");
+            refPeriodSeries.CombineMode = Com.Telerik.Widget.Chart.Engine.Series.Combination.ChartSeriesCombineMode.Cluster;
+            refPeriodSeries.CanApplyPalette = false;
+            refPeriodSeries.StrokeColor = (Int32)Color.ParseColor("#FFB60F");
+            refPeriodSeries.FillColor = (Int32)Color.ParseColor("#FFB60F");
 
-            if (!IsPopup) leftAxis.Minimum = (double)0;
+            if (!IsPopup) leftAxis.Minimum = 0;
 
 
 
@@ -425,8 +404,8 @@ namespace EDGE4App.Droid
             }
 
 
-            chart.Series.Add(currentYearSeries);
-            chart.Series.Add(previouseYearSeries);
+            chart.Series.Add(refPeriodSeries);
+            chart.Series.Add(currentPeriodSeries);
 
 
             var layoutParams = new ViewGroup.LayoutParams(
@@ -442,9 +421,9 @@ namespace EDGE4App.Droid
         /// </summary>
         private void ShowInputDialog(string _dateOfInterest)
         {
-            AlertDialog.Builder builder1 = new AlertDialog.Builder(Activity);
+            AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
 
-            layoutPopUp = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.GasWaterFragmentPopup, null);
+            layoutPopUp = Activity.LayoutInflater.Inflate(Resource.Layout.GasWaterFragmentPopup, null);
 
             ((TextView)layoutPopUp.FindViewById(Resource.Id.textViewGasWaterName)).Text = "WATER & GAS";
 
@@ -466,35 +445,35 @@ namespace EDGE4App.Droid
 
             if (siteGraphsWaterData.IsDataAvailable)
             {
-                LinearLayout gasLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
-                gasLinerarLayout.Visibility = ViewStates.Visible;
+                LinearLayout waterLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
+                waterLayout.Visibility = ViewStates.Visible;
 
                 layoutPopUp.FindViewById<TextView>(Resource.Id.textViewWater).Text = string.Format("Water ({0})", siteGraphsWaterData.UnitName);
                 BindCharts_popup(siteGraphsWaterData, "Water");
             }
             else
             {
-                LinearLayout electircityLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
-                electircityLinerarLayout.Visibility = ViewStates.Gone;
+                LinearLayout waterLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_water);
+                waterLayout.Visibility = ViewStates.Gone;
             }
 
             if (siteGraphsGasData.IsDataAvailable)
             {
-                LinearLayout gasLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
-                gasLinerarLayout.Visibility = ViewStates.Visible;
+                LinearLayout gasLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
+                gasLayout.Visibility = ViewStates.Visible;
 
                 layoutPopUp.FindViewById<TextView>(Resource.Id.textViewGas).Text = string.Format("Gas ({0})", siteGraphsGasData.UnitName);
                 BindCharts_popup(siteGraphsGasData, "Gas");
             }
             else
             {
-                LinearLayout electircityLinerarLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
-                electircityLinerarLayout.Visibility = ViewStates.Gone;
+                LinearLayout gasLayout = (LinearLayout)layoutPopUp.FindViewById(Resource.Id.Linear_layout_gas);
+                gasLayout.Visibility = ViewStates.Gone;
             }
 
 
-            builder1.SetView(layoutPopUp);
-            SimpleFieldEdit = builder1.Create();
+            builder.SetView(layoutPopUp);
+            SimpleFieldEdit = builder.Create();
 
             // The handler is detached on dismiss. imagePopupView is a field that the next popup
             // overwrites.

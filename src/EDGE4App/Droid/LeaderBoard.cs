@@ -6,28 +6,20 @@ namespace EDGE4App.Droid
     using System.Text;
     using System.IO;
 
-    using Android.App;
     using Android.Content;
     using Android.OS;
-    using Android.Text;
     using Android.Text.Format;
     using Android.Views;
     using Android.Widget;
     using Android.Support.V4.App;
     using Android.Util;
     using Android.Graphics;
-    using Android.Graphics.Drawables;
-    using Android.Net;
-    using Android.Support.V4.Content;
 
     using EDGE4App.Droid.Helpers;
 
     using TorreRa.AveragePortfolioRating;
-    using TorreRa.Helpers;
     using TorreRa.Leaderboard;
     using TorreRa.Models;
-
-    using static Android.Views.View;
 
     public class LeaderBoard : Android.Support.V4.App.Fragment
     {
@@ -91,7 +83,7 @@ namespace EDGE4App.Droid
             // must be one whenever it is found.
             if (Convert.ToInt16(Build.VERSION.SdkInt) < 21)
             {
-              var fragment = FragmentManager.FindFragmentById(Resource.Id.fragment2);
+                var fragment = FragmentManager.FindFragmentById(Resource.Id.fragment2);
                 if (fragment != null)
                 {
                     EDGE4App.Droid.Helpers.Utils.NestedScroll(((WidgetLayoutFragment)fragment).mainScrollView, rootView.FindViewById<TableLayout>(Resource.Id.leaderboardTable));
@@ -164,10 +156,10 @@ namespace EDGE4App.Droid
 
         public void BindLeaderboard(LeaderboardDisplayModel objLeaderboardModel, string param)
         {
-          // dateOfInterest must parse as a date. This runs outside the try block, so a null or
-          // unparsable value throws instead of reaching the fallback UI. For example, a date in
-          // March 2024 gives "MAT - Mar 24".
-          rootView.FindViewById<TextView>(Resource.Id.txtPortfoliosTitlemat).Text = string.Format("MAT - {0}", (Convert.ToDateTime(this.dateOfInterest).ToString("MMM yy")));
+            // dateOfInterest must parse as a date. This runs outside the try block, so a null or
+            // unparsable value throws instead of reaching the fallback UI. For example, a date in
+            // March 2024 gives "MAT - Mar 24".
+            rootView.FindViewById<TextView>(Resource.Id.txtPortfoliosTitlemat).Text = string.Format("MAT - {0}", (Convert.ToDateTime(this.dateOfInterest).ToString("MMM yy")));
             var ratingWindow = rootView.FindViewById<RelativeLayout>(Resource.Id.linearLayoutForLabel);
             this.sitesListForPdf = objLeaderboardModel.SiteData;
             TableLayout leaderboardTable = ratingWindow.FindViewById<TableLayout>(Resource.Id.leaderboardTable);
@@ -187,18 +179,18 @@ namespace EDGE4App.Droid
 
             // rootView.Parent is cast straight to FrameLayout, so this fragment must be hosted in
             // a FrameLayout container, or the cast throws before the try block below can catch it.
-            var tabel = (FrameLayout)rootView.Parent;
+            var parentFrame = (FrameLayout)rootView.Parent;
             // Column widths are fractions of the parent FrameLayout's width: 0.1 + 0.52 + 0.03 +
             // 0.37 + 0.03 = 1.05, so the five columns together are slightly wider than the parent.
             // With a 1000 px parent they are 100, 520, 30, 370 and 30 px, and every row is 160 px
             // high. If the parent has not been laid out yet, its width is 0 and every cell
             // collapses to zero size.
-            var headerColW2 = Convert.ToInt32(tabel.Width * 0.1);
-            var headerColW3 = Convert.ToInt32(tabel.Width * 0.52);
-            var headerColW4 = Convert.ToInt32(tabel.Width * 0.03);
-            var headerColW5 = Convert.ToInt32(tabel.Width * 0.37);
-            var headerColW6 = Convert.ToInt32(tabel.Width * 0.03);
-            var headerColH = Convert.ToInt32(tabel.Width * 0.16);
+            var headerColW2 = Convert.ToInt32(parentFrame.Width * 0.1);
+            var headerColW3 = Convert.ToInt32(parentFrame.Width * 0.52);
+            var headerColW4 = Convert.ToInt32(parentFrame.Width * 0.03);
+            var headerColW5 = Convert.ToInt32(parentFrame.Width * 0.37);
+            var headerColW6 = Convert.ToInt32(parentFrame.Width * 0.03);
+            var headerColH = Convert.ToInt32(parentFrame.Width * 0.16);
             TableRow trHeader = new TableRow(Activity);
 
             // Clearing the table first lets the consumption and savings radio handlers rebind
@@ -207,7 +199,7 @@ namespace EDGE4App.Droid
 
             // The scroll area is given 45% of the parent's height. LoadAverageNabersRating later
             // resets it to MatchParent when neither an energy nor a water rating exists.
-            LinearLayout.LayoutParams wd = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, Convert.ToInt32(tabel.Height * 0.45));
+            LinearLayout.LayoutParams wd = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, Convert.ToInt32(parentFrame.Height * 0.45));
             scrollView.LayoutParameters = wd;
 
             try
@@ -225,22 +217,22 @@ namespace EDGE4App.Droid
                     var siteName = string.Empty;
                     var siteReading = string.Empty;
 
-                    TextView getDataTxt = new TextView(Activity);
-                    getDataTxt.Text = "";
-                    getDataTxt.SetWidth(headerColW2);
-                    getDataTxt.SetHeight(headerColH);
-                    trHeader.AddView(getDataTxt);
+                    TextView rankHeader = new TextView(Activity);
+                    rankHeader.Text = "";
+                    rankHeader.SetWidth(headerColW2);
+                    rankHeader.SetHeight(headerColH);
+                    trHeader.AddView(rankHeader);
 
-                    TextView getData = new TextView(Activity); // Header Cell Site Name
+                    TextView siteNameHeader = new TextView(Activity); // Header Cell Site Name
                     // The first SiteData entry supplies the header captions: its SiteName heads
                     // the name column and its Value heads the reading column.
-                    getData.Text = objLeaderboardModel.SiteData[0].SiteName;
-                    getData.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
-                    getData.Gravity = GravityFlags.Left;
-                    getData.SetTextSize(ComplexUnitType.Sp, 12);
-                    getData.SetHeight(headerColH);
-                    getData.SetWidth(headerColW3);
-                    trHeader.AddView(getData);
+                    siteNameHeader.Text = objLeaderboardModel.SiteData[0].SiteName;
+                    siteNameHeader.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
+                    siteNameHeader.Gravity = GravityFlags.Left;
+                    siteNameHeader.SetTextSize(ComplexUnitType.Sp, 12);
+                    siteNameHeader.SetHeight(headerColH);
+                    siteNameHeader.SetWidth(headerColW3);
+                    trHeader.AddView(siteNameHeader);
 
                     //// Header Cell for spase
                     TextView spaceColLabel = new TextView(Activity);
@@ -250,14 +242,14 @@ namespace EDGE4App.Droid
                     trHeader.AddView(spaceColLabel);
 
                     //// Header Cell for reading 
-                    TextView getData1 = new TextView(Activity);
-                    getData1.Text = objLeaderboardModel.SiteData[0].Value;
-                    getData1.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
-                    getData1.Gravity = GravityFlags.Left;
-                    getData1.SetTextSize(ComplexUnitType.Sp, 12);
-                    getData1.SetWidth(headerColW5);
-                    getData1.SetHeight(headerColH);
-                    trHeader.AddView(getData1);
+                    TextView readingHeader = new TextView(Activity);
+                    readingHeader.Text = objLeaderboardModel.SiteData[0].Value;
+                    readingHeader.SetTextColor(Android.Graphics.Color.ParseColor("#58585A"));
+                    readingHeader.Gravity = GravityFlags.Left;
+                    readingHeader.SetTextSize(ComplexUnitType.Sp, 12);
+                    readingHeader.SetWidth(headerColW5);
+                    readingHeader.SetHeight(headerColH);
+                    trHeader.AddView(readingHeader);
                     //// Header Cell for spase
                     TextView spaceColLabel1 = new TextView(Activity);
                     spaceColLabel1.Text = "";
@@ -363,8 +355,8 @@ namespace EDGE4App.Droid
             PopupWindow popup = new PopupWindow(Activity);
             // The popup takes 70% of the screen width and 80% of its height. The values pass
             // through Int16, so any dimension above 32767 px would overflow.
-            popup.Width = (int)Convert.ToInt16(screenWidth * 0.7);
-            popup.Height = (int)Convert.ToInt16(screenHeight * 0.8);
+            popup.Width = Convert.ToInt16(screenWidth * 0.7);
+            popup.Height = Convert.ToInt16(screenHeight * 0.8);
 
             popup.ContentView = this.popupLayout;
             popup.OutsideTouchable = true;
@@ -385,7 +377,7 @@ namespace EDGE4App.Droid
             // header entry.
             listView.Adapter = new LeaderboardPopupAdapter(Activity, sitesListForPdf.Where(m => m.SiteName != "Site").ToList());
 
-            popup.ShowAtLocation(layout, GravityFlags.AxisPullAfter, (int)Convert.ToInt16(layout.Width * 0.1), (int)Convert.ToInt16(layout.Height * 0.04));
+            popup.ShowAtLocation(layout, GravityFlags.AxisPullAfter, Convert.ToInt16(layout.Width * 0.1), Convert.ToInt16(layout.Height * 0.04));
         }
 
         public void download_LeaderBoardPDF(IList<SiteDataDisplayModel> sitesListForPdf)
@@ -502,7 +494,7 @@ namespace EDGE4App.Droid
                 {
                     if (!averageNabersRatingData.WaterRating.HasValue)
                     {
-                  var scrollView = rootView.FindViewById<ScrollView>(Resource.Id.scroll1);
+                        var scrollView = rootView.FindViewById<ScrollView>(Resource.Id.scroll1);
                         var table = (FrameLayout)rootView.Parent;
                         var tableRowLeaderboard = rootView.FindViewById<LinearLayout>(Resource.Id.tableRowAvgNabersRating);
                         tableRowLeaderboard.Visibility = ViewStates.Gone;
@@ -551,7 +543,7 @@ namespace EDGE4App.Droid
                     if (!averageNabersRatingData.EnergyRating.HasValue && !topData)
                     {
                         var table = (FrameLayout)rootView.Parent;
-                 rootView.FindViewById(Resource.Id.txtNoDataAvailable).Visibility = ViewStates.Visible;
+                        rootView.FindViewById(Resource.Id.txtNoDataAvailable).Visibility = ViewStates.Visible;
                         rootView.FindViewById<TableLayout>(Resource.Id.leaderboardTable).Visibility = ViewStates.Gone;
                         rootView.FindViewById<LinearLayout>(Resource.Id.linearLayoutAverageNabers).Visibility = ViewStates.Invisible;
                     }

@@ -3,14 +3,10 @@ using System.Net.Http;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Widget;
-using Android.Text;
-using EDGE4App.Droid.Helpers;
 using TorreRa;
 using TorreRa.Helpers;
-using TorreRa.Interfaces;
 using TorreRa.Models;
 using Newtonsoft.Json;
 
@@ -97,8 +93,8 @@ namespace EDGE4App.Droid
 
                      WebApiCall api = new WebApiCall();
 
-                     string result2 = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
-                     HttpResponseMessage response2 = await api.DoApiCall(result2);
+                     string url = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
+                     HttpResponseMessage response2 = await api.DoApiCall(url);
 
                      LoginDetailsModel returnvalue = new LoginDetailsModel();
                      if (response2 != null)
@@ -201,17 +197,17 @@ namespace EDGE4App.Droid
                     prg.SetCancelable(false);
                     prg.Show();
 
-                    string result = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
+                    string url = string.Format("api/LoginApi?loginname={0}", Uri.EscapeDataString(txtLoginName.Text.Trim()));
                     WebApiCall api = new WebApiCall();
 
 
-                    HttpResponseMessage response = await api.DoApiCallPost(result, new { loginpassword = txtPassword.Text.Trim() });
+                    HttpResponseMessage response = await api.DoApiCallPost(url, new { loginpassword = txtPassword.Text.Trim() });
 
                     if (response != null)
                     {
                         
                         string robj = await response.Content.ReadAsStringAsync();
-                        returnMessage = Convert.ToString(JsonConvert.DeserializeObject<string>(robj)) ?? string.Empty;
+                        returnMessage = JsonConvert.DeserializeObject<string>(robj) ?? string.Empty;
 
                     }
                     else

@@ -2,17 +2,10 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Graphics.Drawables;
-using Android.Graphics;
-using Android.Views.Animations;
-using Android.Runtime;
-using Java.Lang;
 using System;
 
-using System.Net.Http;
 using System.Collections.Generic;
 using Android.Support.V4.App;
-using static Java.Util.Jar.Attributes;
 using TorreRa.Helpers;
 
 
@@ -43,7 +36,7 @@ namespace EDGE4App.Droid
             var context = Android.App.Application.Context;
             Dialog.SetTitle("Select Period");
             
-                        AppPreferences AppPrefs = new AppPreferences(context);
+            AppPreferences AppPrefs = new AppPreferences(context);
 
             var view = inflater.Inflate(Resource.Layout.monthandyear, container, false);
             TextView txtErrMsg = (TextView)view.FindViewById(Resource.Id.txtErrorMessage);
@@ -147,17 +140,17 @@ namespace EDGE4App.Droid
                     // Show is never issued.
                     if (!(Activity as HomeActivity).progressDialog.IsShowing)
                         (Activity as HomeActivity).progressDialog.Show();
-                    PortfolioPerformanceMainFragment editnamefrag = new PortfolioPerformanceMainFragment();
-                    editnamefrag.portfolioId = portfolioId;
-                    editnamefrag.dateOfInterest = dateOfInterest;
-                    editnamefrag.siteRefNo = siteRefNo;
-                    editnamefrag.IsRenneren = IsRenneren;
+                    PortfolioPerformanceMainFragment performanceFragment = new PortfolioPerformanceMainFragment();
+                    performanceFragment.portfolioId = portfolioId;
+                    performanceFragment.dateOfInterest = dateOfInterest;
+                    performanceFragment.siteRefNo = siteRefNo;
+                    performanceFragment.IsRenneren = IsRenneren;
                     // A new fragment receives the chosen date, portfolio, site and mode, then
                     // replaces the page in frameLayoutpagesFragholder.
                     Android.Support.V4.App.FragmentTransaction trans = FragmentManager.BeginTransaction();
-                    trans.Detach(editnamefrag);
-                    trans.Replace(Resource.Id.frameLayoutpagesFragholder,editnamefrag);
-                    trans.Attach(editnamefrag);
+                    trans.Detach(performanceFragment);
+                    trans.Replace(Resource.Id.frameLayoutpagesFragholder,performanceFragment);
+                    trans.Attach(performanceFragment);
                     trans.Commit();
 
                 }

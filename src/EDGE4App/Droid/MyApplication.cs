@@ -4,10 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using EDGE4App.Droid.Helpers;
 using TorreRa.Helpers;
 using TorreRa.Models;
@@ -126,7 +122,7 @@ namespace EDGE4App.Droid
                 token = new CancellationTokenSource();
                 var ct = token.Token;
 
-                var task = Task.Factory.StartNew(() =>
+                Task.Factory.StartNew(() =>
                 {
                     while (!ct.IsCancellationRequested)
                     {
@@ -190,9 +186,6 @@ namespace EDGE4App.Droid
 
             }
         }
-
-
-
 
     }
 }

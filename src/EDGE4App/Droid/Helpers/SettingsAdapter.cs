@@ -3,19 +3,9 @@ using Android.Widget;
 using Android.Views;
 using System.Collections.Generic;
 using TorreRa.Models;
-using TorreRa.ViewModels;
 using Android.Content;
-using Android.App;
 using Android.Support.V4.App;
-using System.Linq;
-using Android.OS;
-using Android.Graphics.Drawables;
-using Android.Util;
 using AlertDialog = Android.App.AlertDialog;
-using Java.Lang;
-using Android.Net;
-using Android.Runtime;
-using Android.Graphics;
 
 namespace EDGE4App.Droid.Helpers
 {
@@ -75,7 +65,7 @@ namespace EDGE4App.Droid.Helpers
             }
             if (holder == null)
             {
-                convertView = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.SettingsChildLayout, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.SettingsChildLayout, null);
                 holder = new ChildViewHolder();
                 holder.Name = convertView.FindViewById<TextView>(Resource.Id.saveNameChildTextView);
                 holder.Link = convertView.FindViewById<ImageView>(Resource.Id.settingChildLinkImage);
@@ -91,7 +81,7 @@ namespace EDGE4App.Droid.Helpers
                     if (_dictGroup[holder.groupPosition].ScheduleList[holder.childPosition].Values!=null)
                     {
                         AlertDialog.Builder SimpleGroupEdit = new AlertDialog.Builder(_activity,AlertDialog.ThemeHoloLight);
-                        View promptview = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.CustomPopup, null);
+                        View promptview = _activity.LayoutInflater.Inflate(Resource.Layout.CustomPopup, null);
                         var title= promptview.FindViewById<TextView>(Resource.Id.txtInformationMsg);
                         title.Text = _dictGroup[holder.groupPosition].ScheduleList[holder.childPosition].Name;
                         var list = promptview.FindViewById<ListView>(Resource.Id.clvListView);
@@ -169,7 +159,7 @@ namespace EDGE4App.Droid.Helpers
             {
                 // The add-link handler is attached once; it reads holder.Position, which is
                 // updated on each rebind.
-                convertView = ((Activity)_activity).LayoutInflater.Inflate(Resource.Layout.SettingsGroupLayout, null);
+                convertView = _activity.LayoutInflater.Inflate(Resource.Layout.SettingsGroupLayout, null);
                 holder = new ViewHolder();
                 holder.Name = convertView.FindViewById<TextView>(Resource.Id.saveNameChildTextView);
                 holder.Indicator = convertView.FindViewById<ImageView>(Resource.Id.groupPackUpImage);

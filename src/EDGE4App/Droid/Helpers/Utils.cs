@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 using Android.App;
 using Android.Net;
-using Android.OS;
 using Android.Provider;
 using Android.Runtime;
 
@@ -15,12 +13,10 @@ using Com.Telerik.Widget.Chart.Engine.Axes;
 
 using Android.Graphics;
 
-using Java.IO;
 using Com.Telerik.Android.Common;
 using Android.Content;
 using Android.Support.V4.App;
 using Manifest = Android.Manifest;
-using Android.Support.V4.Content;
 using Android.Util;
 using Android.Gms.Common;
 
@@ -56,14 +52,13 @@ namespace EDGE4App.Droid.Helpers
 					System.IO.Directory.CreateDirectory(folder);
 				}
 
-				View root = rootView;
-				root.DrawingCacheEnabled = true;
+				rootView.DrawingCacheEnabled = true;
 
 				// The cache bitmap is copied so the drawing cache can be turned off at once while
 				// the copy is still written out.
-				using (Bitmap bmp = Bitmap.CreateBitmap(root.GetDrawingCache(true)))
+				using (Bitmap bmp = Bitmap.CreateBitmap(rootView.GetDrawingCache(true)))
 				{
-					root.DrawingCacheEnabled = false;
+					rootView.DrawingCacheEnabled = false;
 
 					using (FileStream stream = new FileStream(imagePath, FileMode.CreateNew))
 					{
@@ -112,12 +107,11 @@ namespace EDGE4App.Droid.Helpers
 					System.IO.Directory.CreateDirectory(folder);
 				}
 
-				View root = rootView;
-				root.DrawingCacheEnabled = true;
+				rootView.DrawingCacheEnabled = true;
 
-				using (Bitmap bmp = Bitmap.CreateBitmap(root.GetDrawingCache(true)))
+				using (Bitmap bmp = Bitmap.CreateBitmap(rootView.GetDrawingCache(true)))
 				{
-					root.DrawingCacheEnabled = false;
+					rootView.DrawingCacheEnabled = false;
 
 					using (FileStream stream = new FileStream(imagePath, FileMode.CreateNew))
 					{
@@ -178,9 +172,7 @@ namespace EDGE4App.Droid.Helpers
 			int width = size.WidthPixels;
 			int height = size.HeightPixels;
 			float density = size.Density;
-			float dpWidth = width / density;
-
-			return dpWidth;
+			return width / density;
 		}
 
 		/// <summary>
