@@ -191,7 +191,7 @@ namespace Android.OS
         }
     }
 
-    public enum BuildVersionCodes { N = 24 }
+    public enum BuildVersionCodes { Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24 }
 
     // External storage is the folder <device dir>/sdcard.
     public class Environment : Java.Lang.Object

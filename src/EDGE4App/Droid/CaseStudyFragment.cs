@@ -354,10 +354,10 @@ namespace EDGE4App.Droid
                 if (newObjCaseStudy != null && newObjCaseStudy.Count != 0)
                 {
                     EDGE4App.Droid.Helpers.Utils utils = new Helpers.Utils();
-                    int currentapiVersion = (int)Build.VERSION.SdkInt;
+                    var currentapiVersion = Build.VERSION.SdkInt;
                     // Before API 23 storage permission is granted at install time, so the file is
                     // written without a runtime request.
-                    if (currentapiVersion < 23)
+                    if (currentapiVersion < BuildVersionCodes.M)
                         FileSave();
                     else
                     {

@@ -50,7 +50,7 @@ namespace EDGE4App.Droid
             if (this.siteRefNo != "")
             {
                 listviewExpand = view.FindViewById<ExpandableListView>(Resource.Id.Eco_ExpandableList);
-                if (System.Convert.ToInt16(Build.VERSION.SdkInt) < 21)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                 {
                     if (FragmentManager.FindFragmentById(Resource.Id.Eco_DateStatusTitle) != null)
                     {
@@ -61,7 +61,7 @@ namespace EDGE4App.Droid
             {
                 listview = view.FindViewById<ListView>(Resource.Id.Eco_List);
 
-                if (System.Convert.ToInt16(Build.VERSION.SdkInt) < 21)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                 {
                     if (FragmentManager.FindFragmentById(Resource.Id.Eco_DateStatusTitle) != null)
                     {
@@ -96,8 +96,8 @@ namespace EDGE4App.Droid
                 if (!IsDownloading && this.Alerts != null)
                 {
                     Utils utils = new Utils();
-                    var currentApiLevel = (int)Build.VERSION.SdkInt;
-                    if (currentApiLevel < 23)
+                    var currentApiLevel = Build.VERSION.SdkInt;
+                    if (currentApiLevel < BuildVersionCodes.M)
                     {
                         DownloadPdf(this.siteRefNo);
                     }

@@ -155,7 +155,7 @@ namespace EDGE4App.Droid
                     Utils util = new Utils();
                     // Before API 23, storage permission is granted at install time. From 23 on,
                     // the PDF is written only if the runtime permission check passes.
-                    if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+                    if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
                     {
                         DownloadPdf();
                     }

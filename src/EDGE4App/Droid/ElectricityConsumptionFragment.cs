@@ -381,7 +381,7 @@ namespace EDGE4App.Droid
             // Below API 23 storage permission is granted at install time, so the image is saved
             // directly. From 23 on it is saved only when the runtime permission check returns
             // true. If it returns false, the tap does nothing.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
                 // The whole pop-up layout is captured, so the saved image includes the title,
                 // date, unit and chart.

@@ -519,7 +519,7 @@ namespace EDGE4App.Droid
         void ImageViewDownload_Click(object sender, EventArgs e)
         {
             var _utils = new Helpers.Utils();
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 _utils.CreateSaveBitmapAsync(base.Activity, layoutPopUp, "GasWater");
             }

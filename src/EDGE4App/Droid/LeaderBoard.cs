@@ -62,7 +62,7 @@ namespace EDGE4App.Droid
                 var utils = new EDGE4App.Droid.Helpers.Utils();
                 // Below API 23, storage access is granted at install time; from API 23 on it has
                 // to be granted at runtime before writing.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
                 {
                     download_LeaderBoardPDF(sitesListForPdf);
                 }
@@ -81,7 +81,7 @@ namespace EDGE4App.Droid
             // Below API 21 the leaderboard table is nested inside the main scroll view of the
             // fragment hosted in fragment2. That fragment is cast to WidgetLayoutFragment, so it
             // must be one whenever it is found.
-            if (Convert.ToInt16(Build.VERSION.SdkInt) < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 var fragment = FragmentManager.FindFragmentById(Resource.Id.fragment2);
                 if (fragment != null)

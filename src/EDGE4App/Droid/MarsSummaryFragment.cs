@@ -1146,7 +1146,7 @@ namespace EDGE4App.Droid
 
 		// Runtime storage permission exists only from API 23 (Marshmallow). On older releases the
 		// permission granted at install is enough, so the PDF is written straight away.
-		if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+		if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
 		{
 			// The PDF is written only when the helper reports the permission as granted. Otherwise
 			// the click does nothing further.

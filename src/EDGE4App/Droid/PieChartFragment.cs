@@ -411,7 +411,7 @@ namespace EDGE4App.Droid
             // Below API 23, storage permission is granted at install time, so the image is saved
             // at once. From API 23 on, the runtime permission is checked first and the image is
             // saved only when it is granted.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
                 objUtils.CreateSaveBitmapAsync(Activity, layoutPopUp,"SavingsChart");
             }

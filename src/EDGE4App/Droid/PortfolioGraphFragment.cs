@@ -1209,7 +1209,7 @@ namespace EDGE4App.Droid
                 Utils baseActivity = new Utils();
                 // Below API 23 storage permission is granted at install time. From 23 on, the
                 // image is only saved when the runtime permission check returns true.
-                if ((int)Build.VERSION.SdkInt < 23)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 {
                     CreateSaveBitmapAsync(rootView);
                 }

@@ -59,7 +59,7 @@ namespace EDGE4App.Droid
                 var utils = new Utils();
                 // Below API 23 the storage permission is granted at install. From 23 on, the
                 // bitmap is saved only if the permission check reports it granted.
-                if ((int)Build.VERSION.SdkInt < 23)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 {
                     utils.CreateSaveBitmapAsync(Activity, view, "RennerenSummary");
                 }

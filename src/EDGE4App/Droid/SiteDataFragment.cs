@@ -48,7 +48,7 @@ namespace EDGE4App.Droid
             listview = view.FindViewById<ListView>(Resource.Id.lvSiteData);
             // Below API 21 the list sits inside the widget container's ScrollView, so
             // Utils.NestedScroll is wired between the two. From API 21 on this step is skipped.
-            if (Convert.ToInt16(Build.VERSION.SdkInt) < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 var fragment = FragmentManager.FindFragmentById(Resource.Id.widget_container);
                 if (fragment != null)
@@ -72,7 +72,7 @@ namespace EDGE4App.Droid
                     // From API 23 (Android 6.0) the storage permission is requested at runtime, so
                     // the save only goes ahead when CreateSaveBitmapPermissionAsync returns true.
                     // Earlier versions save directly.
-                    if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+                    if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
                     {
                         obj.CreateSaveBitmapAsync(this.Activity, view, "SiteData");
                     }

@@ -59,7 +59,7 @@ namespace EDGE4App.Droid
         private void ImgTopRightIcon_Click(object sender, EventArgs e)
         {
             Utils obj = new Utils();
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
                 obj.CreateSaveBitmapAsync(this.Activity, rootView, "SiteGeneration");
             }

@@ -533,7 +533,7 @@ namespace EDGE4App.Droid
                             var unitSpace = 3;
                             // On API 23 and above the second label gets 1 dp of top padding
                             // instead of 3.
-                            if ((int)Android.OS.Build.VERSION.SdkInt > 22)
+                            if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.LollipopMr1)
                             {
                                 unitSpace = 1;
                             }
@@ -1034,7 +1034,7 @@ namespace EDGE4App.Droid
                 var util = new Utils();
                 // Below API 23 the bitmap is saved directly. From API 23 the save waits for
                 // CreateSaveBitmapPermissionAsync to return true.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
                 {
                     CreateSaveBitmapAsync(rootView);
                 }

@@ -52,7 +52,7 @@ namespace EDGE4App.Droid
             var imgWeatherExport = rootView.FindViewById<Android.Widget.ImageView>(Resource.Id.imgWitemsExport);
             // Below API 21 nested scrolling is not built in, so the helper links the page's main
             // scroll view with the station table.
-            if (Convert.ToInt16(Android.OS.Build.VERSION.SdkInt) < 21)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Lollipop)
             {
                 var fragment = FragmentManager.FindFragmentById(Resource.Id.scrollView2);
                 if (fragment != null)
