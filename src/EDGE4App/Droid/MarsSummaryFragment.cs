@@ -696,37 +696,37 @@ namespace EDGE4App.Droid
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
-		TextView oppId = new TextView(base.Activity);
-		oppId.Text = "Site Name";
-		oppId.SetTextColor(Color.ParseColor("#58585A"));
-		oppId.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		oppId.SetWidth(50);
-		oppId.LayoutParameters = emptyParams;
-		oppId.Gravity = GravityFlags.Left;
+		TextView siteNameHeader = new TextView(base.Activity);
+		siteNameHeader.Text = "Site Name";
+		siteNameHeader.SetTextColor(Color.ParseColor("#58585A"));
+		siteNameHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		siteNameHeader.SetWidth(50);
+		siteNameHeader.LayoutParameters = emptyParams;
+		siteNameHeader.Gravity = GravityFlags.Left;
 
 		TextView column1Empty = new TextView(base.Activity);
 		column1Empty.Text = "";
 		column1Empty.SetWidth(dividerColumnWidth);
 
-		TextView salaa = new TextView(base.Activity);
-		salaa.Text = "Savings Pending";
-		salaa.SetWidth(winFirstColumnWidth);
-		salaa.SetTextColor(Color.ParseColor("#58585A"));
-		salaa.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		salaa.Gravity = GravityFlags.Left;
-		salaa.LayoutParameters = emptyParams1;
+		TextView savingsPendingHeader = new TextView(base.Activity);
+		savingsPendingHeader.Text = "Savings Pending";
+		savingsPendingHeader.SetWidth(winFirstColumnWidth);
+		savingsPendingHeader.SetTextColor(Color.ParseColor("#58585A"));
+		savingsPendingHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		savingsPendingHeader.Gravity = GravityFlags.Left;
+		savingsPendingHeader.LayoutParameters = emptyParams1;
 
 		TextView column2Empty = new TextView(base.Activity);
 		column2Empty.Text = "";
 		column2Empty.SetWidth(dividerColumnWidth);
 
-		TextView namea = new TextView(base.Activity);
-		namea.Text = "Open Items";
-		namea.SetWidth(winThirdColumnWidth);
-		namea.SetTextColor(Color.ParseColor("#58585A"));
-		namea.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		namea.Gravity = GravityFlags.Left;
-		namea.LayoutParameters = emptyParams1;
+		TextView openItemsHeader = new TextView(base.Activity);
+		openItemsHeader.Text = "Open Items";
+		openItemsHeader.SetWidth(winThirdColumnWidth);
+		openItemsHeader.SetTextColor(Color.ParseColor("#58585A"));
+		openItemsHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		openItemsHeader.Gravity = GravityFlags.Left;
+		openItemsHeader.LayoutParameters = emptyParams1;
 
 		TextView secondcolumn = new TextView(base.Activity);
 		secondcolumn.Text = "Savings Achieved";
@@ -744,25 +744,25 @@ namespace EDGE4App.Droid
 		thirdcolumn3.Text = "";
 		thirdcolumn3.SetWidth(dividerColumnWidth);
 
-		TextView statusa = new TextView(base.Activity);
-		statusa.Text = "Closed Items";
-		statusa.SetWidth(winFourthColumnWidth);
-		statusa.SetTextColor(Color.ParseColor("#58585A"));
-		statusa.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		statusa.Gravity = GravityFlags.Left;
-		statusa.LayoutParameters = emptyParams1;
+		TextView closedItemsHeader = new TextView(base.Activity);
+		closedItemsHeader.Text = "Closed Items";
+		closedItemsHeader.SetWidth(winFourthColumnWidth);
+		closedItemsHeader.SetTextColor(Color.ParseColor("#58585A"));
+		closedItemsHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		closedItemsHeader.Gravity = GravityFlags.Left;
+		closedItemsHeader.LayoutParameters = emptyParams1;
 
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 
-		TA.AddView(oppId);
+		TA.AddView(siteNameHeader);
 		TA.AddView(column1Empty);
-		TA.AddView(salaa);
+		TA.AddView(savingsPendingHeader);
 		TA.AddView(column2Empty);
-		TA.AddView(namea);
+		TA.AddView(openItemsHeader);
 		TA.AddView(thirdcolumn2);
 		TA.AddView(secondcolumn);
 		TA.AddView(thirdcolumn3);
-		TA.AddView(statusa);
+		TA.AddView(closedItemsHeader);
 
 		tabLay.AddView(TA, 2);
 
@@ -770,39 +770,39 @@ namespace EDGE4App.Droid
 		{
 			TableRow TA1 = new TableRow(base.Activity);
 			TA1.SetMinimumHeight(80);
-			TextView oppId1 = new TextView(base.Activity);
+			TextView siteName = new TextView(base.Activity);
 
-			oppId1.Text = commentsList[TaC].SiteName;
-			oppId1.SetMaxLines(2);
-			oppId1.SetTextColor(Color.ParseColor("#58585A"));
-			oppId1.Gravity = GravityFlags.Left;
-			oppId1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			oppId1.LayoutParameters = emptyParams1;
-			oppId1.SetWidth(firstColumnWidth);
+			siteName.Text = commentsList[TaC].SiteName;
+			siteName.SetMaxLines(2);
+			siteName.SetTextColor(Color.ParseColor("#58585A"));
+			siteName.Gravity = GravityFlags.Left;
+			siteName.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			siteName.LayoutParameters = emptyParams1;
+			siteName.SetWidth(firstColumnWidth);
 
 			TextView column1 = new TextView(base.Activity);
 			column1.Text = "";
 			column1.SetWidth(dividerColumnWidth);
 
-			TextView sala1 = new TextView(base.Activity);
-			sala1.Text = commentsList[TaC].SavingsPendingTotal;
-			sala1.SetTextColor(Color.ParseColor("#58585A"));
-			sala1.Gravity = GravityFlags.Left;
-			sala1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			sala1.LayoutParameters = emptyParams1;
-			sala1.SetWidth(winFirstColumnWidth);
+			TextView savingsPending = new TextView(base.Activity);
+			savingsPending.Text = commentsList[TaC].SavingsPendingTotal;
+			savingsPending.SetTextColor(Color.ParseColor("#58585A"));
+			savingsPending.Gravity = GravityFlags.Left;
+			savingsPending.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			savingsPending.LayoutParameters = emptyParams1;
+			savingsPending.SetWidth(winFirstColumnWidth);
 
 			TextView column2 = new TextView(base.Activity);
 			column2.Text = "";
 			column2.SetWidth(dividerColumnWidth);
 
-			TextView name1 = new TextView(base.Activity);
-			name1.Text = commentsList[TaC].OpenItemsCount;
-			name1.SetTextColor(Color.ParseColor("#58585A"));
-			name1.Gravity = GravityFlags.Left;
-			name1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			name1.LayoutParameters = emptyParams1;
-			name1.SetWidth(winThirdColumnWidth);
+			TextView openItems = new TextView(base.Activity);
+			openItems.Text = commentsList[TaC].OpenItemsCount;
+			openItems.SetTextColor(Color.ParseColor("#58585A"));
+			openItems.Gravity = GravityFlags.Left;
+			openItems.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			openItems.LayoutParameters = emptyParams1;
+			openItems.SetWidth(winThirdColumnWidth);
 
 			TextView column3 = new TextView(base.Activity);
 			column3.Text = "";
@@ -820,27 +820,27 @@ namespace EDGE4App.Droid
 			column4.Text = "";
 			column4.SetWidth(dividerColumnWidth);
 
-			TextView status = new TextView(base.Activity);
-			status.Text = commentsList[TaC].ClosedItemsCount;
-			status.SetTextColor(Color.ParseColor("#58585A"));
-			status.Gravity = GravityFlags.Left;
-			status.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			status.LayoutParameters = emptyParams1;
-			status.SetWidth(winFourthColumnWidth);
+			TextView closedItems = new TextView(base.Activity);
+			closedItems.Text = commentsList[TaC].ClosedItemsCount;
+			closedItems.SetTextColor(Color.ParseColor("#58585A"));
+			closedItems.Gravity = GravityFlags.Left;
+			closedItems.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			closedItems.LayoutParameters = emptyParams1;
+			closedItems.SetWidth(winFourthColumnWidth);
 
 			TextView column5 = new TextView(base.Activity);
 			column5.Text = "";
 			column5.SetWidth(dividerColumnWidth);
 
-			TA1.AddView(oppId1);
+			TA1.AddView(siteName);
 			TA1.AddView(column1);
-			TA1.AddView(sala1);
+			TA1.AddView(savingsPending);
 			TA1.AddView(column2);
-			TA1.AddView(name1);
+			TA1.AddView(openItems);
 			TA1.AddView(column3);
 			TA1.AddView(secondColumn1);
 			TA1.AddView(column4);
-			TA1.AddView(status);
+			TA1.AddView(closedItems);
 			TA1.AddView(column5);
 
 			// Rows 0 to 2 are the title, the "As of" row and the header, so site rows start at
@@ -953,37 +953,37 @@ namespace EDGE4App.Droid
 
 		TableRow TA = new TableRow(base.Activity);
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
-		TextView oppId = new TextView(base.Activity);
-		oppId.Text = "Site Name";
-		oppId.SetTextColor(Color.ParseColor("#58585A"));
-		oppId.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		oppId.SetWidth(50);
-		oppId.LayoutParameters = emptyParams;
-		oppId.Gravity = GravityFlags.Left;
+		TextView siteNameHeader = new TextView(base.Activity);
+		siteNameHeader.Text = "Site Name";
+		siteNameHeader.SetTextColor(Color.ParseColor("#58585A"));
+		siteNameHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		siteNameHeader.SetWidth(50);
+		siteNameHeader.LayoutParameters = emptyParams;
+		siteNameHeader.Gravity = GravityFlags.Left;
 
 		TextView column1Empty = new TextView(base.Activity);
 		column1Empty.Text = "";
 		column1Empty.SetWidth(dividerColumnWidth);
 
-		TextView salaa = new TextView(base.Activity);
-		salaa.Text = "Savings Pending";
-		salaa.SetWidth(winFirstColumnWidth);
-		salaa.SetTextColor(Color.ParseColor("#58585A"));
-		salaa.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		salaa.Gravity = GravityFlags.Left;
-		salaa.LayoutParameters = emptyParams1;
+		TextView savingsPendingHeader = new TextView(base.Activity);
+		savingsPendingHeader.Text = "Savings Pending";
+		savingsPendingHeader.SetWidth(winFirstColumnWidth);
+		savingsPendingHeader.SetTextColor(Color.ParseColor("#58585A"));
+		savingsPendingHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		savingsPendingHeader.Gravity = GravityFlags.Left;
+		savingsPendingHeader.LayoutParameters = emptyParams1;
 
 		TextView column2Empty = new TextView(base.Activity);
 		column2Empty.Text = "";
 		column2Empty.SetWidth(dividerColumnWidth);
 
-		TextView namea = new TextView(base.Activity);
-		namea.Text = "Open Items";
-		namea.SetWidth(winThirdColumnWidth);
-		namea.SetTextColor(Color.ParseColor("#58585A"));
-		namea.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		namea.Gravity = GravityFlags.Left;
-		namea.LayoutParameters = emptyParams1;
+		TextView openItemsHeader = new TextView(base.Activity);
+		openItemsHeader.Text = "Open Items";
+		openItemsHeader.SetWidth(winThirdColumnWidth);
+		openItemsHeader.SetTextColor(Color.ParseColor("#58585A"));
+		openItemsHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		openItemsHeader.Gravity = GravityFlags.Left;
+		openItemsHeader.LayoutParameters = emptyParams1;
 
 		TextView secondcolumn = new TextView(base.Activity);
 		secondcolumn.Text = "Savings Achieved";
@@ -1001,25 +1001,25 @@ namespace EDGE4App.Droid
 		thirdcolumn3.Text = "";
 		thirdcolumn3.SetWidth(dividerColumnWidth);
 
-		TextView statusa = new TextView(base.Activity);
-		statusa.Text = "Closed Items";
-		statusa.SetWidth(winFourthColumnWidth);
-		statusa.SetTextColor(Color.ParseColor("#58585A"));
-		statusa.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
-		statusa.Gravity = GravityFlags.Left;
-		statusa.LayoutParameters = emptyParams1;
+		TextView closedItemsHeader = new TextView(base.Activity);
+		closedItemsHeader.Text = "Closed Items";
+		closedItemsHeader.SetWidth(winFourthColumnWidth);
+		closedItemsHeader.SetTextColor(Color.ParseColor("#58585A"));
+		closedItemsHeader.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+		closedItemsHeader.Gravity = GravityFlags.Left;
+		closedItemsHeader.LayoutParameters = emptyParams1;
 
 		TA.SetBackgroundColor(Color.ParseColor("#E7F1FB"));
 
-		TA.AddView(oppId);
+		TA.AddView(siteNameHeader);
 		TA.AddView(column1Empty);
-		TA.AddView(salaa);
+		TA.AddView(savingsPendingHeader);
 		TA.AddView(column2Empty);
-		TA.AddView(namea);
+		TA.AddView(openItemsHeader);
 		TA.AddView(thirdcolumn2);
 		TA.AddView(secondcolumn);
 		TA.AddView(thirdcolumn3);
-		TA.AddView(statusa);
+		TA.AddView(closedItemsHeader);
 
 		tabLay.AddView(TA, 2);
 
@@ -1027,39 +1027,39 @@ namespace EDGE4App.Droid
 		{
 			TableRow TA1 = new TableRow(base.Activity);
 			TA1.SetMinimumHeight(80);
-			TextView oppId1 = new TextView(base.Activity);
+			TextView siteName = new TextView(base.Activity);
 
-			oppId1.Text = commentsList[TaC].SiteName;
-			oppId1.SetMaxLines(2);
-			oppId1.SetTextColor(Color.ParseColor("#58585A"));
-			oppId1.Gravity = GravityFlags.Left;
-			oppId1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			oppId1.LayoutParameters = emptyParams1;
-			oppId1.SetWidth(firstColumnWidth);
+			siteName.Text = commentsList[TaC].SiteName;
+			siteName.SetMaxLines(2);
+			siteName.SetTextColor(Color.ParseColor("#58585A"));
+			siteName.Gravity = GravityFlags.Left;
+			siteName.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			siteName.LayoutParameters = emptyParams1;
+			siteName.SetWidth(firstColumnWidth);
 
 			TextView column1 = new TextView(base.Activity);
 			column1.Text = "";
 			column1.SetWidth(dividerColumnWidth);
 
-			TextView sala1 = new TextView(base.Activity);
-			sala1.Text = commentsList[TaC].SavingsPendingTotal;
-			sala1.SetTextColor(Color.ParseColor("#58585A"));
-			sala1.Gravity = GravityFlags.Left;
-			sala1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			sala1.LayoutParameters = emptyParams1;
-			sala1.SetWidth(winFirstColumnWidth);
+			TextView savingsPending = new TextView(base.Activity);
+			savingsPending.Text = commentsList[TaC].SavingsPendingTotal;
+			savingsPending.SetTextColor(Color.ParseColor("#58585A"));
+			savingsPending.Gravity = GravityFlags.Left;
+			savingsPending.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			savingsPending.LayoutParameters = emptyParams1;
+			savingsPending.SetWidth(winFirstColumnWidth);
 
 			TextView column2 = new TextView(base.Activity);
 			column2.Text = "";
 			column2.SetWidth(dividerColumnWidth);
 
-			TextView name1 = new TextView(base.Activity);
-			name1.Text = commentsList[TaC].OpenItemsCount;
-			name1.SetTextColor(Color.ParseColor("#58585A"));
-			name1.Gravity = GravityFlags.Left;
-			name1.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			name1.LayoutParameters = emptyParams1;
-			name1.SetWidth(winThirdColumnWidth);
+			TextView openItems = new TextView(base.Activity);
+			openItems.Text = commentsList[TaC].OpenItemsCount;
+			openItems.SetTextColor(Color.ParseColor("#58585A"));
+			openItems.Gravity = GravityFlags.Left;
+			openItems.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			openItems.LayoutParameters = emptyParams1;
+			openItems.SetWidth(winThirdColumnWidth);
 
 			TextView column3 = new TextView(base.Activity);
 			column3.Text = "";
@@ -1077,27 +1077,27 @@ namespace EDGE4App.Droid
 			column4.Text = "";
 			column4.SetWidth(dividerColumnWidth);
 
-			TextView status = new TextView(base.Activity);
-			status.Text = commentsList[TaC].ClosedItemsCount;
-			status.SetTextColor(Color.ParseColor("#58585A"));
-			status.Gravity = GravityFlags.Left;
-			status.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
-			status.LayoutParameters = emptyParams1;
-			status.SetWidth(winFourthColumnWidth);
+			TextView closedItems = new TextView(base.Activity);
+			closedItems.Text = commentsList[TaC].ClosedItemsCount;
+			closedItems.SetTextColor(Color.ParseColor("#58585A"));
+			closedItems.Gravity = GravityFlags.Left;
+			closedItems.SetTextSize(Android.Util.ComplexUnitType.Sp, 14);
+			closedItems.LayoutParameters = emptyParams1;
+			closedItems.SetWidth(winFourthColumnWidth);
 
 			TextView column5 = new TextView(base.Activity);
 			column5.Text = "";
 			column5.SetWidth(dividerColumnWidth);
 
-			TA1.AddView(oppId1);
+			TA1.AddView(siteName);
 			TA1.AddView(column1);
-			TA1.AddView(sala1);
+			TA1.AddView(savingsPending);
 			TA1.AddView(column2);
-			TA1.AddView(name1);
+			TA1.AddView(openItems);
 			TA1.AddView(column3);
 			TA1.AddView(secondColumn1);
 			TA1.AddView(column4);
-			TA1.AddView(status);
+			TA1.AddView(closedItems);
 			TA1.AddView(column5);
 
 			// Site rows start at index 3, after the title, the "As of" row and the header.
