@@ -270,8 +270,6 @@ namespace Android.Text.Format
     }
 }
 
-namespace Android.Text.Style { internal sealed class NamespaceMarker { } }
-
 namespace Android.Provider
 {
     public sealed class Settings : Java.Lang.Object
@@ -292,10 +290,6 @@ namespace Android.Preferences
         public static Android.Content.ISharedPreferences GetDefaultSharedPreferences(Android.Content.Context context) => new Android.Content.Prefs();
     }
 }
-
-namespace Android.Media { internal sealed class NamespaceMarker { } }
-
-namespace Android.Bluetooth { internal sealed class NamespaceMarker { } }
 
 namespace Android.Gms.Common
 {

@@ -309,10 +309,6 @@ namespace Android.Support.V4.View
     }
 }
 
-namespace Android.Support.V4.Widget { internal sealed class NamespaceMarker { } }
-
-namespace Android.Support.V7.App { internal sealed class NamespaceMarker { } }
-
 namespace Android.Support.V7.Widget
 {
     // Only the adapter types are used (compile-only in the app).

@@ -1,5 +1,4 @@
-// Stand-in for Telerik UI for Xamarin.Android (Com.Telerik.*): small types, enums, and one marker type for each
-// namespace the app imports but takes nothing from (an empty namespace leaves no trace in an assembly).
+// Stand-in for Telerik UI for Xamarin.Android (Com.Telerik.*): small types and enums.
 using Java.Lang;
 using Android.Runtime;
 
@@ -58,26 +57,6 @@ namespace Com.Telerik.Widget.Chart.Engine.ChartAreas
 namespace Com.Telerik.Widget.Chart.Engine.Series.Combination
 {
     public enum ChartSeriesCombineMode { None, Cluster, Stack, Stack100 }
-}
-
-namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Annotations
-{
-    public sealed class CartesianAnnotationsMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Renderer
-{
-    public sealed class CartesianRendererMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Scatter
-{
-    public sealed class ScatterSeriesMarker { }
-}
-
-namespace Com.Telerik.Widget.Chart.Visualization.Palettes
-{
-    public sealed class VisualizationPalettesMarker { }
 }
 
 namespace Com.Telerik.Widget.Palettes

@@ -60,35 +60,3 @@ namespace Xfinium.Pdf
         }
     }
 }
-
-namespace Xfinium.Pdf.Actions
-{
-    /// <summary>Marker: the app imports this namespace without using a type from it.</summary>
-    public static class PdfActionsNamespace
-    {
-    }
-}
-
-namespace Xfinium.Pdf.Content
-{
-    /// <summary>Marker: the app imports this namespace without using a type from it.</summary>
-    public static class PdfContentNamespace
-    {
-    }
-}
-
-namespace Xfinium.Pdf.Drawing
-{
-    /// <summary>Marker: the app imports this namespace without using a type from it.</summary>
-    public static class PdfDrawingNamespace
-    {
-    }
-}
-
-namespace Xfinium.Pdf.FloatingBody
-{
-    /// <summary>Marker: the app imports this namespace without using a type from it.</summary>
-    public static class PdfFloatingBodyNamespace
-    {
-    }
-}

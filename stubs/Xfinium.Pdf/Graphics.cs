@@ -126,11 +126,3 @@ namespace Xfinium.Pdf.Graphics
         }
     }
 }
-
-namespace Xfinium.Pdf.Graphics.Text
-{
-    /// <summary>Marker: the app imports this namespace without using a type from it.</summary>
-    public static class PdfGraphicsTextNamespace
-    {
-    }
-}
