@@ -17,6 +17,9 @@ namespace EDGE4App.Tests
     [Collection("ApiServer")]
     public class HomeJobTests
     {
+        // The query of the web links for demo (login 1) on Quay Plaza (site 1002) in portfolio 1, each value Base64-encoded.
+        private const string QuayPlazaQuery = "?LoginId=MQ==&pageItem={0}&siteRefNo=MTAwMg==&portfolioId=MQ==&uniqueIdentifier=";
+
         private static string Menu(string item)
         {
             AppScreen.Do(() => Device.Tap("imgBtnMenu"));
@@ -130,10 +133,9 @@ namespace EDGE4App.Tests
             Assert.Contains("\"Business Hours\"", s);
             Assert.Matches("valueListFromDayTextView TextView \"Monday\"\\s+valueListFromDayTimeTextView TextView \"07:00\"\\s+valueListTodayTextView TextView \"Friday\"", s);
             AppScreen.Do(Device.Back);
-            string query = "?LoginId=MQ==&pageItem={0}&siteRefNo=MTAwMg==&portfolioId=MQ==&uniqueIdentifier=";
-            Assert.Contains("edge/Settings" + string.Format(query, "VElNRVNDSEVEVUxF"), AppScreen.Do(() => Device.Tap("settingChildLinkImage")));
+            Assert.Contains("edge/Settings" + string.Format(QuayPlazaQuery, "VElNRVNDSEVEVUxF"), AppScreen.Do(() => Device.Tap("settingChildLinkImage")));
             Assert.Contains("&URL=VGltZVNjaGVkdWxlL0luZGV4", Device.Intents.Last());
-            Assert.Contains("edge/Settings" + string.Format(query, "S1BJREFUQUZJRUxEUw=="), AppScreen.Do(() => Device.Tap("settingAddLinkImage")));
+            Assert.Contains("edge/Settings" + string.Format(QuayPlazaQuery, "S1BJREFUQUZJRUxEUw=="), AppScreen.Do(() => Device.Tap("settingAddLinkImage")));
             Assert.Contains("&URL=S1BJRGF0YUZpZWxkL0luZGV4P2lkPTA=", Device.Intents.Last());
         }
 
@@ -142,16 +144,15 @@ namespace EDGE4App.Tests
         {
             AppScreen.LogIn("demo", "Demo@1234");
             Assert.Contains("btnMARSReviewAnResolve Button \"Review MARS Report\"", AppScreen.Do(() => Device.Select("spinnerSitesHome", "Quay Plaza")));
-            string query = "?LoginId=MQ==&pageItem={0}&siteRefNo=MTAwMg==&portfolioId=MQ==&uniqueIdentifier=";
-            Assert.Contains("edge/ReviewMARSReport" + string.Format(query, "UmV2aWV3TUFSU1JlcG9ydA=="), AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
-            Assert.Contains("edge/ViewAlerts" + string.Format(query, "Vmlld0FsZXJ0cw=="), AppScreen.Do(() => Device.Tap("btnViewAlert")));
+            Assert.Contains("edge/ReviewMARSReport" + string.Format(QuayPlazaQuery, "UmV2aWV3TUFSU1JlcG9ydA=="), AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
+            Assert.Contains("edge/ViewAlerts" + string.Format(QuayPlazaQuery, "Vmlld0FsZXJ0cw=="), AppScreen.Do(() => Device.Tap("btnViewAlert")));
             Assert.Null(Device.FindView("btnSetUpAlerts"));
             AppScreen.Do(() => Device.Select("spinnerPortfolioHome", "Renneren Portfolio"));
             Assert.Contains("btnMARSReviewAnResolve Button \"Consumption Graph\"", AppScreen.Do(() => Device.Select("spinnerSitesHome", "Renneren North")));
             Assert.Contains("edge/ConsumptionGraph?siterefno=MjAwMQ==&loginid=MQ==&PortFolioId=Mg==&IsDemo=ZmFsc2U=",
                 AppScreen.Do(() => Device.Tap("btnMARSReviewAnResolve")));
-            query = "?LoginId=MQ==&pageItem=QWxlcnRTZXR1cA==&siteRefNo=MjAwMQ==&portfolioId=Mg==&uniqueIdentifier=";
-            Assert.Contains("edge/AlertSetup" + query, AppScreen.Do(() => Device.Tap("btnSetUpAlerts")));
+            Assert.Contains("edge/AlertSetup?LoginId=MQ==&pageItem=QWxlcnRTZXR1cA==&siteRefNo=MjAwMQ==&portfolioId=Mg==&uniqueIdentifier=",
+                AppScreen.Do(() => Device.Tap("btnSetUpAlerts")));
         }
 
         [Fact]
